@@ -7,7 +7,6 @@ using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.Services;
 using GarteVel.ViewModels;
-using GarteVel.Utilities;
 
 namespace GarteVel.Meetings
 {

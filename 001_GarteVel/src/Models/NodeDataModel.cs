@@ -76,7 +76,7 @@ namespace GarteVel.Models
         {
             // Null or empty stored text reads as null. Each read deserializes a fresh list, so
             // assign a whole list to change the taxes.
-            get { return Extensions.StringEmptyOrNull(strTaxId) ? null : strTaxId.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strTaxId) ? null : strTaxId.Deserialize<List<int>>(); }
             set { strTaxId = value.Serialize(); }
         }
 

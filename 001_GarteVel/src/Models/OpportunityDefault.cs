@@ -683,7 +683,7 @@ namespace GarteVel.Models
                         // customer nor supplire, so an unknown value never throws.
                         ResultSelection = _result_selection.ToLower() == patnerLedgerResultSelection.customer.ToString().ToLower() ? patnerLedgerResultSelection.customer :
                             _result_selection.ToLower() == patnerLedgerResultSelection.supplire.ToString().ToLower() ? patnerLedgerResultSelection.supplire :
-                            patnerLedgerResultSelection.customer_and_supplire;
+                            patnerLedgerResultSelection.customer_supplire;
                     }
                 }
             }

@@ -73,7 +73,7 @@ namespace GarteVel.Models
         {
             get
             {
-                return Extensions.GetHexColor(ColorCode);
+                return Helpers.Extensions.GetHexColor(ColorCode);
             }
         }
         [JsonProperty("color")]

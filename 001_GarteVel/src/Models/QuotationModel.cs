@@ -1,6 +1,5 @@
 using System;
 using GarteVel.Helpers;
-using GarteVel.Views;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using SQLite;
@@ -145,7 +144,7 @@ namespace GarteVel.Models
             // An empty or null backing string reads as null, not an empty list; each read
             // deserializes a new list, so changing the returned list does not change the stored
             // value.
-            get { return Extensions.StringEmptyOrNull(strMessageFollowerIds) ? null : strMessageFollowerIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strMessageFollowerIds) ? null : strMessageFollowerIds.Deserialize<List<int>>(); }
             // Lists must be assigned as a whole for a change to reach the stored column.
             set { strMessageFollowerIds = value.Serialize(); }
         }
@@ -401,7 +400,7 @@ namespace GarteVel.Models
         [JsonProperty("message_ids")]
         public List<int> MessageIds
         {
-            get { return Extensions.StringEmptyOrNull(strMessageIds) ? null : strMessageIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strMessageIds) ? null : strMessageIds.Deserialize<List<int>>(); }
             set { strMessageIds = value.Serialize(); }
         }
 
@@ -433,7 +432,7 @@ namespace GarteVel.Models
         [JsonProperty("tag_ids")]
         public List<int> TagIds
         {
-            get { return Extensions.StringEmptyOrNull(strTagIds) ? null : strTagIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strTagIds) ? null : strTagIds.Deserialize<List<int>>(); }
             set { strTagIds = value.Serialize(); }
         }
 
@@ -444,7 +443,7 @@ namespace GarteVel.Models
         [JsonProperty("terms_conditions")]
         public List<int> TermsAndConditionsIds
         {
-            get { return Extensions.StringEmptyOrNull(strTermsAndConductionIds) ? null : strTermsAndConductionIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strTermsAndConductionIds) ? null : strTermsAndConductionIds.Deserialize<List<int>>(); }
             set { strTermsAndConductionIds = value.Serialize(); }
         }
 
@@ -457,7 +456,7 @@ namespace GarteVel.Models
         [JsonProperty("order_line")]
         public List<int> OrderLineIds
         {
-            get { return Extensions.StringEmptyOrNull(strOrderlineIds) ? null : strOrderlineIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strOrderlineIds) ? null : strOrderlineIds.Deserialize<List<int>>(); }
             set { strOrderlineIds = value.Serialize(); }
         }
 
@@ -585,7 +584,7 @@ namespace GarteVel.Models
         [JsonProperty("activity_ids")]
         public List<int> ActivityIds
         {
-            get { return Extensions.StringEmptyOrNull(strActivityIds) ? null : strActivityIds.Deserialize<List<int>>(); }
+            get { return Helpers.Extensions.StringEmptyOrNull(strActivityIds) ? null : strActivityIds.Deserialize<List<int>>(); }
             set { strActivityIds = value.Serialize(); }
         }
 

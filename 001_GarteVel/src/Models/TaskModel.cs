@@ -130,7 +130,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strAttachmentIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strAttachmentIds))
                 {
                     return JsonExtension.Deserialize<List<string>>(this.strAttachmentIds);
                 }
@@ -152,7 +152,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strMessageIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strMessageIds))
                 {
                     return JsonExtension.Deserialize<List<int>>(this.strMessageIds);
                 }
@@ -171,7 +171,7 @@ namespace GarteVel.Models
         {
             get
             {
-                return Extensions.GetHexColor(this.ColorCode);
+                return Helpers.Extensions.GetHexColor(this.ColorCode);
             }
         }
         [JsonProperty("color")]
@@ -232,7 +232,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strProjectIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strProjectIds))
                 {
                     return JsonExtension.Deserialize<List<string>>(this.strProjectIds);
                 }
@@ -264,7 +264,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strChildIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strChildIds))
                 {
                     return JsonExtension.Deserialize<List<int>>(this.strChildIds);
                 }
@@ -289,7 +289,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strMessageFollowerIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strMessageFollowerIds))
                 {
                     return JsonExtension.Deserialize<List<int>>(this.strMessageFollowerIds);
                 }
@@ -310,7 +310,7 @@ namespace GarteVel.Models
         {
             get
             {
-                if (!Extensions.StringEmptyOrNull(this.strTagIds))
+                if (!Helpers.Extensions.StringEmptyOrNull(this.strTagIds))
                 {
                     return JsonExtension.Deserialize<List<int>>(this.strTagIds);
                 }

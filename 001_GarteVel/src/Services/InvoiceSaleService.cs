@@ -20,7 +20,7 @@ namespace GarteVel.Services
             {
                 InvoiceSaleRequest obj = new InvoiceSaleRequest();
 
-                string payload = obj.invoiceSalesRequestPayload(journal_id);
+                string payload = obj.invoiceSalesRequestPayload(journal_id, 0);
 
                 // Both list calls post to the same search_read endpoint; only the payload differs,
                 // so the journal and any filters are carried entirely in the request body.

@@ -20,9 +20,9 @@ namespace GarteVel.Services
             {
                 var priorityRequest = new PriorityRequest();
                 var priorityPayload = priorityRequest.PriorityRequestPayload(moduleTypes, refId, priority);
-                // Only ModuleTypes.Project writes to project.task. Every other module type writes
+                // Only ModuleTypes.Task writes to project.task. Every other module type writes
                 // to crm.lead.
-                var endPoints= string.Format("web/dataset/call_kw/{0}/write", moduleTypes == ModuleTypes.Project ? "project.task" : "crm.lead");
+                var endPoints= string.Format("web/dataset/call_kw/{0}/write", moduleTypes == ModuleTypes.Task ? "project.task" : "crm.lead");
 
                 var serviceResult = await PostAsync<ServiceResult<bool>>(endPoints, priorityPayload);
 

@@ -14,7 +14,7 @@ namespace GarteVel.Services
     /// Tag calls for projects, leads, opportunities and contacts. The module type picks the server
     /// model; any other module type falls back to project tags.
     /// </summary>
-    public class TagService<T> : BaseService where T : new()
+    public class TagService<T> : BaseService where T : class, new()
     {
         public async Task<ServiceResult<List<T>>> GetAllTags(ModuleTypes moduleTypes)
         {

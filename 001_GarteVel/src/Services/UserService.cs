@@ -405,7 +405,7 @@ namespace GarteVel.Services
             {
                 // A DeviceOS of 0 maps to iOS and any other value maps to Android. The type is
                 // sent in lower case.
-                OSType OS = Settings.DeviceOS == 0 ? OSType.Ios : OSType.Android;
+                OSType OS = Settings.DeviceOS == 0 ? OSType.IOS : OSType.Android;
                 var formContent = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("customer_id", Settings.UserId.ToString()),

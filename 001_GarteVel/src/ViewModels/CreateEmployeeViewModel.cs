@@ -6,7 +6,6 @@ using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.Services;
-using GarteVel.Utilities;
 using GarteVel.Models.Request;
 
 namespace GarteVel.ViewModels

@@ -6,7 +6,6 @@ using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.Models.Request;
-using GarteVel.Resources.Styles;
 using GarteVel.Services;
 
 

@@ -9,7 +9,6 @@ using GarteVel.Services;
 using GarteVel.LocalizeStrings;
 using Plugin.Settings;
 using GarteVel.ViewModels;
-using GarteVel.Utilities;
 namespace GarteVel.ViewModels
 {
     /// <summary>

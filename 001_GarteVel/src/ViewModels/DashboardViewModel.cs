@@ -8,7 +8,6 @@ using GarteVel.Interfaces;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.Services;
-using GarteVel.Utilities;
 
 namespace GarteVel.ViewModels {
     /// <summary>

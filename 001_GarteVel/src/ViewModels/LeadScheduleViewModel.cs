@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 using GarteVel.Helpers;
-using GarteVel.Utilities;
 using System.Collections.Generic;
 using GarteVel.Models;
 using GarteVel.Services;

@@ -7,7 +7,6 @@ using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.Models.Request;
 using GarteVel.Services;
-using GarteVel.Utilities;
 
 namespace GarteVel.ViewModels
 {

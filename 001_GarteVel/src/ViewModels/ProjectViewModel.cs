@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Services;
-using GarteVel.Utilities;
 
 namespace GarteVel.ViewModels
 {

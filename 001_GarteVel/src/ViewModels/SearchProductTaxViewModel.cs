@@ -1,9 +1,6 @@
-using GarteVel.Enums;
-using GarteVel.Filters;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Services;
-using GarteVel.Views;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

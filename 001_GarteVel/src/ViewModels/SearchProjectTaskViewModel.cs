@@ -1,5 +1,3 @@
-using GarteVel.Enums;
-using GarteVel.Filters;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Services;

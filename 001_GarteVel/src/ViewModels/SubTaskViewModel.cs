@@ -6,7 +6,6 @@ using GarteVel.LocalizeStrings;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Services;
-using GarteVel.Utilities;
 
 namespace GarteVel.ViewModels
 {

@@ -1,6 +1,5 @@
 using GarteVel.Helpers;
 using GarteVel.Services;
-using GarteVel.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

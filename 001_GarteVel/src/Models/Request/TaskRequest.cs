@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GarteVel.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

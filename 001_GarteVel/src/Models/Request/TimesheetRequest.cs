@@ -1,5 +1,4 @@
 using GarteVel.Helpers;
-using GarteVel.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
