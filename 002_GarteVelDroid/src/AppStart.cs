@@ -52,6 +52,7 @@ namespace GarteVel.Droid
             // current.
             ServiceLocator.Instance.Register<INotifierHelper, NotifierHelper>();
             ServiceLocator.Instance.Register<IServiceSessionExpire, GarteVel.Droid.Helper.ServiceSessionExpire>();
+            ServiceLocator.Instance.Register<IConnectivityHelper, GarteVel.Droid.Helper.ConnectivityHelper>();
 
             //Register NetworkChangesReceiver
             try

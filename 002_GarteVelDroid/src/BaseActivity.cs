@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Views;
 using Android.Support.V7.App;
-using GarteVel.Utils;
 using Plugin.Connectivity;
 using Android.Graphics;
 using GarteVel.Helpers;
@@ -19,6 +18,11 @@ namespace GarteVel.Droid
     public class BaseActivity : AppCompatActivity
     {
         public bool IsFabExpanded { get; set; } = false;
+
+        /// <summary>
+        /// Source file named in the exceptions an activity logs: its own class file.
+        /// </summary>
+        protected string CurrentFilePath => GetType().Name + ".cs";
 
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {

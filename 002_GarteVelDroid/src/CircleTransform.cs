@@ -5,7 +5,6 @@ using Android.Media;
 using Android.Net;
 using Android.Provider;
 using Android.Widget;
-using Com.Refractored.Components;
 using GarteVel.Models;
 using Java.Lang;
 using Square.Picasso;

@@ -17,7 +17,6 @@ using Android.Content.Res;
 using Newtonsoft.Json;
 using Android.Runtime;
 using Android.Text;
-using Android.Speech;
 using Android.Text.Style;
 using Android.Views;
 using Clans.Fab;
@@ -284,18 +283,18 @@ namespace GarteVel.Droid
                         {
                             if (_contactFilters.Any())
                             {
-                                await LoadFilterApi(false, APIGetType.PullDown);
+                                await LoadFilterApi(false, APIGetType.PullToRefresh);
                             }
                             else
                             {
-                                await LoadApi(APIGetType.PullDown);
+                                await LoadApi(APIGetType.PullToRefresh);
                             }
 
 
                         }
                         else
                         {
-                            BindData(APIGetType.PushUp);
+                            BindData(APIGetType.LoadMore);
                         }
 
                         // This reset runs only when the load succeeds. If an exception skips it,
@@ -418,7 +417,7 @@ namespace GarteVel.Droid
                     FabAdd.ShowMenuButton(true);
                 }
                 imgCloseSearch.Visibility = ViewStates.Visible;
-                BindData(APIGetType.PushUp);
+                BindData(APIGetType.LoadMore);
             }
             catch (Exception ex)
             {
@@ -437,15 +436,15 @@ namespace GarteVel.Droid
 
                 if (_contactFilters.Any())
                 {
-                    await LoadFilterApi(true, APIGetType.PushUp);
+                    await LoadFilterApi(true, APIGetType.LoadMore);
                     return;
                 }
                 else
                 {
-                    BindData(APIGetType.PushUp);
+                    BindData(APIGetType.LoadMore);
                     // Not awaited, so the method returns before the load ends and failures are
                     // handled inside LoadApi only.
-                    LoadApi(APIGetType.PushUp);
+                    LoadApi(APIGetType.LoadMore);
                 }
                  
             }
@@ -457,7 +456,7 @@ namespace GarteVel.Droid
             }
         }
 
-        public async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.PushUp)
+        public async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.LoadMore)
         {
             try
             {
@@ -483,7 +482,7 @@ namespace GarteVel.Droid
 
                 // Filter results are bound here, which is why LoadApi skips its own bind whenever
                 // filters are active.
-                BindData(APIGetType.PullDown);
+                BindData(APIGetType.PullToRefresh);
             }
             catch (Exception ex)
             {
@@ -532,7 +531,7 @@ namespace GarteVel.Droid
                 rltNoInternet.Visibility = ViewStates.Gone;
                 // The request type is always PushUp here; the getType argument is only passed on
                 // to the retry handler.
-                await _contactViewModel.LoadAPIAsync(IsFromActivity, _lstContactFilter, previousCount, APIGetType.PushUp);
+                await _contactViewModel.LoadAPIAsync(IsFromActivity, _lstContactFilter, previousCount, APIGetType.LoadMore);
                 lnrLoader.Visibility = ViewStates.Gone;
                 previousCount = _contactViewModel.FilterItems.Count;
                 if (_contactFilters.Count == 0)
@@ -552,7 +551,7 @@ namespace GarteVel.Droid
         /// view. The first non-empty result creates the adapter and the A–Z index; later results
         /// only swap the adapter's list.
         /// </summary>
-        private void BindData(APIGetType getType = APIGetType.PushUp)
+        private void BindData(APIGetType getType = APIGetType.LoadMore)
         {
             try
             {

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Helpers;
 using GarteVel.Models;
-using GarteVel.Models.Employee;
 using Newtonsoft.Json;
 
 

@@ -16,7 +16,7 @@ namespace GarteVel.Droid
     {
         #region Class Variables
 
-        Activity _context;
+        Android.App.Activity _context;
         ContactModel _item;
 
         public ImageView imgContact { get; set; }
@@ -40,7 +40,7 @@ namespace GarteVel.Droid
 
         #region Constructor
 
-        public ContactViewHolder(View itemview, Activity context) : base(itemview)
+        public ContactViewHolder(View itemview, Android.App.Activity context) : base(itemview)
         {
             // Any failure while finding views or setting fonts is logged and swallowed, so the
             // holder can exist with some properties left null.

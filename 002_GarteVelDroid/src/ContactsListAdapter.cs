@@ -211,7 +211,7 @@ namespace GarteVel.Droid
 
                 // This cast requires the adapter to have been built with an Activity context, not
                 // an application context.
-                Utils.EnterAnim((Activity)_context);
+                Utils.EnterAnim((Android.App.Activity)_context);
             }
             catch (Exception ex)
             {

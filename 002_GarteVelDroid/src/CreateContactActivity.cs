@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Android.Util;
 using GarteVel.Models;
 using GarteVel.Models.Request;
-using GarteVel.Utilities.Extensions;
 using GarteVel.ViewModels;
 using GarteVel.Helpers;
 using Com.Google.Android.Flexbox;

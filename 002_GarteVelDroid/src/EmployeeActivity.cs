@@ -23,8 +23,6 @@ using GarteVel.Droid.Adapter.Employee;
 using Newtonsoft.Json;
 using Android.Graphics.Drawables;
 using Android.Views.InputMethods;
-using GarteVel.Helpers.Services;
-using GarteVel.Helpers.Services.Database;
 
 
 namespace GarteVel.Droid

@@ -11,13 +11,13 @@ using GarteVel.Droid.Fragments;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Models.Request;
-using GarteVel.Utils;
 using GarteVel.ViewModels;
 using System;
 
 using Plugin.Connectivity;
 using GarteVel.LocalizeStrings;
 using Android.Graphics;
+using Android.Views;
 
 namespace GarteVel.Droid
 {
@@ -134,6 +134,7 @@ namespace GarteVel.Droid
                 rltCompany.Click += RltCompany_Click;
                 rltRemember.Click += RltRemember_Click;
                 imgShowPassword.Click += ImgShowPassword_Click;
+                viewTop.Click += ViewTop_Click;
                 settingcount = 0;
                 viewTop.SetBackgroundColor(Utils.TopNavBackgroundColor);
                 txtSignIn.SetTextColor(Utils.TopNavBackgroundColor);
@@ -174,6 +175,7 @@ namespace GarteVel.Droid
                 rltCompany.Click -= RltCompany_Click;
                 rltRemember.Click -= RltRemember_Click;
                 imgShowPassword.Click -= ImgShowPassword_Click;
+                viewTop.Click -= ViewTop_Click;
             }
             catch (Exception ex)
             {

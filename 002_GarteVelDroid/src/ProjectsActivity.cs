@@ -8,7 +8,6 @@ using Android.Content.PM;
 using Android.Content;
 using GarteVel.ViewModels;
 using Android.Widget;
-using GarteVel.Utilities;
 using GarteVel.Models;
 using GarteVel.Droid.Fragments;
 using Android.Support.V4.View;

@@ -11,7 +11,6 @@ using GarteVel.Models;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
 using Android.Provider;
-using static Android.App.ActionBar;
 using Newtonsoft.Json;
 using GarteVel.Helpers;
 using Android.Views;
@@ -27,7 +26,7 @@ namespace GarteVel.Droid
     /// </summary>
     public class ProjectsAdapter : BaseAdapter<ProjectModel>, Android.Views.View.IOnScrollChangeListener
     {
-        Activity _context;
+        Android.App.Activity _context;
         List<ProjectModel> _lstProjects;
         int lastPosition = -1;
         int _animation_type;
@@ -35,7 +34,7 @@ namespace GarteVel.Droid
         bool on_attach = true;
         bool _isFirst;
 
-        public ProjectsAdapter(Activity context, List<ProjectModel> lstProjects, int animation_type, ListView lstProject, bool isFirst)
+        public ProjectsAdapter(Android.App.Activity context, List<ProjectModel> lstProjects, int animation_type, ListView lstProject, bool isFirst)
         {
             _context = context;
             _lstProjects = lstProjects;

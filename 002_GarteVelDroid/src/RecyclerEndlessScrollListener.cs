@@ -18,7 +18,7 @@ namespace GarteVel.Droid
     public class RecyclerEndlessScrollListener : RecyclerView.OnScrollListener
     {
         private Fragment _fragment;
-        private Activity _activity;
+        private Android.App.Activity _activity;
         private AppBarLayout _appBar;
         private int verticalOffset;
         int pos1;
@@ -53,7 +53,7 @@ namespace GarteVel.Droid
         /// If both fragment and activity are given, the activity's views win because they are
         /// looked up last. A fragment must already be attached, so that its Activity is not null.
         /// </summary>
-        public RecyclerEndlessScrollListener(Fragment fragment = null, LinearLayoutManager linearLayoutManager = null, SwipeRefreshLayout refresher = null, Activity activity = null)
+        public RecyclerEndlessScrollListener(Fragment fragment = null, LinearLayoutManager linearLayoutManager = null, SwipeRefreshLayout refresher = null, Android.App.Activity activity = null)
         {
             _linearLayoutManager = linearLayoutManager;
             this.refresher = refresher;
@@ -78,7 +78,7 @@ namespace GarteVel.Droid
                 AppBarOffSet();
         }
 
-        public RecyclerEndlessScrollListener(LinearLayoutManager linearLayoutManager, SwipeRefreshLayout refresher = null, Activity activity = null)
+        public RecyclerEndlessScrollListener(LinearLayoutManager linearLayoutManager, SwipeRefreshLayout refresher = null, Android.App.Activity activity = null)
         {
             _linearLayoutManager = linearLayoutManager;
             this.refresher = refresher;
@@ -94,7 +94,7 @@ namespace GarteVel.Droid
                 AppBarOffSet();
         }
 
-        public RecyclerEndlessScrollListener(Fragment fragment, GridLayoutManager gridLayoutManager, SwipeRefreshLayout refresher = null, Activity activity = null)
+        public RecyclerEndlessScrollListener(Fragment fragment, GridLayoutManager gridLayoutManager, SwipeRefreshLayout refresher = null, Android.App.Activity activity = null)
         {
             _gridLayoutManager = gridLayoutManager;
             this.refresher = refresher;
@@ -117,7 +117,7 @@ namespace GarteVel.Droid
                 AppBarOffSet();
         }
 
-        public RecyclerEndlessScrollListener(GridLayoutManager gridLayoutManager, SwipeRefreshLayout refresher = null, Activity activity = null)
+        public RecyclerEndlessScrollListener(GridLayoutManager gridLayoutManager, SwipeRefreshLayout refresher = null, Android.App.Activity activity = null)
         {
             _gridLayoutManager = gridLayoutManager;
             this.refresher = refresher;
@@ -133,7 +133,7 @@ namespace GarteVel.Droid
                 AppBarOffSet();
         }
 
-        public RecyclerEndlessScrollListener(StaggeredGridLayoutManager staggerGridLayoutManager, SwipeRefreshLayout refresher = null, Activity activity = null)
+        public RecyclerEndlessScrollListener(StaggeredGridLayoutManager staggerGridLayoutManager, SwipeRefreshLayout refresher = null, Android.App.Activity activity = null)
         {
             _staggerGridLayoutManager = staggerGridLayoutManager;
             this.refresher = refresher;

@@ -71,7 +71,7 @@ namespace GarteVel.Droid
                 flexboxLayout.FlexWrap = FlexWrap.Wrap;
                 flexboxLayout.AlignItems = AlignItems.FlexStart;
                 flexboxLayout.AlignContent = AlignContent.SpaceAround;
-                flexboxLayout.SetShowDivider(ShowDividerFlags.Middle);
+                flexboxLayout.SetShowDivider(FlexboxLayout.ShowDividerMiddle);
 
 				var imgNoData = FindViewById<ImageView>(Resource.Id.imgNoData);
                 imgNoData.SetImageResource(Resource.Mipmap.no_data_icon);

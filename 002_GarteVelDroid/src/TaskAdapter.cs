@@ -26,13 +26,13 @@ namespace GarteVel.Droid
     /// </summary>
     public class TaskAdapter : BaseSwipeAdapter
     {
-        Activity _context;
+        Android.App.Activity _context;
         List<TaskModel> _lstTask;
         SwipeLayout _swipeLayout;
         int _deletePosition;
         Fragment _taskSubFrag;
 
-        public TaskAdapter(Activity context, List<TaskModel> lstTask, Fragment taskSubFrag)
+        public TaskAdapter(Android.App.Activity context, List<TaskModel> lstTask, Fragment taskSubFrag)
         {
             _context = context;
             _lstTask = lstTask;
@@ -171,11 +171,11 @@ namespace GarteVel.Droid
                     {
                         holder.imgState.SetImageResource(Resource.Drawable.ic_state_circle_normal);
                     }
-                    else if (_lstTask[position].KanbanState == KanbanState.Received)
+                    else if (_lstTask[position].KanbanState == KanbanState.Done)
                     {
                         holder.imgState.SetImageResource(Resource.Drawable.ic_state_circle);
                     }
-                    else if (_lstTask[position].KanbanState == KanbanState.TobeImproved)
+                    else if (_lstTask[position].KanbanState == KanbanState.Blocked)
                     {
                         holder.imgState.SetImageResource(Resource.Drawable.ic_state_circle_improved);
                     }
@@ -246,7 +246,7 @@ namespace GarteVel.Droid
                         _lstTask.RemoveAt(_deletePosition);
                         if (_taskSubFrag is TaskFragment)
                         {
-                            (_taskSubFrag as TaskFragment).BindData(APIGetType.DeleteTask);
+                            (_taskSubFrag as TaskFragment).BindData(APIGetType.FirstTime);
                             (_context as TaskActivity).IsDeleteLoaded = true;
                         }
                         else

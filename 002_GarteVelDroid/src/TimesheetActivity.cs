@@ -14,7 +14,6 @@ using Android.Widget;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.ViewModels;
-using Java.Interop;
 
 namespace GarteVel.Droid
 {

@@ -1,7 +1,6 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.Nfc;
 using Android.Provider;
 using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
@@ -93,7 +92,7 @@ namespace GarteVel.Droid
                 if (_item.FutureCount > 0)
                 {
                     var selectedActivity = new System.Collections.Generic.List<InvoiceFilterType>();
-                    selectedActivity.Add(InvoiceFilterType.upcoming_activity);
+                    selectedActivity.Add(InvoiceFilterType.FutureActivities);
                     // Model names are compared exactly; a name not listed here opens nothing.
                     if (_item.Model.Equals("sale.order"))
                     {
@@ -163,7 +162,7 @@ namespace GarteVel.Droid
                 if (_item.TodayCount > 0)
                 {
                     var selectedActivity = new System.Collections.Generic.List<InvoiceFilterType>();
-                    selectedActivity.Add(InvoiceFilterType.today_activity);
+                    selectedActivity.Add(InvoiceFilterType.TodayActivities);
                     if (_item.Model.Equals("sale.order"))
                     {
                         Intent quotationIntent = new Intent(_context, typeof(Droid.Activity.CRM.QuotationActivity));
@@ -227,7 +226,7 @@ namespace GarteVel.Droid
                 if (_item.LateCount > 0)
                 {
                     var selectedActivity = new System.Collections.Generic.List<InvoiceFilterType>();
-                    selectedActivity.Add(InvoiceFilterType.late_activity);
+                    selectedActivity.Add(InvoiceFilterType.LateActivities);
 
                     if (_item.Model.Equals("sale.order"))
                     {
@@ -293,15 +292,15 @@ namespace GarteVel.Droid
                 // The filters are added in the order today, late, upcoming.
                 if (_item.TodayCount > 0)
                 {
-                    selectedActivity.Add(InvoiceFilterType.today_activity);
+                    selectedActivity.Add(InvoiceFilterType.TodayActivities);
                 }
                 if (_item.LateCount > 0)
                 {
-                    selectedActivity.Add(InvoiceFilterType.late_activity);
+                    selectedActivity.Add(InvoiceFilterType.LateActivities);
                 }
                 if (_item.FutureCount > 0)
                 {
-                    selectedActivity.Add(InvoiceFilterType.upcoming_activity);
+                    selectedActivity.Add(InvoiceFilterType.FutureActivities);
                 }
 
                 if (_item.Model.Equals("sale.order"))

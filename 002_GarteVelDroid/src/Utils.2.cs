@@ -16,7 +16,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using Clans.Fab;
-using Java.Interop;
 using Java.Net;
 using Java.Util;
 using Plugin.Connectivity;
@@ -27,13 +26,10 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using com.refractored;
-using Android.App.Assist;
 using Android.Support.V7.Widget;
-using GarteVel.Droid.Dashboard;
 using GarteVel.Droid;
 using GarteVel.Droid.Activity;
 using GarteVel.Helpers;
-using GarteVel.Infrastructure.ViewModels;
 
 namespace GarteVel.Droid
 {

@@ -5,7 +5,6 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using System;
-using GarteVel.Utilities;
 
 namespace GarteVel.Droid
 {
@@ -115,7 +114,7 @@ namespace GarteVel.Droid
                 if (!IsUnderline)
                     ds.UnderlineText = false;
                 else
-                    ds.Color = GarteVel.Utilities.Utils.GetColorFromHex(ContextCompat.GetColor(global::Android.App.Application.Context, Resource.Color.FonstColor));
+                    ds.Color = Utils.GetColorFromHex(ContextCompat.GetColor(global::Android.App.Application.Context, Resource.Color.FonstColor));
             }
             catch (Exception ex) { ex.LogException(); }
         }

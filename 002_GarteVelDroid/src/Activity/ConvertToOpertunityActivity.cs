@@ -10,7 +10,6 @@ using Android.Graphics;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.Annotation;
 using Android.Support.V7.Widget;
 using Android.Util;
 using Android.Views;
@@ -20,7 +19,6 @@ using GarteVel.Droid.Fragments;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Models.Request;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 using Square.Picasso;
 
@@ -123,7 +121,7 @@ namespace GarteVel.Droid.Activity
 
                 // Default action used when the server gives no matching action; it must agree with
                 // whichever radio the layout checks first.
-                _opportunityaction = OpportunityAction.DonotLinkCreateCustomer;
+                _opportunityaction = OpportunityAction.Nothing;
 
                 _opportunityViewModel = new OpportunityViewModel();
                 _searchDataViewModel = new SearchDataViewModel();
@@ -180,21 +178,21 @@ namespace GarteVel.Droid.Activity
 
                         _opportunityaction = OpportunityAction.Create;
                     }
-                    else if (_opportunityViewModel.OpportunityCustomer.action.ToLower() == OpportunityAction.Link.ToString().ToLower())
+                    else if (_opportunityViewModel.OpportunityCustomer.action.ToLower() == OpportunityAction.Exist.ToString().ToLower())
                     {
                         linkCustomer.Checked = true;
                         rltCustomerLayout.Visibility = ViewStates.Visible;
                         txtCustomerLabel.Visibility = ViewStates.Visible;
 
-                        _opportunityaction = OpportunityAction.Link;
+                        _opportunityaction = OpportunityAction.Exist;
                     }
-                    else if (_opportunityViewModel.OpportunityCustomer.action.ToLower() == OpportunityAction.DonotLinkCreateCustomer.ToString().ToLower())
+                    else if (_opportunityViewModel.OpportunityCustomer.action.ToLower() == OpportunityAction.Nothing.ToString().ToLower())
                     {
                         donotLinkCustomer.Checked = true;
                         rltCustomerLayout.Visibility = ViewStates.Gone;
                         txtCustomerLabel.Visibility = ViewStates.Gone;
 
-                        _opportunityaction = OpportunityAction.DonotLinkCreateCustomer;
+                        _opportunityaction = OpportunityAction.Nothing;
                     }
                 }
             }
@@ -297,7 +295,7 @@ namespace GarteVel.Droid.Activity
                 rltCustomerLayout.Visibility = ViewStates.Visible;
                 txtCustomerLabel.Visibility = ViewStates.Visible;
 
-                _opportunityaction = OpportunityAction.Link;
+                _opportunityaction = OpportunityAction.Exist;
             }
             catch (Exception ex)
             {
@@ -328,7 +326,7 @@ namespace GarteVel.Droid.Activity
                 rltCustomerLayout.Visibility = ViewStates.Gone;
                 txtCustomerLabel.Visibility = ViewStates.Gone;
 
-                _opportunityaction = OpportunityAction.DonotLinkCreateCustomer;
+                _opportunityaction = OpportunityAction.Nothing;
             }
             catch (Exception ex)
             {

@@ -12,7 +12,6 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using Com.Google.Android.Flexbox;
-using GarteVel.Droid.ADapter;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Models.Request;
@@ -21,8 +20,6 @@ using Newtonsoft.Json;
 using MaterialChipView;
 using Android.Support.V4.App;
 using GarteVel.Droid.Fragments;
-using GarteVel.Utilities;
-using GarteVel.Models.CRM;
 using Environment = Android.OS.Environment;
 
 namespace GarteVel.Droid.Activity
@@ -916,7 +913,7 @@ namespace GarteVel.Droid.Activity
         {
             try
             {
-                await _searchDataViewModel.LoadUserApiAsync(isLoadMore: false);
+                await _searchDataViewModel.LoadUserApiAsync(IsQuotation: false);
                 if (_searchDataViewModel.FilterItems != null && _searchDataViewModel.FilterItems.Count > 0)
                 {
                     var UserSearchModel = _searchDataViewModel.FilterItems.FirstOrDefault(x => x.Id == Settings.UserId);

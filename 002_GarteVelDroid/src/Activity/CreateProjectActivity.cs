@@ -8,7 +8,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using GarteVel.ViewModels;
-using GarteVel.BusinessServices;
 using Android.Content;
 using GarteVel.Models.Response;
 using GarteVel.Models.Request;

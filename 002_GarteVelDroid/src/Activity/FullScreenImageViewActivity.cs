@@ -12,7 +12,6 @@ using Android.Content.PM;
 using Android.Provider;
 using Android.Content;
 using Android.Graphics;
-using GarteVel.Utilities;
 using Android.Runtime;
 using Android.Views;
 using Android.Support.V4.Content;

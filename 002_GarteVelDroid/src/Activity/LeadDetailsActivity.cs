@@ -613,7 +613,7 @@ namespace GarteVel.Droid.Activity
                     // the others only need to be contained in the name, so a name containing both
                     // "Task" and "Email" is treated as Task. A name that matches nothing keeps Id
                     // 0, image 0 and a default colour.
-                    if (ActName.Contains(ActivtyType.Task.ToString(), StringComparison.OrdinalIgnoreCase))
+                    if (ActName.Contains("Task", StringComparison.OrdinalIgnoreCase))
                     {
                         Actid = (int)ActivityTypeId.Task;
                         Image = (int)ActivityIcon.Task;
@@ -634,7 +634,7 @@ namespace GarteVel.Droid.Activity
                         NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.NewDark));
                     }
 
-                    else if (ActName.Contains(ActivtyType.Lunch.ToString(), StringComparison.OrdinalIgnoreCase))
+                    else if (ActName.Contains("Lunch", StringComparison.OrdinalIgnoreCase))
                     {
                         Actid = (int)ActivityTypeId.Lunch;
                         Image = (int)ActivityIcon.Lunch;
@@ -646,13 +646,13 @@ namespace GarteVel.Droid.Activity
                         Image = (int)ActivityIcon.Meeting;
                         NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.ToInvoiceDark));
                     }
-                    else if (ActName.Contains(ActivtyType.ToDo.ToString(), StringComparison.OrdinalIgnoreCase))
+                    else if (ActName.Contains(ActivtyType.Todo.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
                         Actid = (int)ActivityTypeId.ToDo;
                         Image = (int)ActivityIcon.ToDo;
                         NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.BlueDark));
                     }
-                    else if (ActName.Contains(ActivtyType.UploadDocument.ToString(), StringComparison.OrdinalIgnoreCase))
+                    else if (ActName.Contains("UploadDocument", StringComparison.OrdinalIgnoreCase))
                     {
                         Actid = (int)ActivityTypeId.UploadDocument;
                         Image = (int)ActivityIcon.DownloadDocument;

@@ -13,13 +13,11 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter;
 using GarteVel.Droid.Fragments;
-using GarteVel.Droid.Fragments.TabsFragment;
 using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.ViewModels;
 using Newtonsoft.Json;
-using Org.Json;
 
 
 namespace GarteVel.Droid.Activity

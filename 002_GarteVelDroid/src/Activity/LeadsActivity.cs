@@ -21,7 +21,6 @@ using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.ViewModels;
 using Newtonsoft.Json;
-using StickyListHeadersLibrary.Widget;
 using static Android.Widget.AbsListView;
 
 namespace GarteVel.Droid.Activity

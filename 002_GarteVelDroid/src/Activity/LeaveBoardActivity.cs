@@ -14,8 +14,6 @@ using Square.Picasso;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Views;
-using GarteVel.Utilities;
-using GarteVel.Droid.Activity.GalleryComponents;
 using Android.Support.Design.Widget;
 using GarteVel.Droid.Fragments;
 using Android.Text.Style;

@@ -40,7 +40,7 @@ namespace GarteVel.Droid.Activity
                 recyclerViewSales = FindViewById<RecyclerView>(Resource.Id.recyclerViewSales);
                 // Column count comes from the shared dashboard configuration, so this grid matches
                 // the dashboard layout.
-                GridLayoutManager mLayoutManager0 = new GridLayoutManager(this, DashboardConfig.NumberOfColumn);
+                GridLayoutManager mLayoutManager0 = new GridLayoutManager(this, (int)DashboardConfig.NumberOfColumn);
                 mLayoutManager0.Orientation = GridLayoutManager.Vertical;
                 recyclerViewSales.SetLayoutManager(mLayoutManager0);
                 recyclerViewSales.SetItemAnimator(new DefaultItemAnimator());

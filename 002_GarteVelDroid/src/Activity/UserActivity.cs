@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
+using GarteVel.Droid.Adapter;
 
 namespace GarteVel.Droid.Activity
 {

@@ -126,15 +126,15 @@ namespace GarteVel.Droid.Adapter
                 // the selection.
                 int pos = (int)(sender as TextView).Tag;
 
-                if (_lstApplyRoundOff[pos] == ApplyRoundOff.Line.ToString())
+                if (_lstApplyRoundOff[pos] == ApplyRoundOff.Automatic.ToString())
                 {
                     holder.imgSelect.Visibility = ViewStates.Visible;
                 }
-                else if (_lstApplyRoundOff[pos] == ApplyRoundOff.Subtotal.ToString())
+                else if (_lstApplyRoundOff[pos] == ApplyRoundOff.Manual.ToString())
                 {
                     holder.imgSelect.Visibility = ViewStates.Visible;
                 }
-                else if (_lstApplyRoundOff[pos] == ApplyRoundOff.GrandTotal.ToString())
+                else if (_lstApplyRoundOff[pos] == ApplyRoundOff.NoRoundoff.ToString())
                 {
                     holder.imgSelect.Visibility = ViewStates.Visible;
                 }

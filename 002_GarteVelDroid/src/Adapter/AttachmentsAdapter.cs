@@ -119,7 +119,7 @@ namespace GarteVel.Droid.Adapter
           // The choice is made by file extension, checked case by case. An upper-lower mix such as
           // ".Jpg" matches neither branch and nothing happens.
           var Imgfile = new Java.IO.File(_item.Filename);
-          var ext = Path.GetExtension(Imgfile.Path);
+          var ext = System.IO.Path.GetExtension(Imgfile.Path);
           if (ext.Equals(".png") || ext.Equals(".jpg") || ext.Equals(".jpeg") || ext.Equals(".heic") || ext.Equals(".PNG") || ext.Equals(".JPG") || ext.Equals(".JPEG") || ext.Equals(".HEIC"))
           {
             // With more than one image, the pager opens at the tapped image. For example, the
@@ -203,7 +203,7 @@ namespace GarteVel.Droid.Adapter
           foreach (var _pitem in _lstgallery)
           {
             var Imgfile = new Java.IO.File(_pitem.Filename);
-            var ext = Path.GetExtension(Imgfile.Path);
+            var ext = System.IO.Path.GetExtension(Imgfile.Path);
             if (ext.Equals(".png") || ext.Equals(".jpg") || ext.Equals(".jpeg") || ext.Equals(".heic") || ext.Equals(".PNG") || ext.Equals(".JPG") || ext.Equals(".JPEG") || ext.Equals(".HEIC"))
             {
               _lstImagePath.Add(_pitem.CropUrl);

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Widget;
 using Android.Runtime;
-using Android.Locations;
 using Android.OS;
 using Android.Views;
 using Android.Support.V4.Content;
@@ -317,5 +316,46 @@ namespace GarteVel.Droid.Adapter
         public string Description { get; set; }
         public Android.Graphics.Color NameColor { get; set; }
         public int ActivityId { get; set; }
+    }
+
+    /// <summary>
+    /// Sheet row ids of the invoice actions, as RltMain_Click dispatches them.
+    /// </summary>
+    public enum BottomSheetIcon
+    {
+        Print = 31,
+        RegisterPayment = 32,
+        AddNote = 33,
+        Validate = 34,
+        Cancel = 35,
+        DraftReset = 37
+    }
+
+    /// <summary>
+    /// Sheet row ids of the lead's schedule-activity actions (48 to 54 open AddScheduleActivity).
+    /// </summary>
+    public enum ActivityTypeId
+    {
+        Task = 48,
+        Call = 49,
+        Email = 50,
+        Lunch = 51,
+        Meeting = 52,
+        ToDo = 53,
+        UploadDocument = 54
+    }
+
+    /// <summary>
+    /// Drawable shown on each schedule-activity row of the lead's sheet.
+    /// </summary>
+    public enum ActivityIcon
+    {
+        Task = Resource.Drawable.scheduleActivity,
+        Call = Resource.Mipmap.phone_1x,
+        Email = Resource.Drawable.email_icon,
+        Lunch = Resource.Drawable.scheduleActivity,
+        Meeting = Resource.Drawable.meetings_menu_icon,
+        ToDo = Resource.Drawable.ic_done,
+        DownloadDocument = Resource.Drawable.ic_attach_doc_color
     }
 }

@@ -11,11 +11,11 @@ using Android.Widget;
 
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
-using GarteVel.Controls;
 using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Dashboard cards for invoice activity; the card width depends on how many items there are.
     /// </summary>

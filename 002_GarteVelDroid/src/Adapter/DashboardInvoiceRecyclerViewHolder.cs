@@ -86,15 +86,15 @@ namespace GarteVel.Droid.Adapter
                 // in this order, whatever order the buttons appear in.
                 if (_item.TodayCount > 0)
                 {
-                    SelectedList.Add(InvoiceFilterType.Today);
+                    SelectedList.Add(InvoiceFilterType.TodayActivities);
                 }
                 if (_item.LateCount > 0)
                 {
-                    SelectedList.Add(InvoiceFilterType.Late);
+                    SelectedList.Add(InvoiceFilterType.LateActivities);
                 }
                 if (_item.FutureCount > 0)
                 {
-                    SelectedList.Add(InvoiceFilterType.Future);
+                    SelectedList.Add(InvoiceFilterType.FutureActivities);
                 }
                 // Model is compared against fixed server model names with Equals. A null Model
                 // throws, and the catch logs it. An unknown name matches no branch, so the tap
@@ -104,8 +104,8 @@ namespace GarteVel.Droid.Adapter
                     // Quotations ignore the counts and always open with Today and Late, even when
                     // both are zero.
                     List<QuotationFilterType> QueList = new List<QuotationFilterType>();
-                    QueList.Add(QuotationFilterType.Today);
-                    QueList.Add(QuotationFilterType.Late);
+                    QueList.Add(QuotationFilterType.TodayActivities);
+                    QueList.Add(QuotationFilterType.LateActivities);
                     Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.QuotationActivity));
                     intent.AddFlags(ActivityFlags.SingleTop);
                     intent.PutExtra("isFromActivity", true);
@@ -119,8 +119,8 @@ namespace GarteVel.Droid.Adapter
                 {
                     // Leads always open with both revenue filters, whatever the counts.
                     List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
-                    PipelineList.Add(PipelineFilterType.Totalrevenue);
-                    PipelineList.Add(PipelineFilterType.Expendedrevenue);
+                    PipelineList.Add(PipelineFilterType.TodayActivities);
+                    PipelineList.Add(PipelineFilterType.LateActivities);
                     Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                     intent.AddFlags(ActivityFlags.SingleTop);
                     intent.PutExtra("isFromActivity", true);
@@ -179,11 +179,11 @@ namespace GarteVel.Droid.Adapter
                 if (_item.LateCount > 0)
                 {
                     List<InvoiceFilterType> SelectedList = new List<InvoiceFilterType>();
-                    SelectedList.Add(InvoiceFilterType.Late);
+                    SelectedList.Add(InvoiceFilterType.LateActivities);
                     if (_item.Model.Equals("sale.order"))
                     {
                         List<QuotationFilterType> QueList = new List<QuotationFilterType>();
-                        QueList.Add(QuotationFilterType.Late);
+                        QueList.Add(QuotationFilterType.LateActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.QuotationActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);
@@ -195,7 +195,7 @@ namespace GarteVel.Droid.Adapter
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
                         // For leads, the late tap maps to Expendedrevenue.
-                        PipelineList.Add(PipelineFilterType.Expendedrevenue);
+                        PipelineList.Add(PipelineFilterType.LateActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);
@@ -249,11 +249,11 @@ namespace GarteVel.Droid.Adapter
                 if (_item.TodayCount > 0)
                 {
                     List<InvoiceFilterType> SelectedList = new List<InvoiceFilterType>();
-                    SelectedList.Add(InvoiceFilterType.Today);
+                    SelectedList.Add(InvoiceFilterType.TodayActivities);
                     if (_item.Model.Equals("sale.order"))
                     {
                         List<QuotationFilterType> QueList = new List<QuotationFilterType>();
-                        QueList.Add(QuotationFilterType.Today);
+                        QueList.Add(QuotationFilterType.TodayActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.QuotationActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);
@@ -265,7 +265,7 @@ namespace GarteVel.Droid.Adapter
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
                         // For leads, the today tap maps to Totalrevenue.
-                        PipelineList.Add(PipelineFilterType.Totalrevenue);
+                        PipelineList.Add(PipelineFilterType.TodayActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);
@@ -319,11 +319,11 @@ namespace GarteVel.Droid.Adapter
                 if (_item.FutureCount > 0)
                 {
                     List<InvoiceFilterType> SelectedList = new List<InvoiceFilterType>();
-                    SelectedList.Add(InvoiceFilterType.Future);
+                    SelectedList.Add(InvoiceFilterType.FutureActivities);
                     if (_item.Model.Equals("sale.order"))
                     {
                         List<QuotationFilterType> QueList = new List<QuotationFilterType>();
-                        QueList.Add(QuotationFilterType.Future);
+                        QueList.Add(QuotationFilterType.FutureActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.QuotationActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);
@@ -335,7 +335,7 @@ namespace GarteVel.Droid.Adapter
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
                         // For leads, the future tap maps to Expectedwinning.
-                        PipelineList.Add(PipelineFilterType.Expectedwinning);
+                        PipelineList.Add(PipelineFilterType.FutureActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
                         intent.PutExtra("isFromActivity", true);

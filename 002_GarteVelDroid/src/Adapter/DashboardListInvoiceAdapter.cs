@@ -6,7 +6,6 @@ using Android.Views;
 using GarteVel.Models;
 using Newtonsoft.Json;
 using Android.App;
-using Android.Support.V7.Widget.Helper;
 using Android.Graphics;
 using Android.Content;
 using GarteVel.Helpers;

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Adapter for the delivery address selection list. Each row shows one entry's Title, and
     /// tapping the text passes that entry to the owning dialog fragment.

@@ -12,12 +12,12 @@ using Android.Widget;
 using Java.IO;
 using Square.Picasso;
 
-using GarteVel.Controls;
 using GarteVel.Models;
 using GarteVel.Droid.Fragments;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice list of fiscal positions for the dialog; the tick follows each item's
     /// IsSelected flag, so at most one item should be true after a tap.

@@ -11,6 +11,7 @@ using System.Linq;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// One adapter serves two modes: when _isSearch is false it lists the task's current followers
     /// from _lstTaskFollow, and when true it lists colleague search results from

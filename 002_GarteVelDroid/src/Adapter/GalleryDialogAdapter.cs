@@ -11,6 +11,7 @@ using System.IO;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Rows flagged IsHeader use the pick-more tile layout, and all other rows show a file
     /// thumbnail with a remove button.

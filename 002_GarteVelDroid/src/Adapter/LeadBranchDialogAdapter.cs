@@ -13,7 +13,6 @@ using Android.Widget;
 using GarteVel.Droid.Fragments;
 using GarteVel.Models;
 
-using Org.Json;
 
 namespace GarteVel.Droid.Adapter
 {

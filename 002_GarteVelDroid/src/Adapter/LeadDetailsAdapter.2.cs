@@ -11,9 +11,7 @@ using GarteVel.Droid.Activity;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using Square.Picasso;
-using static Android.Support.V4.Widget.DrawerLayout;
 using static Android.Views.View;
-using static GarteVel.Droid.Helper.CustomURLSpan;
 using SupportFragment = Android.Support.V4.App.Fragment;
 
 namespace GarteVel.Droid.Adapter
@@ -78,7 +76,7 @@ namespace GarteVel.Droid.Adapter
                 {
                     // The generic user icon is passed as the default image so a failed or slow
                     // download still shows a placeholder.
-                    Utils.SetRemoteImage(imgAssignIcon, item.AuthorUserUrl, isCircle: true, defaultImage: Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.ic_user));
+                    Utils.SetRemoteImage(imgAssignIcon, item.AuthorUserUrl, true, false, Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.ic_user));
                 }
                 else
                 {

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Droid.Adapter.CRM;
-using GarteVel.Droid.Fragment;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Services;

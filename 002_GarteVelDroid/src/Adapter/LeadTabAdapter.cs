@@ -12,7 +12,6 @@ using GarteVel.Droid.Activity;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Droid.Fragments;
-using FloatingActionButtonLib;
 using GarteVel.LocalizeStrings;
 
 namespace GarteVel.Droid.Adapter

@@ -7,8 +7,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
-using Android.Support.V7.Widget.Util;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -193,7 +191,7 @@ namespace GarteVel.Droid.Adapter
                 // Load Image from ImageURL
                 if (!string.IsNullOrEmpty(_item.SalePersonUrl))
                 {
-                    Utils.SetRemoteImage(imgUserIcon, _item.SalePersonUrl, isCircle: true, defaultImage: Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.ic_user));
+                    Utils.SetRemoteImage(imgUserIcon, _item.SalePersonUrl, true, false, Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.ic_user));
                 }
                 else
                 {

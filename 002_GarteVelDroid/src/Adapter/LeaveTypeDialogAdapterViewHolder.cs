@@ -9,9 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 
-using GarteVel.Controls;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.Droid.Fragments;
 
 namespace GarteVel.Droid.Adapter

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice adapter for sales channels built on UserSearchModel. It shows Name rather than
     /// Title, and a tap moves the check mark and hands the entry to the fragment.

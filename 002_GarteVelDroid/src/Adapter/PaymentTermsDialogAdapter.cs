@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice adapter for payment terms. A check icon marks the entry with IsSelected, and a
     /// tap moves that mark and reports the entry to the fragment.

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice adapter for price lists. The entry whose IsSelected is true shows a check
     /// icon, and a tap moves the selection and informs the fragment.

@@ -64,7 +64,7 @@ namespace GarteVel.Droid.Adapter
                 // defines.
                 if (Utils.IsNetworkAvailable)
                 {
-                    Utils.SetRemoteImage(imageView, _lstImages[position], defaultImage: Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.img_placeholder));
+                    Utils.SetRemoteImage(imageView, _lstImages[position], false, false, Android.Support.V4.Content.ContextCompat.GetDrawable(_context, Resource.Drawable.img_placeholder));
                 }
 
                 // The view is still returned when loading fails, but if the exception came before

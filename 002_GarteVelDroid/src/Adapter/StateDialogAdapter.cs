@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice adapter for states. A check icon marks the entry with IsSelected, and a tap
     /// reselects and passes the state to the fragment.

@@ -12,12 +12,12 @@ using Android.Widget;
 using Java.IO;
 using Square.Picasso;
 
-using GarteVel.Controls;
 using GarteVel.Models;
 using GarteVel.Droid.Fragments;
 
 namespace GarteVel.Droid.Adapter
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single-choice list of warehouses; it reuses the fiscal position row layout and its view ids,
     /// so changes to that layout affect both dialogs.

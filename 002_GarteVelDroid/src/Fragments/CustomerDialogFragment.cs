@@ -10,7 +10,6 @@ using Android.Widget;
 using GarteVel.Droid.Adapter;
 using GarteVel.Droid.Helper;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 using GarteVel.LocalizeStrings;
 using Newtonsoft.Json;

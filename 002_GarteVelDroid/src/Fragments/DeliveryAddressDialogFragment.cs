@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 using GarteVel.LocalizeStrings;
 

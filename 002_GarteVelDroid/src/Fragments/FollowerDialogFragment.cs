@@ -6,7 +6,6 @@ using Android.Widget;
 using GarteVel.Droid.Adapter;
 using GarteVel.Models;
 using System.Collections.Generic;
-using GarteVel.Utilities;
 using Android.Graphics;
 using GarteVel.ViewModels;
 using Android.Graphics.Drawables;

@@ -10,7 +10,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter;
-using GarteVel.Interface;
 
 namespace GarteVel.Droid.Fragments
 {

@@ -10,7 +10,6 @@ using Android.OS;
 using Android.Text.Method;
 using Android.Text.Style;
 using GarteVel.Droid.Adapter;
-using GarteVel.Droid.Extensions;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
 using GarteVel.ViewModels;

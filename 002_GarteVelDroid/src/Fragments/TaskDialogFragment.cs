@@ -148,7 +148,7 @@ namespace GarteVel.Droid.Fragments
         /// getType is not read here. Every call reloads the tasks for _projectId and records the
         /// resulting count before binding.
         /// </summary>
-        private async Task Init(APIGetType getType = APIGetType.Default)
+        private async Task Init(APIGetType getType = APIGetType.FirstTime)
         {
             try
             {

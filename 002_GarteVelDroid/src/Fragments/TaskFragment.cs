@@ -38,7 +38,7 @@ namespace GarteVel.Droid.Fragments
         ImageView imgClose;
         View viewTab;
         string searchText;
-        KanbanState kanbanState = KanbanState.AllType;
+        KanbanState kanbanState = KanbanState.All;
         List<TaskModel> _lstTask,_lstMytask;
         RelativeLayout rltNoInternet;
         ProgressBar progress_bar;
@@ -100,7 +100,7 @@ namespace GarteVel.Droid.Fragments
                 // Seeds FilterItems before OnResume runs, because OnResume checks
                 // FilterItems.Count to choose between a first load with the loader and a quiet
                 // rebind.
-                _taskViewModel.FilterData(string.Empty,KanbanState.AllType,true);
+                _taskViewModel.FilterData(string.Empty,KanbanState.All,true);
 
                 // This handler is added on every view creation and never removed. The search box
                 // belongs to the activity, so each recreated view adds another handler to the same
@@ -241,7 +241,7 @@ namespace GarteVel.Droid.Fragments
                     {
                         if (Utils.IsNetworkAvailable)
                         {
-                            await LoadApi(false, APIGetType.Refresh);
+                            await LoadApi(false, APIGetType.PullToRefresh);
                         }
                         else
                         {
@@ -272,7 +272,7 @@ namespace GarteVel.Droid.Fragments
         /// Fetches one page of 20 items at offset previousCount, then rebinds the list. With no
         /// network it shows the offline panel and wires a tap-to-retry instead.
         /// </summary>
-        async Task LoadApi(bool showLoader = true, APIGetType aPIGetType = APIGetType.Default)
+        async Task LoadApi(bool showLoader = true, APIGetType aPIGetType = APIGetType.FirstTime)
         {
             try
             {
@@ -331,7 +331,7 @@ namespace GarteVel.Droid.Fragments
             }
         }
 
-        public void BindData(APIGetType getType = APIGetType.Default)
+        public void BindData(APIGetType getType = APIGetType.FirstTime)
         {
             try
             {
@@ -341,7 +341,7 @@ namespace GarteVel.Droid.Fragments
                 // Adds a blank TaskModel at the end of the list, which the adapter can show as a
                 // "loading more" row. This only happens when no search is active, the bind is not
                 // a refresh, and the last fetch grew the item count since the previous bind.
-                if(string.IsNullOrEmpty(searchText) && getType != APIGetType.Refresh && previousCount != _currentCount && previousCount > _currentCount)
+                if(string.IsNullOrEmpty(searchText) && getType != APIGetType.PullToRefresh && previousCount != _currentCount && previousCount > _currentCount)
                 {
                     _lstTask.Add(new TaskModel());
                 }
@@ -420,10 +420,10 @@ namespace GarteVel.Droid.Fragments
                 switch (e.Item.ItemId)
                 {
                     case Resource.Id.mFutureAssets:
-                        kanbanState = KanbanState.Waiting;
+                        kanbanState = KanbanState.Normal;
                         break;
                     case Resource.Id.mActiveAssets:
-                        kanbanState = KanbanState.AllType;
+                        kanbanState = KanbanState.All;
                         break;
                     case Resource.Id.mCompletedAsset:
                         kanbanState = KanbanState.Done;
@@ -454,7 +454,7 @@ namespace GarteVel.Droid.Fragments
                 intent.AddFlags(ActivityFlags.SingleTop);
                 // Every branch passes the same task Id, so the kanban state and the my-task flag
                 // do not change what the details screen receives.
-                if (kanbanState == KanbanState.AllType)
+                if (kanbanState == KanbanState.All)
                 {
                     if(_isMyTask)
                     {

@@ -11,6 +11,7 @@ using GarteVel.Droid.Helper;
 using GarteVel.Models;
 using GarteVel.ViewModels;
 using Newtonsoft.Json;
+using Android.App;
 
 namespace GarteVel.Droid.Fragments
 {

@@ -176,7 +176,7 @@ namespace GarteVel.Droid.Fragments
                 // serves as the placeholder while the remote image loads.
                 if (!string.IsNullOrEmpty(Settings.User.ImageUrl))
                 {
-                    Utils.SetRemoteImage(imgEditProfile, Settings.User.ImageUrl, true, placeholder: ContextCompat.GetDrawable(Activity, Resource.Mipmap.user_default));
+                    Utils.SetRemoteImage(imgEditProfile, Settings.User.ImageUrl, true, false, ContextCompat.GetDrawable(Activity, Resource.Mipmap.user_default));
                 }
                 else
                 {

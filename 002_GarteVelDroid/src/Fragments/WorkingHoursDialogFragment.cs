@@ -8,8 +8,6 @@ using Android.Support.V4.App;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Envoy.Models;
-using Envoy.ViewModels;
 using GarteVel.Droid.Adapter;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;

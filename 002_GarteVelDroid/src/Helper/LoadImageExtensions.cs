@@ -56,7 +56,7 @@ namespace GarteVel.Droid.Helper
                         Picasso.With(view.Context)
                             .Load(Uri.Parse(thumbnailUrl))
                             .Fit()
-                            .Transform(new Helper.RoundedCornerTransformation(radius, 0, RoundedCornerTransformation.CornerType.All, border, borderWidth, padding, color))
+                            .Transform(new RoundedCornerTransformation(radius, 0, RoundedCornerTransformation.CornerType.All, border, borderWidth, padding, color))
                             .Placeholder(Resource.Drawable.dish_placeholder)
                             .Into(view);
                     }
@@ -65,7 +65,7 @@ namespace GarteVel.Droid.Helper
                         Picasso.With(view.Context)
                             .Load(Uri.Parse(thumbnailUrl))
                             .Fit()
-                            .Transform(new Helper.CircleTransform(true, 0, color, borderWidth))
+                            .Transform(new CircleTransform(true, 0, color, borderWidth))
                             .Placeholder(Placeholder)
                             .Into(view);
                     }
@@ -74,7 +74,7 @@ namespace GarteVel.Droid.Helper
                         Picasso.With(view.Context)
                             .Load(Uri.Parse(thumbnailUrl))
                             .Fit()
-                            .Transform(new Helper.CircleTransform(true))
+                            .Transform(new CircleTransform(true))
                             .Placeholder(Resource.Drawable.user)
                             .Into(view);
                     }
@@ -83,7 +83,7 @@ namespace GarteVel.Droid.Helper
                         Picasso.With(view.Context)
                             .Load(Uri.Parse(thumbnailUrl))
                             .Fit()
-                            .Transform(new Helper.CircleTransform())
+                            .Transform(new CircleTransform(false))
                             .Placeholder(Placeholder)
                             .Into(view);
                     }
@@ -92,7 +92,7 @@ namespace GarteVel.Droid.Helper
                         Picasso.With(view.Context)
                             .Load(Uri.Parse(thumbnailUrl))
                             .Fit()
-                            .Transform(new Helper.CircleTransform())
+                            .Transform(new CircleTransform(false))
                             .Placeholder(Resource.Drawable.user)
                             .Error(Resource.Drawable.dish_placeholder)
                             .Into(view);

@@ -15,7 +15,6 @@ using Android.Widget;
 using Com.Google.Android.Flexbox;
 using GarteVel.Droid.Fragments.CRM;
 using GarteVel.Droid.Helper;
-using GarteVel.Enums;
 using GarteVel.Models;
 using GarteVel.Models.Request;
 using GarteVel.ViewModels;

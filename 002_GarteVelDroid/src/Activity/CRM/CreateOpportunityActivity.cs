@@ -16,12 +16,12 @@ using Android.Widget;
 using Com.Google.Android.Flexbox;
 using GarteVel.Droid.Fragments;
 using GarteVel.Droid.Fragments.CRM;
-using GarteVel.Extensions;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Models.Request;
 using GarteVel.ViewModels;
 using Newtonsoft.Json;
+using Android.Runtime;
 
 namespace GarteVel.Droid.Activity.CRM
 {
@@ -194,7 +194,7 @@ namespace GarteVel.Droid.Activity.CRM
                 tagFlexLayout.FlexWrap = FlexWrap.Wrap;
                 tagFlexLayout.AlignItems = AlignItems.FlexStart;
                 tagFlexLayout.AlignContent = AlignContent.SpaceAround; 
-                tagFlexLayout.SetShowDivider(ShowDivider.Middle);
+                tagFlexLayout.SetShowDivider(FlexboxLayout.ShowDividerMiddle);
                 // When branches are shown, the label is Invisible and not Gone, so it keeps its
                 // space until a branch is picked and the label is set to Visible.
                 if (Configuration.IsBranchShow)

@@ -20,7 +20,6 @@ using GarteVel.LocalizeStrings;
 using Android.Graphics;
 using Android.Support.V4.Content;
 using Com.Google.Android.Flexbox;
-using GarteVel.Utilities;
 
 namespace GarteVel.Droid.Activity.CRM
 {
@@ -108,7 +107,7 @@ namespace GarteVel.Droid.Activity.CRM
                 AttributeValuesFlexLayout = FindViewById<FlexboxLayout>(Resource.Id.attributeValuesFlexBoxlayout);
                 AttributeflexEmptyView = FindViewById<View>(Resource.Id.flexboxEmptyView_attributevalues);
                 ImageView imgMasterproducticon = FindViewById<ImageView>(Resource.Id.imgMasterproducticon);
-                imgMasterproducticon.SetColorFilter(Utilities.Utils.TopNavBackgroundColor); //Change Image Icon Color
+                imgMasterproducticon.SetColorFilter(Utils.TopNavBackgroundColor); //Change Image Icon Color
 
                 txtProduct.SetTypeface(FontFactory.GetRobotoMedium(this), TypefaceStyle.Normal);
                 txtSubTotal.SetTypeface(FontFactory.GetRobotoMedium(this), TypefaceStyle.Normal);
@@ -243,9 +242,9 @@ namespace GarteVel.Droid.Activity.CRM
                         };
 
                         // Load Product Details
-                        await _createOrderLineViewModel.ProductSelected(_objProductList, _priceList, isEdit: true,
-                                                                        productOrderQty: orderLineModel.ProductUOMQty,
-                                                                        unitPrice: orderLineModel.PriceUnit,
+                        await _createOrderLineViewModel.ProductSelected(_objProductList, _priceList, IsUpdated: true,
+                                                                        productQty: orderLineModel.ProductUOMQty,
+                                                                        productUnitPrice: orderLineModel.PriceUnit,
                                                                         orderLineModel.Discount,
                                                                         orderLineModel.DiscountFixed,
                                                                         orderLineModel.ALTQuantity,
@@ -374,7 +373,7 @@ namespace GarteVel.Droid.Activity.CRM
                     RelativeLayout rltView = new RelativeLayout(this);
                     RelativeLayout.LayoutParams rltParams = new RelativeLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
                     rltView.LayoutParameters = rltParams;
-                    rltView.SetPadding(Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5));
+                    rltView.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
                     Chip tagChip = new Chip(this);
                     RelativeLayout.LayoutParams chipParams = new RelativeLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
@@ -417,7 +416,7 @@ namespace GarteVel.Droid.Activity.CRM
                     RelativeLayout rltView = new RelativeLayout(this);
                     RelativeLayout.LayoutParams rltParams = new RelativeLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
                     rltView.LayoutParameters = rltParams;
-                    rltView.SetPadding(Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5), Utilities.Utils.DpToPixels(5));
+                    rltView.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
                     Chip tagChip = new Chip(this);
                     RelativeLayout.LayoutParams chipParams = new RelativeLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
@@ -701,15 +700,15 @@ namespace GarteVel.Droid.Activity.CRM
                         await _createOrderLineViewModel.ProductSelected(
                                                                 _objProductList,
                                                                 _priceList,
-                                                                isEdit: false,
-                                                                productOrderQty: Convert.ToInt32((e.Text).ToString()),
-                                                                unitPrice: !string.IsNullOrEmpty(edtUnitPrice.Text) ? Convert.ToDouble(edtUnitPrice.Text) : 0,
+                                                                IsUpdated: false,
+                                                                productQty: Convert.ToInt32((e.Text).ToString()),
+                                                                productUnitPrice: !string.IsNullOrEmpty(edtUnitPrice.Text) ? Convert.ToDouble(edtUnitPrice.Text) : 0,
                                                                 !string.IsNullOrEmpty(edtDiscount.Text.ToString()) ? Convert.ToDouble(edtDiscount.Text.ToString()) : 0,
                                                                 !string.IsNullOrEmpty(edtDiscountFixed.Text.ToString()) ? Convert.ToDouble(edtDiscountFixed.Text.ToString()) : 0,
                                                                 !string.IsNullOrEmpty(edtAltQuantity.Text) ? Convert.ToDouble(edtAltQuantity.Text.ToString()) : 0,
                                                                 _createOrderLineViewModel.ProductAttributeValue == null ? _unitMeasureId : _createOrderLineViewModel.ProductAttributeValue.ProductAttributeUOMId2,
                                                                 edtMultiDiscount.Text.ToString(), !string.IsNullOrEmpty(edtUnitPrice.Text.ToString()) ? Convert.ToDouble(edtUnitPrice.Text) : 0,
-                                                                triggerField: "product_uom_qty", true, 0, _unitMeasureId
+                                                                productArgs: "product_uom_qty", true, 0, _unitMeasureId
                                                                 );
 
                         txtSubTotal.Text = string.Format("{0} {1}", "₹", _createOrderLineViewModel.ProductItem.PriceSubtotal.ToString());
@@ -872,15 +871,15 @@ namespace GarteVel.Droid.Activity.CRM
                         await _createOrderLineViewModel.ProductSelected(
                                                                 _objProductList,
                                                                 _priceList,
-                                                                isEdit: false,
-                                                                productOrderQty: Convert.ToDouble(edtOrderedQty.Text.ToString()),
-                                                                unitPrice: Convert.ToDouble(edtUnitPrice.Text.ToString()),
-                                                                discount: Convert.ToDouble(e.Text.ToString()),
-                                                                discountFixed: Convert.ToDouble(edtDiscountFixed.Text),
+                                                                IsUpdated: false,
+                                                                productQty: Convert.ToDouble(edtOrderedQty.Text.ToString()),
+                                                                productUnitPrice: Convert.ToDouble(edtUnitPrice.Text.ToString()),
+                                                                produtDiscount: Convert.ToDouble(e.Text.ToString()),
+                                                                productDiscountFixeed: Convert.ToDouble(edtDiscountFixed.Text),
                                                                 !string.IsNullOrEmpty(edtAltQuantity.Text) ? Convert.ToDouble(edtAltQuantity.Text.ToString()) : 0,
-                                                                productUoMid: _unitMeasureId,
+                                                                UMO2: _unitMeasureId,
                                                                 edtMultiDiscount.Text.ToString(), !string.IsNullOrEmpty(edtUnitPrice.Text.ToString()) ? Convert.ToDouble(edtUnitPrice.Text) : 0, 
-                                                                triggerField: "discount"
+                                                                productArgs: "discount"
                                                                 ); ;
                         txtDiscountAmount.Text = string.Format("{0} {1}", "₹", _createOrderLineViewModel.ProductItem?.DiscountAmount.ToString());
                         txtSubTotal.Text = string.Format("{0} {1}", "₹", _createOrderLineViewModel.ProductItem?.PriceSubtotal.ToString());
@@ -916,15 +915,15 @@ namespace GarteVel.Droid.Activity.CRM
                         await _createOrderLineViewModel.ProductSelected(
                                                                 _objProductList,
                                                                 _priceList,
-                                                                isEdit: false,
-                                                                productOrderQty: Convert.ToDouble(edtOrderedQty.Text.ToString()),
-                                                                unitPrice: Convert.ToDouble(edtUnitPrice.Text.ToString()),
-                                                                discount: !string.IsNullOrEmpty(edtDiscount.Text.ToString()) ? Convert.ToDouble(edtDiscount.Text.ToString()) : 0, 
-                                                                discountFixed: Convert.ToDouble(e.Text.ToString()),
+                                                                IsUpdated: false,
+                                                                productQty: Convert.ToDouble(edtOrderedQty.Text.ToString()),
+                                                                productUnitPrice: Convert.ToDouble(edtUnitPrice.Text.ToString()),
+                                                                produtDiscount: !string.IsNullOrEmpty(edtDiscount.Text.ToString()) ? Convert.ToDouble(edtDiscount.Text.ToString()) : 0, 
+                                                                productDiscountFixeed: Convert.ToDouble(e.Text.ToString()),
                                                                 !string.IsNullOrEmpty(edtAltQuantity.Text) ? Convert.ToDouble(edtAltQuantity.Text.ToString()) : 0,
-                                                                productUoMid: _unitMeasureId,
+                                                                UMO2: _unitMeasureId,
                                                                 edtMultiDiscount.Text.ToString(), !string.IsNullOrEmpty(edtUnitPrice.Text.ToString()) ? Convert.ToDouble(edtUnitPrice.Text) : 0,
-                                                                triggerField: "discount_fixed"
+                                                                productArgs: "discount_fixed"
                                                                 );
                         txtSubTotal.Text = string.Format("{0} {1}", "₹", _createOrderLineViewModel.ProductItem?.PriceSubtotal.ToString());
                         txtDiscountAmount.Text = string.Format("{0} {1}", "₹", _createOrderLineViewModel.ProductItem?.DiscountAmount.ToString());
@@ -1370,7 +1369,7 @@ namespace GarteVel.Droid.Activity.CRM
                 LoadingIndicator.Instance.Show("Loading...");
 
                 // Load Product Details
-                await _createOrderLineViewModel.ProductSelected(obj, _priceList, isEdit: false, productOrderQty: 1, unitPrice: 0, 0, 0, 0,
+                await _createOrderLineViewModel.ProductSelected(obj, _priceList, IsUpdated: false, productQty: 1, productUnitPrice: 0, 0, 0, 0,
                                                                 _createOrderLineViewModel.ProductAttributeValue == null ? 0 : _createOrderLineViewModel.ProductAttributeValue.ProductAttributeUOMId2, "",
                                                                 0, "product_id", false, 0, 0);
 

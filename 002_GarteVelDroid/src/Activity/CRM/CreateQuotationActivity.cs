@@ -18,7 +18,6 @@ using Square.Picasso;
 using Android.Support.V7.Widget;
 using Android.Graphics;
 using GarteVel.Droid.Adapter.CRM;
-using Android.Support.V7.Widget.Helper;
 using GarteVel.Droid.Helper;
 using Android.Text.Style;
 using Newtonsoft.Json;
@@ -68,9 +67,9 @@ namespace GarteVel.Droid.Activity.CRM
         MaterialRippleLayout lytnext, lytprevious;
         SaleOrderState salesorderstate;
          SaleOrderState[] array_state = new SaleOrderState[] {
-            SaleOrderState.CustomerInfomation ,
-            SaleOrderState.OtherInfomation,
-            SaleOrderState.OrderLine,
+            SaleOrderState.ContactInformation ,
+            SaleOrderState.OtherInformation,
+            SaleOrderState.OrderLines,
             SaleOrderState.TermsCondition,
          };
 
@@ -237,7 +236,7 @@ namespace GarteVel.Droid.Activity.CRM
                 _createQuotationViewModel = new CreateQuotationViewModel();
                 _searchDataViewModel = new SearchDataViewModel();
                 _lstOrderLine = new List<OrderLineModel>();
-                _createQuotationViewModel.OrderlineCounting.applyRoundOff = ApplyRoundOff.Auto.ToString();
+                _createQuotationViewModel.OrderlineCounting.applyRoundOff = ApplyRoundOff.Automatic.ToString();
                 if (Configuration.IsBranchShow)
                 {
                     txtBranchLabel.Visibility = ViewStates.Visible;
@@ -343,7 +342,7 @@ namespace GarteVel.Droid.Activity.CRM
                     // Totals and round-off come from the saved document. A missing mode falls back
                     // to Auto.
                     _createQuotationViewModel.OrderlineCounting.amountRoundOff = Item.AmountRoundOff;
-                    _createQuotationViewModel.OrderlineCounting.applyRoundOff = Item.ApplyRoundOff ?? ApplyRoundOff.Auto.ToString();
+                    _createQuotationViewModel.OrderlineCounting.applyRoundOff = Item.ApplyRoundOff ?? ApplyRoundOff.Automatic.ToString();
                     _createQuotationViewModel.OrderlineCounting.amount_tax = Item.AmountTax;
                     _createQuotationViewModel.OrderlineCounting.amount_untaxed = Item.AmountUnTax;
                     _createQuotationViewModel.OrderlineCounting.amount_total = Item.AmountTotal;
@@ -583,7 +582,7 @@ namespace GarteVel.Droid.Activity.CRM
                 RefreshStepTitle();
                 switch (state)
                 {
-                    case SaleOrderState.CustomerInfomation:
+                    case SaleOrderState.ContactInformation:
                         txtCustomerInformation.SetTextColor(Utils.TopNavBackgroundColor);
                         imgCustomerInformation.ClearColorFilter();
                         line_first.SetBackgroundColor(new Color(ContextCompat.GetColor(this, Resource.Color.global_box_background_color)));
@@ -596,7 +595,7 @@ namespace GarteVel.Droid.Activity.CRM
                         lnrOrderLine.Visibility = ViewStates.Gone;
                         lnrTermsConditionLayout.Visibility = ViewStates.Gone;
                         break;
-                    case SaleOrderState.OtherInfomation:
+                    case SaleOrderState.OtherInformation:
                         line_first.SetBackgroundColor(Utils.TopNavBackgroundColor);
                         imgCustomerInformation.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.SrcAtop);
                         imgOtherInformation.ClearColorFilter();
@@ -616,7 +615,7 @@ namespace GarteVel.Droid.Activity.CRM
                             SetDefaultValues();
                         }
                         break;
-                    case SaleOrderState.OrderLine:
+                    case SaleOrderState.OrderLines:
                         line_second.SetBackgroundColor(Utils.TopNavBackgroundColor);
                         imgOtherInformation.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.SrcAtop);
                         imgOrderLineState.ClearColorFilter();
@@ -794,7 +793,7 @@ namespace GarteVel.Droid.Activity.CRM
                 // The request is built and validated only on the first step, and the flag then
                 // gates every later Next press. A failed check here blocks all further steps until
                 // the customer step passes.
-                if (array_state[idx_state] == SaleOrderState.CustomerInfomation)
+                if (array_state[idx_state] == SaleOrderState.ContactInformation)
                 {
 
                     _createQuotationRequest = new CreateQuotationRequest
@@ -826,7 +825,7 @@ namespace GarteVel.Droid.Activity.CRM
                     idx_state++;
                     // idx_state is advanced before the checks, so each failed check steps it back
                     // by one to stay on the current screen.
-                    if (array_state[idx_state] == SaleOrderState.OtherInfomation)
+                    if (array_state[idx_state] == SaleOrderState.OtherInformation)
                     {
                         if (Configuration.IsPrivayPolicy && string.IsNullOrEmpty(edtTermsCondition.Text))
                         {
@@ -837,7 +836,7 @@ namespace GarteVel.Droid.Activity.CRM
                         salesorderstate = array_state[idx_state];
                         DisplayFragment(array_state[idx_state]);
                     }
-                    else if (array_state[idx_state] == SaleOrderState.OrderLine)
+                    else if (array_state[idx_state] == SaleOrderState.OrderLines)
                     {
                         if (Configuration.IsBranchShow)
                         {
@@ -1213,7 +1212,7 @@ namespace GarteVel.Droid.Activity.CRM
                 // The view model keeps the round-off mode as the enum name, but the request
                 // carries the lowercase word. Any value other than Auto or Manual becomes "no".
                 // This assignment overrides the one made just above.
-                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Auto.ToString())
+                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Automatic.ToString())
                 {
                     applyRoundOff = "auto";
                 }
@@ -1455,7 +1454,7 @@ namespace GarteVel.Droid.Activity.CRM
                 await _createQuotationViewModel.OrderlineAmountCounting(SelectedPriceList.Id, true);
                 // Round-off is recalculated when the mode is Auto or a positive round-off amount
                 // is already set. A Manual mode with amount 0 keeps the plain totals.
-                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Auto.ToString() || _createQuotationViewModel.OrderlineCounting.amountRoundOff > 0)
+                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Automatic.ToString() || _createQuotationViewModel.OrderlineCounting.amountRoundOff > 0)
                 {
                     await _createQuotationViewModel.OrderlineRoundOffAmountCounting(true);
                 }
@@ -1472,7 +1471,7 @@ namespace GarteVel.Droid.Activity.CRM
             {
                 _lstOrderLine = _createQuotationViewModel.UpdatedOderlineItems.Where(x => x.IsDeleted == false).ToList();
                 await _createQuotationViewModel.OrderlineAmountCounting(SelectedPriceList.Id, true);
-                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Auto.ToString() || _createQuotationViewModel.OrderlineCounting.amountRoundOff > 0)
+                if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Automatic.ToString() || _createQuotationViewModel.OrderlineCounting.amountRoundOff > 0)
                 {
                     await _createQuotationViewModel.OrderlineRoundOffAmountCounting(true);
                 }

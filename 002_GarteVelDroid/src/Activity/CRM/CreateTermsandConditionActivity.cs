@@ -9,7 +9,6 @@ using Android.Content.PM;
 using GarteVel.ViewModels;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using GarteVel.Droid.Util;
 using GarteVel.Droid.Adapter.CRM;
 using GarteVel.Models;
 using System.Linq;

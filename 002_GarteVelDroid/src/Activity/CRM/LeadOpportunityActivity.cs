@@ -81,7 +81,7 @@ namespace GarteVel.Droid.Activity.CRM
                 Android.Support.V7.Widget.Toolbar toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.actionBar);
                 TextView tv = FindViewById<TextView>(Resource.Id.ToolbarTitle);
                 SetUpActionBar(toolbar, tv, Resources.GetString(Resource.String.lblOpportunities));
-                tv.SetTypeface(GarteVel.Helpers.FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
+                tv.SetTypeface(FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
 
                 imgFilter = FindViewById<ImageView>(Resource.Id.imgFilter);
                 imgFilter.Visibility = ViewStates.Visible;
@@ -157,12 +157,12 @@ namespace GarteVel.Droid.Activity.CRM
                 {
                     // Without a preset, the screen starts filtered to opportunities, which also
                     // sets the filled filter icon below.
-                    _lstPipelineSelectedFilterItems.Add(PipelineFilterType.Opportunity);
+                    _lstPipelineSelectedFilterItems.Add(PipelineFilterType.MyPipeline);
                 }
 
 
                 // Stage grouping is the default, which gives one tab per pipeline stage.
-                _lstPipelineSelectedGroupByItems.Add(new GroupByModel() { GroupByType = GroupByType.PipelineStage, Name = "Stage", IsSelected = true });
+                _lstPipelineSelectedGroupByItems.Add(new GroupByModel() { GroupByType = GroupByType.stage_id, Name = "Stage", IsSelected = true });
 
                 // A filled icon marks that at least one filter is active.
                 imgSearch.SetImageResource(_lstPipelineSelectedFilterItems.Count > 0 ? Resource.Drawable.icon_filter_fill : Resource.Drawable.filter_icon);

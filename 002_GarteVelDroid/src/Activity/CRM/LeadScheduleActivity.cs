@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter.CRM;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 
 namespace GarteVel.Droid.Activity.CRM

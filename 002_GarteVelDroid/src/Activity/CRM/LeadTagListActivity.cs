@@ -12,7 +12,6 @@ using Android.Support.V7.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using GarteVel.Droid.JsonHelpers;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.ViewModels;

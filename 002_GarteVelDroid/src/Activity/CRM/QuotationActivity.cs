@@ -673,7 +673,7 @@ namespace GarteVel.Droid.Activity.CRM
 
                     // Grouping by stage name and applying the search text yield the section
                     // headers for the sticky list.
-                    _quotationDictionary = _quotationViewModel.GetListGroupBy(GroupByType.StageName, edtSearchView.Text);
+                    _quotationDictionary = _quotationViewModel.GetListGroupBy(GroupByType.stage_id, edtSearchView.Text);
                     if (_quotationViewModel.FilterItems.Count > 0)
                     {
                         _lstQuotation = new List<QuotationItem>();

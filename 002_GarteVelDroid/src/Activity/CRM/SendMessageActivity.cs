@@ -15,15 +15,14 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter;
-using GarteVel.Droid.Utility;
 using GarteVel.Meetings;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 using Java.IO;
 
 namespace GarteVel.Droid.Activity.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Single screen that composes a message with optional attachments for one lead, opportunity,
     /// quotation, invoice or meeting. Which of these it targets is chosen by the "DetailsModel"

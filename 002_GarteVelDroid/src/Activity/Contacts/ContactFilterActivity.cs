@@ -105,7 +105,7 @@ namespace GarteVel.Droid.Activity.Contacts
                 else if (IsInvoicePurchase) _filterViewModel.GetInvoiceFilters();
                 else if (IsContact) _filterViewModel.GetContactFilters();
                 else if (IsLead) _filterViewModel.GetLeadFilters();
-                else if (IsQuotation || IsSales) _filterViewModel.GetQuotaionFilters(IsSales ? FilterType.Sales : FilterType.Quotation);
+                else if (IsQuotation || IsSales) _filterViewModel.GetQuotaionFilters(IsSales ? FilterType.sales : FilterType.Quotation);
                 else if (IsPipeline) _filterViewModel.GetPipelineFilters();
                 else if (IsLeave) _filterViewModel.GetLeaveFilters();
                 // This variable reads the "ContactFilter" extra, which matches the key

@@ -16,26 +16,17 @@ using Android.Views.InputMethods;
 using Android.Webkit;
 using Android.Widget;
 using Android.Util;
-using GarteVel.Droid.CustomRenderer.SignatureRendering;
-using GarteVel.Interface;
 using GarteVel.ViewModels;
 using Environment = System.Environment;
 using Uri = Android.Net.Uri;
-using Orientation = Android.Content.Res.Orientation;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Color = Android.Graphics.Color;
 using String = System.String;
-using GarteVel.Droid.Activity.Adapter;
-using GarteVel.Models.Seller;
-using SearchView = Android.Support.V7.Widget.SearchView;
 using Formatting = Newtonsoft.Json.Formatting;
 using Android.Support.Design.Widget;
-using GarteVel.Utilities;
 using Square.Picasso;
-using Android.Support.Design.Internal;
-using GarteVel.Droid.Activity.Sales;
 using Plugin.Connectivity;
 
 namespace GarteVel.Droid.Activity.Contacts

@@ -11,16 +11,12 @@ using Android.Graphics;
 using System.IO;
 using System.Threading.Tasks;
 using MaterialChipView;
-using GarteVel.Droid.Helpers;
-using GarteVel.Droid.Utils;
-using GarteVel.Droid.Utils.Custom;
 using GarteVel.ViewModels;
 using GarteVel.Models;
 using Plugin.CurrentActivity;
 using System.Collections.Generic;
 using Android.Views.InputMethods;
 using Java.IO;
-using GarteVel.Extensions;
 using Android.Views;
 using Android.Content;
 using Android.Text;
@@ -29,7 +25,6 @@ using Com.Google.Android.Flexbox;
 using GarteVel.Droid;
 using GarteVel;
 using Android.Support.V4.Content;
-using GarteVel.Helpers.VoucherEnum;
 using Android.Support.V4.App;
 using Plugin.FirebasePushNotification;
 using Android.Net;
@@ -87,7 +82,7 @@ namespace GarteVel.Droid.Activity.Contacts
                 lnrReconciled = FindViewById<LinearLayout>(Resource.Id.lnrReconciled);
                 var txtReconciled = FindViewById<TextView>(Resource.Id.txtReconciled);
                 imgCheck = FindViewById<ImageView>(Resource.Id.imgCheck);
-                imgCheck.SetColorFilter(Utils.Utils.TopNavBackgroundColor);
+                imgCheck.SetColorFilter(Utils.TopNavBackgroundColor);
                 var txtDateSelection = FindViewById<TextView>(Resource.Id.txtDateSelection);
                 parnterFlexLayout = FindViewById<FlexboxLayout>(Resource.Id.parnterFlexLayout);
                 parnterflexEmptyView = FindViewById<View>(Resource.Id.parnterflexEmptyView);
@@ -114,8 +109,8 @@ namespace GarteVel.Droid.Activity.Contacts
                 journalsFlexLayout.AlignContent = 4;
                 journalsFlexLayout.SetShowDivider(2);
 
-                allPostedEntires.ButtonTintList = Android.Content.Res.ColorStateList.ValueOf(Utils.Utils.TopNavBackgroundColor);
-                allEntries.ButtonTintList = Android.Content.Res.ColorStateList.ValueOf(Utils.Utils.TopNavBackgroundColor);
+                allPostedEntires.ButtonTintList = Android.Content.Res.ColorStateList.ValueOf(Utils.TopNavBackgroundColor);
+                allEntries.ButtonTintList = Android.Content.Res.ColorStateList.ValueOf(Utils.TopNavBackgroundColor);
 
                 txtTargetMoves.SetTypeface(FontFactory.GetRobotoRegular(this), TypefaceStyle.Normal);
                 allPostedEntires.SetTypeface(FontFactory.GetRobotoRegular(this), TypefaceStyle.Normal);
@@ -145,13 +140,13 @@ namespace GarteVel.Droid.Activity.Contacts
                 // GenerateEnum maps 0, 1 and 2 to Customer, Supplier and Other. A missing extra or
                 // any other value falls back to Customer.
                 if (customerType == 0)
-                    _customerType = patnerLedgerResultSelection.Customer;
+                    _customerType = patnerLedgerResultSelection.customer;
                 else if (customerType == 1)
-                    _customerType = patnerLedgerResultSelection.Supplier;
+                    _customerType = patnerLedgerResultSelection.supplire;
                 else if (customerType == 2)
-                    _customerType = patnerLedgerResultSelection.Other;
+                    _customerType = patnerLedgerResultSelection.customer_supplire;
                 else
-                    _customerType = patnerLedgerResultSelection.Customer;
+                    _customerType = patnerLedgerResultSelection.customer;
                 _PatnerName.Add(PatnerName);
 
                 var c = DateTime.Now;
@@ -241,7 +236,7 @@ namespace GarteVel.Droid.Activity.Contacts
         {
             try
             {
-                if (!Utils.Utils.IsNetworkAvailable)
+                if (!Utils.IsNetworkAvailable)
                 {
                     return;
                 }
@@ -261,7 +256,7 @@ namespace GarteVel.Droid.Activity.Contacts
         {
             try
             {
-                if (!Utils.Utils.IsNetworkAvailable)
+                if (!Utils.IsNetworkAvailable)
                 {
                     return;
                 }
@@ -276,8 +271,8 @@ namespace GarteVel.Droid.Activity.Contacts
         {
             try
             {
-                allPostedEntires.Checked = _partnerLedgerViewModel._item.TargetMove == patnerLedgerTargetMoves.Posted ? true : false;
-                allEntries.Checked = _partnerLedgerViewModel._item.TargetMove == patnerLedgerTargetMoves.All ? true : false;
+                allPostedEntires.Checked = _partnerLedgerViewModel._item.TargetMove == patnerLedgerTargetMoves.posted ? true : false;
+                allEntries.Checked = _partnerLedgerViewModel._item.TargetMove == patnerLedgerTargetMoves.all ? true : false;
                 // The partner label shows the first value whose type matches the selection type
                 // from the intent. If there is no match or the value is empty, the label is blank.
                 var sdds = _partnerLedgerViewModel._Patners.Where(x => x.type == _customerType).Select(x => x.value);
@@ -285,9 +280,9 @@ namespace GarteVel.Droid.Activity.Contacts
                 imgCheck.Selected = _partnerLedgerViewModel._item.reconciled;
                 _partnerLedgerViewModel._item.reconciled = true;
                 imgCheck.SetImageResource(imgCheck.Selected ? Resource.Drawable.checkbox_ticked : Resource.Drawable.checkbox);
-                txtStartDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_from) ? string.Empty : _partnerLedgerViewModel._item.date_from.ToString(Utils.Utils.DateFormat);
+                txtStartDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_from) ? string.Empty : _partnerLedgerViewModel._item.date_from.ToString(Utils.DateFormat);
                 txtStartDateLabel.Visibility = !string.IsNullOrEmpty(txtStartDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
-                txtEndDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_to) ? string.Empty : _partnerLedgerViewModel._item.date_to.ToString(Utils.Utils.DateFormat);
+                txtEndDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_to) ? string.Empty : _partnerLedgerViewModel._item.date_to.ToString(Utils.DateFormat);
                 txtEndDateLabel.Visibility = !string.IsNullOrEmpty(txtEndDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
             }
             catch (Exception ex)
@@ -311,7 +306,7 @@ namespace GarteVel.Droid.Activity.Contacts
                         RelativeLayout rl = new RelativeLayout(this);
                         RelativeLayout.LayoutParams rlp = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                         rl.LayoutParameters = rlp;
-                        rl.SetPadding(Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5));
+                        rl.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
                         Chip chip = new Chip(this);
                         RelativeLayout.LayoutParams p = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
@@ -355,7 +350,7 @@ namespace GarteVel.Droid.Activity.Contacts
                         RelativeLayout rl = new RelativeLayout(this);
                         RelativeLayout.LayoutParams rlp = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                         rl.LayoutParameters = rlp;
-                        rl.SetPadding(Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5), Utils.Utils.DpToPixels(5));
+                        rl.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
                         Chip chip = new Chip(this);
                         RelativeLayout.LayoutParams p = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
@@ -387,7 +382,7 @@ namespace GarteVel.Droid.Activity.Contacts
             {
                 base.OnBackPressed();
                 Finish();
-                Utils.Utils.ExitAnim(this);
+                Utils.ExitAnim(this);
             }
             catch (Exception ex)
             {
@@ -435,7 +430,7 @@ namespace GarteVel.Droid.Activity.Contacts
                     }
                     else
                     {
-                        Utils.Utils.ToastMessage(this, Resources.GetString(Resource.String.permissionDenied));
+                        Utils.ToastMessage(this, Resources.GetString(Resource.String.permissionDenied));
                     }
 
                     return;
@@ -503,8 +498,8 @@ namespace GarteVel.Droid.Activity.Contacts
                 request.partner_ids = _PatnerID;
                 // The server dates use YearFormat, while the screen uses DateFormat. An unset date
                 // is sent as an empty string.
-                request.date_from = _partnerLedgerViewModel._item._date_from != null ? _partnerLedgerViewModel._item.date_from.ToString(Utils.Utils.YearFormat) : "";
-                request.date_to = _partnerLedgerViewModel._item._date_to != null ? _partnerLedgerViewModel._item.date_to.ToString(Utils.Utils.YearFormat) : "";
+                request.date_from = _partnerLedgerViewModel._item._date_from != null ? _partnerLedgerViewModel._item.date_from.ToString(Utils.YearFormat) : "";
+                request.date_to = _partnerLedgerViewModel._item._date_to != null ? _partnerLedgerViewModel._item.date_to.ToString(Utils.YearFormat) : "";
                 request.journal_ids = _partnerLedgerViewModel._item.Journal_Id_List;
                 // The PDF is built only after the report request is accepted. PrintId, which names
                 // the file, is read after this call.
@@ -590,7 +585,7 @@ namespace GarteVel.Droid.Activity.Contacts
                 // Only the clicked button is checked here. Turning the other one off is left to
                 // the radio group.
                 allPostedEntires.Checked = true;
-                _partnerLedgerViewModel._item.TargetMove = patnerLedgerTargetMoves.Posted;
+                _partnerLedgerViewModel._item.TargetMove = patnerLedgerTargetMoves.posted;
             }
             catch (Exception ex)
             {
@@ -602,7 +597,7 @@ namespace GarteVel.Droid.Activity.Contacts
             try
             {
                 allEntries.Checked = true;
-                _partnerLedgerViewModel._item.TargetMove = patnerLedgerTargetMoves.All;
+                _partnerLedgerViewModel._item.TargetMove = patnerLedgerTargetMoves.all;
             }
             catch (Exception ex)
             {
@@ -633,7 +628,7 @@ namespace GarteVel.Droid.Activity.Contacts
                 if (!string.IsNullOrEmpty(txtStartDate.Text))
                 {
                     var text = txtStartDate.Text;
-                    // The label text was written with Utils.Utils.DateFormat. It must stay
+                    // The label text was written with Utils.DateFormat. It must stay
                     // parseable by DateTime.Parse under the current culture, otherwise the parse
                     // throws, is logged, and the picker does not open.
                     var date = DateTime.Parse(text);
@@ -656,12 +651,12 @@ namespace GarteVel.Droid.Activity.Contacts
                 // before building the DateTime. An impossible date would throw here and be logged
                 // instead of being stored.
                 DateTime date = new DateTime(year, month + 1, dayOfMonth);
-                startDate = date.ToString(Utils.Utils.DateFormat);
+                startDate = date.ToString(Utils.DateFormat);
                 _partnerLedgerViewModel._item.date_from = date;
                 // Both the DateTime and its formatted string are stored. BindData and Print treat
                 // a null or empty string as "no start date", so the string must be set together
                 // with the date.
-                _partnerLedgerViewModel._item._date_from = date.ToString(Utils.Utils.DateFormat);
+                _partnerLedgerViewModel._item._date_from = date.ToString(Utils.DateFormat);
                 txtStartDate.Text = _partnerLedgerViewModel._item._date_from;
                 txtStartDateLabel.Visibility = !string.IsNullOrEmpty(txtStartDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
             }

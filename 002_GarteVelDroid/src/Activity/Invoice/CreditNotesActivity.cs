@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.ViewModels;
 using GarteVel.Models.Request;
-using GarteVel.Droid.Utilities;
 using GarteVel.Droid.Helper;
 
 namespace GarteVel.Droid.Activity.Invoice

@@ -10,7 +10,6 @@ using Android.Widget;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Graphics;
-using GarteVel.Utilities.Extensions;
 using GarteVel.Models;
 
 namespace GarteVel.Droid.Activity.Invoice

@@ -10,7 +10,6 @@ using Android.Support.V7.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using GarteVel.Contact;
 using GarteVel.Droid.Adapter.Invoice;
 using GarteVel.Droid.Fragments.Invoice;
 using GarteVel.Helpers;

@@ -17,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.Support.V4.Widget;
 using static Android.Support.V4.Widget.SwipeRefreshLayout;
 using static Android.Widget.TextView;
 

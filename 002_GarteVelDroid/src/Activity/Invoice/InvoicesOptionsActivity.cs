@@ -191,7 +191,7 @@ namespace GarteVel.Droid.Activity.Invoice
                 _lstInvoiceOptionsList = _lstInvoiceOptionsSection.SelectMany(x => x.Value).ToList();
                 // The sales header always goes at position 0.
                 _lstInvoiceOptionsList.Insert(0, new InvoiceOpctionRecord { IsSection = true, name = LocalizationResources.SaleTitle });
-                int salesCount = invoicesOptionViewModel.Items.records.Where(x => x.type == InvoiceType.SALE.ToString()).Count();
+                int salesCount = invoicesOptionViewModel.Items.records.Where(x => x.type == InvoiceType.sale.ToString()).Count();
                 // The purchase header goes right after the sales rows; with 3 sales records the
                 // list is header at 0, sales at 1 to 3, and the purchase header at 4. The extra 1
                 // accounts for the sales header inserted above.

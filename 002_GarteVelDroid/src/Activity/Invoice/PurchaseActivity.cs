@@ -20,7 +20,6 @@ using Android.Views;
 using GarteVel.Droid.Adapter.Invoice;
 using GarteVel.Droid.Fragments.Invoice;
 using GarteVel.Models;
-using GarteVel.Droid.Adapter.Project;
 using Android.Support.V4.View;
 
 namespace GarteVel.Droid.Activity.Invoice

@@ -14,13 +14,10 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using GarteVel.Components;
-using GarteVel.Droid.Adapters;
 using GarteVel.Droid.Fragments;
 using GarteVel.Helpers;
 using GarteVel.Models;
 using GarteVel.Models.Request;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 
 namespace GarteVel.Droid.Activity.Leave

@@ -75,7 +75,7 @@ namespace GarteVel.Droid.Activity.Leave
                 // Only FULL and MANAGER roles get the two-tab pager (my requests and team
                 // requests). Every other role, including a null role, gets the single-fragment
                 // layout below.
-                if (ModulePermission.Leave.Role != null && (ModulePermission.Leave.Role.Leaves == RoleLeaves.FULL.ToString() || ModulePermission.Leave.Role.Leaves == RoleLeaves.MANAGER.ToString()))
+                if (ModulePermission.Leave.Role != null && (ModulePermission.Leave.Role.Leaves == RoleLeaves.Manager.ToString() || ModulePermission.Leave.Role.Leaves == RoleLeaves.Officer.ToString()))
                 {
                     tabLayout.Visibility = ViewStates.Visible;
                     _pager.Visibility = ViewStates.Visible;

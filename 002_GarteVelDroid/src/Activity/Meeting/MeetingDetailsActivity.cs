@@ -13,7 +13,6 @@ using Android.Widget;
 using Android.Runtime;
 using GarteVel.Droid.Adapter;
 using GarteVel.Droid.Adapter.Meeting;
-using GarteVel.Droid.Extensions;
 using GarteVel.Droid.Fragments.Meeting;
 using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;

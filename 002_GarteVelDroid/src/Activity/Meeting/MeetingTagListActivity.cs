@@ -12,9 +12,7 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Fragments.Meeting;
-using GarteVel.Droid.Utilities;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 using Newtonsoft.Json;
 
@@ -227,7 +225,7 @@ namespace GarteVel.Droid.Activity.Meeting
                 // icon.
                 if (string.IsNullOrEmpty(searchText.Text))
                 {
-                    searchText.HideKeyboard();
+                    Utils.HideKeyboard(searchText);
                     imgCloseSearch.Visibility = ViewStates.Gone;
                 }
                 else

@@ -14,7 +14,6 @@ using GarteVel.Droid.Activity.CRM;
 using GarteVel.Droid.Helper;
 using GarteVel.Helpers;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 
 namespace GarteVel.Droid.Adapter.CRM
@@ -91,7 +90,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // Read from the activity's view model because BindData has not run yet when
                     // the holder is created; BindData later recomputes this from the model it is
                     // given.
-                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.included.ToString())
+                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Manual.ToString())
                     {
                         canChangeRoundOff = true;
                     }
@@ -100,7 +99,7 @@ namespace GarteVel.Droid.Adapter.CRM
                         canChangeRoundOff = false;
                     }
 
-                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.included.ToString())
+                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Manual.ToString())
                     {
                         txtRoundOffAmountValue.Enabled = true;
                     }
@@ -137,7 +136,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // Without counting data the footer keeps whatever it showed before.
                     if (_createQuotationViewModel.OrderlineCounting != null)
                     {
-                        if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.included.ToString())
+                        if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Manual.ToString())
                         {
                             canChangeRoundOff = true;
                         }
@@ -154,7 +153,7 @@ namespace GarteVel.Droid.Adapter.CRM
                         txtQuoationAmountoffRoundValue.Text = _createQuotationViewModel.OrderlineCounting.applyRoundOff;
                         strApplyRoundOff = _createQuotationViewModel.OrderlineCounting.applyRoundOff;
 
-                        if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.included.ToString())
+                        if (_createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.Manual.ToString())
                         {
                             txtRoundOffAmountValue.Enabled = true;
                         }
@@ -218,12 +217,12 @@ namespace GarteVel.Droid.Adapter.CRM
                     txtQuoationAmountoffRoundValue.Text = applyRoundOff;
 
                     // Choosing "none" resets the round-off amount to 0 before recalculating.
-                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.none.ToString())
+                    if (((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.applyRoundOff == ApplyRoundOff.NoRoundoff.ToString())
                     {
                         ((CreateQuotationActivity)_context)._createQuotationViewModel.OrderlineCounting.amountRoundOff = 0;
                     }
 
-                    if (applyRoundOff == ApplyRoundOff.included.ToString())
+                    if (applyRoundOff == ApplyRoundOff.Manual.ToString())
                     {
                         canChangeRoundOff = true;
                     }

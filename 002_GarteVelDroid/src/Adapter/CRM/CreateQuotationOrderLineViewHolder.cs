@@ -9,11 +9,9 @@ using Android.Widget;
 using GarteVel.CRM;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Droid.Fragments.CRM;
-using GarteVel.EventListeners;
 using GarteVel.Models;
 using Java.Lang;
 using System;
-using static GarteVel.Utilities.Utils;
 
 namespace GarteVel.Droid.Adapter.CRM
 {

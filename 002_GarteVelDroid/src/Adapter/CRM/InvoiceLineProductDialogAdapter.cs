@@ -4,12 +4,10 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.CRM;
 using GarteVel.Droid.Fragments.CRM;
-using GarteVel.EventListeners;
 using GarteVel.Models;
 using Java.Lang;
 using System;
 using System.Collections.Generic;
-using static GarteVel.Utilities.Utils;
 
 namespace GarteVel.Droid.Adapter.CRM
 {

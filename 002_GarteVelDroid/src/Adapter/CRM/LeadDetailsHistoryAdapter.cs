@@ -10,6 +10,7 @@ using static Android.Support.V7.Widget.RecyclerView;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Shows up to three lead history rows, each with a layout chosen by its message type.
     /// </summary>
@@ -76,7 +77,7 @@ namespace GarteVel.Droid.Adapter.CRM
         {
             if (_lstLeadMessage[position].MessageType == MessageType.Notification)
                 return ITEM_TYPE_NOTIFICATION;
-            else if (_lstLeadMessage[position].MessageType == MessageType.Text)
+            else if (_lstLeadMessage[position].MessageType == MessageType.Comment)
                 return ITEM_TYPE_COMMENT;
             else if (_lstLeadMessage[position].MessageType == MessageType.Email)
                 return ITEM_TYPE_EMAIL;

@@ -14,6 +14,7 @@ using static Android.Views.View;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Backs a follower dialog in two modes chosen by _isSearch: the lead's current followers (each
     /// row can be unfollowed) or colleague search results (tapping a row follows the lead). Each

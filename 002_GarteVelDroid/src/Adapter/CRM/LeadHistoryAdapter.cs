@@ -15,6 +15,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Timeline of lead history. The view type comes from each message's MessageType, and each type
     /// has its own holder and layout.

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter.CRM;
 using GarteVel.Models;
-using GarteVel.Resources.values;
 using Com.Google.Android.Flexbox;
 using Square.Picasso;
 using System;

@@ -15,6 +15,7 @@ using Square.Picasso;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Shared header for every activity-feed row: author avatar, author name and a time line.
     /// Subclasses add the body views and call this BindData first.
@@ -73,7 +74,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 // otherwise the same default drawable is passed in for the remote load.
                 if (!string.IsNullOrEmpty(_item.AuthorUserUrl))
                 {                    
-                    Utils.SetRemoteImage(imgAssignIcon, _item.AuthorUserUrl, isMustCheckWidthAndHeight: true, drawableImage: ContextCompat.GetDrawable(_context, Resource.Mipmap.defaultprofile));
+                    Utils.SetRemoteImage(imgAssignIcon, _item.AuthorUserUrl, true, false, ContextCompat.GetDrawable(_context, Resource.Mipmap.defaultprofile));
                 }
                 else
                 {

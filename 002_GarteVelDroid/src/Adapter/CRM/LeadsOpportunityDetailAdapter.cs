@@ -13,6 +13,7 @@ using System.Collections.Generic;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Adapter for the opportunity detail list. As written, only the header row is ever shown,
     /// because ItemCount returns View_Header, which is 1.

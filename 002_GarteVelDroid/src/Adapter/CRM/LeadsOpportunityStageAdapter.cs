@@ -9,7 +9,6 @@ namespace GarteVel.Droid.Adapter.CRM
     using Android.Views;
     using Android.Widget;
     using GarteVel.Models;
-    using GarteVel.Utilities;
     using System.Collections.Generic;
     using Com.Balysv.Materialripple;
 

@@ -4,7 +4,6 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
-using Android.Support.V4.Content.Res;
 using Android.Support.V7.Widget;
 using Android.Text;
 using Android.Text.Method;

@@ -192,7 +192,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // wrong one.
                     if (!string.IsNullOrEmpty(opportunityFollower.ImageUrl))
                     {
-                        Utils.SetRemoteImage(holder.imgUserIcon, opportunityFollower.ImageUrl, placeholder: ContextCompat.GetDrawable(_context, Resource.Drawable.icon_placeholder), scaleType: 3);
+                        Utils.SetRemoteImage(holder.imgUserIcon, opportunityFollower.ImageUrl, true, false, ContextCompat.GetDrawable(_context, Resource.Drawable.icon_placeholder), borderWidth: 3);
                         holder.imgUserIcon.Visibility = ViewStates.Visible;
                         holder.txtLogo.Visibility = ViewStates.Gone;
                     }

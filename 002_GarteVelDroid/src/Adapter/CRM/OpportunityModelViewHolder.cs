@@ -141,7 +141,7 @@ namespace GarteVel.Droid.Adapter.CRM
 
                 if (!string.IsNullOrEmpty(_item.SalePersonUrl))
                 {
-                    Utils.SetRemoteImage(imgUserIcon, _item.SalePersonUrl, isPlaceHolder: true, isRound: false, placeholder: ContextCompat.GetDrawable(_activity, Resource.Drawable.no_image));
+                    Utils.SetRemoteImage(imgUserIcon, _item.SalePersonUrl, false, false, ContextCompat.GetDrawable(_activity, Resource.Drawable.no_image));
                 }
                 else
                 {

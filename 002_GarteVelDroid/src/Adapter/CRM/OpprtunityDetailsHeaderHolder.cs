@@ -13,7 +13,6 @@ using Com.Balysv.Materialripple;
 using Com.Google.Android.Flexbox;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Droid.Activity.Meeting;
-using GarteVel.Droid.XamarinExtension;
 using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
@@ -22,6 +21,7 @@ using Newtonsoft.Json;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Header row of the opportunity detail list. Click handlers read _objOpportunityDetail, so
     /// they work only after BindData has run; before that they throw, and the exception is caught
@@ -252,7 +252,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 flexLayout.FlexWrap= FlexWrap.Wrap;
                 flexLayout.AlignItems = AlignItems.FlexStart;
                 flexLayout.AlignContent = AlignContent.SpaceAround;
-                flexLayout.SetShowDivider(ShowDivider.Middle);
+                flexLayout.SetShowDivider(FlexboxLayout.ShowDividerMiddle);
                 lnrKnowledgeProcess.Visibility = ViewStates.Gone;
                 lnrContactInfo.Visibility = ViewStates.Visible;
                 ImageView imgEmailProfle = v.FindViewById<ImageView>(Resource.Id.imgEmailProfle);

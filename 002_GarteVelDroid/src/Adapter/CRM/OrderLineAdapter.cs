@@ -12,6 +12,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// Shows one row for each order line followed by a single footer with the quotation totals.
     /// With three lines the positions are 0 to 2 for lines and 3 for the footer.

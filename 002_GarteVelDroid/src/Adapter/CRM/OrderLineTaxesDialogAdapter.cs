@@ -12,6 +12,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// List for the tax-picker dialog. Tapping a row toggles IsSelected on the shared model and
     /// reports the change to the fragment.

@@ -16,10 +16,11 @@ using Newtonsoft.Json;
 using GarteVel.Droid.Activity.CRM;
 using Com.Google.Android.Flexbox;
 using Android.Support.V4.View;
-using GarteVel.Droid.Widget;
+using GarteVel.Droid.Helper;
 
 namespace GarteVel.Droid.Adapter.CRM
 {
+    using Activity = Android.App.Activity;
     public class QuotationHeaderHolder : RecyclerView.ViewHolder
     {
         Activity _activity;

@@ -132,7 +132,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     foreach (var tag in lstTags)
                     {
                         RelativeLayout root = new RelativeLayout(_context);
-                        RelativeLayout.LayoutParams rootParams = new RelativeLayout.LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+                        RelativeLayout.LayoutParams rootParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                         root.LayoutParameters = rootParams;
 
                         // Padding of 5dp on every side spaces out chips that wrap onto the next

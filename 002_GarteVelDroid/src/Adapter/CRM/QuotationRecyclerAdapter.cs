@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using static Android.Support.V7.Widget.RecyclerView;
 
 namespace GarteVel.Droid.Adapter.CRM

@@ -4,8 +4,6 @@ using Android.Views;
 using GarteVel.Models;
 using System;
 using System.Collections.Generic;
-using GarteVel.Utilities;
-using static GarteVel.Utilities.Utils;
 
 namespace GarteVel.Droid.Adapter.CRM
 {

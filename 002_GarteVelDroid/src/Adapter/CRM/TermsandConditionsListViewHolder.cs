@@ -1,7 +1,6 @@
 using System;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Helpers;
-using GarteVel.Localization.Resources;
 using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM

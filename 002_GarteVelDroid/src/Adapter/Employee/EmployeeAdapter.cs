@@ -185,7 +185,7 @@ namespace GarteVel.Droid.Adapter.Employee
                 // Tags wrap onto new lines, sit at the start of each line, and spread lines evenly
                 // with dividers between chips.
                 flexLayout.FlexWrap = FlexWrap.Wrap;
-                flexLayout.AlignItems = AlignItem.FlexStart;
+                flexLayout.AlignItems = AlignItems.FlexStart;
                 flexLayout.AlignContent = AlignContent.SpaceAround;
                 flexLayout.SetShowDivider(FlexboxLayout.ShowDividerMiddle);
 

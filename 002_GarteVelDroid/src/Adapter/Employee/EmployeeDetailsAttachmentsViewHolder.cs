@@ -8,6 +8,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Employee
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// View holder for an employee message that shows formatted body text above a horizontal list
     /// of attachments.

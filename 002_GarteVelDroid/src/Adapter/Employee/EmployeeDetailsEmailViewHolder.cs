@@ -7,6 +7,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Employee
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// View holder for an employee message that shows only the formatted body text.
     /// </summary>

@@ -11,6 +11,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Employee
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// List adapter for the follower dialog, with two modes: current followers, which can be
     /// removed, or search results, which can be tapped to add a follower.

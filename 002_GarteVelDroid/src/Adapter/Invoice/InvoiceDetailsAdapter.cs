@@ -10,6 +10,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Invoice
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// RecyclerView adapter that shows the invoice detail as a single header item. Invoice lines
     /// are shown by a nested RecyclerView inside that header.

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static Android.Content.Res.Resources;
-using static Android.Provider.UserDictionary;
 
 namespace GarteVel.Droid.Adapter.Invoice
 {

@@ -13,6 +13,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Invoice
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// List adapter for the invoice follower dialog with two modes: when not searching it shows
     /// current followers (each row has a remove button), and when searching it shows users who can

@@ -8,12 +8,10 @@ using System.Collections.Generic;
 using Android.Widget;
 using GarteVel.Models;
 using GarteVel.LocalizeStrings;
-using GarteVel.Helper;
 using GarteVel.Droid.Activity.Invoice;
 using GarteVel.Helpers;
 using System.Linq;
 using Newtonsoft.Json;
-using GarteVel.Droid.Extensions;
 
 namespace GarteVel.Droid.Adapter.Invoice
 {

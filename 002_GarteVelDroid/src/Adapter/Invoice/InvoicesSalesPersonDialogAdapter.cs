@@ -13,6 +13,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Invoice
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// List adapter for the salesperson picker dialog. Tapping a row passes that salesperson to the
     /// owning fragment.

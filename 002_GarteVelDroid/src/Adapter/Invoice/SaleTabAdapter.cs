@@ -1,7 +1,6 @@
 using Android.Support.V4.App;
 using GarteVel.Droid.Activity.Invoice;
 using GarteVel.Droid.Fragments.Invoice;
-using GarteVel.Droid.Extensions;
 using GarteVel.Models;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Helper;
 using GarteVel.Helpers;
-using GarteVel.Managers;
 using GarteVel.Models;
 using Fragment = Android.Support.V4.App.Fragment;
 using System;

@@ -8,10 +8,10 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Helpers;
-using GarteVel.Managers;
 using GarteVel.Models;
 using Java.Lang;
 using System;
+using Android.Graphics;
 using Sys = System;
 
 namespace GarteVel.Droid.Adapter.Leave

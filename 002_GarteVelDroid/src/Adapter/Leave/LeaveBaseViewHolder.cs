@@ -7,10 +7,10 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Helpers;
-using GarteVel.Managers;
 using GarteVel.Models;
 using Java.Lang;
 using System;
+using Android.Graphics;
 using Sys = System;
 
 namespace GarteVel.Droid.Adapter.Leave
@@ -69,8 +69,8 @@ namespace GarteVel.Droid.Adapter.Leave
                 // The asterisk drawable is used when there is no URL and also as the error image
                 // when loading fails, so the avatar is never left blank.
                 if (!string.IsNullOrEmpty(item.AuthorUserUrl))
-                    Utils.SetRemoteImage(imgAssignIcon, item.AuthorUserUrl, token: true,
-                        error: ContextCompat.GetDrawable(_context, Resource.Drawable.asterisk));
+                    Utils.SetRemoteImage(imgAssignIcon, item.AuthorUserUrl, true, false,
+                        ContextCompat.GetDrawable(_context, Resource.Drawable.asterisk));
                 else
                     imgAssignIcon.SetImageResource(Resource.Drawable.asterisk);
             }

@@ -7,7 +7,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Helpers;
-using GarteVel.Managers;
 using GarteVel.Models;
 using Java.Lang;
 using System;

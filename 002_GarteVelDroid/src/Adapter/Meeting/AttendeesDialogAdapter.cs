@@ -9,6 +9,7 @@ using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.Meeting
 {
+    using Activity = Android.App.Activity;
     /// <summary>
     /// List adapter for the attendee picker; tapping a row toggles the attendee and reports the
     /// change to the fragment.

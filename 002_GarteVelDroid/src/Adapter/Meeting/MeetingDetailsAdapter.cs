@@ -16,6 +16,7 @@ using System.Linq;
 
 namespace GarteVel.Droid.Adapter.Meeting
 {
+    using Activity = Android.App.Activity;
     public class MeetingDetailsAdapter : RecyclerView.Adapter
     {
         Activity _context;
@@ -543,7 +544,7 @@ namespace GarteVel.Droid.Adapter.Meeting
                 // time>". Otherwise it reads "<date> • <time>" in the app's date and time formats.
                 if (!string.IsNullOrEmpty(_item.SubTypeDescription))
                 {
-                    txtTime.Text = System.String.Format("{0} • {1}", _item.SubTypeDescription, _item.CreateDate.GetRelativeTime());
+                    txtTime.Text = System.String.Format("{0} • {1}", _item.SubTypeDescription, Utility.GetRelativeTime(_item.CreateDate));
                 }
                 else
                 {

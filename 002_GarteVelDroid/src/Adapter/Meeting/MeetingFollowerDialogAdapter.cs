@@ -222,7 +222,7 @@ namespace GarteVel.Droid.Adapter.Meeting
                     // state.
                     if (!string.IsNullOrEmpty(meetingFollower.ImageUrl))
                     {
-                        Utils.SetRemoteImage(holder.imgUserIcon, meetingFollower.ImageUrl, isRound: true, defaultImage: ContextCompat.GetDrawable(_context, Resource.Drawable.user_profile_image), defaultImageWidth: 3);
+                        Utils.SetRemoteImage(holder.imgUserIcon, meetingFollower.ImageUrl, true, false, ContextCompat.GetDrawable(_context, Resource.Drawable.user_profile_image), borderWidth: 3);
                         holder.imgUserIcon.Visibility = ViewStates.Visible;
                         holder.txtLogo.Visibility = ViewStates.Gone;
                     }

@@ -11,7 +11,6 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Gartevel.Droid.Fragment;
 using GarteVel.Droid.Helper;
 using GarteVel.Models;
 using GarteVel.ViewModels;

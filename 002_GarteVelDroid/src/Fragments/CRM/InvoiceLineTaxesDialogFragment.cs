@@ -9,7 +9,6 @@ using Android.Runtime;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Gartevel.Droid.Fragment;
 using GarteVel.CRM;
 using GarteVel.Droid.Helper;
 using GarteVel.Models;

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Gartevel.Droid.Fragment;
 using GarteVel.Droid.Helper;
 using GarteVel.Models;
 using GarteVel.ViewModels;

@@ -225,12 +225,12 @@ namespace GarteVel.Droid.Fragments.Contacts
                 if(_isVendor)
                 {
                     _createContactViewModel.SelectPaymentTermsId = _vendorPaymentId;
-                    _createContactViewModel.CustomerFilterData(CreateContactPopupType.PaymentTerms, edtSearch.Text);
+                    _createContactViewModel.CustomerFilterData(CreateContactPopupType.VendorPaymentTerms, edtSearch.Text);
                 }
                 else
                 {
                     _createContactViewModel.SelectPaymentTermsId = _customerPaymentId;
-                    _createContactViewModel.CustomerFilterData(CreateContactPopupType.Payment, edtSearch.Text);
+                    _createContactViewModel.CustomerFilterData(CreateContactPopupType.CustomerPaymentTerms, edtSearch.Text);
                 }
                 if (_createContactViewModel.PaymentTermsFiltertems.Count > 0)
                 {

@@ -201,7 +201,7 @@ namespace GarteVel.Droid.Fragments.Contacts
       try
       {
         _createContactViewModel.SelectPriceListId = _salesPriceListId;
-        _createContactViewModel.CustomerFilterData(CreateContactPopupType.SalesPriceList, edtSearch.Text);
+        _createContactViewModel.CustomerFilterData(CreateContactPopupType.SalesPrice, edtSearch.Text);
 
         if (_createContactViewModel.SalePricelistFiltertems.Count > 0)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Android.Accounts;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;

@@ -12,7 +12,6 @@ using Android.Widget;
 using GarteVel.Droid.Adapter.Invoice;
 using GarteVel.Droid.Activity.Invoice;
 using GarteVel.Models;
-using GarteVel.Utilities;
 using GarteVel.ViewModels;
 
 namespace GarteVel.Droid.Fragments.Invoice

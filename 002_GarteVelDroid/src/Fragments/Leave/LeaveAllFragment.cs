@@ -13,7 +13,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Adapter.Leave;
-using GarteVel.Droid.Activity.Timesheet;
 using GarteVel.ViewModels;
 using Android.Support.V4.Content;
 using GarteVel.Models.Response;
@@ -205,7 +204,7 @@ namespace GarteVel.Droid.Fragments.Leave
                         {
                             if (_leaveActivity.leaveFilters != null && _leaveActivity.leaveFilters.Count > 0)
                             {
-                                await LoadFilterApi(false, APIGetType.pullToRefresh);
+                                await LoadFilterApi(false, APIGetType.PullToRefresh);
                             }
                             else
                             {
@@ -337,7 +336,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 ex.LogException();
             }
         }
-        private async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.showLoader)
+        private async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.FirstTime)
         {
             try
             {
@@ -358,7 +357,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 ex.LogException();
             }
         }
-        private async Task LoadApi(bool showLoader = true, APIGetType getType = APIGetType.showLoader)
+        private async Task LoadApi(bool showLoader = true, APIGetType getType = APIGetType.FirstTime)
         {
 
             try

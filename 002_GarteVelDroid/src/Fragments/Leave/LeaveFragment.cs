@@ -207,11 +207,11 @@ namespace GarteVel.Droid.Fragments.Leave
                         {
                             if (_leaveActivity.leaveFilters != null && _leaveActivity.leaveFilters.Count > 0)
                             {
-                                await LoadFilterApi(false, APIGetType.Refresh);
+                                await LoadFilterApi(false, APIGetType.PullToRefresh);
                             }
                             else
                             {
-                                await LoadApi(true, APIGetType.Pull);
+                                await LoadApi(true, APIGetType.PullToRefresh);
                             }
                         }
                         else
@@ -251,7 +251,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 // leaveFilterViewCode.
                 intent.PutExtra("LeaveFilter", JsonConvert.SerializeObject(_leaveActivity.leaveFilters));
                 intent.AddFlags(ActivityFlags.SingleTop);
-                ((Activity)_leaveActivity).StartActivityForResult(intent, leaveFilterViewCode);
+                ((Android.App.Activity)_leaveActivity).StartActivityForResult(intent, leaveFilterViewCode);
                 Utils.EnterBottomAnim(_leaveActivity);
             }
             catch (Exception ex)
@@ -339,7 +339,7 @@ namespace GarteVel.Droid.Fragments.Leave
             }
         }
 
-        private async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.Pull)
+        private async Task LoadFilterApi(bool showLoader = true, APIGetType getType = APIGetType.PullToRefresh)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace GarteVel.Droid.Fragments.Leave
             }
         }
 
-        private async Task LoadApi(bool showLoader = true, APIGetType getType = APIGetType.Pull)
+        private async Task LoadApi(bool showLoader = true, APIGetType getType = APIGetType.PullToRefresh)
         {
             try
             {

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using GarteVel.Droid.Activity.Meeting;
 using GarteVel.Droid.Adapter.Meeting;
 using Android.Graphics;
-using GarteVel.Droid.Adapter.Main;
 using Android.Text;
 using Android.Graphics.Drawables;
 using System;

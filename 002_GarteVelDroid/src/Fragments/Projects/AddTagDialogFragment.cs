@@ -7,12 +7,10 @@ using Android.Runtime;
 using Android.Support.Design.Widget;
 using Android.Views;
 using Android.Widget;
-using GarteVel.Droid.Fragments.Login;
 using GarteVel.LocalizeStrings;
 using GarteVel.ViewModels;
 using System;
 using _Android = global::Android;
-using GarteVel.Droid.Activities;
 
 namespace GarteVel.Droid.Fragments.Projects
 {

@@ -8,8 +8,6 @@ using Android.Views.Animations;
 using Android.Widget;
 using AndroidSwipeLayout.Adapters;
 using AndroidSwipeLayout.Util;
-using GarteVel.Droid.Activities;
-using GarteVel.Droid.Adapters;
 using GarteVel.Helpers;
 using GarteVel.LocalizeStrings;
 using GarteVel.Models;
@@ -297,8 +295,8 @@ namespace GarteVel.Droid.Fragments.Projects
                 _lstSubTask = _subTaskViewModel.FilterItems;
                 switch (kanbanState)
                 {
-                    case KanbanState.None:
-                        _lstSubTask = _lstSubTask.Where(x => x.KanbanState == KanbanState.None).ToList();
+                    case KanbanState.Normal:
+                        _lstSubTask = _lstSubTask.Where(x => x.KanbanState == KanbanState.Normal).ToList();
                         // Each state's list is saved so OnItemClick can map a tapped row position
                         // back to a task.
                         _lstKanbanNormal = _lstSubTask;
@@ -379,7 +377,7 @@ namespace GarteVel.Droid.Fragments.Projects
                 {
                     intent.PutExtra("Task", _lstKenbanDone[position].Id);
                 }
-                else if (kanbanState == KanbanState.None)
+                else if (kanbanState == KanbanState.Normal)
                 {
                     intent.PutExtra("Task", _lstKanbanNormal[position].Id);
                 }
@@ -416,7 +414,7 @@ namespace GarteVel.Droid.Fragments.Projects
                     kanbanState = KanbanState.All;
                     break;
                 case Resource.Id.nav_todotask:
-                    kanbanState = KanbanState.None;
+                    kanbanState = KanbanState.Normal;
                     break;
                 default:
                     // Returning false leaves unknown menu items for other handlers. Known items

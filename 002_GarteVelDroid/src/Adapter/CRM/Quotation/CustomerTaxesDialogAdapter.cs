@@ -6,12 +6,10 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
-using Android.Text.Format;
 using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Fragments.CRM;
 using GarteVel.Helpers;
-using GarteVel.Localization.Resources;
 using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM.Quotation

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Fragments.CRM;
 using GarteVel.Helpers;
-using GarteVel.Localization.Resources;
 using GarteVel.Models;
 
 namespace GarteVel.Droid.Adapter.CRM.Quotation

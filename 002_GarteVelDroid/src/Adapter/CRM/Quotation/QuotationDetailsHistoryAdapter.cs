@@ -7,8 +7,6 @@ using Android.Views;
 using Android.Widget;
 using GarteVel.Droid.Activity.CRM;
 using GarteVel.Helpers;
-using GarteVel.Helpers.ServiceHelper;
-using GarteVel.Localization.Resources;
 using GarteVel.Models;
 using Newtonsoft.Json;
 

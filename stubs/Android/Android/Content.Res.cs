@@ -1,0 +1,138 @@
+// Stand-in for Android.Content.Res and Android.Util (Mono.Android): resources read from the app's
+// Resources/ folder through the generated Resource ids; the framework's own R ids.
+using System;
+using System.Linq;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Util;
+using AndroidStandIn;
+
+namespace Android.Content.Res
+{
+    public partial class Resources : Java.Lang.Object
+    {
+        readonly ResourceTable table;
+
+        internal Resources(ResourceTable table) { this.table = table; }
+
+        /// <summary>The system resources (display metrics).</summary>
+        public static Resources System => Device.Resources;
+
+        public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
+
+        public string GetString(int id) => table.GetString(id);
+
+        public string GetString(int id, params Java.Lang.Object[] formatArgs)
+        {
+            string format = table.GetString(id);
+            return JavaFormat(format, formatArgs.Select(a => a?.BoxedValue).ToArray());
+        }
+
+        /// <summary>Java's %s/%d/%1$s format for string resources with arguments.</summary>
+        static string JavaFormat(string format, object[] args)
+        {
+            int next = 0;
+            return global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfx%])", m =>
+            {
+                if (m.Groups[2].Value == "%") return "%";
+                int index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
+                return index < args.Length ? global::System.Convert.ToString(args[index], global::System.Globalization.CultureInfo.InvariantCulture) : m.Value;
+            });
+        }
+
+        public Color GetColor(int id) => new Color(table.GetColor(id));
+        public Drawable GetDrawable(int id) => Drawable.FromResource(Device.Application, id);
+        public float GetDimension(int id) => table.GetDimension(id);
+
+        /// <summary>The id of a named resource, or 0 when the app has none by that name.</summary>
+        public int GetIdentifier(string name, string defType, string defPackage) => string.IsNullOrEmpty(name) ? 0 : table.IdOf(defType, name);
+
+        public partial class Theme : Java.Lang.Object
+        {
+        }
+
+        public partial class NotFoundException : Java.Lang.RuntimeException
+        {
+            public NotFoundException(string message) : base(message) { }
+        }
+    }
+
+    /// <summary>Colours by view state.</summary>
+    public partial class ColorStateList : Java.Lang.Object
+    {
+        public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
+        public int[][] States { get; }
+        public int[] Colors { get; }
+        public int DefaultColor => Colors.Length > 0 ? Colors[Colors.Length - 1] : 0;
+        public static ColorStateList ValueOf(Color color) => new ColorStateList(new[] { new int[0] }, new[] { color.ToArgb() });
+    }
+
+    public partial class AssetManager : Java.Lang.Object
+    {
+        internal static readonly AssetManager Instance = new AssetManager();
+    }
+
+    /// <summary>Styled attribute values read from a layout element.</summary>
+    public partial class TypedArray : Java.Lang.Object
+    {
+        readonly Android.Util.IAttributeSet set;
+        readonly int[] attrs;
+
+        internal TypedArray(Android.Util.IAttributeSet set, int[] attrs) { this.set = set; this.attrs = attrs; }
+
+        string Raw(int index)
+        {
+            if (!(set is StandInAttributeSet s) || attrs == null || index < 0 || index >= attrs.Length) return null;
+            string name = Device.ResourceTable.NameOf(attrs[index]);
+            return name == null ? null : s.GetApp(name);
+        }
+
+        public int GetInt(int index, int defValue) => int.TryParse(Raw(index), out int v) ? v : defValue;
+
+        public void Recycle() { }
+    }
+}
+
+namespace Android.Util
+{
+    public partial class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density => Device.Density;
+        public int HeightPixels => Device.ScreenHeight;
+    }
+
+    public partial interface IAttributeSet : Android.Runtime.IJavaObject
+    {
+        int AttributeCount { get; }
+        string GetAttributeValue(string namespaceUri, string attribute);
+    }
+}
+
+namespace Android
+{
+    /// <summary>The framework's own resource ids (android.R).</summary>
+    public static partial class Resource
+    {
+        public static partial class Id
+        {
+            public const int Home = 16908332;
+            public const int Content = 16908290;
+        }
+
+        public static partial class Attribute
+        {
+            public const int StateChecked = 16842912;
+            public const int StatePressed = 16842919;
+        }
+
+        public static partial class Color
+        {
+            public const int White = 17170443;
+        }
+
+        public static partial class Style
+        {
+            public const int ThemeHoloLightDialog = 16973939;
+        }
+    }
+}

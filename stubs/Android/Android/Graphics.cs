@@ -1,0 +1,358 @@
+// Stand-in for Android.Graphics and Android.Graphics.Drawables (Mono.Android). Nothing is drawn:
+// colours are real values, drawables keep their settings, bitmaps only their size.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using Android.Content;
+using AndroidStandIn;
+
+namespace Android.Graphics
+{
+    /// <summary>An ARGB colour.</summary>
+    public partial struct Color : IEquatable<Color>
+    {
+        int argb;
+
+        public Color(int argb) { this.argb = argb; }
+        public Color(byte r, byte g, byte b) : this(255, r, g, b) { }
+        public Color(int r, int g, int b, int a) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
+        Color(int a, byte r, byte g, byte b) { argb = a << 24 | r << 16 | g << 8 | b; }
+
+        public byte A { get => (byte)(argb >> 24); set => argb = (argb & 0x00ffffff) | value << 24; }
+        public byte R { get => (byte)(argb >> 16); set => argb = (int)(argb & 0xff00ffff) | value << 16; }
+        public byte G { get => (byte)(argb >> 8); set => argb = (int)(argb & 0xffff00ff) | value << 8; }
+        public byte B { get => (byte)argb; set => argb = (int)(argb & 0xffffff00) | value; }
+
+        public int ToArgb() => argb;
+
+        public static implicit operator int(Color c) => c.argb;
+
+        public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue, 255);
+        public static int GetRedComponent(int color) => (color >> 16) & 0xff;
+        public static int GetGreenComponent(int color) => (color >> 8) & 0xff;
+        public static int GetBlueComponent(int color) => color & 0xff;
+
+        /// <summary>"#RRGGBB" or "#AARRGGBB"; anything else throws, as on a device.</summary>
+        public static Color ParseColor(string colorString)
+        {
+            if (colorString != null && colorString.Length > 1 && colorString[0] == '#')
+            {
+                string hex = colorString.Substring(1);
+                if (hex.Length == 3) hex = string.Concat(hex.Select(c => new string(c, 2)));
+                if ((hex.Length == 6 || hex.Length == 8) && uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v))
+                    return new Color(unchecked((int)(hex.Length == 6 ? v | 0xff000000 : v)));
+            }
+            throw new ArgumentException("Unknown color");
+        }
+
+        public static Color Transparent => new Color(0);
+        public static Color White => new Color(unchecked((int)0xffffffff));
+        public static Color Black => new Color(unchecked((int)0xff000000));
+        public static Color Red => new Color(unchecked((int)0xffff0000));
+        public static Color Gray => new Color(unchecked((int)0xff888888));
+        public static Color LightGray => new Color(unchecked((int)0xffcccccc));
+
+        public bool Equals(Color other) => argb == other.argb;
+        public override bool Equals(object obj) => obj is Color c && Equals(c);
+        public override int GetHashCode() => argb;
+        public static bool operator ==(Color a, Color b) => a.argb == b.argb;
+        public static bool operator !=(Color a, Color b) => a.argb != b.argb;
+        public override string ToString() => "#" + argb.ToString("X8", CultureInfo.InvariantCulture);
+    }
+
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldItalic = 3,
+    }
+
+    /// <summary>A font; only its asset name is kept.</summary>
+    public partial class Typeface : Java.Lang.Object
+    {
+        Typeface(string name) { Name = name; }
+        public string Name { get; }
+        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path);
+        public static Typeface Default { get; } = new Typeface("default");
+    }
+
+    public partial class PorterDuff : Java.Lang.Object
+    {
+        public enum Mode
+        {
+            Clear = 0,
+            Src = 1,
+            SrcIn = 5,
+            SrcAtop = 9,
+            Multiply = 13,
+            Screen = 14,
+        }
+    }
+
+    public partial class ColorFilter : Java.Lang.Object
+    {
+    }
+
+    public partial class PorterDuffColorFilter : ColorFilter
+    {
+        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { Color = color; }
+        public Color Color { get; }
+    }
+
+    /// <summary>A bitmap of a size; its pixels are not kept.</summary>
+    public partial class Bitmap : Java.Lang.Object
+    {
+        Bitmap(int width, int height, Config config) { Width = width; Height = height; config_ = config; }
+        readonly Config config_;
+
+        public int Width { get; }
+        public int Height { get; }
+        public bool IsRecycled { get; private set; }
+        public Config GetConfig() => config_;
+        public void Recycle() => IsRecycled = true;
+
+        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.config_);
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.config_);
+
+        public bool Compress(CompressFormat format, int quality, System.IO.Stream stream) => true;
+
+        public sealed partial class Config : Java.Lang.Object
+        {
+            public static readonly Config Argb8888 = new Config();
+        }
+
+        public sealed partial class CompressFormat : Java.Lang.Object
+        {
+            public static readonly CompressFormat Jpeg = new CompressFormat();
+            public static readonly CompressFormat Png = new CompressFormat();
+        }
+    }
+
+    public static partial class BitmapFactory
+    {
+        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => Bitmap.CreateBitmap(48, 48, Bitmap.Config.Argb8888);
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => data == null || length == 0 ? null : Bitmap.CreateBitmap(1, 1, Bitmap.Config.Argb8888);
+    }
+
+    /// <summary>Draws nothing.</summary>
+    public partial class Canvas : Java.Lang.Object
+    {
+        readonly Bitmap bitmap;
+        public Canvas(Bitmap bitmap) { this.bitmap = bitmap; }
+        public int Width => bitmap?.Width ?? 0;
+        public int Height => bitmap?.Height ?? 0;
+        public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
+        public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
+        public bool ClipPath(Path path) => true;
+    }
+
+    public partial class Paint : Java.Lang.Object
+    {
+        public Paint() { }
+        public Paint(PaintFlags flags) { }
+        public Color Color { get; set; }
+        public bool AntiAlias { get; set; }
+        public float StrokeWidth { get; set; }
+        public Shader SetShader(Shader shader) => shader;
+        public void SetStyle(Style style) { }
+
+        public sealed partial class Style : Java.Lang.Object
+        {
+            public static readonly Style Fill = new Style();
+            public static readonly Style Stroke = new Style();
+        }
+    }
+
+    [Flags]
+    public enum PaintFlags
+    {
+        AntiAlias = 1,
+    }
+
+    public partial class Shader : Java.Lang.Object
+    {
+        public sealed partial class TileMode : Java.Lang.Object
+        {
+            public static readonly TileMode Clamp = new TileMode();
+        }
+    }
+
+    public partial class BitmapShader : Shader
+    {
+        public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY) { }
+    }
+
+    public partial class RectF : Java.Lang.Object
+    {
+        public RectF(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public float Left { get; set; }
+        public float Top { get; set; }
+        public float Right { get; set; }
+        public float Bottom { get; set; }
+    }
+
+    public partial class Path : Java.Lang.Object
+    {
+        public void AddRoundRect(RectF rect, float[] radii, Direction dir) { }
+
+        public sealed partial class Direction : Java.Lang.Object
+        {
+            public static readonly Direction Cw = new Direction();
+        }
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    /// <summary>A drawable: what it was made from, its colour filter and tint.</summary>
+    public partial class Drawable : Java.Lang.Object
+    {
+        /// <summary>Resource name or description, shown on the screen for images.</summary>
+        internal string Source;
+
+        public ColorFilter ColorFilter { get; private set; }
+        public virtual void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+        public virtual void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
+        public void ClearColorFilter() => ColorFilter = null;
+        public Android.Content.Res.ColorStateList TintList { get; private set; }
+        public virtual void SetTintList(Android.Content.Res.ColorStateList tint) => TintList = tint;
+
+        /// <summary>A drawable resource: its XML (shape, layer-list, selector...) or a picture.</summary>
+        internal static Drawable FromResource(Context context, int id)
+        {
+            if (!Device.ResourceTable.TryGetName(id, out string type, out string name) || (type != "drawable" && type != "mipmap" && type != "color"))
+                throw new Android.Content.Res.Resources.NotFoundException($"Resource ID #0x{id:x}");
+            if (type == "color") return new ColorDrawable(new Color(Device.ResourceTable.GetColor(id))) { Source = "@color/" + name };
+            var doc = Device.ResourceTable.XmlByName(type, name);
+            var d = doc == null ? new BitmapDrawable() : FromXml(context, doc.Root);
+            d.Source = name;
+            return d;
+        }
+
+        /// <summary>A background/src attribute: "@drawable/x", "@color/x" or "#rrggbb".</summary>
+        internal static Drawable FromAttribute(Context context, string raw)
+        {
+            if (raw.StartsWith("#", StringComparison.Ordinal) || raw.StartsWith("@color/", StringComparison.Ordinal) || raw.StartsWith("@android:color/", StringComparison.Ordinal))
+                return new ColorDrawable(new Color(Device.ResourceTable.ParseColor(raw))) { Source = raw };
+            var (type, name) = AndroidStandIn.ResourceTable.SplitReference(raw);
+            if (type == "drawable" || type == "mipmap")
+            {
+                int id = Device.ResourceTable.IdOf(type, name);
+                if (id != 0) return FromResource(context, id);
+                throw new Android.Content.Res.Resources.NotFoundException($"Resource {raw}");
+            }
+            return null;
+        }
+
+        static Drawable FromXml(Context context, XElement e)
+        {
+            var android = AndroidStandIn.ResourceTable.AndroidNs;
+            switch (e.Name.LocalName)
+            {
+                case "layer-list":
+                    return new LayerDrawable(e.Elements().Where(x => x.Name.LocalName == "item").Select(i => ItemDrawable(context, i)).ToArray());
+                case "selector":
+                    return new StateListDrawable();
+                case "shape":
+                    var g = new GradientDrawable();
+                    string solid = (string)e.Elements().FirstOrDefault(x => x.Name.LocalName == "solid")?.Attribute(android + "color");
+                    if (solid != null) g.SetColor(Device.ResourceTable.ParseColor(solid));
+                    return g;
+                case "inset":
+                    return new InsetDrawable(ItemDrawable(context, e), 0);
+                case "color":
+                    return new ColorDrawable(new Color(Device.ResourceTable.ParseColor((string)e.Attribute(android + "color"))));
+                default:
+                    return new BitmapDrawable();
+            }
+        }
+
+        static Drawable ItemDrawable(Context context, XElement item)
+        {
+            string src = (string)item.Attribute(AndroidStandIn.ResourceTable.AndroidNs + "drawable");
+            if (src != null) return FromAttribute(context, src);
+            var inner = item.Elements().FirstOrDefault();
+            return inner != null ? FromXml(context, inner) : new ColorDrawable(Color.Transparent);
+        }
+
+        public override string ToString() => Source ?? GetType().Name;
+    }
+
+    public partial class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color) { Color = color; Source = color.ToString(); }
+        public Color Color { get; set; }
+    }
+
+    public partial class BitmapDrawable : Drawable
+    {
+        public BitmapDrawable() { }
+        public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
+        public Bitmap Bitmap { get; }
+    }
+
+    public partial class StateListDrawable : Drawable
+    {
+    }
+
+    public partial class InsetDrawable : Drawable
+    {
+        public InsetDrawable(Drawable drawable, int inset) { Drawable = drawable; }
+        public Drawable Drawable { get; }
+    }
+
+    public partial class LayerDrawable : Drawable
+    {
+        readonly Drawable[] layers;
+        public LayerDrawable(Drawable[] layers) { this.layers = layers; }
+        public Drawable GetDrawable(int index) => layers[index];
+    }
+
+    public enum ShapeType
+    {
+        Rectangle = 0,
+        Oval = 1,
+        Line = 2,
+        Ring = 3,
+    }
+
+    public enum GradientType
+    {
+        LinearGradient = 0,
+        RadialGradient = 1,
+    }
+
+    /// <summary>A shape with colour, stroke and corners.</summary>
+    public partial class GradientDrawable : Drawable
+    {
+        public GradientDrawable() { }
+        public GradientDrawable(Orientation orientation, int[] colors) { Colors = colors; }
+
+        public ShapeType Shape { get; private set; }
+        public int? FillColor { get; private set; }
+        public int[] Colors { get; private set; }
+        public float CornerRadius { get; private set; }
+        public int StrokeWidth { get; private set; }
+        public int StrokeColor { get; private set; }
+
+        public void SetShape(ShapeType shape) => Shape = shape;
+        public void SetColor(int argb) => FillColor = argb;
+        public void SetColors(int[] colors) => Colors = colors;
+        public void SetCornerRadius(float radius) => CornerRadius = radius;
+        public void SetCornerRadii(float[] radii) { }
+        public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color; }
+        public void SetSize(int width, int height) { }
+        public void SetGradientType(GradientType gradient) { }
+        public void SetGradientCenter(float x, float y) { }
+        public void SetOrientation(Orientation orientation) { }
+
+        public sealed partial class Orientation : Java.Lang.Object
+        {
+            public static readonly Orientation LeftRight = new Orientation();
+        }
+    }
+}
