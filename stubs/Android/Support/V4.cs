@@ -172,7 +172,7 @@ namespace Android.Support.V4.App
         {
             this.activity = activity;
             ParentFragment = parent;
-            state = parent != null ? parent.State : FragmentState.Created;
+            state = parent != null ? parent.State : activity.IsResumed ? FragmentState.Resumed : activity.IsStarted ? FragmentState.Started : FragmentState.Created;
         }
 
         internal FragmentActivity HostActivity => activity ?? ParentFragment?.Activity;
