@@ -37,9 +37,9 @@ namespace AndroidDevice
             if (reset && Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
 
-            // The app's private storage: its preferences file and (through HOME) its database.
+            // The app's private storage: its preferences file and (through HOME, in MyDocuments) its database.
             string home = Path.Combine(data, "home");
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             string settingsFile = Environment.GetEnvironmentVariable("GARTEVEL_SETTINGS_FILE");
             if (string.IsNullOrEmpty(settingsFile))

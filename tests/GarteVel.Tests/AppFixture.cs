@@ -1,35 +1,54 @@
-// Test fixture: starts the program the way Android does, on the Android stand-in (stubs/Android):
-// AppStart.OnCreate, then the MainLauncher activity. While it is in use, the ViewModels run with the
-// app's own LoadingIndicator, NotifierHelper, ServiceSessionExpire and connectivity helper; a test
-// reads alerts from the device's recorded dialogs (Device.Alerts, Device.Screen()).
+// Test fixture: a device of its own (settings file and database in a temp folder), the ERP server
+// replacement (stubs/ErpServer) in process on a free loopback port, and the program started on the
+// Android stand-in (stubs/Android) the way Android does: AppStart.OnCreate, then SplashActivity.
+// So the app runs with its own LoadingIndicator, NotifierHelper, ServiceSessionExpire and
+// ConnectivityHelper; a test touches the screen and reads the dialogs (Device.Alerts, Device.Screen()).
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using AndroidStandIn;
-using GarteVel.Interfaces;
+using ErpServer;
+using GarteVel.Droid;
+using GarteVel.Helpers;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace GarteVel.Tests
 {
-    public sealed class AppFixture : IDisposable
-    {
-        static readonly Type[] platform = { typeof(ILoadingIndicator), typeof(INotifierHelper), typeof(IServiceSessionExpire), typeof(IConnectivityHelper) };
-        static Dictionary<Type, Type> appRegistrations;
-        readonly Dictionary<Type, Type> previous;
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture> { }
 
-        public AppFixture()
+    public sealed class AppFixture : IAsyncLifetime
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), $"gartevel-tests-{Environment.ProcessId}");
+        RunningServer server;
+
+        public async Task InitializeAsync()
         {
-            previous = Registrations();
-            if (!Device.Started)
-            {
-                Device.Start(typeof(GarteVel.Droid.AppStart).Assembly);
-                Device.Settle();
-                appRegistrations = Registrations();
-            }
-            else Register(appRegistrations);
+            // The app's private storage: its preferences file and (through HOME, in MyDocuments) its database.
+            Directory.CreateDirectory(Path.Combine(folder, "home", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(folder, "home"));
+            Environment.SetEnvironmentVariable("GARTEVEL_SETTINGS_FILE", Path.Combine(folder, "settings.json"));
+            server = await ServerHost.StartAsync("http://127.0.0.1:0");
+            // What the Settings screen stores, with Remember me on so the login screen keeps the company.
+            Settings.APIBaseUrl = server.BaseUrl;
+            Settings.DB = "abd";
+            Settings.RememberMe = true;
+            Device.Start(typeof(AppStart).Assembly, dataDirectory: folder);
+            Device.Settle();
         }
 
-        /// <summary>Starts activity T as a new task (what the launcher or a notification does), then waits for the app to settle.</summary>
+        public async Task DisposeAsync()
+        {
+            await server.DisposeAsync();
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>Starts activity T as a new task (the launcher does so for the splash), waits for the app to settle, forgets earlier alerts.</summary>
         public void Launch<T>() where T : Android.App.Activity
         {
             Device.Do(() => Device.Application.StartActivity(new Android.Content.Intent(Device.Application, typeof(T))
@@ -37,20 +56,33 @@ namespace GarteVel.Tests
             lock (Device.Alerts) Device.Alerts.Clear();
         }
 
-        /// <summary>Puts back the platform registrations the tests had before this fixture.</summary>
-        public void Dispose() => Register(previous);
-
-        static Dictionary<Type, Type> Registrations()
+        /// <summary>Types the login and password on the login screen and taps sign-in.</summary>
+        public void SignIn(string login = Configuration.DefaultUsername, string password = Configuration.DefaultPassword)
         {
-            var get = typeof(ServiceLocator).GetMethod(nameof(ServiceLocator.Get));
-            return platform.ToDictionary(t => t, t => get.MakeGenericMethod(t).Invoke(ServiceLocator.Instance, null)?.GetType());
+            Device.Type("edtUserName", login);
+            Device.Type("edtPassword", password);
+            Device.Tap("btnSignIn");
         }
 
-        static void Register(Dictionary<Type, Type> registrations)
+        /// <summary>A JSON-RPC call with the app's session, as another client of the same server would make it.</summary>
+        public async Task<JToken> PostAsync(string path, JObject parameters)
         {
-            var register = typeof(ServiceLocator).GetMethod(nameof(ServiceLocator.Register));
-            foreach (var r in registrations.Where(r => r.Value != null))
-                register.MakeGenericMethod(r.Key, r.Value).Invoke(ServiceLocator.Instance, null);
+            using var client = new HttpClient();
+            client.DefaultRequestHeaders.Add("X-Openerp-Session-Id", Settings.SeesionId);
+            var body = new JObject { ["jsonrpc"] = "2.0", ["method"] = "call", ["params"] = parameters };
+            var reply = JObject.Parse(await (await client.PostAsync(server.BaseUrl + path, new StringContent(body.ToString(), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync());
+            Assert.Null(reply["error"]);
+            return reply["result"];
         }
+
+        public Task<JToken> CallKwAsync(string model, string method, params object[] args) =>
+            PostAsync("web/dataset/call_kw", new JObject { ["model"] = model, ["method"] = method, ["args"] = new JArray(args), ["kwargs"] = new JObject() });
+    }
+
+    public static class Screen
+    {
+        /// <summary>The texts the screen shows in the visible views with this id, top to bottom.</summary>
+        public static string[] Texts(string id) =>
+            Regex.Matches(Device.Screen(), $@"^\s*{id}: \w+ ""(.*)""$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
     }
 }
