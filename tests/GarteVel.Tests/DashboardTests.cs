@@ -3,7 +3,9 @@ using System.Threading.Tasks;
 using AndroidStandIn;
 using GarteVel.Droid;
 using GarteVel.Droid.Activity;
+using GarteVel.Droid.Activity.CRM;
 using GarteVel.Helpers;
+using GarteVel.LocalizeStrings;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -50,6 +52,65 @@ namespace GarteVel.Tests
             Assert.IsType<LoginActivity>(Device.TopActivity);
             Assert.False(Settings.IsLogin);
             Assert.True(string.IsNullOrEmpty(Settings.SeesionId));
+        }
+
+        [Fact]
+        public void TappingACardsLateCountOpensTheListOfItsRecordsWithALateActivity()
+        {
+            // The seed's one late activity of the admin is on the opportunity "Office Design Project".
+            Assert.Equal(new[] { "Late (1)" }, Screen.Texts("txtLate"));
+
+            Device.Tap("txtLate");
+
+            Assert.IsType<LeadOpportunityActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Office Design Project" }, Screen.Texts("txtLeadName"));
+            Assert.Empty(Device.Alerts);
+        }
+
+        [Fact]
+        public async Task PullingToRefreshOfflineKeepsTheCachedTilesUnderTheNoInternetBanner()
+        {
+            var tiles = Screen.Texts("txtDashboardCount");
+            Assert.Empty(Screen.Texts("txtImageTitleNoInternet"));
+            try
+            {
+                Device.SetNetwork(false);
+                Assert.NotEmpty(Screen.Texts("txtImageTitleNoInternet"));
+                await app.CallKwAsync("crm.lead", "create", new JObject { ["name"] = "Desks for the annex" });
+
+                Device.Tap("swiperefresh");
+
+                Assert.Equal(tiles, Screen.Texts("txtDashboardCount"));
+                Assert.DoesNotContain("(refreshing)", Device.Screen());
+                Assert.Empty(Device.Alerts);
+            }
+            finally
+            {
+                Device.SetNetwork(true);
+            }
+            Assert.Empty(Screen.Texts("txtImageTitleNoInternet"));
+        }
+
+        [Fact]
+        public void LogoutOnTheProfileCardAsksFirstThenSignsOutToTheLoginScreen()
+        {
+            Device.Tap("imgUserIcon");
+            Assert.Equal(new[] { Settings.User.Name }, Screen.Texts("txtProfileUserName"));
+            Assert.Equal(new[] { Settings.UserEmail }, Screen.Texts("txtProfileUserEmail"));
+
+            Device.Tap("btnLogout");
+            Device.Button("positive");
+            Assert.IsType<DashboardActivity>(Device.TopActivity);
+            Assert.True(Settings.IsLogin);
+            Device.Tap("btnLogout");
+            Device.Button("negative");
+
+            Assert.Equal(new[] { LocalizationResources.Logout_AreYouSure, LocalizationResources.Logout_AreYouSure }, Device.Alerts);
+            Assert.IsType<LoginActivity>(Device.TopActivity);
+            Assert.False(Settings.IsLogin);
+            Assert.True(string.IsNullOrEmpty(Settings.SeesionId));
+            Device.Back();
+            Assert.Null(Device.TopActivity);
         }
     }
 }

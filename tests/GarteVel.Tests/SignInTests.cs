@@ -1,4 +1,5 @@
 using System.Diagnostics.Metrics;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidStandIn;
@@ -67,6 +68,52 @@ namespace GarteVel.Tests
             Assert.IsType<LoginActivity>(Device.TopActivity);
             Assert.False(Settings.IsLogin);
             Assert.True(string.IsNullOrEmpty(Settings.SeesionId));
+        }
+
+        [Fact]
+        public void TheSplashOpensTheLoginScreenWhenSignedOutAndTheDashboardWhenSignedIn()
+        {
+            app.Launch<LoginActivity>();
+            Assert.False(Settings.IsLogin);
+
+            app.Launch<SplashActivity>();
+            Assert.IsType<LoginActivity>(Device.TopActivity);
+
+            app.SignIn();
+            app.Launch<SplashActivity>();
+            Assert.IsType<DashboardActivity>(Device.TopActivity);
+            Assert.Contains("CRM", Screen.Texts("txtDashboard"));
+        }
+
+        [Fact]
+        public void SignUpChecksTheFormInOrderThenConfirmsAndReturnsToTheLoginScreen()
+        {
+            app.Launch<LoginActivity>();
+            Device.Tap("txtSignUp");
+            Assert.IsType<RegisterActivity>(Device.TopActivity);
+            var steps = new (string Field, string Text, string Alert)[]
+            {
+                (null, null, LocalizationResources.emptyEmailMsg),
+                ("registerEmailID", "new.user", LocalizationResources.ValidEmailMsg),
+                ("registerEmailID", "new.user@sampleco.example", LocalizationResources.emptyName),
+                ("registerUserID", "New User", LocalizationResources.emptyPassword),
+                ("registerPassword", "a", LocalizationResources.emptyconfirmPassword),
+                ("registerConfirmPassword", "b", LocalizationResources.PasswordNotMatch),
+                ("registerConfirmPassword", "a", LocalizationResources.RegistrationSuccess),
+            };
+
+            foreach (var step in steps)
+            {
+                if (step.Field != null) Device.Type(step.Field, step.Text);
+                Device.Tap("registerButton");
+                Assert.IsType<RegisterActivity>(Device.TopActivity);
+                Device.Button("positive");
+            }
+
+            Assert.All(steps, step => Assert.False(string.IsNullOrEmpty(step.Alert)));
+            Assert.Equal(steps.Select(step => step.Alert), Device.Alerts);
+            Assert.IsType<LoginActivity>(Device.TopActivity);
+            Assert.False(Settings.IsLogin);
         }
     }
 }
