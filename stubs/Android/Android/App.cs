@@ -14,8 +14,6 @@ namespace Android.Content
 {
     public partial interface IDialogInterface : IJavaObject
     {
-        void Cancel();
-        void Dismiss();
     }
 }
 
@@ -25,15 +23,11 @@ namespace Android.App
     {
         Canceled = 0,
         Ok = -1,
-        FirstUser = 1,
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed partial class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -41,9 +35,7 @@ namespace Android.App
     {
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
-        public string Label { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
@@ -83,7 +75,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityStarted(Activity activity);
             void OnActivityStopped(Activity activity);
         }
@@ -97,11 +88,7 @@ namespace Android.App
         Menu optionsMenu;
         bool menuCreated;
 
-        public Activity() { }
-        public Activity(IntPtr handle, JniHandleOwnership transfer) { }
-
         public Intent Intent { get; set; }
-        public Application Application => Device.Application;
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; private set; }
         internal bool IsResumed { get; private set; }
@@ -113,7 +100,7 @@ namespace Android.App
 
         public Window Window => window ?? (window = new Window(this));
         public virtual LayoutInflater LayoutInflater => new LayoutInflater(this);
-        public virtual MenuInflater MenuInflater => new MenuInflater(this);
+        public virtual MenuInflater MenuInflater => new MenuInflater();
 
         /// <summary>The options menu as last built by OnCreateOptionsMenu (null before).</summary>
         internal Menu OptionsMenu => optionsMenu;
@@ -209,8 +196,6 @@ namespace Android.App
             Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
         }
 
-        public virtual void SetContentView(View view) => Window.SetContentView(view);
-
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
 
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
@@ -235,7 +220,6 @@ namespace Android.App
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 
         public void StartActivityForResult(Intent intent, int requestCode) => Device.Activities.Start(this, intent, requestCode, null);
-        public void StartActivityForResult(Type type, int requestCode) => StartActivityForResult(new Intent(this, type), requestCode);
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
@@ -266,7 +250,7 @@ namespace Android.App
         {
             if (IsDestroyed) return;
             menuCreated = true;
-            var menu = new Menu(this);
+            var menu = new Menu();
             if (OnCreateOptionsMenu(menu))
             {
                 OnPrepareOptionsMenu(menu);
@@ -286,8 +270,7 @@ namespace Android.App
     {
         public partial class TaskDescription : Java.Lang.Object
         {
-            public TaskDescription(string label, Android.Graphics.Bitmap icon, Android.Graphics.Color colorPrimary) { Label = label; }
-            public string Label { get; }
+            public TaskDescription(string label, Android.Graphics.Bitmap icon, Android.Graphics.Color colorPrimary) { }
         }
     }
 
@@ -298,18 +281,12 @@ namespace Android.App
         Window window;
 
         public Dialog(Context context) { Context = context; }
-        public Dialog(Context context, int themeResId) : this(context) { }
 
         public Context Context { get; }
         public Window Window => window ?? (window = new Window(Context));
         public bool IsShowing { get; private set; }
         internal bool Cancelable { get; private set; } = true;
-        internal bool CanceledOnTouchOutside { get; private set; } = true;
         internal Activity Owner => Context as Activity ?? (Context as ContextThemeWrapper)?.BaseContext as Activity ?? Device.TopActivity;
-
-        public event EventHandler DismissEvent;
-        public event EventHandler CancelEvent;
-        public event EventHandler ShowEvent;
 
         public void SetCancelable(bool flag) => Cancelable = flag;
         public bool RequestWindowFeature(int featureId) => true;
@@ -317,7 +294,6 @@ namespace Android.App
         public virtual void SetContentView(int layoutResID) => Window.SetContentView(new LayoutInflater(Context).Inflate(layoutResID, null, false));
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
-        public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         bool created;
@@ -332,7 +308,6 @@ namespace Android.App
             OwnerActivity = owner;
             owner.Dialogs.Add(this);
             OnShown();
-            ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
         internal Activity OwnerActivity { get; private set; }
@@ -344,18 +319,14 @@ namespace Android.App
             if (!IsShowing) return;
             IsShowing = false;
             OwnerActivity?.Dialogs.Remove(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
             OnDismissed?.Invoke();
         }
 
         public virtual void Cancel()
         {
-            CancelEvent?.Invoke(this, EventArgs.Empty);
             OnCanceled?.Invoke();
             Dismiss();
         }
-
-        public void Hide() => Dismiss();
 
         internal Action OnDismissed;
         internal Action OnCanceled;
@@ -364,23 +335,19 @@ namespace Android.App
     public enum DialogButtonType
     {
         Negative = -2,
-        Neutral = -3,
         Positive = -1,
     }
 
     public partial class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
     }
 
-    /// <summary>An alert: title, message, up to three buttons, optional list or view.</summary>
+    /// <summary>An alert: title, message, up to three buttons.</summary>
     [Register("android/app/AlertDialog")]
     public partial class AlertDialog : Dialog
     {
         internal string Title;
         internal string Message;
-        internal View CustomView;
         internal readonly Button[] Buttons = new Button[3];
         internal readonly EventHandler<DialogClickEventArgs>[] Handlers = new EventHandler<DialogClickEventArgs>[3];
 
@@ -388,11 +355,11 @@ namespace Android.App
         {
             for (int i = 0; i < 3; i++)
             {
-                int which = -1 - i;
+                int index = i;
                 var button = new Button(context) { Visibility = ViewStates.Gone };
                 button.Click += (s, e) =>
                 {
-                    Handlers[-1 - which]?.Invoke(this, new DialogClickEventArgs(which));
+                    Handlers[index]?.Invoke(this, new DialogClickEventArgs());
                     Dismiss();
                 };
                 Buttons[i] = button;
@@ -402,14 +369,10 @@ namespace Android.App
         /// <summary>The button for a DialogButtonType value; like a device it exists (hidden) when none was set.</summary>
         public Button GetButton(int whichButton) => IsShowing && whichButton <= -1 && whichButton >= -3 ? Buttons[-1 - whichButton] : null;
 
-        public void SetTitle(string title) => Title = title;
-        public void SetMessage(string message) => Message = message;
-
         internal override void OnShown()
         {
             lock (Device.Alerts) Device.Alerts.Add(Message);
         }
-        public void SetView(View view) => CustomView = view;
 
         internal void SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
         {
@@ -425,23 +388,16 @@ namespace Android.App
             readonly List<Action<AlertDialog>> steps = new List<Action<AlertDialog>>();
             bool cancelable = true;
 
-            public Builder(Context context) { this.context = context; }
             public Builder(Context context, int themeResId) { this.context = context; }
-
-            public Context Context => context;
 
             Builder Step(Action<AlertDialog> step) { steps.Add(step); return this; }
 
             public Builder SetTitle(string title) => Step(d => d.Title = title);
-            public Builder SetTitle(int titleId) => Step(d => d.Title = context.GetString(titleId));
             public Builder SetMessage(string message) => Step(d => d.Message = message);
-            public Builder SetMessage(int messageId) => Step(d => d.Message = context.GetString(messageId));
-            public Builder SetView(View view) => Step(d => d.CustomView = view);
             public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-1, text, handler));
             public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-1, context.GetString(textId), handler));
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-2, text, handler));
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-2, context.GetString(textId), handler));
 
             public AlertDialog Create()
             {
@@ -450,49 +406,18 @@ namespace Android.App
                 dialog.SetCancelable(cancelable);
                 return dialog;
             }
-
-            public AlertDialog Show()
-            {
-                var d = Create();
-                d.Show();
-                return d;
-            }
         }
     }
 
     /// <summary>A date picker: the device shows it; the user's "button positive" sets the date it holds.</summary>
     public partial class DatePickerDialog : AlertDialog
     {
-        readonly EventHandler<DateSetEventArgs> callBack;
-        readonly IOnDateSetListener listener;
-
-        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : base(context)
+        public DatePickerDialog(Context context, int themeResId, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
         {
-            this.callBack = callBack;
-            DatePicker = new DatePicker(context);
-            DatePicker.UpdateDate(year, monthOfYear, dayOfMonth);
-            Init();
-        }
-
-        public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
-        {
-            this.listener = listener;
             DatePicker = new DatePicker(context);
             DatePicker.UpdateDate(year, month, dayOfMonth);
-            Init();
-        }
-
-        public DatePickerDialog(Context context, int themeResId, IOnDateSetListener listener, int year, int month, int dayOfMonth) : this(context, listener, year, month, dayOfMonth) { }
-
-        void Init()
-        {
-            CustomView = DatePicker;
-            SetButton(-1, "OK", (s, e) =>
-            {
-                var d = DatePicker;
-                if (listener != null) listener.OnDateSet(d, d.Year, d.Month, d.DayOfMonth);
-                callBack?.Invoke(this, new DateSetEventArgs(d.Year, d.Month, d.DayOfMonth, d));
-            });
+            Window.SetContentView(DatePicker);
+            SetButton(-1, "OK", (s, e) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
             SetButton(-2, "Cancel", null);
         }
 
@@ -502,20 +427,6 @@ namespace Android.App
         {
             void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
         }
-
-        public partial class DateSetEventArgs : EventArgs
-        {
-            public DateSetEventArgs(int year, int monthOfYear, int dayOfMonth, DatePicker view)
-            {
-                Year = year; MonthOfYear = monthOfYear; DayOfMonth = dayOfMonth; View = view;
-            }
-
-            public int Year { get; }
-            public int MonthOfYear { get; }
-            public int DayOfMonth { get; }
-            public DatePicker View { get; }
-            public DateTime Date => new DateTime(Year, MonthOfYear + 1, DayOfMonth);
-        }
     }
 
     /// <summary>A time picker: "button positive" sets the time it holds.</summary>
@@ -524,7 +435,7 @@ namespace Android.App
         public TimePickerDialog(Context context, int themeResId, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
         {
             TimePicker = new TimePicker(context) { Hour = hourOfDay, Minute = minute };
-            CustomView = TimePicker;
+            Window.SetContentView(TimePicker);
             SetButton(-1, "OK", (s, e) => callBack?.Invoke(this, new TimeSetEventArgs(TimePicker.Hour, TimePicker.Minute)));
             SetButton(-2, "Cancel", null);
         }
@@ -571,23 +482,23 @@ namespace Android.App
 
     public partial class PendingIntent : Java.Lang.Object
     {
-        public Intent Intent { get; private set; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
     }
 
     [Flags]
     public enum PendingIntentFlags
     {
-        None = 0,
     }
 
     /// <summary>Downloads are recorded, not fetched.</summary>
     public partial class DownloadManager : Java.Lang.Object
     {
+        long lastId;
+
         public long Enqueue(Request request)
         {
             Device.Note("download: " + request.Uri);
-            return 1;
+            return ++lastId;
         }
 
         public partial class Request : Java.Lang.Object

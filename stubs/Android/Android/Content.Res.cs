@@ -1,7 +1,5 @@
 // Stand-in for Android.Content.Res and Android.Util (Mono.Android): resources read from the app's
 // Resources/ folder through the generated Resource ids; the framework's own R ids.
-using System;
-using System.Linq;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Util;
@@ -22,34 +20,12 @@ namespace Android.Content.Res
 
         public string GetString(int id) => table.GetString(id);
 
-        public string GetString(int id, params Java.Lang.Object[] formatArgs)
-        {
-            string format = table.GetString(id);
-            return JavaFormat(format, formatArgs.Select(a => a?.BoxedValue).ToArray());
-        }
-
-        /// <summary>Java's %s/%d/%1$s format for string resources with arguments.</summary>
-        static string JavaFormat(string format, object[] args)
-        {
-            int next = 0;
-            return global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfx%])", m =>
-            {
-                if (m.Groups[2].Value == "%") return "%";
-                int index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
-                return index < args.Length ? global::System.Convert.ToString(args[index], global::System.Globalization.CultureInfo.InvariantCulture) : m.Value;
-            });
-        }
-
         public Color GetColor(int id) => new Color(table.GetColor(id));
         public Drawable GetDrawable(int id) => Drawable.FromResource(Device.Application, id);
         public float GetDimension(int id) => table.GetDimension(id);
 
         /// <summary>The id of a named resource, or 0 when the app has none by that name.</summary>
         public int GetIdentifier(string name, string defType, string defPackage) => string.IsNullOrEmpty(name) ? 0 : table.IdOf(defType, name);
-
-        public partial class Theme : Java.Lang.Object
-        {
-        }
 
         public partial class NotFoundException : Java.Lang.RuntimeException
         {
@@ -60,10 +36,7 @@ namespace Android.Content.Res
     /// <summary>Colours by view state.</summary>
     public partial class ColorStateList : Java.Lang.Object
     {
-        public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
-        public int[][] States { get; }
-        public int[] Colors { get; }
-        public int DefaultColor => Colors.Length > 0 ? Colors[Colors.Length - 1] : 0;
+        public ColorStateList(int[][] states, int[] colors) { }
         public static ColorStateList ValueOf(Color color) => new ColorStateList(new[] { new int[0] }, new[] { color.ToArgb() });
     }
 
@@ -103,8 +76,6 @@ namespace Android.Util
 
     public partial interface IAttributeSet : Android.Runtime.IJavaObject
     {
-        int AttributeCount { get; }
-        string GetAttributeValue(string namespaceUri, string attribute);
     }
 }
 

@@ -13,13 +13,11 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
-        GrantWriteUriPermission = 0x2,
         NoHistory = 0x40000000,
         SingleTop = 0x20000000,
         NewTask = 0x10000000,
         ClearTop = 0x4000000,
         ReorderToFront = 0x20000,
-        NoAnimation = 0x10000,
         ClearTask = 0x8000,
     }
 
@@ -44,7 +42,6 @@ namespace Android.Content
         public virtual Java.IO.File FilesDir => new Java.IO.File(System.IO.Path.Combine(Device.DataPath, "files"));
 
         public string GetString(int resId) => Resources.GetString(resId);
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
         public virtual void StartActivity(Intent intent) => Device.Activities.Start(this, intent, -1, null);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
@@ -54,8 +51,6 @@ namespace Android.Content
             Device.RegisterReceiver(receiver, filter);
             return null;
         }
-
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Device.UnregisterReceiver(receiver);
 
         public virtual Java.Lang.Object GetSystemService(string name) => Device.GetSystemService(name);
 
@@ -91,18 +86,15 @@ namespace Android.Content
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
-        readonly List<string> categories = new List<string>();
         Bundle extras;
 
         public Intent() { }
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Type type) { Component = type; }
-        public Intent(Context packageContext, Java.Lang.Class cls) { Component = cls.Type; }
         public Intent(Intent other)
         {
             Action = other.Action; Data = other.Data; Type = other.Type; Component = other.Component; Flags = other.Flags;
-            categories.AddRange(other.categories);
             if (other.extras != null) extras = new Bundle(other.extras);
         }
 
@@ -119,7 +111,7 @@ namespace Android.Content
         internal Bundle ExtrasBundle => extras ?? (extras = new Bundle());
 
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent AddCategory(string category) { categories.Add(category); return this; }
+        public Intent AddCategory(string category) => this;
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) { Type = type; return this; }
@@ -135,14 +127,9 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string value) { ExtrasBundle.PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { ExtrasBundle.PutInt(name, value); return this; }
-        public Intent PutExtra(string name, long value) { ExtrasBundle.PutLong(name, value); return this; }
         public Intent PutExtra(string name, bool value) { ExtrasBundle.PutBoolean(name, value); return this; }
-        public Intent PutExtra(string name, double value) { ExtrasBundle.PutDouble(name, value); return this; }
-        public Intent PutExtra(string name, float value) { ExtrasBundle.PutFloat(name, value); return this; }
-        public Intent PutExtra(string name, Bundle value) { ExtrasBundle.PutBundle(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { ExtrasBundle.PutStringArray(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { ExtrasBundle.PutParcelable(name, value); return this; }
-        public Intent PutExtra(string name, Java.IO.ISerializable value) { ExtrasBundle.PutSerializable(name, value); return this; }
 
         public string GetStringExtra(string name) => extras?.GetRaw(name) as string;
         public int GetIntExtra(string name, int defaultValue) => extras != null ? extras.GetInt(name, defaultValue) : defaultValue;
@@ -168,7 +155,6 @@ namespace Android.Content
 
         public partial class Item : Java.Lang.Object
         {
-            public Item(Android.Net.Uri uri) { Uri = uri; }
             public Android.Net.Uri Uri { get; }
         }
     }
@@ -177,7 +163,6 @@ namespace Android.Content
     public partial class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();
-        public IntentFilter() { }
         public IntentFilter(string action) { actions.Add(action); }
         public bool HasAction(string action) => actions.Contains(action);
     }
@@ -185,13 +170,11 @@ namespace Android.Content
     [AttributeUsage(AttributeTargets.Class)]
     public sealed partial class BroadcastReceiverAttribute : Attribute
     {
-        public bool Enabled { get; set; } = true;
     }
 
     [Register("android/content/BroadcastReceiver")]
     public abstract partial class BroadcastReceiver : Java.Lang.Object
     {
-        protected BroadcastReceiver() { }
         public abstract void OnReceive(Context context, Intent intent);
     }
 

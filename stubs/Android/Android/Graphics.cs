@@ -1,7 +1,6 @@
 // Stand-in for Android.Graphics and Android.Graphics.Drawables (Mono.Android). Nothing is drawn:
-// colours are real values, drawables keep their settings, bitmaps only their size.
+// colours are real values, drawables keep what they were made from, bitmaps only their size.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -16,14 +15,9 @@ namespace Android.Graphics
         int argb;
 
         public Color(int argb) { this.argb = argb; }
-        public Color(byte r, byte g, byte b) : this(255, r, g, b) { }
         public Color(int r, int g, int b, int a) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
-        Color(int a, byte r, byte g, byte b) { argb = a << 24 | r << 16 | g << 8 | b; }
 
         public byte A { get => (byte)(argb >> 24); set => argb = (argb & 0x00ffffff) | value << 24; }
-        public byte R { get => (byte)(argb >> 16); set => argb = (int)(argb & 0xff00ffff) | value << 16; }
-        public byte G { get => (byte)(argb >> 8); set => argb = (int)(argb & 0xffff00ff) | value << 8; }
-        public byte B { get => (byte)argb; set => argb = (int)(argb & 0xffffff00) | value; }
 
         public int ToArgb() => argb;
 
@@ -66,40 +60,21 @@ namespace Android.Graphics
     {
         Normal = 0,
         Bold = 1,
-        Italic = 2,
-        BoldItalic = 3,
     }
 
-    /// <summary>A font; only its asset name is kept.</summary>
+    /// <summary>A font (nothing is drawn).</summary>
     public partial class Typeface : Java.Lang.Object
     {
-        Typeface(string name) { Name = name; }
-        public string Name { get; }
-        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path);
-        public static Typeface Default { get; } = new Typeface("default");
+        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface();
     }
 
     public partial class PorterDuff : Java.Lang.Object
     {
         public enum Mode
         {
-            Clear = 0,
-            Src = 1,
-            SrcIn = 5,
             SrcAtop = 9,
             Multiply = 13,
-            Screen = 14,
         }
-    }
-
-    public partial class ColorFilter : Java.Lang.Object
-    {
-    }
-
-    public partial class PorterDuffColorFilter : ColorFilter
-    {
-        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { Color = color; }
-        public Color Color { get; }
     }
 
     /// <summary>A bitmap of a size; its pixels are not kept.</summary>
@@ -110,9 +85,8 @@ namespace Android.Graphics
 
         public int Width { get; }
         public int Height { get; }
-        public bool IsRecycled { get; private set; }
         public Config GetConfig() => config_;
-        public void Recycle() => IsRecycled = true;
+        public void Recycle() { }
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.config_);
@@ -134,8 +108,25 @@ namespace Android.Graphics
 
     public static partial class BitmapFactory
     {
-        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => Bitmap.CreateBitmap(48, 48, Bitmap.Config.Argb8888);
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => data == null || length == 0 ? null : Bitmap.CreateBitmap(1, 1, Bitmap.Config.Argb8888);
+        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) =>
+            Device.ResourceTable.TryGetName(id, out string type, out string name) && Device.ResourceTable.FindFile(type, name) is string file ? DecodeByteArray(System.IO.File.ReadAllBytes(file), 0, (int)new System.IO.FileInfo(file).Length) : null;
+
+        /// <summary>A bitmap of the size the image's header (PNG, GIF, JPEG) gives; null when the bytes are no image, as on a device.</summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        {
+            int At(int i, int n, bool bigEndian) { int v = 0; for (int k = 0; k < n; k++) v |= data[offset + i + k] << 8 * (bigEndian ? n - 1 - k : k); return v; }
+            if (data == null || length < 10) return null;
+            if (length >= 24 && At(0, 4, true) == unchecked((int)0x89504E47)) return Bitmap.CreateBitmap(At(16, 4, true), At(20, 4, true), Bitmap.Config.Argb8888);
+            if (At(0, 3, true) == 0x474946) return Bitmap.CreateBitmap(At(6, 2, false), At(8, 2, false), Bitmap.Config.Argb8888);
+            if (At(0, 2, true) != 0xFFD8) return null;
+            for (int i = 2; i + 9 < length && data[offset + i] == 0xFF; i += 2 + At(i + 2, 2, true))
+            {
+                int marker = data[offset + i + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                    return Bitmap.CreateBitmap(At(i + 7, 2, true), At(i + 5, 2, true), Bitmap.Config.Argb8888);
+            }
+            return null;
+        }
     }
 
     /// <summary>Draws nothing.</summary>
@@ -144,7 +135,6 @@ namespace Android.Graphics
         readonly Bitmap bitmap;
         public Canvas(Bitmap bitmap) { this.bitmap = bitmap; }
         public int Width => bitmap?.Width ?? 0;
-        public int Height => bitmap?.Height ?? 0;
         public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
         public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
         public bool ClipPath(Path path) => true;
@@ -152,8 +142,6 @@ namespace Android.Graphics
 
     public partial class Paint : Java.Lang.Object
     {
-        public Paint() { }
-        public Paint(PaintFlags flags) { }
         public Color Color { get; set; }
         public bool AntiAlias { get; set; }
         public float StrokeWidth { get; set; }
@@ -162,15 +150,8 @@ namespace Android.Graphics
 
         public sealed partial class Style : Java.Lang.Object
         {
-            public static readonly Style Fill = new Style();
             public static readonly Style Stroke = new Style();
         }
-    }
-
-    [Flags]
-    public enum PaintFlags
-    {
-        AntiAlias = 1,
     }
 
     public partial class Shader : Java.Lang.Object
@@ -188,11 +169,7 @@ namespace Android.Graphics
 
     public partial class RectF : Java.Lang.Object
     {
-        public RectF(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public float Left { get; set; }
-        public float Top { get; set; }
-        public float Right { get; set; }
-        public float Bottom { get; set; }
+        public RectF(float left, float top, float right, float bottom) { }
     }
 
     public partial class Path : Java.Lang.Object
@@ -208,18 +185,14 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    /// <summary>A drawable: what it was made from, its colour filter and tint.</summary>
+    /// <summary>A drawable: what it was made from.</summary>
     public partial class Drawable : Java.Lang.Object
     {
         /// <summary>Resource name or description, shown on the screen for images.</summary>
         internal string Source;
 
-        public ColorFilter ColorFilter { get; private set; }
-        public virtual void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
-        public virtual void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
-        public void ClearColorFilter() => ColorFilter = null;
-        public Android.Content.Res.ColorStateList TintList { get; private set; }
-        public virtual void SetTintList(Android.Content.Res.ColorStateList tint) => TintList = tint;
+        public virtual void SetColorFilter(Color color, PorterDuff.Mode mode) { }
+        public virtual void SetTintList(Android.Content.Res.ColorStateList tint) { }
 
         /// <summary>A drawable resource: its XML (shape, layer-list, selector...) or a picture.</summary>
         internal static Drawable FromResource(Context context, int id)
@@ -258,10 +231,7 @@ namespace Android.Graphics.Drawables
                 case "selector":
                     return new StateListDrawable();
                 case "shape":
-                    var g = new GradientDrawable();
-                    string solid = (string)e.Elements().FirstOrDefault(x => x.Name.LocalName == "solid")?.Attribute(android + "color");
-                    if (solid != null) g.SetColor(Device.ResourceTable.ParseColor(solid));
-                    return g;
+                    return new GradientDrawable();
                 case "inset":
                     return new InsetDrawable(ItemDrawable(context, e), 0);
                 case "color":
@@ -284,15 +254,11 @@ namespace Android.Graphics.Drawables
 
     public partial class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color) { Color = color; Source = color.ToString(); }
-        public Color Color { get; set; }
+        public ColorDrawable(Color color) { Source = color.ToString(); }
     }
 
     public partial class BitmapDrawable : Drawable
     {
-        public BitmapDrawable() { }
-        public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
-        public Bitmap Bitmap { get; }
     }
 
     public partial class StateListDrawable : Drawable
@@ -301,8 +267,7 @@ namespace Android.Graphics.Drawables
 
     public partial class InsetDrawable : Drawable
     {
-        public InsetDrawable(Drawable drawable, int inset) { Drawable = drawable; }
-        public Drawable Drawable { get; }
+        public InsetDrawable(Drawable drawable, int inset) { }
     }
 
     public partial class LayerDrawable : Drawable
@@ -316,35 +281,22 @@ namespace Android.Graphics.Drawables
     {
         Rectangle = 0,
         Oval = 1,
-        Line = 2,
-        Ring = 3,
     }
 
     public enum GradientType
     {
         LinearGradient = 0,
-        RadialGradient = 1,
     }
 
-    /// <summary>A shape with colour, stroke and corners.</summary>
+    /// <summary>A shape (nothing is drawn).</summary>
     public partial class GradientDrawable : Drawable
     {
-        public GradientDrawable() { }
-        public GradientDrawable(Orientation orientation, int[] colors) { Colors = colors; }
-
-        public ShapeType Shape { get; private set; }
-        public int? FillColor { get; private set; }
-        public int[] Colors { get; private set; }
-        public float CornerRadius { get; private set; }
-        public int StrokeWidth { get; private set; }
-        public int StrokeColor { get; private set; }
-
-        public void SetShape(ShapeType shape) => Shape = shape;
-        public void SetColor(int argb) => FillColor = argb;
-        public void SetColors(int[] colors) => Colors = colors;
-        public void SetCornerRadius(float radius) => CornerRadius = radius;
+        public void SetShape(ShapeType shape) { }
+        public void SetColor(int argb) { }
+        public void SetColors(int[] colors) { }
+        public void SetCornerRadius(float radius) { }
         public void SetCornerRadii(float[] radii) { }
-        public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color; }
+        public void SetStroke(int width, Color color) { }
         public void SetSize(int width, int height) { }
         public void SetGradientType(GradientType gradient) { }
         public void SetGradientCenter(float x, float y) { }

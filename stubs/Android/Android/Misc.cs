@@ -37,7 +37,6 @@ namespace Android.Net
         readonly bool connected;
         internal NetworkInfo(bool connected) { this.connected = connected; }
         public State GetState() => connected ? State.Connected : State.Disconnected;
-        public bool IsConnected => connected;
 
         public sealed partial class State : Java.Lang.Object
         {
@@ -58,13 +57,10 @@ namespace Android.Content.PM
     public enum Permission
     {
         Granted = 0,
-        Denied = -1,
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
     }
 
@@ -81,20 +77,17 @@ namespace Android.Content.PM
         internal static readonly PackageManager Instance = new PackageManager();
 
         /// <summary>The installed app's version, from its manifest.</summary>
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { VersionName = Device.VersionName, VersionCode = Device.VersionCode, PackageName = packageName };
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { VersionName = Device.VersionName };
     }
 
     [Flags]
     public enum PackageInfoFlags
     {
-        None = 0,
     }
 
     public partial class PackageInfo : Java.Lang.Object
     {
         public string VersionName { get; set; }
-        public int VersionCode { get; set; }
-        public string PackageName { get; set; }
     }
 }
 
@@ -269,10 +262,6 @@ namespace Android.Animation
 
 namespace Java.IO
 {
-    public partial interface ISerializable : IJavaObject
-    {
-    }
-
     /// <summary>A file on the device's storage (a real folder of the host).</summary>
     public partial class File : Java.Lang.Object
     {
@@ -280,22 +269,14 @@ namespace Java.IO
 
         public File(string pathname) { path = pathname ?? throw new Java.Lang.NullPointerException(); }
         public File(File parent, string child) { path = System.IO.Path.Combine(parent.path, child); }
-        public File(string parent, string child) { path = System.IO.Path.Combine(parent, child); }
         public File(Java.Net.URI uri) { path = new System.Uri(uri.ToString()).LocalPath; }
 
         public string Path => path;
         public string AbsolutePath => System.IO.Path.GetFullPath(path);
         public string Name => System.IO.Path.GetFileName(path);
         public bool Exists() => System.IO.File.Exists(path) || Directory.Exists(path);
-        public long Length() => System.IO.File.Exists(path) ? new FileInfo(path).Length : 0;
         public bool Mkdir() { if (Exists()) return false; Directory.CreateDirectory(path); return true; }
         public bool Mkdirs() => Mkdir();
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(path)) { System.IO.File.Delete(path); return true; }
-            if (Directory.Exists(path)) { Directory.Delete(path); return true; }
-            return false;
-        }
 
         public override string ToString() => path;
     }
@@ -304,7 +285,6 @@ namespace Java.IO
     public partial class OutputStream : Java.Lang.Object
     {
         internal Stream Stream;
-        public virtual void Write(byte[] buffer) => Stream.Write(buffer, 0, buffer.Length);
         public virtual void Write(byte[] buffer, int offset, int count) => Stream.Write(buffer, offset, count);
         public virtual void Flush() => Stream.Flush();
         public virtual void Close() => Stream.Dispose();
@@ -313,7 +293,6 @@ namespace Java.IO
     public partial class FileOutputStream : OutputStream
     {
         public FileOutputStream(File file) { Stream = System.IO.File.Create(file.Path); FD = new FileDescriptor((FileStream)Stream); }
-        public FileOutputStream(string name) { Stream = System.IO.File.Create(name); FD = new FileDescriptor((FileStream)Stream); }
         public FileDescriptor FD { get; }
     }
 
@@ -332,7 +311,6 @@ namespace Java.IO
 
     public partial class IOException : Java.Lang.Exception
     {
-        public IOException() { }
         public IOException(string message) : base(message) { }
     }
 
@@ -413,15 +391,7 @@ namespace Java.Lang
 {
     public sealed partial class Integer : Object
     {
-        readonly int value;
-        public Integer(int value) { this.value = value; }
-        internal override object BoxedValue => value;
         public static int ParseInt(string s) => int.TryParse(s, System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out int v) ? v : throw new NumberFormatException("For input string: \"" + s + "\"");
-        public override string ToString() => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-    }
-
-    public partial class Thread : Object
-    {
     }
 
     public partial class NumberFormatException : RuntimeException

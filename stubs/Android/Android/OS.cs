@@ -7,10 +7,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
-        Lollipop = 21,
-        M = 23,
         N = 24,
-        O = 26,
         P = 28,
     }
 
@@ -21,8 +18,6 @@ namespace Android.OS
             /// <summary>The stand-in device reports Android 9 (API 28).</summary>
             public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
         }
-
-        public static string Model => "Stand-in device";
     }
 
     /// <summary>A key/value bag handed between activities and fragments.</summary>
@@ -35,10 +30,6 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) foreach (var kv in other.values) values[kv.Key] = kv.Value; }
 
         public bool IsEmpty => values.Count == 0;
-        public int Size() => values.Count;
-        public bool ContainsKey(string key) => key != null && values.ContainsKey(key);
-        public void Remove(string key) => values.Remove(key);
-        public void Clear() => values.Clear();
 
         internal void Put(string key, object value) => values[key] = value;
 
@@ -69,26 +60,15 @@ namespace Android.OS
 
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
-        public void PutLong(string key, long value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
-        public void PutDouble(string key, double value) => values[key] = value;
-        public void PutFloat(string key, float value) => values[key] = value;
-        public void PutBundle(string key, Bundle value) => values[key] = value;
         public void PutStringArray(string key, string[] value) => values[key] = value;
-        public void PutSerializable(string key, Java.IO.ISerializable value) => values[key] = value;
         public void PutParcelable(string key, IParcelable value) => values[key] = value;
 
         public string GetString(string key) => Read<string>(key, null);
-        public string GetString(string key, string defaultValue) => Read(key, defaultValue);
         public int GetInt(string key) => Read(key, 0);
         public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
-        public long GetLong(string key) => Read(key, 0L);
-        public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
         public bool GetBoolean(string key) => Read(key, false);
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
-        public double GetDouble(string key) => Read(key, 0d);
-        public double GetDouble(string key, double defaultValue) => Read(key, defaultValue);
-        public string[] GetStringArray(string key) => Read<string[]>(key, null);
 
         public override string ToString() => "Bundle[" + string.Join(", ", values.Keys) + "]";
 
@@ -105,29 +85,16 @@ namespace Android.OS
     {
     }
 
-    /// <summary>The UI thread's looper.</summary>
-    public sealed partial class Looper : Java.Lang.Object
-    {
-        static readonly Looper main = new Looper();
-        public Java.Lang.Thread Thread => null;
-    }
-
-    /// <summary>Posts work to the UI thread, now or after a delay.</summary>
+    /// <summary>Posts work to the UI thread after a delay.</summary>
     [Android.Runtime.Register("android/os/Handler")]
     public partial class Handler : Java.Lang.Object
     {
-        public Handler() { }
-        public Handler(Looper looper) { }
-
         static UiThread Ui => UiThread.Current ?? throw new InvalidOperationException("No UI thread: the device has not started.");
 
-        public bool Post(Action action) { Ui.Post(action, 0, this); return true; }
-        public bool Post(Java.Lang.IRunnable runnable) { Ui.Post(runnable.Run, 0, this); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { Ui.Post(action, delayMillis, this); return true; }
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { Ui.Post(runnable.Run, delayMillis, this); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { Ui.Post(action, delayMillis); return true; }
     }
 
-    /// <summary>The device checks nothing; the policy is kept.</summary>
+    /// <summary>The device checks nothing.</summary>
     public static partial class StrictMode
     {
         public static void SetVmPolicy(VmPolicy policy) { }
@@ -139,11 +106,6 @@ namespace Android.OS
                 public VmPolicy Build() => new VmPolicy();
             }
         }
-    }
-
-    public static partial class SystemClock
-    {
-        public static long UptimeMillis() => UiThread.Current?.Now ?? System.Environment.TickCount64;
     }
 
     /// <summary>The device's storage: a folder under the stand-in's data directory.</summary>

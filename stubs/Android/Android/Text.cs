@@ -16,14 +16,11 @@ namespace Android.Text
     {
         ExclusiveExclusive = 33,
         ExclusiveInclusive = 34,
-        InclusiveExclusive = 17,
-        InclusiveInclusive = 18,
     }
 
     public enum FromHtmlOptions
     {
         ModeLegacy = 0,
-        ModeCompact = 63,
     }
 
     public partial interface ISpanned : Java.Lang.ICharSequence
@@ -53,9 +50,7 @@ namespace Android.Text
             if (source is SpannableString s) spans.AddRange(s.spans);
         }
 
-        public char CharAt(int index) => text[index];
         public int Length() => text.Length;
-        public Java.Lang.ICharSequence SubSequenceFormatted(int start, int end) => new Java.Lang.String(text.Substring(start, end - start));
         public override string ToString() => text;
         public IEnumerator<char> GetEnumerator() => text.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => text.GetEnumerator();
@@ -126,15 +121,8 @@ namespace Android.Text
     /// <summary>What a TextChanged handler receives.</summary>
     public partial class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)
-        {
-            Text = text; Start = start; BeforeCount = before; AfterCount = after;
-        }
-
+        public TextChangedEventArgs(IEnumerable<char> text) { Text = text; }
         public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 }
 
@@ -163,14 +151,12 @@ namespace Android.Text.Style
 
     public partial class ForegroundColorSpan : CharacterStyle
     {
-        public ForegroundColorSpan(Android.Graphics.Color color) { ForegroundColor = color; }
-        public int ForegroundColor { get; }
+        public ForegroundColorSpan(Android.Graphics.Color color) { }
     }
 
     public partial class RelativeSizeSpan : CharacterStyle
     {
-        public RelativeSizeSpan(float proportion) { SizeChange = proportion; }
-        public float SizeChange { get; }
+        public RelativeSizeSpan(float proportion) { }
     }
 }
 

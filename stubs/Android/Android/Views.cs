@@ -23,16 +23,9 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0,
         CenterHorizontal = 1,
-        Left = 3,
         Right = 5,
-        CenterVertical = 16,
-        Top = 48,
         Bottom = 80,
-        Center = 17,
-        Start = 8388611,
-        End = 8388613,
     }
 
     public partial interface IViewParent : IJavaObject
@@ -40,7 +33,7 @@ namespace Android.Views
         IViewParent Parent { get; }
     }
 
-    /// <summary>A view: it keeps what is set on it and raises Click/Touch/FocusChange when the user acts.</summary>
+    /// <summary>A view: it keeps what is set on it and raises Click/FocusChange when the user acts.</summary>
     [Register("android/view/View")]
     public partial class View : Java.Lang.Object
     {
@@ -58,10 +51,6 @@ namespace Android.Views
         {
             if (attrs is StandInAttributeSet a) ApplyViewAttributes(a);
         }
-
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
-
-        protected View(IntPtr javaReference, JniHandleOwnership transfer) { }
 
         public Context Context { get; private set; }
         public virtual int Id { get; set; }
@@ -88,21 +77,16 @@ namespace Android.Views
         public bool Focusable { get; set; }
         public virtual bool Selected { get; set; }
         public float Alpha { get; set; } = 1;
-        public float Rotation { get; set; }
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
         public IViewParent Parent => ParentGroup;
         internal ViewGroup ParentGroup { get; set; }
         public View RootView { get { View v = this; while (v.ParentGroup != null) v = v.ParentGroup; return v; } }
-        public bool IsShown { get { for (View v = this; v != null; v = v.ParentGroup) if (v.Visibility != ViewStates.Visible) return false; return true; } }
 
         /// <summary>Nothing is laid out: sizes read as the layout asked, or 0.</summary>
         public int Width => LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width : 0;
         public int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : 0;
         public int Top => 0;
-        public int Bottom => Height;
-        public int Right => Width;
 
-        public Handler Handler => new Handler();
         public ViewTreeObserver ViewTreeObserver { get; } = new ViewTreeObserver();
 
         #region Background
@@ -111,19 +95,10 @@ namespace Android.Views
 
         public virtual void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.Resources.GetDrawable(resid);
-        public void SetBackgroundDrawable(Drawable background) => Background = background;
         #endregion
 
         #region Padding
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-
-        public void SetPadding(int left, int top, int right, int bottom)
-        {
-            PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom;
-        }
+        public void SetPadding(int left, int top, int right, int bottom) { }
         #endregion
 
         #region Clicks and focus
@@ -154,8 +129,6 @@ namespace Android.Views
             if (click != null) { click(this, EventArgs.Empty); handled = true; }
             return handled;
         }
-
-        public bool HasFocus => focused;
 
         public bool RequestFocus()
         {
@@ -193,7 +166,6 @@ namespace Android.Views
 
         public partial interface IOnScrollChangeListener : IJavaObject
         {
-            void OnScrollChange(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY);
         }
 
         public partial class FocusChangeEventArgs : EventArgs
@@ -232,12 +204,10 @@ namespace Android.Views
         #endregion
 
         #region Messages and animation (nothing moves)
-        public bool Post(Action action) { Device.Ui.Post(action); return true; }
         public bool Post(Java.Lang.IRunnable action) { Device.Ui.Post(action.Run); return true; }
         public Android.OS.IBinder WindowToken => null;
-        public bool PostDelayed(Action action, long delayMillis) { Device.Ui.Post(action, delayMillis); return true; }
-        public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
-        public void StartAnimation(Android.Views.Animations.Animation animation) => animation?.RunOn(this);
+        public ViewPropertyAnimator Animate() => new ViewPropertyAnimator();
+        public void StartAnimation(Android.Views.Animations.Animation animation) { }
         public void Invalidate() { }
         public virtual bool OnTouchEvent(MotionEvent e) => false;
         protected virtual void OnDraw(Canvas canvas) { }
@@ -280,8 +250,6 @@ namespace Android.Views
 
         protected ViewGroup(Context context) : base(context) { }
         protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal override IEnumerable<View> ChildViews => children;
 
@@ -289,9 +257,7 @@ namespace Android.Views
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 
         public virtual void AddView(View child) => AddView(child, -1, null);
-        public virtual void AddView(View child, int index) => AddView(child, index, null);
         public virtual void AddView(View child, ViewGroup.LayoutParams @params) => AddView(child, -1, @params);
-        public virtual void AddView(View child, int width, int height) => AddView(child, -1, new LayoutParams(width, height));
 
         public virtual void AddView(View child, int index, ViewGroup.LayoutParams @params)
         {
@@ -331,7 +297,6 @@ namespace Android.Views
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height) { Width = width; Height = height; }
-            public LayoutParams(LayoutParams source) { Width = source.Width; Height = source.Height; }
             internal LayoutParams(StandInAttributeSet attrs)
             {
                 Width = attrs.Size("layout_width");
@@ -346,17 +311,8 @@ namespace Android.Views
         public partial class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
-            public MarginLayoutParams(LayoutParams source) : base(source) { }
-            internal MarginLayoutParams(StandInAttributeSet attrs) : base(attrs)
-            {
-                int all = attrs.Dimension("layout_margin", 0);
-                LeftMargin = attrs.Dimension("layout_marginLeft", attrs.Dimension("layout_marginStart", all));
-                TopMargin = attrs.Dimension("layout_marginTop", all);
-                RightMargin = attrs.Dimension("layout_marginRight", attrs.Dimension("layout_marginEnd", all));
-                BottomMargin = attrs.Dimension("layout_marginBottom", all);
-            }
+            internal MarginLayoutParams(StandInAttributeSet attrs) : base(attrs) { }
 
-            public int LeftMargin { get; set; }
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
@@ -382,14 +338,10 @@ namespace Android.Views
         }
     }
 
-    /// <summary>Animations end at once: the properties take their final values.</summary>
+    /// <summary>Animations end at once.</summary>
     public partial class ViewPropertyAnimator : Java.Lang.Object
     {
-        readonly View view;
-        internal ViewPropertyAnimator(View view) { this.view = view; }
-        public ViewPropertyAnimator Rotation(float value) { view.Rotation = value; return this; }
-        public ViewPropertyAnimator Alpha(float value) { view.Alpha = value; return this; }
-        public ViewPropertyAnimator SetDuration(long duration) => this;
+        public ViewPropertyAnimator Rotation(float value) => this;
         public void Start() { }
     }
 
@@ -456,16 +408,13 @@ namespace Android.Views
 
         internal Window(Context context)
         {
-            Context = context;
             DecorView = new Android.Widget.FrameLayout(context);
             content = new Android.Widget.FrameLayout(context) { Id = Android.Resource.Id.Content };
             ((ViewGroup)DecorView).AddView(content);
         }
 
-        public Context Context { get; }
         public View DecorView { get; }
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
-        internal View ContentView => content.ChildCount > 0 ? content.GetChildAt(0) : null;
 
         internal void SetContentView(View view)
         {
@@ -494,9 +443,6 @@ namespace Android.Views
     public partial interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
-        Java.Lang.ICharSequence TitleFormatted { get; }
-        bool IsVisible { get; }
-        IMenuItem SetTitle(string title);
         IMenuItem SetTitle(int title);
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
         IMenuItem SetVisible(bool visible);
@@ -506,8 +452,6 @@ namespace Android.Views
     internal sealed class Menu : Java.Lang.Object, IMenu
     {
         internal readonly List<MenuItem> Items = new List<MenuItem>();
-        public Menu(Context context) { Context = context; }
-        public Context Context { get; }
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
         public IMenuItem GetItem(int index) => Items[index];
         public int Size() => Items.Count;
@@ -518,9 +462,7 @@ namespace Android.Views
         public MenuItem(int id, string title) { ItemId = id; Title = title; }
         public int ItemId { get; }
         public string Title { get; private set; }
-        public Java.Lang.ICharSequence TitleFormatted => new Java.Lang.String(Title ?? string.Empty);
         public bool IsVisible { get; private set; } = true;
-        public IMenuItem SetTitle(string title) { Title = title; return this; }
         public IMenuItem SetTitle(int title) { Title = Device.Resources.GetString(title); return this; }
         public IMenuItem SetTitle(Java.Lang.ICharSequence title) { Title = title?.ToString(); return this; }
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
@@ -529,16 +471,13 @@ namespace Android.Views
     /// <summary>Reads Resources/menu XML into a menu.</summary>
     public partial class MenuInflater : Java.Lang.Object
     {
-        readonly Context context;
-        public MenuInflater(Context context) { this.context = context; }
-
         public void Inflate(int menuRes, IMenu menu)
         {
             var doc = Device.ResourceTable.Xml(menuRes, "menu");
             var target = (Menu)menu;
             foreach (var e in doc.Descendants().Where(x => x.Name.LocalName == "item"))
             {
-                var a = new StandInAttributeSet(e, context);
+                var a = new StandInAttributeSet(e);
                 int id = Device.ResourceTable.IdFromAttribute(a.Get("id") ?? string.Empty);
                 var item = new MenuItem(id, a.Text("title"));
                 if (a.Get("visible") == "false") item.SetVisible(false);
@@ -558,7 +497,6 @@ namespace Android.Views.Animations
     /// <summary>An animation loaded from Resources/anim; it ends at once.</summary>
     public partial class Animation : Java.Lang.Object
     {
-        internal void RunOn(View view) { }
     }
 
     public static partial class AnimationUtils
@@ -576,25 +514,17 @@ namespace Android.Views.InputMethods
     public enum ImeAction
     {
         Done = 6,
-        Search = 3,
         Next = 5,
-        Go = 2,
-        Send = 4,
     }
 
     [Flags]
     public enum HideSoftInputFlags
     {
-        None = 0,
-        ImplicitOnly = 1,
-        NotAlways = 2,
     }
 
     [Flags]
     public enum ShowFlags
     {
-        Implicit = 1,
-        Forced = 2,
     }
 
     /// <summary>There is no on-screen keyboard; the calls are accepted.</summary>

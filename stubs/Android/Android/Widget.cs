@@ -34,8 +34,6 @@ namespace Android.Widget
             }
         }
 
-        protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
@@ -54,28 +52,22 @@ namespace Android.Widget
 
         void SetText(Java.Lang.ICharSequence value)
         {
-            var before = text;
             text = value;
-            TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, before.Length(), value.Length()));
+            TextChanged?.Invoke(this, new TextChangedEventArgs(value));
         }
 
         public void SetText(Java.Lang.ICharSequence value, BufferType type) => SetText(value);
 
         public string Hint { get; set; }
-        public Color CurrentTextColor { get; private set; }
-        public Typeface Typeface { get; private set; }
         public GravityFlags Gravity { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
 
-        public void SetTextColor(Color color) => CurrentTextColor = color;
-        public void SetTextColor(ColorStateList colors) => CurrentTextColor = new Color(colors.DefaultColor);
+        public void SetTextColor(Color color) { }
+        public void SetTextColor(ColorStateList colors) { }
         public void SetText(int resid) => Text = Context.GetString(resid);
-        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
         public void SetHighlightColor(Color color) { }
-
-        /// <summary>The user pressed the keyboard's action key (Done, Search...).</summary>
-        internal void PressEditorAction(Android.Views.InputMethods.ImeAction action) => EditorAction?.Invoke(this, new EditorActionEventArgs(false, action, null));
 
         internal override string Describe()
         {
@@ -88,15 +80,11 @@ namespace Android.Widget
 
         public enum BufferType
         {
-            Normal = 0,
             Spannable = 1,
-            Editable = 2,
         }
 
         public partial class EditorActionEventArgs : EventArgs
         {
-            public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-            public bool Handled { get; set; }
             public Android.Views.InputMethods.ImeAction ActionId { get; }
             public KeyEvent Event { get; }
         }
@@ -105,9 +93,7 @@ namespace Android.Widget
     [Register("android/widget/EditText")]
     public partial class EditText : TextView
     {
-        public EditText(Context context) : base(context) { Focusable = true; }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
-        protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     [Register("android/widget/Button")]
@@ -122,7 +108,6 @@ namespace Android.Widget
     {
         bool isChecked;
 
-        protected CompoundButton(Context context) : base(context) { }
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             if (attrs is StandInAttributeSet a && a.Get("checked") == "true") isChecked = true;
@@ -138,7 +123,7 @@ namespace Android.Widget
             {
                 if (isChecked == value) return;
                 isChecked = value;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, value));
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
             }
         }
 
@@ -156,23 +141,14 @@ namespace Android.Widget
 
         public partial class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(CompoundButton buttonView, bool isChecked) { ButtonView = buttonView; IsChecked = isChecked; }
-            public CompoundButton ButtonView { get; }
+            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
             public bool IsChecked { get; }
         }
-    }
-
-    [Register("android/widget/CheckBox")]
-    public partial class CheckBox : CompoundButton
-    {
-        public CheckBox(Context context) : base(context) { }
-        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     [Register("android/widget/RadioButton")]
     public partial class RadioButton : CompoundButton
     {
-        public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
@@ -188,19 +164,16 @@ namespace Android.Widget
 
         public ImageView(Context context, IAttributeSet attrs, int defStyle) : this(context, attrs) { }
 
-        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
         public Drawable Drawable { get; private set; }
-        public ColorFilter ColorFilter { get; private set; }
 
         /// <summary>The image URL a loader (Picasso) put here, shown on the screen.</summary>
         internal string ImageUrl;
 
         public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.Resources.GetDrawable(resId); ImageUrl = null; }
         public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageUrl = null; }
-        public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
-        public void ClearColorFilter() => ColorFilter = null;
+        public void SetColorFilter(Color color) { }
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
+        public void ClearColorFilter() { }
 
         internal override string Describe() => ImageUrl != null ? "image=" + ImageUrl : Drawable != null ? "image=" + Drawable : null;
     }
@@ -215,14 +188,11 @@ namespace Android.Widget
     [Register("android/widget/ProgressBar")]
     public partial class ProgressBar : View
     {
-        public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         /// <summary>A device's progress bar always has its spinner drawable.</summary>
         public Drawable IndeterminateDrawable { get; set; } = new GradientDrawable();
         public ColorStateList IndeterminateTintList { get; set; }
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
 
         internal override string Describe() => "(busy)";
     }
@@ -232,40 +202,25 @@ namespace Android.Widget
     {
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(StandInAttributeSet attrs) => new LayoutParams(attrs);
 
         public new partial class LayoutParams : MarginLayoutParams
         {
-            public LayoutParams(int width, int height) : base(width, height) { }
             internal LayoutParams(StandInAttributeSet attrs) : base(attrs) { }
-            public GravityFlags Gravity { get; set; }
         }
     }
 
     [Register("android/widget/LinearLayout")]
     public partial class LinearLayout : ViewGroup
     {
-        public LinearLayout(Context context) : base(context) { }
-        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            if (attrs is StandInAttributeSet a && a.Get("orientation") == "vertical") Orientation = Orientation.Vertical;
-        }
-        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public Orientation Orientation { get; set; }
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(StandInAttributeSet attrs) => new LayoutParams(attrs);
 
         public new partial class LayoutParams : MarginLayoutParams
         {
-            public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-            public LayoutParams(ViewGroup.LayoutParams p) : base(p) { }
             internal LayoutParams(StandInAttributeSet attrs) : base(attrs) { }
-            public float Weight { get; set; }
-            public GravityFlags Gravity { get; set; }
         }
     }
 
@@ -277,17 +232,7 @@ namespace Android.Widget
 
     public enum LayoutRules
     {
-        LeftOf = 0,
-        RightOf = 1,
-        Above = 2,
-        Below = 3,
         AlignParentLeft = 9,
-        AlignParentTop = 10,
-        AlignParentRight = 11,
-        AlignParentBottom = 12,
-        CenterInParent = 13,
-        CenterHorizontal = 14,
-        CenterVertical = 15,
     }
 
     [Register("android/widget/RelativeLayout")]
@@ -295,32 +240,26 @@ namespace Android.Widget
     {
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(StandInAttributeSet attrs) => new LayoutParams(attrs);
 
         public new partial class LayoutParams : MarginLayoutParams
         {
-            readonly Dictionary<LayoutRules, int> rules = new Dictionary<LayoutRules, int>();
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(ViewGroup.LayoutParams p) : base(p) { }
             internal LayoutParams(StandInAttributeSet attrs) : base(attrs) { }
-            public void AddRule(LayoutRules verb) => rules[verb] = -1;
-            public void AddRule(LayoutRules verb, int subject) => rules[verb] = subject;
+            public void AddRule(LayoutRules verb) { }
         }
     }
 
     [Register("android/widget/ScrollView")]
     public partial class ScrollView : FrameLayout
     {
-        public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     [Register("android/widget/HorizontalScrollView")]
     public partial class HorizontalScrollView : FrameLayout
     {
-        public HorizontalScrollView(Context context) : base(context) { }
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
@@ -333,7 +272,6 @@ namespace Android.Widget
         public View View { get; set; }
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { text = text, Duration = duration };
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context) { text = context.GetString(resId), Duration = duration };
 
         public void Show()
         {
@@ -353,8 +291,6 @@ namespace Android.Widget
     public partial interface IAdapter : IJavaObject
     {
         int Count { get; }
-        Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -372,22 +308,16 @@ namespace Android.Widget
     {
         internal event Action Changed;
 
-        protected BaseAdapter() { }
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) { }
-
         public abstract int Count { get; }
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public virtual int GetItemViewType(int position) => 0;
 
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
     public abstract partial class BaseAdapter<T> : BaseAdapter
     {
-        protected BaseAdapter() { }
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract T this[int position] { get; }
 
         /// <summary>An item for Java callers: the C# item boxed when it is not a Java object.</summary>
@@ -405,10 +335,8 @@ namespace Android.Widget
         IAdapter adapter;
         bool dirty;
 
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public event EventHandler<ItemClickEventArgs> ItemClick;
         public IOnItemClickListener OnItemClickListener { get; set; }
 
         internal IAdapter RawAdapter
@@ -451,14 +379,12 @@ namespace Android.Widget
         internal void FlushLayout() { if (dirty) LayoutItems(); }
 
         public int FirstVisiblePosition => 0;
-        internal bool HasItemClickHandlers => ItemClick != null || OnItemClickListener != null;
+        internal bool HasItemClickHandlers => OnItemClickListener != null;
 
         public bool PerformItemClick(View view, int position, long id)
         {
-            var args = new ItemClickEventArgs(this, view, position, id);
             OnItemClickListener?.OnItemClick(this, view, position, id);
-            ItemClick?.Invoke(this, args);
-            return ItemClick != null || OnItemClickListener != null;
+            return OnItemClickListener != null;
         }
 
         internal override string Describe() => $"({adapter?.Count ?? 0} items)";
@@ -467,20 +393,10 @@ namespace Android.Widget
         {
             void OnItemClick(AdapterView parent, View view, int position, long id);
         }
-
-        public partial class ItemClickEventArgs : EventArgs
-        {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
     }
 
     public abstract partial class AbsListView : AdapterView
     {
-        protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler<ScrollEventArgs> Scroll;
@@ -488,34 +404,21 @@ namespace Android.Widget
 
         public partial interface IOnScrollListener : IJavaObject
         {
-            void OnScroll(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);
-            void OnScrollStateChanged(AbsListView view, [GeneratedEnum] ScrollState scrollState);
         }
 
         public partial class ScrollEventArgs : EventArgs
         {
-            public ScrollEventArgs(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
-            {
-                View = view; FirstVisibleItem = firstVisibleItem; VisibleItemCount = visibleItemCount; TotalItemCount = totalItemCount;
-            }
-            public AbsListView View { get; }
-            public int FirstVisibleItem { get; }
-            public int VisibleItemCount { get; }
-            public int TotalItemCount { get; }
         }
     }
 
     public enum ScrollState
     {
         Idle = 0,
-        TouchScroll = 1,
-        Fling = 2,
     }
 
     [Register("android/widget/ListView")]
     public partial class ListView : AbsListView
     {
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public IListAdapter Adapter
@@ -532,14 +435,13 @@ namespace Android.Widget
     /// <summary>A popup menu from Resources/menu; the device shows it until an item is picked.</summary>
     public partial class PopupMenu : Java.Lang.Object
     {
-        readonly Context context;
         IOnMenuItemClickListener listener;
 
-        public PopupMenu(Context context, View anchor) { this.context = context; Menu = new Android.Views.Menu(context); }
+        public PopupMenu(Context context, View anchor) { Menu = new Android.Views.Menu(); }
         public PopupMenu(Context context, View anchor, GravityFlags gravity) : this(context, anchor) { }
 
         public IMenu Menu { get; }
-        public MenuInflater MenuInflater => new MenuInflater(context);
+        public MenuInflater MenuInflater => new MenuInflater();
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 
         public void Inflate(int menuRes) => MenuInflater.Inflate(menuRes, Menu);
@@ -551,7 +453,7 @@ namespace Android.Widget
         {
             Dismiss();
             if (listener != null) listener.OnMenuItemClick(item);
-            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, item));
+            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
         }
 
         public partial interface IOnMenuItemClickListener : IJavaObject
@@ -561,8 +463,7 @@ namespace Android.Widget
 
         public partial class MenuItemClickEventArgs : EventArgs
         {
-            public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-            public bool Handled { get; set; }
+            public MenuItemClickEventArgs(IMenuItem item) { Item = item; }
             public IMenuItem Item { get; }
         }
     }
@@ -572,11 +473,9 @@ namespace Android.Widget
     public partial class DatePicker : FrameLayout
     {
         public DatePicker(Context context) : base(context) { }
-        public DatePicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public int Year { get; private set; }
         public int Month { get; private set; }
         public int DayOfMonth { get; private set; }
-        public DateTime DateTime => new DateTime(Year, Month + 1, DayOfMonth);
         public long MinDate { get; set; }
 
         public void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
@@ -598,10 +497,7 @@ namespace Android.Widget
 {
     public enum ShowDividers
     {
-        None = 0,
-        Beginning = 1,
         Middle = 2,
-        End = 4,
     }
 }
 
@@ -609,25 +505,11 @@ namespace Android.Views
 {
     public enum Keycode
     {
-        Back = 4,
         Enter = 66,
-    }
-
-    public enum FocusSearchDirection
-    {
-        Up = 33,
-        Down = 130,
     }
 
     public partial class KeyEvent : Java.Lang.Object
     {
-        public KeyEvent(KeyEventActions action, Keycode code) { KeyCode = code; }
         public Keycode KeyCode { get; }
-    }
-
-    public enum KeyEventActions
-    {
-        Down = 0,
-        Up = 1,
     }
 }

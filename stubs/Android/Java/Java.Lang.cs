@@ -8,9 +8,7 @@ namespace Java.Lang
 {
     public partial interface ICharSequence : IEnumerable<char>
     {
-        char CharAt(int index);
         int Length();
-        ICharSequence SubSequenceFormatted(int start, int end);
         string ToString();
     }
 
@@ -18,24 +16,14 @@ namespace Java.Lang
     [Register("java/lang/Object")]
     public partial class Object : IJavaObject, IDisposable
     {
-        public Object() { }
-        public Object(IntPtr handle, JniHandleOwnership transfer) { }
-
-        public IntPtr Handle => IntPtr.Zero;
-        public Class Class => Class.FromType(GetType());
-
         public void Dispose() { Dispose(true); }
         protected virtual void Dispose(bool disposing) { }
-
-        public virtual string ToString(string format) => ToString();
 
         internal virtual object BoxedValue => this;
 
         static Object Box(object value) => value == null ? null : new ValueBox(value);
 
         public static implicit operator Object(bool value) => Box(value);
-        public static implicit operator Object(char value) => Box(value);
-        public static implicit operator Object(short value) => Box(value);
         public static implicit operator Object(int value) => Box(value);
         public static implicit operator Object(long value) => Box(value);
         public static implicit operator Object(float value) => Box(value);
@@ -51,14 +39,7 @@ namespace Java.Lang
             throw new InvalidCastException($"{value.GetType().FullName} cannot be cast to {typeof(T).Name}");
         }
 
-        public static explicit operator bool(Object value) => Unbox<bool>(value);
-        public static explicit operator char(Object value) => Unbox<char>(value);
-        public static explicit operator short(Object value) => Unbox<short>(value);
         public static explicit operator int(Object value) => Unbox<int>(value);
-        public static explicit operator long(Object value) => Unbox<long>(value);
-        public static explicit operator float(Object value) => Unbox<float>(value);
-        public static explicit operator double(Object value) => Unbox<double>(value);
-        public static explicit operator string(Object value) => value?.ToString();
 
         /// <summary>Boxed C# value.</summary>
         sealed class ValueBox : Object
@@ -79,9 +60,7 @@ namespace Java.Lang
         readonly string value;
         public String(string value) { this.value = value ?? string.Empty; }
         internal override object BoxedValue => value;
-        public char CharAt(int index) => value[index];
         public int Length() => value.Length;
-        public ICharSequence SubSequenceFormatted(int start, int end) => new String(value.Substring(start, end - start));
         public override string ToString() => value;
         public override bool Equals(object obj) => obj is String s && s.value == value;
         public override int GetHashCode() => value.GetHashCode();
@@ -95,7 +74,6 @@ namespace Java.Lang
         public Type Type { get; }
         Class(Type type) { Type = type; }
         public static Class FromType(Type type) => new Class(type);
-        public string Name => Type.FullName;
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
         public override int GetHashCode() => Type.GetHashCode();
     }
@@ -117,7 +95,6 @@ namespace Java.Lang
     {
         public Throwable() { }
         public Throwable(string message) : base(message) { }
-        public Throwable(string message, System.Exception inner) : base(message, inner) { }
         public virtual void PrintStackTrace() => Console.Error.WriteLine(this);
     }
 
@@ -141,7 +118,6 @@ namespace Java.Lang
 
     public partial class IllegalStateException : RuntimeException
     {
-        public IllegalStateException() { }
         public IllegalStateException(string message) : base(message) { }
     }
 

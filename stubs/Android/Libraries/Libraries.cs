@@ -1,12 +1,11 @@
 // Stand-in for the Android libraries and plugins the app uses: Square.Picasso (records the image
 // URL on the view), Flexbox, MaterialChipView, Clans FloatingActionButton, MaterialRippleLayout,
 // StickyListHeaders, AndroidSwipeLayout, UniversalVideoView, Plugin.CurrentActivity,
-// Plugin.Connectivity (the device's network switch) and Plugin.FirebasePushNotification (topics
-// recorded, nothing arrives).
+// Plugin.Connectivity (the device's network switch) and Plugin.FirebasePushNotification (nothing
+// arrives).
 using System;
 using System.Collections.Generic;
 using Android.Content;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
@@ -18,7 +17,6 @@ namespace Square.Picasso
 {
     public partial interface ITransformation : IJavaObject
     {
-        Bitmap Transform(Bitmap source);
         string Key { get; }
     }
 
@@ -79,7 +77,6 @@ namespace Com.Google.Android.Flexbox
         public const int AlignItemsFlexStart = 0;
         public const int AlignContentSpaceAround = 4;
 
-        public FlexboxLayout(Context context) : base(context) { }
         public FlexboxLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public int FlexWrap { get; set; }
@@ -98,7 +95,6 @@ namespace MaterialChipView
         bool selected;
 
         public Chip(Context context) : base(context) { }
-        public Chip(Context context, IAttributeSet attrs) : base(context, attrs) { ChipText = (attrs as StandInAttributeSet)?.GetApp("mcv_chipText"); }
 
         public string ChipText { get; set; }
         public int TextColor { get; set; }
@@ -152,7 +148,6 @@ namespace Clans.Fab
         bool buttonHidden;
         readonly FloatingActionButton menuButton;
 
-        public FloatingActionMenu(Context context) : base(context) { menuButton = AddMenuButton(context); }
         public FloatingActionMenu(Context context, IAttributeSet attrs) : base(context, attrs) { menuButton = AddMenuButton(context); }
 
         /// <summary>The menu's own button is its first child; its clicks go to the menu button listener.</summary>
@@ -224,15 +219,12 @@ namespace com.refractored.components.stickylistheaders
 {
     public partial interface IStickyListHeadersAdapter : IListAdapter
     {
-        View GetHeaderView(int position, View convertView, ViewGroup parent);
-        string GetHeaderId(int position);
     }
 
-    /// <summary>A list with section headers: the adapter is asked for each item (and its header).</summary>
+    /// <summary>A list with section headers: the adapter is asked for each item.</summary>
     [Register("se/emilsjolander/stickylistheaders/StickyListHeadersListView")]
     public partial class StickyListHeadersListView : ListView
     {
-        public StickyListHeadersListView(Context context) : base(context) { }
         public StickyListHeadersListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public new IStickyListHeadersAdapter Adapter
@@ -248,7 +240,6 @@ namespace AndroidSwipeLayout
     [Register("com/daimajia/swipe/SwipeLayout")]
     public partial class SwipeLayout : FrameLayout
     {
-        public SwipeLayout(Context context) : base(context) { }
         public SwipeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public void AddDrag(DragEdge dragEdge, View child) { }
         public void Close() { }
@@ -296,7 +287,6 @@ namespace Com.UniversalVideoViewLib
     [Register("com/universalvideoview/UniversalVideoView")]
     public partial class UniversalVideoView : FrameLayout
     {
-        public UniversalVideoView(Context context) : base(context) { }
         public UniversalVideoView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         string path;
@@ -313,18 +303,12 @@ namespace Com.UniversalVideoViewLib
 
         public partial interface IVideoViewCallback : IJavaObject
         {
-            void OnBufferingEnd(Android.Media.MediaPlayer mediaPlayer);
-            void OnBufferingStart(Android.Media.MediaPlayer mediaPlayer);
-            void OnPause(Android.Media.MediaPlayer mediaPlayer);
-            void OnScaleChange(bool isFullscreen);
-            void OnStart(Android.Media.MediaPlayer mediaPlayer);
         }
     }
 
     [Register("com/universalvideoview/UniversalMediaController")]
     public partial class UniversalMediaController : FrameLayout
     {
-        public UniversalMediaController(Context context) : base(context) { }
         public UniversalMediaController(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public void SetMediaPlayer(UniversalVideoView player) { }
     }
@@ -373,8 +357,6 @@ namespace Plugin.Connectivity
         static readonly ConnectivityImplementation current = new ConnectivityImplementation();
         public static Plugin.Connectivity.Abstractions.IConnectivity Current => current;
 
-        internal static void RaiseChanged(bool connected) { }
-
         sealed class ConnectivityImplementation : Plugin.Connectivity.Abstractions.IConnectivity
         {
             public bool IsConnected => Device.NetworkOn;
@@ -386,7 +368,6 @@ namespace Plugin.FirebasePushNotification.Abstractions
 {
     public partial interface IFirebasePushNotification
     {
-        string Token { get; }
         void Subscribe(string topic);
         void Unsubscribe(string topic);
         event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
@@ -403,26 +384,20 @@ namespace Plugin.FirebasePushNotification.Abstractions
 
     public partial class FirebasePushNotificationTokenEventArgs : EventArgs
     {
-        public FirebasePushNotificationTokenEventArgs(string token) { Token = token; }
         public string Token { get; }
     }
 
     public partial class FirebasePushNotificationDataEventArgs : EventArgs
     {
-        public FirebasePushNotificationDataEventArgs(IDictionary<string, object> data) { Data = data; }
         public IDictionary<string, object> Data { get; }
     }
 
     public partial class FirebasePushNotificationResponseEventArgs : EventArgs
     {
-        public FirebasePushNotificationResponseEventArgs(IDictionary<string, object> data) { Data = data; }
-        public IDictionary<string, object> Data { get; }
     }
 
     public partial class FirebasePushNotificationErrorEventArgs : EventArgs
     {
-        public FirebasePushNotificationErrorEventArgs(string message) { Message = message; }
-        public string Message { get; }
     }
 }
 
@@ -430,21 +405,16 @@ namespace Plugin.FirebasePushNotification
 {
     using Plugin.FirebasePushNotification.Abstractions;
 
-    /// <summary>Push notifications: the device records the subscribed topics; no message arrives.</summary>
+    /// <summary>Push notifications: topics are subscribed to; no message arrives.</summary>
     public static partial class CrossFirebasePushNotification
     {
         static readonly PushImplementation current = new PushImplementation();
         public static IFirebasePushNotification Current => current;
 
-        /// <summary>The topics the app is subscribed to.</summary>
-        public static IReadOnlyCollection<string> Topics { get { lock (current.Topics) return new List<string>(current.Topics); } }
-
         sealed class PushImplementation : IFirebasePushNotification
         {
-            internal readonly HashSet<string> Topics = new HashSet<string>();
-            public string Token => null;
-            public void Subscribe(string topic) { lock (Topics) Topics.Add(topic); }
-            public void Unsubscribe(string topic) { lock (Topics) Topics.Remove(topic); }
+            public void Subscribe(string topic) { }
+            public void Unsubscribe(string topic) { }
             public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
             public event FirebasePushNotificationDataEventHandler OnNotificationReceived;
             public event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
@@ -468,7 +438,6 @@ namespace Android.Webkit
     public partial class WebView : Android.Widget.AbsoluteLayout
     {
         string data;
-        public WebView(Context context) : base(context) { }
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public WebSettings Settings { get; } = new WebSettings();
         public void LoadData(string data, string mimeType, string encoding) => this.data = data;
@@ -487,7 +456,6 @@ namespace Android.Widget
     [Register("android/widget/AbsoluteLayout")]
     public partial class AbsoluteLayout : ViewGroup
     {
-        public AbsoluteLayout(Context context) : base(context) { }
         public AbsoluteLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 }

@@ -25,15 +25,13 @@ namespace AndroidStandIn
         internal static ActivityStack Activities { get; } = new ActivityStack();
         public static string PackageName { get; private set; } = "com.gartevel.droid";
         public static float Density => 2f;
-        public static int ScreenWidth => 720;
         public static int ScreenHeight => 1280;
 
         /// <summary>The device's own folders (app data, shared storage).</summary>
         public static string DataPath { get; private set; } = Path.Combine(Path.GetTempPath(), "gartevel-device", "data");
         public static string StoragePath { get; private set; } = Path.Combine(Path.GetTempPath(), "gartevel-device", "sdcard");
 
-        /// <summary>What the app has shown that is not a window: toasts, snackbars, intents for other apps.</summary>
-        public static List<string> Log { get; } = new List<string>();
+        /// <summary>What the app has shown that is not a window (toasts, intents for other apps), until the screen shows it.</summary>
         internal static readonly List<string> pendingNotes = new List<string>();
 
         /// <summary>The messages of the alert dialogs shown, in order (cleared by the host when it likes).</summary>
@@ -84,12 +82,9 @@ namespace AndroidStandIn
             var root = System.Xml.Linq.XDocument.Load(path).Root;
             PackageName = (string)root.Attribute("package") ?? PackageName;
             VersionName = (string)root.Attribute(ResourceTable.AndroidNs + "versionName") ?? VersionName;
-            int.TryParse((string)root.Attribute(ResourceTable.AndroidNs + "versionCode"), out int code);
-            VersionCode = code;
         }
 
         public static string VersionName { get; private set; } = "1.0";
-        public static int VersionCode { get; private set; } = 1;
 
         /// <summary>Waits until the app has nothing left to do (see UiThread.Settle).</summary>
         public static void Settle() => Ui.Settle();
@@ -108,18 +103,13 @@ namespace AndroidStandIn
 
         internal static void Note(string line)
         {
-            lock (Log) { Log.Add(line); pendingNotes.Add(line); }
+            lock (pendingNotes) pendingNotes.Add(line);
         }
 
         #region Broadcasts and services
         internal static void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {
             lock (receivers) receivers.Add((receiver, filter));
-        }
-
-        internal static void UnregisterReceiver(BroadcastReceiver receiver)
-        {
-            lock (receivers) receivers.RemoveAll(r => r.Receiver == receiver);
         }
 
         internal static void SendBroadcast(Context context, Intent intent)
@@ -155,7 +145,6 @@ namespace AndroidStandIn
             NetworkOn = on;
             Ui.Invoke(() =>
             {
-                Plugin.Connectivity.CrossConnectivity.RaiseChanged(on);
                 var intent = new Intent(Android.Net.ConnectivityManager.ConnectivityAction);
                 intent.ExtrasBundle.Put(Android.Net.ConnectivityManager.ExtraNetworkInfo, new Android.Net.NetworkInfo(on));
                 SendBroadcast(Application, intent);

@@ -4,7 +4,6 @@
 // lower-case namespace and class name (gartevel.droid.helper.RadiusImageView).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
@@ -20,16 +19,7 @@ namespace AndroidStandIn
     {
         readonly XElement element;
 
-        public StandInAttributeSet(XElement element, Context context)
-        {
-            this.element = element;
-            Context = context;
-        }
-
-        public Context Context { get; }
-        public XElement Element => element;
-        public int AttributeCount => element.Attributes().Count(a => !a.IsNamespaceDeclaration);
-        public int LineNumber => ((IXmlLineInfo)element).LineNumber;
+        public StandInAttributeSet(XElement element) { this.element = element; }
 
         /// <summary>An android: attribute's raw value.</summary>
         public string Get(string name) => (string)element.Attribute(ResourceTable.AndroidNs + name);
@@ -51,14 +41,6 @@ namespace AndroidStandIn
             if (raw == null || raw == "wrap_content") return ViewGroup.LayoutParams.WrapContent;
             return (int)Device.ResourceTable.ParseDimension(raw);
         }
-
-        public int Dimension(string name, int defaultValue)
-        {
-            string raw = Get(name);
-            return raw == null ? defaultValue : (int)Device.ResourceTable.ParseDimension(raw);
-        }
-
-        public string GetAttributeValue(string namespaceUri, string attribute) => (string)element.Attribute(XName.Get(attribute, namespaceUri ?? string.Empty));
     }
 
     internal static class Inflater
@@ -118,7 +100,7 @@ namespace AndroidStandIn
             }
             catch (InflateException ex) when (!ex.Message.StartsWith("layout/", StringComparison.Ordinal))
             {
-                throw new InflateException($"layout/{name}: {ex.Message}", ex);
+                throw new InflateException($"layout/{name}: {ex.Message}");
             }
         }
 
@@ -136,7 +118,7 @@ namespace AndroidStandIn
                     if (includedDoc.Root.Name.LocalName == "merge") { AddChildren(context, includedDoc.Root, parent); continue; }
                     var included = Create(context, includedDoc.Root, parent);
                     if (included is ViewGroup ig) AddChildren(context, includedDoc.Root, ig);
-                    var attrs = new StandInAttributeSet(e, context);
+                    var attrs = new StandInAttributeSet(e);
                     if (attrs.Get("id") != null) included.Id = Device.ResourceTable.IdFromAttribute(attrs.Get("id"));
                     if (attrs.Get("layout_width") != null) included.LayoutParameters = parent.GenerateLayoutParams(attrs);
                     switch (attrs.Get("visibility"))
@@ -150,7 +132,6 @@ namespace AndroidStandIn
                 var view = Create(context, e, parent);
                 if (view is ViewGroup group) AddChildren(context, e, group);
                 parent.AddView(view, view.LayoutParameters);
-                view.OnFinishInflateInternal();
             }
         }
 
@@ -161,7 +142,7 @@ namespace AndroidStandIn
             var type = ResolveTag(tag);
             int line = ((IXmlLineInfo)e).LineNumber;
             if (type == null) throw new InflateException($"Binary XML file line #{line}: Error inflating class {tag}");
-            var attrs = new StandInAttributeSet(e, context);
+            var attrs = new StandInAttributeSet(e);
             View view;
             try
             {
@@ -172,11 +153,11 @@ namespace AndroidStandIn
             }
             catch (TargetInvocationException ex)
             {
-                throw new InflateException($"Binary XML file line #{line}: Error inflating class {tag}: {ex.InnerException?.Message}", ex.InnerException);
+                throw new InflateException($"Binary XML file line #{line}: Error inflating class {tag}: {ex.InnerException?.Message}");
             }
-            catch (MissingMethodException ex)
+            catch (MissingMethodException)
             {
-                throw new InflateException($"Binary XML file line #{line}: Error inflating class {tag}: no (Context, IAttributeSet) constructor", ex);
+                throw new InflateException($"Binary XML file line #{line}: Error inflating class {tag}: no (Context, IAttributeSet) constructor");
             }
             view.LayoutParameters = parent != null ? parent.GenerateLayoutParams(attrs) : new ViewGroup.LayoutParams(attrs);
             return view;
@@ -189,13 +170,5 @@ namespace Android.Views
     public partial class InflateException : Java.Lang.RuntimeException
     {
         public InflateException(string message) : base(message) { }
-        public InflateException(string message, Exception inner) : base(message) { Inner = inner; }
-        internal Exception Inner { get; }
-    }
-
-    public partial class View
-    {
-        /// <summary>Called after the inflater has added all children (OnFinishInflate on a device).</summary>
-        internal virtual void OnFinishInflateInternal() { }
     }
 }

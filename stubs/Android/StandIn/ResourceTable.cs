@@ -26,7 +26,6 @@ namespace AndroidStandIn
         readonly Dictionary<int, (string Type, string Name)> byId = new Dictionary<int, (string, string)>();
         readonly Dictionary<(string, string), int> byName = new Dictionary<(string, string), int>();
         readonly Dictionary<(string, string), string> values = new Dictionary<(string, string), string>();
-        readonly Dictionary<(string, string), XElement> valueElements = new Dictionary<(string, string), XElement>();
         readonly Dictionary<string, XDocument> xmlCache = new Dictionary<string, XDocument>();
         int nextId = 0x7f7f0000;
 
@@ -73,7 +72,6 @@ namespace AndroidStandIn
                         if (type == "string-array") type = "array";
                         if (type == "declare-styleable") continue;
                         values[(type, name)] = e.Value;
-                        valueElements[(type, name)] = e;
                     }
                 }
             }
@@ -151,12 +149,6 @@ namespace AndroidStandIn
             return Resolve(values.TryGetValue(("string", n.Name), out var s) ? Unescape(s) : throw new Android.Content.Res.Resources.NotFoundException("String resource " + n.Name));
         }
 
-        public string[] GetStringArray(int id)
-        {
-            var n = Require(id, "array");
-            return valueElements.TryGetValue(("array", n.Name), out var e) ? e.Elements("item").Select(i => Resolve(Unescape(i.Value))).ToArray() : new string[0];
-        }
-
         static string Unescape(string s) => s.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Trim('"');
 
         public int GetColor(int id)
@@ -206,7 +198,7 @@ namespace AndroidStandIn
                     case "white": return unchecked((int)0xFFFFFFFF);
                     case "black": return unchecked((int)0xFF000000);
                     case "transparent": return 0;
-                    default: return unchecked((int)0xFF808080);
+                    default: throw new Android.Content.Res.Resources.NotFoundException("Resource " + raw);
                 }
             }
             if (raw[0] == '#') return Android.Graphics.Color.ParseColor(raw).ToArgb();

@@ -51,7 +51,7 @@ namespace AndroidStandIn
                     foreach (var i in items) sb.AppendLine("  " + Device.ResourceTable.NameOf(i.ItemId) + " \"" + i.Title + "\"");
                 }
             }
-            lock (Device.Log)
+            lock (Device.pendingNotes)
             {
                 foreach (var n in Device.pendingNotes) sb.AppendLine("  " + n);
                 Device.pendingNotes.Clear();
@@ -217,9 +217,7 @@ namespace AndroidStandIn
             if (itemId == "home") item = new Android.Views.MenuItem(Android.Resource.Id.Home, "home");
             else item = top.OptionsMenu?.Items.FirstOrDefault(i => i.IsVisible && Device.ResourceTable.NameOf(i.ItemId) == itemId)
                 ?? throw new ArgumentException($"The options menu has no item '{itemId}'.");
-            if (!top.OnOptionsItemSelected(item) && top is Android.Support.V4.App.FragmentActivity fa)
-                foreach (var f in fa.SupportFragmentManager.Added.ToList())
-                    if (f.HasMenu && f.OnOptionsItemSelected(item)) break;
+            top.OnOptionsItemSelected(item);
         }
 
         public static void Back()

@@ -17,7 +17,6 @@ namespace AndroidStandIn
             public long Due;
             public long Seq;
             public Action Action;
-            public object Token;
         }
 
         public static UiThread Current { get; private set; }
@@ -45,28 +44,17 @@ namespace AndroidStandIn
             thread.Start();
         }
 
-        /// <summary>Milliseconds since the device started (SystemClock.uptimeMillis).</summary>
-        public long Now
-        {
-            get { lock (gate) return clock.ElapsedMilliseconds + skipped; }
-        }
-
         public bool IsCurrent => Thread.CurrentThread == thread;
 
-        public void Post(Action action, long delayMillis = 0, object token = null)
+        public void Post(Action action, long delayMillis = 0)
         {
             if (action == null) return;
             lock (gate)
             {
-                queue.Add(new Message { Due = clock.ElapsedMilliseconds + skipped + Math.Max(0, delayMillis), Seq = seq++, Action = action, Token = token });
+                queue.Add(new Message { Due = clock.ElapsedMilliseconds + skipped + Math.Max(0, delayMillis), Seq = seq++, Action = action });
                 lastActivity = clock.ElapsedMilliseconds;
                 Monitor.PulseAll(gate);
             }
-        }
-
-        public void RemoveCallbacks(object token)
-        {
-            lock (gate) queue.RemoveAll(m => token == null || Equals(m.Token, token));
         }
 
         public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));

@@ -4,13 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-using Android.Widget;
 using AndroidStandIn;
 
 namespace Android.Support.V4.App
@@ -22,10 +20,7 @@ namespace Android.Support.V4.App
         FragmentManager fragments;
         internal readonly Dictionary<int, Fragment> waitingResults = new Dictionary<int, Fragment>();
 
-        public FragmentActivity() { }
-        public FragmentActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-
-        public FragmentManager SupportFragmentManager => fragments ?? (fragments = new FragmentManager(this, null));
+        public FragmentManager SupportFragmentManager => fragments ?? (fragments = new FragmentManager(this));
 
         internal override void OnStarted() => fragments?.MoveTo(FragmentState.Started);
         internal override void OnResumed() => fragments?.MoveTo(FragmentState.Resumed);
@@ -62,29 +57,16 @@ namespace Android.Support.V4.App
     [Register("android/support/v4/app/Fragment")]
     public partial class Fragment : Java.Lang.Object
     {
-        FragmentManager children;
         internal FragmentState State;
         internal int ContainerId;
-
-        public Fragment() { }
-        public Fragment(IntPtr javaReference, JniHandleOwnership transfer) { }
 
         public FragmentActivity Activity => FragmentManager?.HostActivity;
         public Context Context => Activity;
         public Bundle Arguments { get; set; }
         public Android.Views.View View { get; private set; }
         public string Tag { get; internal set; }
-        public int Id => ContainerId;
-        public bool IsAdded => FragmentManager != null;
-        public bool IsVisible => IsAdded && View != null && View.IsShown;
-        public bool IsHidden { get; internal set; }
         public FragmentManager FragmentManager { get; internal set; }
         public Android.Content.Res.Resources Resources => Device.Resources;
-        public Fragment TargetFragment { get; private set; }
-        public int TargetRequestCode { get; private set; }
-        internal bool HasMenu;
-
-        public string GetString(int resId) => Resources.GetString(resId);
 
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
@@ -108,9 +90,6 @@ namespace Android.Support.V4.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
 
         #region Lifecycle (called by the fragment manager)
         internal virtual void PerformCreate()
@@ -126,24 +105,21 @@ namespace Android.Support.V4.App
                 OnViewCreated(View, null);
             }
             OnActivityCreated(null);
-            children?.MoveTo(FragmentState.Created);
         }
 
         ViewGroup FindContainer()
         {
-            var host = FragmentManager.ParentFragment?.View ?? Activity.Window.DecorView;
-            return host.FindViewById(ContainerId) as ViewGroup
+            return Activity.Window.DecorView.FindViewById(ContainerId) as ViewGroup
                 ?? throw new ArgumentException($"No view found for id 0x{ContainerId:x} ({Device.ResourceTable.NameOf(ContainerId)}) for fragment {GetType().Name}");
         }
 
-        internal virtual void PerformStart() { OnStart(); State = FragmentState.Started; children?.MoveTo(FragmentState.Started); }
-        internal virtual void PerformResume() { OnResume(); State = FragmentState.Resumed; children?.MoveTo(FragmentState.Resumed); }
-        internal virtual void PerformPause() { children?.MoveTo(FragmentState.Started); OnPause(); State = FragmentState.Started; }
-        internal virtual void PerformStop() { children?.MoveTo(FragmentState.Created); OnStop(); State = FragmentState.Created; }
+        internal virtual void PerformStart() { OnStart(); State = FragmentState.Started; }
+        internal virtual void PerformResume() { OnResume(); State = FragmentState.Resumed; }
+        internal virtual void PerformPause() { OnPause(); State = FragmentState.Started; }
+        internal virtual void PerformStop() { OnStop(); State = FragmentState.Created; }
 
         internal virtual void PerformDestroy()
         {
-            children?.MoveTo(FragmentState.Initial);
             if (View != null)
             {
                 OnDestroyView();
@@ -159,28 +135,23 @@ namespace Android.Support.V4.App
         public override string ToString() => GetType().Name + (Tag != null ? "{" + Tag + "}" : string.Empty);
     }
 
-    /// <summary>The fragments of an activity (or a fragment's children) and their back stack.</summary>
+    /// <summary>The fragments of an activity and their back stack.</summary>
     public partial class FragmentManager : Java.Lang.Object
     {
-        readonly FragmentActivity activity;
-        internal readonly Fragment ParentFragment;
+        internal readonly FragmentActivity HostActivity;
         internal readonly List<Fragment> Added = new List<Fragment>();
         internal readonly List<FragmentTransaction> BackStack = new List<FragmentTransaction>();
         FragmentState state;
 
-        internal FragmentManager(FragmentActivity activity, Fragment parent)
+        internal FragmentManager(FragmentActivity activity)
         {
-            this.activity = activity;
-            ParentFragment = parent;
-            state = parent != null ? parent.State : activity.IsResumed ? FragmentState.Resumed : activity.IsStarted ? FragmentState.Started : FragmentState.Created;
+            HostActivity = activity;
+            state = activity.IsResumed ? FragmentState.Resumed : activity.IsStarted ? FragmentState.Started : FragmentState.Created;
         }
-
-        internal FragmentActivity HostActivity => activity ?? ParentFragment?.Activity;
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
         public int BackStackEntryCount => BackStack.Count;
-        public IList<Fragment> Fragments => Added.ToList();
 
         public void PopBackStack() => Device.Ui.Post(() => PopBackStackImmediateInternal());
 
@@ -242,12 +213,9 @@ namespace Android.Support.V4.App
 
         public FragmentTransaction Add(Fragment fragment, string tag) { ops.Add(("add", fragment, 0, tag)); return this; }
         public FragmentTransaction Add(int containerViewId, Fragment fragment) { ops.Add(("add", fragment, containerViewId, null)); return this; }
-        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { ops.Add(("add", fragment, containerViewId, tag)); return this; }
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) { ops.Add(("replace", fragment, containerViewId, null)); return this; }
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { ops.Add(("replace", fragment, containerViewId, tag)); return this; }
         public FragmentTransaction Remove(Fragment fragment) { ops.Add(("remove", fragment, 0, null)); return this; }
-        public FragmentTransaction Hide(Fragment fragment) { ops.Add(("hide", fragment, 0, null)); return this; }
-        public FragmentTransaction Show(Fragment fragment) { ops.Add(("show", fragment, 0, null)); return this; }
         public FragmentTransaction AddToBackStack(string name) { addToBackStack = true; return this; }
 
         public int Commit()
@@ -281,8 +249,6 @@ namespace Android.Support.V4.App
                         manager.AddFragment(op.Fragment, op.Container, op.Tag);
                         break;
                     case "remove": manager.RemoveFragment(op.Fragment); break;
-                    case "hide": op.Fragment.IsHidden = true; if (op.Fragment.View != null) op.Fragment.View.Visibility = ViewStates.Gone; break;
-                    case "show": op.Fragment.IsHidden = false; if (op.Fragment.View != null) op.Fragment.View.Visibility = ViewStates.Visible; break;
                 }
             }
             if (addToBackStack) manager.BackStack.Add(this);
@@ -302,8 +268,6 @@ namespace Android.Support.V4.App
                         foreach (var old in removedByReplace) manager.AddFragment(old, old.ContainerId, old.Tag);
                         break;
                     case "remove": manager.AddFragment(op.Fragment, op.Fragment.ContainerId, op.Fragment.Tag); break;
-                    case "hide": op.Fragment.IsHidden = false; if (op.Fragment.View != null) op.Fragment.View.Visibility = ViewStates.Visible; break;
-                    case "show": op.Fragment.IsHidden = true; if (op.Fragment.View != null) op.Fragment.View.Visibility = ViewStates.Gone; break;
                 }
             }
         }
@@ -317,21 +281,10 @@ namespace Android.Support.V4.App
         int backStackId = -1;
         bool dismissed;
 
-        public DialogFragment() { }
-        public DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
         public Android.App.Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
 
-        public void SetStyle(int style, int theme) { }
-
         public virtual Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new Android.App.Dialog(Activity);
-
-        public void Show(FragmentManager manager, string tag)
-        {
-            dismissed = false;
-            manager.BeginTransaction().Add(this, tag).Commit();
-        }
 
         public int Show(FragmentTransaction transaction, string tag)
         {
@@ -443,7 +396,6 @@ namespace Android.Support.V4.Content
     {
         static readonly LocalBroadcastManager instance = new LocalBroadcastManager();
         public static LocalBroadcastManager GetInstance(Context context) => instance;
-        public bool SendBroadcast(Intent intent) { Device.SendBroadcast(null, intent); return true; }
     }
 
     public static partial class ContextCompat
@@ -451,7 +403,6 @@ namespace Android.Support.V4.Content
         public static int GetColor(Context context, int id) => Device.ResourceTable.GetColor(id);
         public static Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
         public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => new Android.Content.Res.ColorStateList(new[] { new int[0] }, new[] { Device.ResourceTable.GetColor(id) });
-        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.Content.PM.Permission.Granted;
     }
 }
 
@@ -470,7 +421,6 @@ namespace Android.Support.V4.Widget
     [Register("android/support/v4/widget/SwipeRefreshLayout")]
     public partial class SwipeRefreshLayout : ViewGroup
     {
-        public SwipeRefreshLayout(Context context) : base(context) { }
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler Refresh;
@@ -495,17 +445,15 @@ namespace Android.Support.V4.View
     /// <summary>Pages of a pager.</summary>
     public abstract partial class PagerAdapter : Java.Lang.Object
     {
-        internal event Action Changed;
         public abstract int Count { get; }
         public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => throw new NotSupportedException("Required method instantiateItem was not overridden");
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object objectValue) { }
         public abstract bool IsViewFromObject(Android.Views.View view, Java.Lang.Object objectValue);
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
         public virtual void FinishUpdate(ViewGroup container) { }
     }
 
-    /// <summary>Shows one page of its adapter at a time; the device swipes by "tap pager n".</summary>
+    /// <summary>Shows one page of its adapter at a time (tabs set up with it select the page).</summary>
     [Register("android/support/v4/view/ViewPager")]
     public partial class ViewPager : ViewGroup
     {
@@ -513,7 +461,6 @@ namespace Android.Support.V4.View
         int current;
         readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
 
-        public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
@@ -525,10 +472,10 @@ namespace Android.Support.V4.View
             get => adapter;
             set
             {
-                if (adapter != null) { adapter.Changed -= Populate; DestroyPages(); }
+                if (adapter != null) DestroyPages();
                 adapter = value;
                 current = 0;
-                if (adapter != null) { adapter.Changed += Populate; Device.Ui.Post(Populate); }
+                if (adapter != null) Device.Ui.Post(Populate);
             }
         }
 
@@ -578,10 +525,6 @@ namespace Android.Support.V4.View
 
         public partial class PageScrolledEventArgs : EventArgs
         {
-            public PageScrolledEventArgs(int position, float positionOffset, int positionOffsetPixels) { Position = position; PositionOffset = positionOffset; PositionOffsetPixels = positionOffsetPixels; }
-            public int Position { get; }
-            public float PositionOffset { get; }
-            public int PositionOffsetPixels { get; }
         }
     }
 }

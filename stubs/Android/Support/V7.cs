@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
@@ -17,9 +16,6 @@ namespace Android.Support.V7.App
     [Register("android/support/v7/app/AppCompatActivity")]
     public partial class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
-        public AppCompatActivity() { }
-        public AppCompatActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-
         public ActionBar SupportActionBar { get; private set; }
 
         public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) => SupportActionBar = toolbar == null ? null : new ActionBar(toolbar);
@@ -46,7 +42,6 @@ namespace Android.Support.V7.Widget
     [Register("android/support/v7/widget/Toolbar")]
     public partial class Toolbar : ViewGroup
     {
-        public Toolbar(Context context) : base(context) { }
         public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public string Title { get; set; }
@@ -65,7 +60,6 @@ namespace Android.Support.V7.Widget
 
         public new partial class LayoutParams : MarginLayoutParams
         {
-            public LayoutParams(int width, int height) : base(width, height) { }
             internal LayoutParams(StandInAttributeSet attrs) : base(attrs) { }
         }
     }
@@ -73,14 +67,12 @@ namespace Android.Support.V7.Widget
     [Register("android/support/v7/widget/CardView")]
     public partial class CardView : FrameLayout
     {
-        public CardView(Context context) : base(context) { }
         public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     [Register("android/support/v7/widget/SwitchCompat")]
     public partial class SwitchCompat : CompoundButton
     {
-        public SwitchCompat(Context context) : base(context) { }
         public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Drawable ThumbDrawable { get; set; } = new GradientDrawable();
         public Drawable TrackDrawable { get; set; } = new GradientDrawable();
@@ -89,7 +81,6 @@ namespace Android.Support.V7.Widget
     [Register("android/support/v7/widget/AppCompatButton")]
     public partial class AppCompatButton : Button
     {
-        public AppCompatButton(Context context) : base(context) { }
         public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
@@ -100,7 +91,6 @@ namespace Android.Support.V7.Widget
         Adapter adapter;
         LayoutManager layout;
         readonly List<ViewHolder> holders = new List<ViewHolder>();
-        readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
         bool dirty;
 
         public RecyclerView(Context context) : base(context) { }
@@ -128,11 +118,10 @@ namespace Android.Support.V7.Widget
 
         public LayoutManager GetLayoutManager() => layout;
         public void SetItemAnimator(ItemAnimator animator) { }
-        public void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
+        public void AddOnScrollListener(OnScrollListener listener) { }
         public void ScrollToPosition(int position) { }
         public void SmoothScrollToPosition(int position) => layout?.SmoothScrollToPosition(this, new State(), position);
         public void SmoothScrollBy(int dx, int dy) { }
-        public bool CanScrollVertically(int direction) => false;
 
         public int GetChildAdapterPosition(View child)
         {
@@ -184,9 +173,6 @@ namespace Android.Support.V7.Widget
         {
             internal event Action Changed;
 
-            protected Adapter() { }
-            protected Adapter(IntPtr javaReference, JniHandleOwnership transfer) { }
-
             public abstract int ItemCount { get; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
@@ -224,7 +210,6 @@ namespace Android.Support.V7.Widget
         public abstract partial class OnScrollListener : Java.Lang.Object
         {
             public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
-            public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
         }
 
         public abstract partial class ItemAnimator : Java.Lang.Object
@@ -277,18 +262,14 @@ namespace Android.Support.V7.Widget
 
     public partial class GridLayoutManager : LinearLayoutManager
     {
-        public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
-        public int SpanCount { get; set; }
+        public GridLayoutManager(Context context, int spanCount) : base(context) { }
     }
 
     public partial class StaggeredGridLayoutManager : RecyclerView.LayoutManager
     {
-        public StaggeredGridLayoutManager(int spanCount, int orientation) { SpanCount = spanCount; }
-        public int SpanCount { get; }
-
         public int[] FindFirstVisibleItemPositions(int[] into)
         {
-            var result = into ?? new int[SpanCount];
+            var result = into ?? new int[0];
             for (int i = 0; i < result.Length; i++) result[i] = i < ItemCount ? i : -1;
             return result;
         }
@@ -300,51 +281,36 @@ namespace Android.Support.Design.Widget
     [Register("android/support/design/widget/TextInputEditText")]
     public partial class TextInputEditText : EditText
     {
-        public TextInputEditText(Context context) : base(context) { }
         public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     [Register("android/support/design/widget/TextInputLayout")]
     public partial class TextInputLayout : LinearLayout
     {
-        public TextInputLayout(Context context) : base(context) { }
-        public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Hint = (attrs as StandInAttributeSet)?.Text("hint"); }
-        public string Hint { get; set; }
-        public string Error { get; set; }
-
-        internal override string Describe() => string.IsNullOrEmpty(Error) ? null : "error=\"" + Error + "\"";
+        public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     [Register("android/support/design/widget/FloatingActionButton")]
     public partial class FloatingActionButton : ImageButton
     {
-        public FloatingActionButton(Context context) : base(context) { }
         public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void SetRippleColor(Color color) { }
         public void SetRippleColor(Android.Content.Res.ColorStateList color) { }
-        public void Show() => Visibility = ViewStates.Visible;
-        public void Hide() => Visibility = ViewStates.Gone;
     }
 
     [Register("android/support/design/widget/AppBarLayout")]
     public partial class AppBarLayout : LinearLayout
     {
-        public AppBarLayout(Context context) : base(context) { }
         public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public event EventHandler<OffsetChangedEventArgs> OffsetChanged;
 
         public partial class OffsetChangedEventArgs : EventArgs
         {
-            public OffsetChangedEventArgs(AppBarLayout appBarLayout, int verticalOffset) { AppBarLayout = appBarLayout; VerticalOffset = verticalOffset; }
-            public AppBarLayout AppBarLayout { get; }
-            public int VerticalOffset { get; }
         }
     }
 
     [Register("android/support/design/widget/CoordinatorLayout")]
     public partial class CoordinatorLayout : FrameLayout
     {
-        public CoordinatorLayout(Context context) : base(context) { }
         public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
@@ -357,7 +323,6 @@ namespace Android.Support.Design.Widget
         readonly List<Tab> tabs = new List<Tab>();
         Android.Support.V4.View.ViewPager pager;
 
-        public TabLayout(Context context) : base(context) { }
         public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public int TabMode { get; set; }
@@ -390,7 +355,6 @@ namespace Android.Support.Design.Widget
             readonly int position;
             internal Tab(TabLayout parent, int position) { this.parent = parent; this.position = position; }
             public string Text { get; set; }
-            public View CustomView { get; private set; }
             public Tab SetText(string text) { Text = text; return this; }
             public void Select() => parent.SelectTab(position);
         }
@@ -437,15 +401,6 @@ namespace Android.Support.Design.Widget
     /// <summary>A dialog sliding up from the bottom; the device lists it like any dialog.</summary>
     public partial class BottomSheetDialog : Android.App.Dialog
     {
-        public BottomSheetDialog(Context context) : base(context) { }
         public BottomSheetDialog(Context context, int theme) : base(context) { }
-    }
-
-    /// <summary>A message at the bottom of the screen; recorded by the device.</summary>
-    public partial class Snackbar : Java.Lang.Object
-    {
-        string text;
-        public static Snackbar Make(View view, string text, int duration) => new Snackbar { text = text };
-        public void Show() => Device.Note("snackbar: " + text);
     }
 }
