@@ -661,7 +661,7 @@ namespace GarteVel.Droid.Activity.CRM
 
         /// <summary>
         /// Chooses between two layouts. Without a grouping field it shows a single sticky-header
-        /// list grouped by stage name. With one it shows a tab per group key. IsPullTorefresh
+        /// list grouped by order day. With one it shows a tab per group key. IsPullTorefresh
         /// rebuilds the tabs; when false, only the current tab's data is refreshed.
         /// </summary>
         public void BindData(bool IsPullTorefresh = true)
@@ -671,9 +671,9 @@ namespace GarteVel.Droid.Activity.CRM
                 if (_lstQuotationSelectedGroupByItems.Count <= 0)
                 {
 
-                    // Grouping by stage name and applying the search text yield the section
+                    // Grouping by order day and applying the search text yield the section
                     // headers for the sticky list.
-                    _quotationDictionary = _quotationViewModel.GetListGroupBy(GroupByType.stage_id, edtSearchView.Text);
+                    _quotationDictionary = _quotationViewModel.GetListGroupBy(GroupByType.default_type, edtSearchView.Text);
                     if (_quotationViewModel.FilterItems.Count > 0)
                     {
                         _lstQuotation = new List<QuotationItem>();
