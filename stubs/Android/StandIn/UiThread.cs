@@ -164,8 +164,10 @@ namespace AndroidStandIn
         /// Waits until the UI thread has nothing to do: no message due, no async handler running, no
         /// HTTP request in flight, for a short quiet time. While idle, delayed messages (splash
         /// delays, PostDelayed) are brought forward, up to <paramref name="maxSkipMillis"/> in all.
+        /// The quiet time also spans the gaps between the requests of work the app runs on the
+        /// thread pool (Task.Run), which the device sees only through its HTTP requests.
         /// </summary>
-        public void Settle(int maxSkipMillis = 10000, int timeoutMillis = 120000, int quietMillis = 150)
+        public void Settle(int maxSkipMillis = 10000, int timeoutMillis = 120000, int quietMillis = 400)
         {
             if (IsCurrent) throw new InvalidOperationException("Settle is called from the host, not the UI thread.");
             var waited = Stopwatch.StartNew();
