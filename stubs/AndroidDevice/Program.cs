@@ -2,7 +2,8 @@
 // starts it the way Android does (the [Application] class, then the MainLauncher activity), and
 // takes a user's touches from standard input, printing the screen after each:
 //   screen | tap <view-id> [n] | type <view-id> <text> | button positive|negative|neutral
-//   menu <item-id> | back | network on|off | quit
+//   menu <item-id> | back | network on|off | pick <file> | quit
+// (pick: the picker or camera the app opened answers with that file)
 // The device keeps its own data (settings file, database) in its data folder; on first start its
 // settings point the app at the ERP server replacement, with Remember me on.
 using System;
@@ -93,8 +94,11 @@ namespace AndroidDevice
                         case "network":
                             Device.SetNetwork(Arg(parts, 1) == "on");
                             break;
+                        case "pick":
+                            Device.Pick(line.Substring(4).Trim());
+                            break;
                         default:
-                            Console.WriteLine("?? commands: screen, tap <id> [n], type <id> <text>, button positive|negative|neutral, menu <id>, back, network on|off, quit");
+                            Console.WriteLine("?? commands: screen, tap <id> [n], type <id> <text>, button positive|negative|neutral, menu <id>, back, network on|off, pick <file>, quit");
                             continue;
                     }
                 }

@@ -17,13 +17,29 @@ namespace AndroidStandIn
 
         public IReadOnlyList<Activity> All => stack;
 
+        /// <summary>The other app's screen (picker, camera) that the caller waits on for a result.</summary>
+        public (Activity Caller, int RequestCode, Intent Target)? Waiting { get; private set; }
+
+        /// <summary>The other app answers with the file the user picked or took: written to the camera's output, else returned as the result's data.</summary>
+        public void Answer(string file)
+        {
+            var (caller, requestCode, target) = Waiting ?? throw new InvalidOperationException("No other app is waiting for a file.");
+            Waiting = null;
+            var data = new Intent();
+            var output = target.ExtrasBundle.GetRaw(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+            if (output != null) System.IO.File.Copy(file, output.Path, true);
+            else data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(file))));
+            caller.PerformActivityResult(requestCode, Result.Ok, data);
+        }
+
         /// <summary>startActivity: queued, as on a device, so the caller's handler finishes first.</summary>
         public void Start(Context from, Intent intent, int requestCode, Android.OS.Bundle options)
         {
             if (intent.Component == null)
             {
                 var target = intent.Action == Intent.ActionChooser ? intent.ExtrasBundle.GetRaw(Intent.ExtraIntent) as Intent ?? intent : intent;
-                Device.Note($"intent for another app: {target}");
+                Device.Note($"intent for another app{(requestCode >= 0 ? " (waiting for a result)" : "")}: {target}");
+                if (requestCode >= 0) Waiting = (from as Activity, requestCode, target);
                 return;
             }
             var caller = from as Activity;

@@ -165,6 +165,9 @@ namespace AndroidStandIn
         public static void Menu(string itemId) => Do(() => Touch.Menu(itemId));
 
         public static void Back() => Do(() => Touch.Back());
+
+        /// <summary>Answers the picker or camera the app is waiting on with this file.</summary>
+        public static void Pick(string file) => Do(() => Activities.Answer(file));
         #endregion
     }
 }
