@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ErpServer
 {
-    public static class Rules
+    public static partial class Rules
     {
         #region Computed fields
 
