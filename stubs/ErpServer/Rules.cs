@@ -48,6 +48,8 @@ namespace ErpServer
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
+                case "res.partner.opportunity_count": case "res.partner.meeting_count": case "res.partner.sale_order_count": case "res.partner.total_invoiced":
+                    return PartnerCount(env, rec, field);
                 case "res.partner.commercial_partner_id":
                     var p = rec;
                     while (p["is_company"]?.Type != JTokenType.Boolean || !(bool)p["is_company"])
@@ -104,6 +106,8 @@ namespace ErpServer
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "res.partner.onchange": return PartnerOnchange(env, args);
+                case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":

@@ -382,16 +382,15 @@ namespace GarteVel.ViewModels
                     return await taskCompletion.Task;
                 }
 
-                // When the branch field is hidden no alert is shown and the completion source is
-                // never set, so the awaited task does not finish and nothing is sent.
+                // A branch is required only when the branch field is shown.
                 if (SelectBranchId == 0)
                 {
                     if (Configuration.IsBranchShow)
                     {
                         NotifierHelper.ShowAlert(LocalizeStrings.LocalizationResources.SelectBranch);
                         taskCompletion.SetResult(false);
+                        return await taskCompletion.Task;
                     }
-                    return await taskCompletion.Task;
                 }
 
 
