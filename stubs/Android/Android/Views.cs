@@ -253,6 +253,13 @@ namespace Android.Views
 
         internal override IEnumerable<View> ChildViews => children;
 
+        /// <summary>As on Android, a group's selected state is passed on to its children.</summary>
+        public override bool Selected
+        {
+            get => base.Selected;
+            set { base.Selected = value; foreach (var child in children) child.Selected = value; }
+        }
+
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 

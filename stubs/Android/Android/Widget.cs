@@ -123,6 +123,7 @@ namespace Android.Widget
             {
                 if (isChecked == value) return;
                 isChecked = value;
+                if (value && this is RadioButton radio && ParentGroup is RadioGroup group) group.UncheckOthers(radio);
                 CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
             }
         }
@@ -150,6 +151,18 @@ namespace Android.Widget
     public partial class RadioButton : CompoundButton
     {
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    /// <summary>A layout's radio group: checking one of its radio buttons unchecks the others.</summary>
+    [Register("android/widget/RadioGroup")]
+    public partial class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        internal void UncheckOthers(RadioButton checkedButton)
+        {
+            foreach (var other in ChildViews.OfType<RadioButton>().Where(b => b != checkedButton)) other.Checked = false;
+        }
     }
 
     [Register("android/widget/ImageView")]

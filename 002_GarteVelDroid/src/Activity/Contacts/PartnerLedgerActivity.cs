@@ -284,6 +284,8 @@ namespace GarteVel.Droid.Activity.Contacts
                 txtStartDateLabel.Visibility = !string.IsNullOrEmpty(txtStartDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
                 txtEndDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_to) ? string.Empty : _partnerLedgerViewModel._item.date_to.ToString(Utils.DateFormat);
                 txtEndDateLabel.Visibility = !string.IsNullOrEmpty(txtEndDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
+                SetPatnersView();
+                SetJournalView();
             }
             catch (Exception ex)
             {
