@@ -1,6 +1,7 @@
 // Replacement for the ERP server: the contacts rules of stubs/ErpServer (joined from Rules.cs): a
 // partner's counts of opportunities, meetings, sale orders and its invoiced total, the contact form's
-// onchange (a person takes its company's address), and the partner ledger wizard's defaults.
+// onchange (a person takes its company's address), the refusal to delete a user's partner, and the
+// partner ledger wizard's defaults.
 using Newtonsoft.Json.Linq;
 
 namespace ErpServer
@@ -54,6 +55,18 @@ namespace ErpServer
             if (names.Contains("company_id"))
                 domain["branch_id"] = new JArray { new JArray("id", "in", new JArray(env.Search("res.branch", new JArray { new JArray("company_id", "=", Env.AsId(values["company_id"])) }).Select(b => b["id"]))) };
             return new JObject { ["value"] = value, ["domain"] = domain };
+        }
+
+        /// <summary>
+        /// res.partner unlink: a partner a user signs in with cannot be deleted (the user's
+        /// partner_id restricts it); null lets the engine delete the others.
+        /// </summary>
+        static JToken PartnerUnlink(Env env, List<int> ids)
+        {
+            var user = env.Db.Table("res.users").Values.FirstOrDefault(u => ids.Contains(Env.AsId(u["partner_id"])));
+            if (user != null)
+                throw new UserError($"The operation cannot be completed: another model requires the record being deleted. If possible, archive it instead.\n\nModel: User (res.users), Record: {user["name"]}");
+            return null;
         }
 
         /// <summary>

@@ -107,6 +107,7 @@ namespace ErpServer
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
                 case "res.partner.onchange": return PartnerOnchange(env, args);
+                case "res.partner.unlink": return PartnerUnlink(env, ids);
                 case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
