@@ -250,24 +250,29 @@ namespace ErpServer
             await Json(ctx, Reply(null, new JObject { ["device_id"] = id }));
         }
 
-        /// <summary>web/signup: a new portal user and partner; the CSRF token must be one this server issued.</summary>
+        /// <summary>
+        /// web/signup: a new portal user and partner; the CSRF token must be one this server issued.
+        /// A refused sign-up answers 400 with the reason as text.
+        /// </summary>
         async Task SignUp(HttpContext ctx, IFormCollection form)
         {
             var db = Db(seed["databases"].First().ToString());
-            if (!csrfTokens.TryRemove((string)form["csrf_token"] ?? "", out _) || string.IsNullOrEmpty(form["login"]) || form["password"] != form["confirm_password"])
-            {
-                ctx.Response.StatusCode = 400;
-                return;
-            }
+            string refusal = !csrfTokens.TryRemove((string)form["csrf_token"] ?? "", out _) ? "Invalid CSRF token."
+                : string.IsNullOrEmpty(form["login"]) ? "The email address is required."
+                : form["password"] != form["confirm_password"] ? "Passwords do not match; please retype them." : null;
             lock (db.Lock)
             {
                 var env = new Env(db, 1);
-                if (env.Search("res.users", new JArray { new JArray("login", "=ilike", (string)form["login"]) }).Any())
-                    throw new UserError("Another user is already registered using this email address.");
-                var partner = env.Create("res.partner", new JObject { ["name"] = (string)form["name"], ["email"] = (string)form["login"] });
-                env.Create("res.users", new JObject { ["name"] = (string)form["name"], ["login"] = (string)form["login"], ["password"] = (string)form["password"], ["partner_id"] = partner, ["share"] = true, ["groups"] = new JArray("base.group_portal") });
+                if (refusal == null && env.Search("res.users", new JArray { new JArray("login", "=ilike", (string)form["login"]) }).Any())
+                    refusal = "Another user is already registered using this email address.";
+                if (refusal == null)
+                {
+                    var partner = env.Create("res.partner", new JObject { ["name"] = (string)form["name"], ["email"] = (string)form["login"] });
+                    env.Create("res.users", new JObject { ["name"] = (string)form["name"], ["login"] = (string)form["login"], ["password"] = (string)form["password"], ["partner_id"] = partner, ["share"] = true, ["groups"] = new JArray("base.group_portal") });
+                }
             }
-            await Text(ctx, "ok");
+            if (refusal != null) ctx.Response.StatusCode = 400;
+            await Text(ctx, refusal ?? "ok");
         }
 
         #endregion

@@ -1,5 +1,6 @@
 // Stand-in for Xam.Plugin.LatestVersion: the app store holds no newer version than the one
-// installed, so no update is ever offered; opening the store does nothing.
+// installed, so no update is offered; only a test's own call (StoreVersionNumber) puts a newer
+// version in the store. Opening the store does nothing.
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -23,6 +24,9 @@ namespace Plugin.LatestVersion
         static readonly Lazy<ILatestVersion> current = new Lazy<ILatestVersion>(() => new StoreStandIn());
 
         public static ILatestVersion Current => current.Value;
+
+        /// <summary>The store's newest version; null: the installed one. Only tests set it.</summary>
+        public static string StoreVersionNumber { get; set; }
     }
 
     class StoreStandIn : ILatestVersion
@@ -37,9 +41,9 @@ namespace Plugin.LatestVersion
             Task.FromResult(new Version(InstalledVersionNumber) >= new Version(GetLatestVersionNumber().Result));
 
         /// <summary>
-        /// The store's newest version is the installed one.
+        /// The store's newest version: the installed one unless a test put a newer one there.
         /// </summary>
-        public Task<string> GetLatestVersionNumber() => Task.FromResult(InstalledVersionNumber);
+        public Task<string> GetLatestVersionNumber() => Task.FromResult(CrossLatestVersion.StoreVersionNumber ?? InstalledVersionNumber);
 
         public Task OpenAppInStore() => Task.CompletedTask;
     }

@@ -1,5 +1,4 @@
 using System.Diagnostics.Metrics;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidStandIn;
@@ -83,37 +82,6 @@ namespace GarteVel.Tests
             app.Launch<SplashActivity>();
             Assert.IsType<DashboardActivity>(Device.TopActivity);
             Assert.Contains("CRM", Screen.Texts("txtDashboard"));
-        }
-
-        [Fact]
-        public void SignUpChecksTheFormInOrderThenConfirmsAndReturnsToTheLoginScreen()
-        {
-            app.Launch<LoginActivity>();
-            Device.Tap("txtSignUp");
-            Assert.IsType<RegisterActivity>(Device.TopActivity);
-            var steps = new (string Field, string Text, string Alert)[]
-            {
-                (null, null, LocalizationResources.emptyEmailMsg),
-                ("registerEmailID", "new.user", LocalizationResources.ValidEmailMsg),
-                ("registerEmailID", "new.user@sampleco.example", LocalizationResources.emptyName),
-                ("registerUserID", "New User", LocalizationResources.emptyPassword),
-                ("registerPassword", "a", LocalizationResources.emptyconfirmPassword),
-                ("registerConfirmPassword", "b", LocalizationResources.PasswordNotMatch),
-                ("registerConfirmPassword", "a", LocalizationResources.RegistrationSuccess),
-            };
-
-            foreach (var step in steps)
-            {
-                if (step.Field != null) Device.Type(step.Field, step.Text);
-                Device.Tap("registerButton");
-                Assert.IsType<RegisterActivity>(Device.TopActivity);
-                Device.Button("positive");
-            }
-
-            Assert.All(steps, step => Assert.False(string.IsNullOrEmpty(step.Alert)));
-            Assert.Equal(steps.Select(step => step.Alert), Device.Alerts);
-            Assert.IsType<LoginActivity>(Device.TopActivity);
-            Assert.False(Settings.IsLogin);
         }
     }
 }

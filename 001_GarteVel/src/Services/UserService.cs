@@ -116,6 +116,8 @@ namespace GarteVel.Services
                         RememberMe = true
                     });
                 }
+                // A refused sign-up carries the server's message.
+                objUserModel = new ServiceResult<UserModel>() { Status = StatusType.Failed, Message = await response.Content.ReadAsStringAsync() };
             }
             catch (Exception ex)
             {
@@ -126,7 +128,6 @@ namespace GarteVel.Services
                 };
             }
 
-            // Null when sign-up returns anything other than 200 OK.
             return objUserModel;
         }
 

@@ -58,24 +58,24 @@ namespace GarteVel.ViewModels
                 if (!ConnectivityHelper.IsNetworkAvailable())
                     return;
 
-                // Local data is cleared before the temporary login, so any previous session's data
-                // is gone even if the login then fails.
+                // Local data is cleared before the sign-up, so any previous session's data is gone
+                // even if the sign-up then fails.
                 Utility.ClearAllData();
-
-                LoginRequest objLogin = new LoginRequest();
-                objLogin.Password = "YOUR_PASSWORD";
-                objLogin.Login = "admin@company.example";
 
                 UserService objService = new UserService();
 
                 LoadingIndicator.Show("Loading...");
 
-                var loginResponse = await objService.GetTempLogin(objLogin);
+                var registerResponse = await objService.GetRegister(request);
 
                 LoadingIndicator.Dismiss();
-                // The callback runs only on success; on any validation failure, offline or
-                // exception it is never called, so callers must not wait on it.
-                callback(true);
+                // The callback runs only on success; a refused sign-up shows the server's message,
+                // and on a validation failure, offline or exception it is never called, so callers
+                // must not wait on it.
+                if (registerResponse != null && registerResponse.Status == StatusType.Success)
+                    callback(true);
+                else
+                    NotifierHelper.ShowAlert(registerResponse?.Message ?? LocalizationResources.SomethingWentWrong, LocalizationResources.Ok);
             }
             catch (Exception ex)
             {

@@ -426,7 +426,7 @@ namespace GarteVel.Droid.Activity
             switch (item.ItemId)
             {
                 case Resource.Id.action_delete:
-                    Utils.ShowAlert(this, string.Empty, this.Resources.GetString(Resource.String.deleteMessageTitle), this.Resources.GetString(Resource.String.okText), DeleteClick, this.Resources.GetString(Resource.String.cancelText));
+                    Utils.ShowAlert(this, string.Empty, this.Resources.GetString(Resource.String.okText), this.Resources.GetString(Resource.String.cancelText), DeleteClick, this.Resources.GetString(Resource.String.deleteMessageTitle));
                     return true;
                 // Handled so the menu closes, with no action.
                 case Resource.Id.action_item3:
