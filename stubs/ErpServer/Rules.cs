@@ -39,6 +39,8 @@ namespace ErpServer
             }
             switch (model + "." + field)
             {
+                case "hr.holidays.user_id": case "hr.holidays.department_id": case "hr.holidays.number_of_days": case "hr.holidays.can_reset":
+                    return LeaveComputed(env, rec, field);
                 case "mail.activity.state":
                     var due = string.CompareOrdinal(((string)rec["date_deadline"] ?? Env.Today).Substring(0, 10), Env.Today);
                     return due < 0 ? "overdue" : due == 0 ? "today" : "planned";
@@ -99,6 +101,9 @@ namespace ErpServer
             }
             switch (model + "." + method)
             {
+                case "hr.holidays.default_get": case "hr.holidays.onchange": case "hr.holidays.create": case "hr.holidays.write":
+                case "hr.holidays.action_confirm": case "hr.holidays.action_draft": case "hr.holidays.action_approve": case "hr.holidays.action_refuse":
+                    return LeaveMethod(env, method, args, kwargs);
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;

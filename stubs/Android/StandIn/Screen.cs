@@ -134,7 +134,8 @@ namespace AndroidStandIn
         static View Find(string id, int index)
         {
             var root = TopWindow();
-            var matches = Visible(root).Where(v => v.IdName == id).ToList();
+            // A view without an id (a dialog's date or time picker) goes by its type's name.
+            var matches = Visible(root).Where(v => v.IdName == id || (v.Id == 0 && v.GetType().Name == id)).ToList();
             if (matches.Count == 0) throw new ArgumentException($"No visible view '{id}' on the screen.");
             if (index >= matches.Count) throw new ArgumentException($"Only {matches.Count} visible view(s) '{id}' on the screen.");
             return matches[index];
@@ -159,9 +160,8 @@ namespace AndroidStandIn
                 Click(target);
                 return;
             }
-            var view = Find(id, index ?? 0);
-            if (view is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
-            Click(view);
+            if (first is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
+            Click(Find(id, index ?? 0));
         }
 
         /// <summary>A tap lands on the view, or the nearest clickable view around it.</summary>
@@ -187,7 +187,10 @@ namespace AndroidStandIn
 
         public static void Type(string id, string text)
         {
-            var view = Find(id, 0) as TextView ?? throw new ArgumentException($"'{id}' is not a text field.");
+            var found = Find(id, 0);
+            if (found is DatePicker date && DateTime.TryParseExact(text, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out var d)) { date.UpdateDate(d.Year, d.Month - 1, d.Day); return; }
+            if (found is TimePicker time && TimeSpan.TryParseExact(text, "hh\\:mm", null, out var t)) { time.Hour = t.Hours; time.Minute = t.Minutes; return; }
+            var view = found as TextView ?? throw new ArgumentException($"'{id}' is not a text field (a date picker takes yyyy-MM-dd, a time picker HH:mm).");
             if (!view.Enabled || !(view is EditText)) throw new ArgumentException($"'{id}' does not take typing.");
             view.RequestFocus();
             view.Text = text;

@@ -660,6 +660,7 @@ namespace GarteVel.Droid.Activity.Leave
                 var response = await createLeaveViewModel.CreateOrUpdateLeaveAsync(request, IsEdit, IsDuplicate);
                 if (response)
                 {
+                    SetResult(Result.Ok);
                     this.OnBackPressed();
                     Utils.ExitAnim(this);
                     Finish();

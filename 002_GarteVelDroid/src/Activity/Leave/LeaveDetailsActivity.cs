@@ -603,7 +603,7 @@ namespace GarteVel.Droid.Activity.Leave
                 {
 
                     // Find User From List
-                    if (_leaveDetailViewModel.LeaveFollowerItems.FindIndex(x => x.UserId == GarteVel.Helpers.Settings.UserId) > -1)
+                    if (_leaveDetailViewModel.LeaveFollowerItems.FindIndex(x => x.UserId == GarteVel.Helpers.Settings.User.PartnerId) > -1)
                     {
                         IsUserFollowing = true;
                     }
@@ -723,7 +723,7 @@ namespace GarteVel.Droid.Activity.Leave
             try
             {
                 await _leaveDetailViewModel.UpdateLeaveStatus(false);
-                SetBottomSheet();
+                ReloadAPI();
                 OverlayView_Click(null, null);
             }
             catch (Exception ex)
@@ -737,7 +737,7 @@ namespace GarteVel.Droid.Activity.Leave
             try
             {
                 await _leaveDetailViewModel.UpdateLeaveStatus(true);
-                SetBottomSheet();
+                ReloadAPI();
                 OverlayView_Click(null, null);
 
             }
@@ -1461,7 +1461,7 @@ namespace GarteVel.Droid.Activity.Leave
                         // The follower list is refreshed only when the call reports success. The
                         // bottom sheet is rebuilt either way, so its label follows
                         // IsUserFollowing.
-                        bool complete = await _leaveDetailViewModel.UnFollowLeaveAsync(GarteVel.Helpers.Settings.UserId);
+                        bool complete = await _leaveDetailViewModel.UnFollowLeaveAsync(GarteVel.Helpers.Settings.User.PartnerId);
                         if (complete)
                         {
                             _lstLeaveFollower = _leaveDetailViewModel.LeaveFollowerItems;
@@ -1471,7 +1471,7 @@ namespace GarteVel.Droid.Activity.Leave
                     }
                     else
                     {
-                        var complete = await _leaveDetailViewModel.FollowLeaveAsync(GarteVel.Helpers.Settings.UserId);
+                        var complete = await _leaveDetailViewModel.FollowLeaveAsync(GarteVel.Helpers.Settings.User.PartnerId);
                         if (complete)
                         {
                             _lstLeaveFollower = _leaveDetailViewModel.LeaveFollowerItems;
