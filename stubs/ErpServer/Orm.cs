@@ -329,7 +329,7 @@ namespace ErpServer
         }
 
         static bool Mentions(JArray domain, string field) =>
-            domain.OfType<JArray>().Any(t => t.Count > 0 && ((string)t[0])?.Split('.')[0] == field);
+            domain.OfType<JArray>().Any(t => t.Count > 0 && t[0].Type == JTokenType.String && ((string)t[0]).Split('.')[0] == field);
 
         /// <summary>Records matching the domain; records with active = false only when the domain tests active.</summary>
         public List<JObject> Search(string model, JToken domain, int offset = 0, int limit = 0, string order = null)

@@ -104,6 +104,10 @@ namespace ErpServer
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
+                case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
+                case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":
+                    return Invoicing(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":

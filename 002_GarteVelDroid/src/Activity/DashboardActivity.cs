@@ -326,10 +326,7 @@ namespace GarteVel.Droid.Activity
                 await _dashboardViewModel.LoadAPIAsync();
                 await _userActivityViewModel.LoadAPIAsync();
 
-                // The result of the invoice call is overwritten on the next line, so IsInvoiceType
-                // is always true after a successful load.
                 Utils.IsInvoiceType = await _dashboardViewModel.LoadInvoiceAPIAsync();
-                Utils.IsInvoiceType = true;
                
                 #region Dashboard
                 lnrLoader.Visibility = ViewStates.Gone;

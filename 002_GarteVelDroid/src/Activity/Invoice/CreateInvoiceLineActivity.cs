@@ -441,6 +441,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 intent.AddFlags(ActivityFlags.ClearTop);
                 intent.PutExtra("isProduct", true);
                 intent.PutExtra("productId", _ProductId);
+                // An invoice line has no product template domain: the picker lists every product.
+                intent.PutExtra("isMasterDomain", "[]");
+                intent.PutExtra("isProductAttribute", true);
                 StartActivityForResult(intent, productRequestCode);
                 Utils.EnterBottomAnim(this);
             }
@@ -503,12 +506,13 @@ namespace GarteVel.Droid.Activity.Invoice
                     IsEdited = _invoiceLineModel != null ? true : false,
                     IsAdded = _invoiceLineModel == null,
                     ProductIdObject = JsonExtension.Serialize<JArray>(json),
+                    UOMIdObject = _invoiceLineModel?.UOMIdObject ?? false,
                 };
-                // TaxId is set on the returned line only when _taxId is positive. Otherwise it
-                // keeps whatever InvoiceLineModel gives it by default.
-                if (_taxId > 0)
+                // TaxId is set on the returned line from the taxes shown (the product's, or those
+                // picked). Otherwise it keeps whatever InvoiceLineModel gives it by default.
+                if (_lstCustomerTaxes.Count > 0)
                 {
-                    InvoiceLine.TaxId = new List<int>() { _taxId };
+                    InvoiceLine.TaxId = _lstCustomerTaxes.Select(x => x.Id).ToList();
                 }
 
                 Intent intent = new Intent();

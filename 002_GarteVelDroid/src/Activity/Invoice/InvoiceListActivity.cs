@@ -547,6 +547,7 @@ namespace GarteVel.Droid.Activity.Invoice
                     if (_invoicesSaleViewModel.FilterItems.Count > 0)
                     {
                         lnrEmptyView.Visibility = ViewStates.Gone;
+                        invoiceSwipeRefreshLayout.Visibility = ViewStates.Visible;
                         lnrListView.Visibility = ViewStates.Visible;
                         recyclerViewInvoice.Visibility = ViewStates.Visible;
                         lnrTab.Visibility = ViewStates.Gone;

@@ -539,6 +539,7 @@ namespace GarteVel.Droid.Activity.Invoice
                     if(_invoicesPurchaseViewModel.FilterItems.Count>0)
                     {
                         lnrEmptyView.Visibility = ViewStates.Gone;
+                        invoicePurchaseSwipeRefreshLayout.Visibility = ViewStates.Visible;
                         lnrListView.Visibility = ViewStates.Visible;
                         recyclerViewPurchase.Visibility = ViewStates.Visible;
                         lnrTab.Visibility = ViewStates.Gone;

@@ -467,9 +467,6 @@ namespace GarteVel.Droid.Activity.Invoice
             try
             {
                 var intent = new Intent(this, typeof(CreateInvoiceActivity));
-                // NoHistory keeps the creation screen out of the back stack once the user leaves
-                // it.
-                intent.AddFlags(ActivityFlags.NoHistory);
                 // The contact scope is forwarded so a new invoice can be tied to the same contact.
                 intent.PutExtra("IsContact", IsContact);
                 intent.PutExtra("ContactId", _contactId);

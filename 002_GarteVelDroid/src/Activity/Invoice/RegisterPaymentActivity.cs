@@ -454,9 +454,6 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                // The cast throws if the view's Tag is not a boxed int. The catch then skips the
-                // whole switch to electronic.
-                var item = (int)(sender as LinearLayout).Tag;
                 isManual = false;
                 lnrSavedPayment.Visibility = ViewStates.Visible;
                 radioElectronic.SetImageResource(Resource.Drawable.check_fill);
@@ -679,6 +676,7 @@ namespace GarteVel.Droid.Activity.Invoice
             {
                 txtSavedPaymentTokenValue.Text = paymentToken.Title;
                 paymentRequest.PaymentTokenId = paymentToken.Id;
+                tokenId = paymentToken.Id;
             }
             catch (Exception ex)
             {
@@ -903,23 +901,22 @@ namespace GarteVel.Droid.Activity.Invoice
                     // request. RegisterId is set only when an account is picked or matched in
                     // BindData, so otherwise it is 0.
                     paymentRequest.WriteoffAccountId = RegisterId;
-                    // tokenId is set only in the isToken branch of the account picker, not by the
-                    // saved-token picker. The token chosen there was written to PaymentTokenId
-                    // earlier and is overwritten here.
+                    // tokenId is the token chosen in the saved-token picker (0 when none was
+                    // chosen).
                     paymentRequest.PaymentTokenId = tokenId;                    
                     paymentRequest.PartnerId = partnerId;
                 }
 
                 if (viewModel.PaymentMode.Count > 0)
                 {
-                    if (selectedPaymentMethod != null)
+                    if (selectedPaymentMethod == null)
                     {
                         selectedPaymentMethod = viewModel.PaymentMode[0];
                     }
                    
-                    // Payment method id and type are fixed values whenever any payment mode
-                    // exists. With no modes they keep whatever the request already held.
-                    paymentRequest.PaymentMethodId = 1;
+                    // The payment method is the one chosen (manual or electronic), else the
+                    // journal's first. With no modes they keep whatever the request already held.
+                    paymentRequest.PaymentMethodId = selectedPaymentMethod.Id;
                     paymentRequest.PaymentType = "inbound";
                 }
                

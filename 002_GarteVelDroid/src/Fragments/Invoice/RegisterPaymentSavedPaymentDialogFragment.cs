@@ -60,7 +60,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                 txtOrderLineEmpty.Text = Resources.GetString(Resource.String.payment_safe_saved);
                 var spinkit = view.FindViewById<ProgressBar>(Resource.Id.spin_kit);
                 spinkit.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, Android.Graphics.PorterDuff.Mode.Multiply);
-                _registerPaymentViewModel = new RegisterPaymentViewModel();
+                _registerPaymentViewModel = new RegisterPaymentViewModel { PartnerId = (Activity as GarteVel.Droid.Activity.Invoice.RegisterPaymentActivity).viewModel.PartnerId };
                 lblPopupTitle.Text = Resources.GetString(Resource.String.payment_token);
                 edtSearch.Hint = Resources.GetString(Resource.String.Search);
                 edtSearch.SetTypeface(FontFactory.GetRobotoMedium(Activity), TypefaceStyle.Normal);
