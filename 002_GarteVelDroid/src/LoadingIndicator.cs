@@ -66,6 +66,9 @@ namespace GarteVel.Droid
                         ft.Remove(prev);
                     }
 
+                    // A loader still showing from an overlapping call is closed first, so Dismiss always
+                    // reaches the one on screen.
+                    dialogFragment?.Dismiss();
                     dialogFragment = LoaderDialogFragment.NewInstance(message);
 
                     dialogFragment.Show(ft, "loaderDialog");

@@ -667,7 +667,7 @@ namespace GarteVel.Services
                         // second step fails, the created payment is left in place and Failed is
                         // returned.
                         var okk = await RegisterPaymentCallButtonApi(response.Result);
-                        if (okk.Error == null)
+                        if (okk.Status == StatusType.Success)
                         {
                             objModel = new ServiceResult<bool>
                             {
@@ -678,7 +678,7 @@ namespace GarteVel.Services
                         }
                         else
                         {
-                            string msg = okk.Error?.Data?.Arguments.Count > 0 ? okk.Error?.Data?.Arguments[0] : okk.Error?.Message;
+                            string msg = okk.Message;
                             objModel = new ServiceResult<bool>
                             {
                                 Status = StatusType.Failed,

@@ -29,7 +29,7 @@ namespace GarteVel.Models.Request
                 "state","has_outstanding","number", "type", "partner_id", "partner_shipping_id", "payment_term_id",
                 "date_invoice", "date_due", "user_id", "team_id", "currency_id", "company_currency_id",
                 "invoice_line_ids", "amount_untaxed", "amount_tax", "amount_total", "residual", "reconciled",
-                "comment", "account_id", "company_id", "name", "message_follower_ids", "activity_ids","message_ids","display_name"
+                "comment", "account_id", "company_id", "name", "message_follower_ids", "activity_ids","message_ids","display_name", "commercial_partner_id"
 
             };
             var args = new JArray();
