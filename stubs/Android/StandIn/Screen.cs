@@ -1,5 +1,6 @@
 // Stand-in for the device's screen and touch input: the screen is written as text (the views that
-// show something, by id), and the user's touches are delivered to the views by id.
+// show something, by id), and the user's touches are delivered to the views by id ("-" for a view
+// without an id that the screen shows).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,10 +132,13 @@ namespace AndroidStandIn
                 foreach (var d in Visible(c)) yield return d;
         }
 
+        /// <summary>A view by its id; "-" names the views without an id that the screen shows (as it writes them).</summary>
+        static bool Named(View v, string id) => id == "-" ? v.IdName == null && v.Describe() != null : v.IdName == id;
+
         static View Find(string id, int index)
         {
             var root = TopWindow();
-            var matches = Visible(root).Where(v => v.IdName == id).ToList();
+            var matches = Visible(root).Where(v => Named(v, id)).ToList();
             if (matches.Count == 0) throw new ArgumentException($"No visible view '{id}' on the screen.");
             if (index >= matches.Count) throw new ArgumentException($"Only {matches.Count} visible view(s) '{id}' on the screen.");
             return matches[index];
@@ -143,7 +147,7 @@ namespace AndroidStandIn
         public static void Tap(string id, int? index)
         {
             var root = TopWindow();
-            var first = Visible(root).FirstOrDefault(v => v.IdName == id) ?? throw new ArgumentException($"No visible view '{id}' on the screen.");
+            var first = Visible(root).FirstOrDefault(v => Named(v, id)) ?? throw new ArgumentException($"No visible view '{id}' on the screen.");
             if (index.HasValue && (first is AdapterView || first is Android.Support.V7.Widget.RecyclerView))
             {
                 var items = ScreenWriter.ItemViews(first);
@@ -200,6 +204,7 @@ namespace AndroidStandIn
             int i = which == "positive" ? 0 : which == "negative" ? 1 : which == "neutral" ? 2 : throw new ArgumentException("positive, negative or neutral");
             var button = dialog.Buttons[i];
             if (button.Visibility != ViewStates.Visible) throw new ArgumentException($"The dialog has no {which} button.");
+            Device.Ui.ParkOperations();
             button.PerformClick();
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for Android's main looper: one UI thread with a message queue and a
 // SynchronizationContext, so `await` resumes on it and Handler/RunOnUiThread queue on it.
-// The device waits for it to settle (no message due, no async handler running, no HTTP request in
-// flight) before it reports the screen.
+// The device waits for it to settle (no message due, no async handler running but one waiting for
+// the answer to an alert, no HTTP request in flight) before it reports the screen.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,6 +29,7 @@ namespace AndroidStandIn
         long seq;
         bool running;
         int operations;
+        int parked;
         static int httpInFlight;
         static MeterListener httpListener;
         long lastActivity;
@@ -68,6 +69,7 @@ namespace AndroidStandIn
             Interlocked.Decrement(ref operations);
             lock (gate)
             {
+                parked = Math.Min(parked, Volatile.Read(ref operations));
                 lastActivity = clock.ElapsedMilliseconds;
                 Monitor.PulseAll(gate);
             }
@@ -157,8 +159,21 @@ namespace AndroidStandIn
                 if (m.Due <= now) due = true;
                 else nextDelayed = Math.Min(nextDelayed, m.Due);
             }
-            return running || due || Volatile.Read(ref operations) > 0 || Volatile.Read(ref httpInFlight) > 0;
+            return running || due || (Volatile.Read(ref operations) > parked && !AwaitingAnswer()) || Volatile.Read(ref httpInFlight) > 0;
         }
+
+        /// <summary>
+        /// The async handlers running when the user answers an alert were waiting on that answer; after
+        /// it they may wait on nothing (a confirmation whose "No" never completes its task), so until
+        /// one of them ends they no longer keep the device busy. Handlers started later do.
+        /// </summary>
+        public void ParkOperations()
+        {
+            lock (gate) parked = Volatile.Read(ref operations);
+        }
+
+        /// <summary>An async handler that waits for the user's answer to the alert on top is not work in progress.</summary>
+        static bool AwaitingAnswer() => Device.TopActivity?.Dialogs.Count > 0 && Device.TopActivity.Dialogs[Device.TopActivity.Dialogs.Count - 1] is Android.App.AlertDialog;
 
         /// <summary>
         /// Waits until the UI thread has nothing to do: no message due, no async handler running, no
