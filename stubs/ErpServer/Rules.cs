@@ -104,6 +104,8 @@ namespace ErpServer
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "account.analytic.line.create": case "account.analytic.line.write": case "hr.employee.create":
+                    return TimesheetsEmployeesMethod(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":
@@ -169,7 +171,7 @@ namespace ErpServer
                 ["res_id"] = m["res_id"],
                 ["record_name"] = env.Rec((string)m["model"], Env.AsId(m["res_id"])) is JObject r ? env.DisplayName((string)m["model"], r) : "",
                 ["attachment_ids"] = new JArray(Env.Ids(m["attachment_ids"]).Select(id => env.Rec("ir.attachment", id)).Where(a => a != null)
-                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? "application/octet-stream" })),
+                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? Mimetype((string)(a["datas_fname"] ?? a["name"])) })),
                 ["tracking_value_ids"] = new JArray(),
             };
         }
