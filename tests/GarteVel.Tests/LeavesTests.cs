@@ -45,9 +45,9 @@ namespace GarteVel.Tests
         static void PickDateTime(string layout, string date, string time)
         {
             Device.Tap(layout);
-            Device.Type("DatePicker", date);
+            Device.Type("-", date);
             Device.Button("positive");
-            Device.Type("TimePicker", time);
+            Device.Type("-", time);
             Device.Button("positive");
         }
 
