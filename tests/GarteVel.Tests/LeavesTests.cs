@@ -22,8 +22,18 @@ namespace GarteVel.Tests
         /// <summary>Signs in and opens the Leaves tile.</summary>
         void OpenLeaves(string login = Helpers.Configuration.DefaultUsername, string password = Helpers.Configuration.DefaultPassword)
         {
+            SignIn(login, password);
+            OpenTile();
+        }
+
+        void SignIn(string login = Helpers.Configuration.DefaultUsername, string password = Helpers.Configuration.DefaultPassword)
+        {
             app.Launch<LoginActivity>();
             app.SignIn(login, password);
+        }
+
+        static void OpenTile()
+        {
             Device.Tap("txtDashboard", Array.IndexOf(Screen.Texts("txtDashboard"), "Leaves"));
             Assert.IsType<LeaveActivity>(Device.TopActivity);
         }
@@ -87,8 +97,9 @@ namespace GarteVel.Tests
         [Fact]
         public async Task AManagerApprovesOneTeamRequestAndRefusesAnother()
         {
+            SignIn();
             int later = await Request(2, "Conference", "2099-05-02 03:30:00"), earlier = await Request(2, "Moving day", "2099-05-01 03:30:00");
-            OpenLeaves();
+            OpenTile();
             Device.Tap("tabs", 1);
 
             Device.Tap("btnApprove", 0);
@@ -132,8 +143,9 @@ namespace GarteVel.Tests
         [Fact]
         public async Task ARequestIsEditedFromItsScreenAndDuplicated()
         {
+            SignIn();
             int id = await Request(1, "Wedding", "2099-06-01 03:30:00");
-            OpenLeaves();
+            OpenTile();
             TapRow("rcvLeave", "2099-06-01 03:30:00");
 
             Device.Menu("menu_edit");
@@ -154,8 +166,9 @@ namespace GarteVel.Tests
         [Fact]
         public async Task ARequestIsDeletedFromItsEditScreenAfterTheConfirmation()
         {
+            SignIn();
             int id = await Request(1, "Sports day", "2099-07-01 03:30:00");
-            OpenLeaves();
+            OpenTile();
             TapRow("rcvLeave", "2099-07-01 03:30:00");
             Device.Menu("menu_edit");
 
@@ -172,8 +185,9 @@ namespace GarteVel.Tests
         [Fact]
         public async Task ARequestsScreenShowsItsStatusResetsConfirmsAndFollows()
         {
+            SignIn();
             int id = await Request(1, "Exam", "2099-08-01 03:30:00");
-            OpenLeaves();
+            OpenTile();
             TapRow("rcvLeave", "2099-08-01 03:30:00");
             Assert.IsType<LeaveDetailsActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Exam" }, Screen.Texts("txtLeaveName"));
@@ -198,11 +212,12 @@ namespace GarteVel.Tests
         [Fact]
         public async Task AMessageWithAPhotoAndAFileIsPostedAndFollowersAreAddedAndRemoved()
         {
+            SignIn();
             int id = await Request(1, "Surgery", "2099-09-01 03:30:00");
             var folder = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllBytes(Path.Combine(folder, "scan.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGM4AAAAwgDBUl5XUQAAAABJRU5ErkJggg=="));
             File.WriteAllText(Path.Combine(folder, "certificate.pdf"), "%PDF-1.4\n%%EOF\n");
-            OpenLeaves();
+            OpenTile();
             TapRow("rcvLeave", "2099-09-01 03:30:00");
 
             Device.Tap("imgGallery");

@@ -597,9 +597,7 @@ namespace GarteVel.Droid.Activity.Leave
             {
                 // Set Options in Bottom Sheet
                 List<BottomSheet> BottomSheetFollowUnfollow = new List<BottomSheet>();
-                // IsUserFollowing is recomputed only when the list has entries. With zero
-                // followers it keeps whatever value it had before.
-                if (_leaveDetailViewModel.LeaveFollowerItems.Count > 0)
+                // IsUserFollowing is recomputed from the list, also when it is empty.
                 {
 
                     // Find User From List
