@@ -39,6 +39,8 @@ namespace ErpServer
             }
             switch (model + "." + field)
             {
+                case "hr.holidays.user_id": case "hr.holidays.department_id": case "hr.holidays.number_of_days": case "hr.holidays.can_reset":
+                    return LeaveComputed(env, rec, field);
                 case "mail.activity.state":
                     var due = string.CompareOrdinal(((string)rec["date_deadline"] ?? Env.Today).Substring(0, 10), Env.Today);
                     return due < 0 ? "overdue" : due == 0 ? "today" : "planned";
@@ -101,6 +103,9 @@ namespace ErpServer
             }
             switch (model + "." + method)
             {
+                case "hr.holidays.default_get": case "hr.holidays.onchange": case "hr.holidays.create": case "hr.holidays.write":
+                case "hr.holidays.action_confirm": case "hr.holidays.action_draft": case "hr.holidays.action_approve": case "hr.holidays.action_refuse":
+                    return LeaveMethod(env, method, args, kwargs);
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
@@ -109,6 +114,12 @@ namespace ErpServer
                 case "res.partner.onchange": return PartnerOnchange(env, args);
                 case "res.partner.unlink": return PartnerUnlink(env, ids);
                 case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
+                case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
+                case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
+                case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":
+                    return Invoicing(env, model, method, args, kwargs);
+                case "account.analytic.line.create": case "account.analytic.line.write": case "hr.employee.create":
+                    return TimesheetsEmployeesMethod(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":
@@ -174,7 +185,7 @@ namespace ErpServer
                 ["res_id"] = m["res_id"],
                 ["record_name"] = env.Rec((string)m["model"], Env.AsId(m["res_id"])) is JObject r ? env.DisplayName((string)m["model"], r) : "",
                 ["attachment_ids"] = new JArray(Env.Ids(m["attachment_ids"]).Select(id => env.Rec("ir.attachment", id)).Where(a => a != null)
-                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? "application/octet-stream" })),
+                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? Mimetype((string)(a["datas_fname"] ?? a["name"])) })),
                 ["tracking_value_ids"] = new JArray(),
             };
         }

@@ -115,8 +115,8 @@ namespace GarteVel.Models.Request
                 });
             }
 
-            innerJson.Add("args", kwargs);
             innerJson.Add("method", "read");
+            innerJson.Add("args", kwargs);
             innerJson.Add("kwargs", new JObject());
             obj.Add("params", innerJson);
             return obj.ToString();
