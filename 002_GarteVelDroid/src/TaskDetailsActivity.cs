@@ -304,7 +304,7 @@ namespace GarteVel.Droid
             {
                 if (_taskDetailViewModel.TasksFollowerItems.Count > 0)
                 {
-                    if (_taskDetailViewModel.TasksFollowerItems.FindIndex(x => x.UserId == Helpers.Settings.UserId) > -1)
+                    if (_taskDetailViewModel.TasksFollowerItems.FindIndex(x => x.UserId == Helpers.Settings.User.PartnerId) > -1)
                         IsUserFollowing = true;
                     else
                         IsUserFollowing = false;
@@ -1451,7 +1451,7 @@ namespace GarteVel.Droid
 
                 if (IsUserFollowing)
                 {
-                    bool isDone = await _taskDetailViewModel.UnFollowTaskAsync(Helpers.Settings.UserId);
+                    bool isDone = await _taskDetailViewModel.UnFollowTaskAsync(Helpers.Settings.User.PartnerId);
                     if (isDone)
                     {
                         _lstTaskFollower = _taskDetailViewModel.TasksFollowerItems;
@@ -1460,7 +1460,7 @@ namespace GarteVel.Droid
                 }
                 else
                 {
-                    bool isDone = await _taskDetailViewModel.FollowTaskAsync(Helpers.Settings.UserId);
+                    bool isDone = await _taskDetailViewModel.FollowTaskAsync(Helpers.Settings.User.PartnerId);
                     if (isDone)
                     {
                         _lstTaskFollower = _taskDetailViewModel.TasksFollowerItems;

@@ -46,6 +46,9 @@ namespace ErpServer
                     return rec["res_model"]?.Type == JTokenType.String ? rec["res_model"] : env.Rec("ir.model", Env.AsId(rec["res_model_id"]))?["model"] ?? false;
                 case "mail.activity.icon":
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
+                case "project.project.task_count":
+                case "project.task.subtask_count":
+                case "project.task.date_deadline": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
                 case "res.partner.commercial_partner_id":
@@ -102,6 +105,10 @@ namespace ErpServer
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
+                case "project.task.default_get":
+                case "project.task.onchange":
+                case "project.task.create":
+                case "ir.attachment.create": return ProjectMethod(env, model, method, args, kwargs);
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
                 case "mail.message.message_format":
