@@ -178,12 +178,12 @@ namespace Android.Content
         public abstract void OnReceive(Context context, Intent intent);
     }
 
-    /// <summary>Content provider access: the device holds no media or documents, so queries find nothing.</summary>
+    /// <summary>Content provider access: the device holds no media; documents picked through the system picker are answered (StandIn/Documents.cs).</summary>
     public partial class ContentResolver : Java.Lang.Object
     {
         internal static readonly ContentResolver Instance = new ContentResolver();
 
-        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => AndroidStandIn.Documents.Query(uri, projection);
 
         public System.IO.Stream OpenInputStream(Android.Net.Uri uri)
         {
@@ -193,7 +193,7 @@ namespace Android.Content
             throw new Java.IO.FileNotFoundException(uri?.ToString());
         }
 
-        public string GetType(Android.Net.Uri uri) => null;
+        public string GetType(Android.Net.Uri uri) => AndroidStandIn.Documents.TypeOf(uri);
     }
 
     public static partial class ContentUris

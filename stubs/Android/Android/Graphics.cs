@@ -92,7 +92,61 @@ namespace Android.Graphics
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.config_);
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.config_);
 
-        public bool Compress(CompressFormat format, int quality, System.IO.Stream stream) => true;
+        /// <summary>Writes the bitmap as a JPEG or PNG of its size, every pixel mid grey (the pixels are not kept).</summary>
+        public bool Compress(CompressFormat format, int quality, System.IO.Stream stream)
+        {
+            var bytes = format == CompressFormat.Png ? Png() : Jpeg();
+            stream.Write(bytes, 0, bytes.Length);
+            return true;
+        }
+
+        /// <summary>Baseline greyscale JPEG whose Huffman tables hold one code each: every 8x8 block is "DC unchanged, end of block".</summary>
+        byte[] Jpeg()
+        {
+            var o = new System.IO.MemoryStream();
+            void W(params int[] b) { foreach (var x in b) o.WriteByte((byte)x); }
+            W(0xFF, 0xD8, 0xFF, 0xDB, 0x00, 0x43, 0x00);
+            for (int i = 0; i < 64; i++) W(1);
+            W(0xFF, 0xC0, 0x00, 0x0B, 0x08, Height >> 8, Height & 0xFF, Width >> 8, Width & 0xFF, 0x01, 0x01, 0x11, 0x00);
+            foreach (var table in new[] { 0x00, 0x10 })
+            {
+                W(0xFF, 0xC4, 0x00, 0x14, table, 0x01);
+                for (int i = 0; i < 15; i++) W(0);
+                W(0x00);
+            }
+            W(0xFF, 0xDA, 0x00, 0x08, 0x01, 0x01, 0x00, 0x00, 0x3F, 0x00);
+            int bits = 2 * ((Width + 7) / 8) * ((Height + 7) / 8);
+            for (int i = 0; i < bits / 8; i++) W(0);
+            if (bits % 8 != 0) W((1 << (8 - bits % 8)) - 1);
+            W(0xFF, 0xD9);
+            return o.ToArray();
+        }
+
+        /// <summary>8-bit greyscale PNG.</summary>
+        byte[] Png()
+        {
+            var o = new System.IO.MemoryStream();
+            void Chunk(string type, byte[] data)
+            {
+                var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+                uint crc = 0xFFFFFFFF;
+                foreach (var b in body)
+                {
+                    crc ^= b;
+                    for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+                }
+                foreach (var x in Int(data.Length).Concat(body).Concat(Int((int)~crc))) o.WriteByte(x);
+            }
+            static byte[] Int(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
+            o.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            Chunk("IHDR", Int(Width).Concat(Int(Height)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray());
+            var pixels = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+                for (int y = 0; y < Height; y++) { z.WriteByte(0); for (int x = 0; x < Width; x++) z.WriteByte(0x80); }
+            Chunk("IDAT", pixels.ToArray());
+            Chunk("IEND", new byte[0]);
+            return o.ToArray();
+        }
 
         public sealed partial class Config : Java.Lang.Object
         {

@@ -224,8 +224,9 @@ namespace Android.Media
 
     public static partial class ThumbnailUtils
     {
-        /// <summary>The device cannot decode video: no thumbnail, as for an unreadable file.</summary>
-        public static Android.Graphics.Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind) => null;
+        /// <summary>A frame of the video's mini-kind size (512x384) for a video file; none for a missing file.</summary>
+        public static Android.Graphics.Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind) =>
+            System.IO.File.Exists(filePath) ? Android.Graphics.Bitmap.CreateBitmap(512, 384, Android.Graphics.Bitmap.Config.Argb8888) : null;
     }
 }
 

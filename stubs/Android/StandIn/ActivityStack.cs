@@ -20,7 +20,10 @@ namespace AndroidStandIn
         /// <summary>The other app's screen (picker, camera) that the caller waits on for a result.</summary>
         public (Activity Caller, int RequestCode, Intent Target)? Waiting { get; private set; }
 
-        /// <summary>The other app answers with the file the user picked or took: written to the camera's output, else returned as the result's data.</summary>
+        /// <summary>
+        /// The other app answers with the file the user picked or took: written to the camera's output, else returned as the
+        /// result's data (the system document picker's as a content:// document uri, see Documents).
+        /// </summary>
         public void Answer(string file)
         {
             var (caller, requestCode, target) = Waiting ?? throw new InvalidOperationException("No other app is waiting for a file.");
@@ -28,6 +31,7 @@ namespace AndroidStandIn
             var data = new Intent();
             var output = target.ExtrasBundle.GetRaw(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
             if (output != null) System.IO.File.Copy(file, output.Path, true);
+            else if (target.Action == Intent.ActionOpenDocument) data.SetData(Documents.Publish(file));
             else data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(file))));
             caller.PerformActivityResult(requestCode, Result.Ok, data);
         }

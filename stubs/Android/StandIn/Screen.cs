@@ -159,9 +159,8 @@ namespace AndroidStandIn
                 Click(target);
                 return;
             }
-            var view = Find(id, index ?? 0);
-            if (view is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
-            Click(view);
+            if (first is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
+            Click(Find(id, index ?? 0));
         }
 
         /// <summary>A tap lands on the view, or the nearest clickable view around it.</summary>
