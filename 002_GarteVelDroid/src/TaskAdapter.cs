@@ -204,6 +204,7 @@ namespace GarteVel.Droid
                 Intent intent = new Intent(_context, typeof(CreateTaskActivity));
                 intent.AddFlags(ActivityFlags.ClearTop);
                 intent.PutExtra("task", JsonConvert.SerializeObject(_lstTask[pos]));
+                intent.PutExtra("taskId", _lstTask[pos].Id);
                 _context.StartActivity(intent);
                 Utils.EnterAnim(_context);
                 // Assumes the button sits two levels below the SwipeLayout. A different layout

@@ -1389,7 +1389,7 @@ namespace GarteVel.Droid
                     Intent intent = new Intent(this, typeof(TagListActivity));
                     intent.AddFlags(ActivityFlags.ClearTop);
                     intent.PutExtra("isDetail", true);
-                    intent.PutExtra("TaskModelObject", JsonConvert.SerializeObject(objTask));
+                    intent.PutExtra("TaskModelObject", objTask.Serialize());
                     intent.PutExtra("selectedTags", JsonConvert.SerializeObject(_lstUpdatedTag));
                     StartActivityForResult(intent, 5);
                     Utils.EnterBottomAnim(this);

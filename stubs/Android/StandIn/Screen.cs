@@ -160,6 +160,14 @@ namespace AndroidStandIn
                 return;
             }
             if (first is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
+            if (index.HasValue && first is ViewGroup group && Visible(root).Count(v => v.IdName == id) == 1)
+            {
+                // One container (e.g. a flexbox of chips): its n-th tappable view.
+                var targets = Visible(group).Skip(1).Where(v => v.HandlesTap && v.Enabled).ToList();
+                if (index.Value >= targets.Count) throw new ArgumentException($"'{id}' has {targets.Count} tappable view(s).");
+                Click(targets[index.Value]);
+                return;
+            }
             Click(Find(id, index ?? 0));
         }
 

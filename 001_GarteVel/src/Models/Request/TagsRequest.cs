@@ -115,6 +115,7 @@ namespace GarteVel.Models.Request
                 });
             }
 
+            innerJson.Add("method", "read");
             innerJson.Add("args", kwargs);
             innerJson.Add("kwargs", new JObject());
             obj.Add("params", innerJson);
