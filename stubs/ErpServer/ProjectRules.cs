@@ -12,11 +12,11 @@ namespace ErpServer
 
         /// <summary>
         /// project.project.task_count and project.task.subtask_count, counted from the stored tasks;
-        /// a task's date_deadline, null when it has none (the client reads it as a text it parses
-        /// unless empty).
+        /// a task's date_deadline and description, null when it has none (the client reads them as
+        /// texts it parses or shows unless empty).
         /// </summary>
         static JToken ProjectComputed(Env env, string model, JObject rec, string field) =>
-            field == "date_deadline" ? (rec["date_deadline"]?.Type == JTokenType.String ? rec["date_deadline"] : JValue.CreateNull())
+            field == "date_deadline" || field == "description" ? (rec[field]?.Type == JTokenType.String ? rec[field] : JValue.CreateNull())
             : field == "task_count" ? env.Search("project.task", new JArray { new JArray("project_id", "=", rec["id"]) }).Count
                 : env.Search("project.task", new JArray { new JArray("parent_id", "=", rec["id"]) }).Count;
 

@@ -48,7 +48,8 @@ namespace ErpServer
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
                 case "project.project.task_count":
                 case "project.task.subtask_count":
-                case "project.task.date_deadline": return ProjectComputed(env, model, rec, field);
+                case "project.task.date_deadline":
+                case "project.task.description": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
                 case "res.partner.commercial_partner_id":

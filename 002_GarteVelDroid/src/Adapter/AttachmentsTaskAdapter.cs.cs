@@ -164,7 +164,7 @@ namespace GarteVel.Droid.Adapter
                 {
                     var imgCancel = sender as ImageView;
                     var position = (int)imgCancel.Tag;
-                    Utils.ShowAlert(_context, string.Empty, _context.Resources.GetString(Resource.String.DeleteAttachmentValue), _context.Resources.GetString(Resource.String.ok), DeleteClick, _context.Resources.GetString(Resource.String.cancel));
+                    Utils.ShowAlert(_context, string.Empty, _context.Resources.GetString(Resource.String.ok), _context.Resources.GetString(Resource.String.cancel), DeleteClick, _context.Resources.GetString(Resource.String.DeleteAttachmentValue));
                 }
                 catch (Exception ex)
                 {

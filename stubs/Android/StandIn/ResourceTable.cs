@@ -145,6 +145,8 @@ namespace AndroidStandIn
 
         public string GetString(int id)
         {
+            // A colour read as text comes back as #aarrggbb, as Android coerces a resource value to a string.
+            if (byId.TryGetValue(id, out var c) && c.Type == "color") return "#" + ((uint)GetColor(id)).ToString("x8");
             var n = Require(id, "string");
             return Resolve(values.TryGetValue(("string", n.Name), out var s) ? Unescape(s) : throw new Android.Content.Res.Resources.NotFoundException("String resource " + n.Name));
         }
