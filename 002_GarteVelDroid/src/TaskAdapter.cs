@@ -296,11 +296,11 @@ namespace GarteVel.Droid
                 {
                     if (_taskSubFrag is TaskFragment)
                     {
-                        isSaved = await (_taskSubFrag as TaskFragment)._taskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, isFavourite);
+                        isSaved = await (_taskSubFrag as TaskFragment)._taskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, !isFavourite);
                     }
                     else if (_taskSubFrag is Fragments.Projects.SubTaskFragment)
                     {
-                        isSaved = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, isFavourite);
+                        isSaved = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, !isFavourite);
                     }
 
                     if (isSaved)

@@ -171,6 +171,7 @@ namespace GarteVel.ViewModels
                 var request = new CreateTaskRequest
                 {
                     AssignUserId = Item.AssignUserId,
+                    StageId = Item.AssignStageId,
                     DateDeadline = Item.DateDeadline,
                     Description = Item.Description,
                     KanbanState = Item.KanbanState.ToString().ToLower(),
