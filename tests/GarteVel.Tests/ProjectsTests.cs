@@ -315,8 +315,8 @@ namespace GarteVel.Tests
             var tag = (int)(await app.CallKwAsync("project.tags", "search_read", new JArray { new JArray("name", "=", "Signage") }, new JArray("name"))).Single()["id"];
 
             var chips = Regex.Matches(Device.Screen(), "Chip \"(.*?)\"").Select(m => m.Groups[1].Value).ToList();
-            Device.Tap("flexbox_layout", chips.IndexOf("Signage"));
-            Device.Tap("flexbox_layout", chips.IndexOf("Urgent"));
+            Device.Tap("-", chips.IndexOf("Signage"));
+            Device.Tap("-", chips.IndexOf("Urgent"));
             Device.Tap("imgDone");
 
             Assert.IsType<TaskDetailsActivity>(Device.TopActivity);

@@ -21,8 +21,8 @@ namespace AndroidStandIn
         public (Activity Caller, int RequestCode, Intent Target)? Waiting { get; private set; }
 
         /// <summary>
-        /// The other app answers with the file the user picked or took: written to the camera's output, else returned as the
-        /// result's data (the system document picker's as a content:// document uri, see Documents).
+        /// The other app answers with the file the user picked or took: written to the camera's output,
+        /// else returned as the result's data (a file manager's downloads document, a gallery's file).
         /// </summary>
         public void Answer(string file)
         {
@@ -30,8 +30,11 @@ namespace AndroidStandIn
             Waiting = null;
             var data = new Intent();
             var output = target.ExtrasBundle.GetRaw(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+            var types = target.ExtrasBundle.GetRaw(Intent.ExtraMimeTypes) as string[] ?? new string[0];
             if (output != null) System.IO.File.Copy(file, output.Path, true);
-            else if (target.Action == Intent.ActionOpenDocument) data.SetData(Documents.Publish(file));
+            // The file manager, opened for documents rather than photos or videos, answers with its downloads document.
+            else if (target.Action == Intent.ActionOpenDocument && !types.Any(t => t.StartsWith("image/") || t.StartsWith("video/")))
+                data.SetData(Android.Net.Uri.Parse("content://com.android.providers.downloads.documents/document/raw:" + System.IO.Path.GetFullPath(file)));
             else data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(file))));
             caller.PerformActivityResult(requestCode, Result.Ok, data);
         }
