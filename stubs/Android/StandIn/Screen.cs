@@ -190,7 +190,10 @@ namespace AndroidStandIn
 
         public static void Type(string id, string text)
         {
-            var view = Find(id, 0) as TextView ?? throw new ArgumentException($"'{id}' is not a text field.");
+            var found = Find(id, 0);
+            if (found is DatePicker date && DateTime.TryParseExact(text, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out var d)) { date.UpdateDate(d.Year, d.Month - 1, d.Day); return; }
+            if (found is TimePicker time && TimeSpan.TryParseExact(text, "hh\\:mm", null, out var t)) { time.Hour = t.Hours; time.Minute = t.Minutes; return; }
+            var view = found as TextView ?? throw new ArgumentException($"'{id}' is not a text field (a dialog's date picker '-' takes yyyy-MM-dd, its time picker HH:mm).");
             if (!view.Enabled || !(view is EditText)) throw new ArgumentException($"'{id}' does not take typing.");
             view.RequestFocus();
             view.Text = text;
