@@ -101,6 +101,7 @@ namespace AndroidStandIn
         {
             if (v is AdapterView a) return a.ItemViews;
             if (v is Android.Support.V7.Widget.RecyclerView r) return r.Holders.Select(h => h.ItemView).ToList();
+            if (v is Com.Google.Android.Flexbox.FlexboxLayout f) return f.ChildViews.ToList();
             return null;
         }
 
@@ -144,7 +145,7 @@ namespace AndroidStandIn
         {
             var root = TopWindow();
             var first = Visible(root).FirstOrDefault(v => v.IdName == id) ?? throw new ArgumentException($"No visible view '{id}' on the screen.");
-            if (index.HasValue && (first is AdapterView || first is Android.Support.V7.Widget.RecyclerView))
+            if (index.HasValue && ScreenWriter.ItemViews(first) != null)
             {
                 var items = ScreenWriter.ItemViews(first);
                 if (index.Value >= items.Count) throw new ArgumentException($"'{id}' has {items.Count} item(s).");
