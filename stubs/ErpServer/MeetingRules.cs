@@ -1,7 +1,7 @@
 // Replacement for the ERP server: the meeting (calendar.event) rules of stubs/ErpServer, joined from
 // Rules.cs. Create and write take the start and stop as the client sends them and store them as the
 // server does, with the dates, date-times and duration worked out from start, stop and all-day; a
-// meeting needs a name, a start and a stop. res.partner.get_attendee_detail answers the attendees of
+// meeting needs a name, a start and a stop; its creator and attendees, and attendees added later, follow it. res.partner.get_attendee_detail answers the attendees of
 // a meeting from its stored attendees.
 using System.Globalization;
 using Newtonsoft.Json.Linq;
@@ -56,10 +56,16 @@ namespace ErpServer
             {
                 var id = env.Create(model, vals);
                 Dates(env.Rec(model, id));
+                Subscribe(env, model, new List<int> { id }, Env.Ids(env.Get(model, env.Rec(model, id), "partner_ids")).Prepend(UserPartner(env)).Distinct().ToList(), true);
                 return id;
             }
+            var before = records.ToDictionary(r => (int)r["id"], r => Env.Ids(env.Get(model, r, "partner_ids")));
             env.Write(model, ids, vals);
-            foreach (var rec in records) Dates(rec);
+            foreach (var rec in records)
+            {
+                Dates(rec);
+                Subscribe(env, model, new List<int> { (int)rec["id"] }, Env.Ids(env.Get(model, rec, "partner_ids")).Except(before[(int)rec["id"]]).ToList(), true);
+            }
             return true;
         }
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.Metrics;
+using System.Linq;
 using System.Threading;
 
 namespace AndroidStandIn
@@ -157,12 +158,15 @@ namespace AndroidStandIn
                 if (m.Due <= now) due = true;
                 else nextDelayed = Math.Min(nextDelayed, m.Due);
             }
-            return running || due || Volatile.Read(ref operations) > 0 || Volatile.Read(ref httpInFlight) > 0;
+            return running || due || (Volatile.Read(ref operations) > 0 && !AskingTheUser()) || Volatile.Read(ref httpInFlight) > 0;
         }
 
+        /// <summary>An alert is showing: an async handler awaiting the user's answer is not work to wait for.</summary>
+        static bool AskingTheUser() => Device.TopActivity?.Dialogs.LastOrDefault() is Android.App.AlertDialog;
+
         /// <summary>
-        /// Waits until the UI thread has nothing to do: no message due, no async handler running, no
-        /// HTTP request in flight, for a short quiet time. While idle, delayed messages (splash
+        /// Waits until the UI thread has nothing to do: no message due, no async handler running (unless
+        /// an alert asks the user), no HTTP request in flight, for a short quiet time. While idle, delayed messages (splash
         /// delays, PostDelayed) are brought forward, up to <paramref name="maxSkipMillis"/> in all.
         /// The quiet time also spans the gaps between the requests of work the app runs on the
         /// thread pool (Task.Run), which the device sees only through its HTTP requests.
