@@ -105,6 +105,12 @@ namespace ErpServer
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
                 case "calendar.event.create": case "calendar.event.write": case "res.partner.get_attendee_detail": return Meeting(env, model, method, args, kwargs);
+                case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
+                case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
+                case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":
+                    return Invoicing(env, model, method, args, kwargs);
+                case "account.analytic.line.create": case "account.analytic.line.write": case "hr.employee.create":
+                    return TimesheetsEmployeesMethod(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":
@@ -170,7 +176,7 @@ namespace ErpServer
                 ["res_id"] = m["res_id"],
                 ["record_name"] = env.Rec((string)m["model"], Env.AsId(m["res_id"])) is JObject r ? env.DisplayName((string)m["model"], r) : "",
                 ["attachment_ids"] = new JArray(Env.Ids(m["attachment_ids"]).Select(id => env.Rec("ir.attachment", id)).Where(a => a != null)
-                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? "application/octet-stream" })),
+                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? Mimetype((string)(a["datas_fname"] ?? a["name"])) })),
                 ["tracking_value_ids"] = new JArray(),
             };
         }

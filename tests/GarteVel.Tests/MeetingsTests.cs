@@ -265,8 +265,8 @@ namespace GarteVel.Tests
             Device.Tap("rltTagLayout");
             Device.Type("searchText", tag);
             Device.Tap("imgSearchAdd");
-            Device.Tap("FlexBoxLayout", Index(Chips(), tag));
-            Device.Tap("FlexBoxLayout", Index(Chips(), "Customer Meeting"));
+            Device.Tap("-", Index(Chips(), tag));
+            Device.Tap("-", Index(Chips(), "Customer Meeting"));
             Device.Tap("imgDone");
             Assert.Equal(new[] { "Administrator", "Deco Addict", "Brandon Freeman", "15 Minutes", tag, "Customer Meeting" }, Chips());
             Device.Menu("actionCreate");

@@ -1,12 +1,11 @@
 // Stand-in for Android's main looper: one UI thread with a message queue and a
 // SynchronizationContext, so `await` resumes on it and Handler/RunOnUiThread queue on it.
-// The device waits for it to settle (no message due, no async handler running, no HTTP request in
-// flight) before it reports the screen.
+// The device waits for it to settle (no message due, no async handler running but one waiting for
+// the answer to an alert, no HTTP request in flight) before it reports the screen.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.Metrics;
-using System.Linq;
 using System.Threading;
 
 namespace AndroidStandIn
@@ -30,6 +29,7 @@ namespace AndroidStandIn
         long seq;
         bool running;
         int operations;
+        int parked;
         static int httpInFlight;
         static MeterListener httpListener;
         long lastActivity;
@@ -69,6 +69,7 @@ namespace AndroidStandIn
             Interlocked.Decrement(ref operations);
             lock (gate)
             {
+                parked = Math.Min(parked, Volatile.Read(ref operations));
                 lastActivity = clock.ElapsedMilliseconds;
                 Monitor.PulseAll(gate);
             }
@@ -158,15 +159,25 @@ namespace AndroidStandIn
                 if (m.Due <= now) due = true;
                 else nextDelayed = Math.Min(nextDelayed, m.Due);
             }
-            return running || due || (Volatile.Read(ref operations) > 0 && !AskingTheUser()) || Volatile.Read(ref httpInFlight) > 0;
+            return running || due || (Volatile.Read(ref operations) > parked && !AwaitingAnswer()) || Volatile.Read(ref httpInFlight) > 0;
         }
 
-        /// <summary>An alert is showing: an async handler awaiting the user's answer is not work to wait for.</summary>
-        static bool AskingTheUser() => Device.TopActivity?.Dialogs.LastOrDefault() is Android.App.AlertDialog;
+        /// <summary>
+        /// The async handlers running when the user answers an alert were waiting on that answer; after
+        /// it they may wait on nothing (a confirmation whose "No" never completes its task), so until
+        /// one of them ends they no longer keep the device busy. Handlers started later do.
+        /// </summary>
+        public void ParkOperations()
+        {
+            lock (gate) parked = Volatile.Read(ref operations);
+        }
+
+        /// <summary>An async handler that waits for the user's answer to the alert on top is not work in progress.</summary>
+        static bool AwaitingAnswer() => Device.TopActivity?.Dialogs.Count > 0 && Device.TopActivity.Dialogs[Device.TopActivity.Dialogs.Count - 1] is Android.App.AlertDialog;
 
         /// <summary>
-        /// Waits until the UI thread has nothing to do: no message due, no async handler running (unless
-        /// an alert asks the user), no HTTP request in flight, for a short quiet time. While idle, delayed messages (splash
+        /// Waits until the UI thread has nothing to do: no message due, no async handler running, no
+        /// HTTP request in flight, for a short quiet time. While idle, delayed messages (splash
         /// delays, PostDelayed) are brought forward, up to <paramref name="maxSkipMillis"/> in all.
         /// The quiet time also spans the gaps between the requests of work the app runs on the
         /// thread pool (Task.Run), which the device sees only through its HTTP requests.
