@@ -204,6 +204,7 @@ namespace GarteVel.Droid
                 Intent intent = new Intent(_context, typeof(CreateTaskActivity));
                 intent.AddFlags(ActivityFlags.ClearTop);
                 intent.PutExtra("task", JsonConvert.SerializeObject(_lstTask[pos]));
+                intent.PutExtra("taskId", _lstTask[pos].Id);
                 _context.StartActivity(intent);
                 Utils.EnterAnim(_context);
                 // Assumes the button sits two levels below the SwipeLayout. A different layout
@@ -295,11 +296,11 @@ namespace GarteVel.Droid
                 {
                     if (_taskSubFrag is TaskFragment)
                     {
-                        isSaved = await (_taskSubFrag as TaskFragment)._taskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, isFavourite);
+                        isSaved = await (_taskSubFrag as TaskFragment)._taskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, !isFavourite);
                     }
                     else if (_taskSubFrag is Fragments.Projects.SubTaskFragment)
                     {
-                        isSaved = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, isFavourite);
+                        isSaved = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.SaveFavoriteAsync(_lstTask[pos].Id, !isFavourite);
                     }
 
                     if (isSaved)

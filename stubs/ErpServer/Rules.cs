@@ -48,6 +48,10 @@ namespace ErpServer
                     return rec["res_model"]?.Type == JTokenType.String ? rec["res_model"] : env.Rec("ir.model", Env.AsId(rec["res_model_id"]))?["model"] ?? false;
                 case "mail.activity.icon":
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
+                case "project.project.task_count":
+                case "project.task.subtask_count":
+                case "project.task.date_deadline":
+                case "project.task.description": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
                 case "res.partner.opportunity_count": case "res.partner.meeting_count": case "res.partner.sale_order_count": case "res.partner.total_invoiced":
@@ -109,11 +113,16 @@ namespace ErpServer
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
+                case "project.task.default_get":
+                case "project.task.onchange":
+                case "project.task.create":
+                case "ir.attachment.create": return ProjectMethod(env, model, method, args, kwargs);
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
                 case "res.partner.onchange": return PartnerOnchange(env, args);
                 case "res.partner.unlink": return PartnerUnlink(env, ids);
                 case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
+                case "calendar.event.create": case "calendar.event.write": case "res.partner.get_attendee_detail": return Meeting(env, model, method, args, kwargs);
                 case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
                 case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
                 case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":

@@ -218,13 +218,13 @@ namespace GarteVel.Tests
             Device.Tap("rltGstinLayout");
             Assert.IsType<ContactTagListActivity>(Device.TopActivity);
             Device.Type("searchEmailList", "Prospect");
-            Device.Tap("flexboxLayout", 0);
+            Device.Tap("-", 0);
             Device.Type("searchEmailList", "");
             Device.Tap("imgSearchAdd");
             Device.Type("edtName", tag);
             Device.Tap("txtAdd");
             Device.Type("searchEmailList", tag);
-            Device.Tap("flexboxLayout", 0);
+            Device.Tap("-", 0);
             Device.Tap("imgDone");
             Assert.Contains($"Chip \"{tag}\"", Device.Screen());
             Device.Menu("action_save");

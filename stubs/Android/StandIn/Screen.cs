@@ -102,7 +102,6 @@ namespace AndroidStandIn
         {
             if (v is AdapterView a) return a.ItemViews;
             if (v is Android.Support.V7.Widget.RecyclerView r) return r.Holders.Select(h => h.ItemView).ToList();
-            if (v is Com.Google.Android.Flexbox.FlexboxLayout f) return f.ChildViews.ToList();
             return null;
         }
 
@@ -149,7 +148,7 @@ namespace AndroidStandIn
         {
             var root = TopWindow();
             var first = Visible(root).FirstOrDefault(v => Named(v, id)) ?? throw new ArgumentException($"No visible view '{id}' on the screen.");
-            if (index.HasValue && ScreenWriter.ItemViews(first) != null)
+            if (index.HasValue && (first is AdapterView || first is Android.Support.V7.Widget.RecyclerView))
             {
                 var items = ScreenWriter.ItemViews(first);
                 if (index.Value >= items.Count) throw new ArgumentException($"'{id}' has {items.Count} item(s).");
