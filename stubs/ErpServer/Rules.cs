@@ -104,6 +104,11 @@ namespace ErpServer
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "crm.lead.create": return CreateLead(env, args, kwargs);
+                case "crm.lead.tag.create": return CreateLeadTag(env, args, kwargs);
+                case "mail.activity.onchange": return ActivityOnchange(env, args);
+                case "crm.lead2opportunity.partner.default_get": return Lead2OpportunityDefaults(env);
+                case "crm.lead2opportunity.partner.action_apply": return Lead2OpportunityApply(env, args);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":
