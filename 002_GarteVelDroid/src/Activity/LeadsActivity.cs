@@ -741,9 +741,6 @@ namespace GarteVel.Droid.Activity
             try
             {
                 Intent intent = new Intent(this, typeof(CreateLeadActivity));
-                // NoHistory takes the create form off the back stack once it is left, so returning
-                // lands here and OnResume reloads the list.
-                intent.AddFlags(ActivityFlags.NoHistory);
                 StartActivity(intent);
                 Utils.EnterAnim(this);
             }

@@ -116,6 +116,7 @@ namespace GarteVel.Models.Request
             }
 
             innerJson.Add("args", kwargs);
+            innerJson.Add("method", "read");
             innerJson.Add("kwargs", new JObject());
             obj.Add("params", innerJson);
             return obj.ToString();

@@ -247,7 +247,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // callback runs later, after the alert closes.
                     cancelId = (int)(sender as RelativeLayout).Tag;
                     scheduleid = _lstLeadSchedule[cancelId].Id;
-                    Utils.ShowAlert(_activity, _activity.Resources.GetString(Resource.String.MessageSchedulerCancelConfirmationInformation), _activity.Resources.GetString(Resource.String.lead_scheduler_cancel_confirmation), _activity.Resources.GetString(Resource.String.Ok), Cancelclick, _activity.Resources.GetString(Resource.String.lbl_cancel));
+                    Utils.ShowAlert(_activity, _activity.Resources.GetString(Resource.String.lead_scheduler_cancel_confirmation), _activity.Resources.GetString(Resource.String.Ok), _activity.Resources.GetString(Resource.String.lbl_cancel), Cancelclick, _activity.Resources.GetString(Resource.String.MessageSchedulerCancelConfirmationInformation));
                 }
                 catch (Exception ex)
                 {
