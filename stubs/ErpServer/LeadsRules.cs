@@ -68,18 +68,17 @@ namespace ErpServer
             return 0;
         }
 
-        /// <summary>crm.lead2opportunity.partner default_get for the lead in the context (active_id).</summary>
+        /// <summary>crm.lead2opportunity.partner default_get for the lead in the context (active_id), if any.</summary>
         static JToken Lead2OpportunityDefaults(Env env)
         {
-            var leadId = Env.AsId(env.Context["active_id"]);
-            var lead = env.Rec("crm.lead", leadId) ?? throw new UserError($"Record does not exist or has been deleted. (crm.lead, {leadId})");
-            var partner = MatchingPartner(env, lead);
+            var lead = env.Rec("crm.lead", Env.AsId(env.Context["active_id"])) ?? new JObject();
+            var partner = lead["id"] == null ? 0 : MatchingPartner(env, lead);
             return new JObject
             {
                 ["name"] = "convert",
                 ["user_id"] = Env.AsId(lead["user_id"]),
                 ["team_id"] = Env.AsId(lead["team_id"]),
-                ["opportunity_ids"] = new JArray(leadId),
+                ["opportunity_ids"] = new JArray(Env.Ids(lead["id"])),
                 ["action"] = partner == 0 ? "create" : "exist",
                 ["partner_id"] = partner == 0 ? (JToken)false : partner,
             };

@@ -789,7 +789,7 @@ namespace GarteVel.Models
 
                 bool b;
 
-                if (!Boolean.TryParse(_branch.ToString(), out b))
+                if (_branch != null && !Boolean.TryParse(_branch.ToString(), out b))
                 {
                     JArray s = JArray.Parse(_branch.ToString());
                     if (s?.Count > 0)

@@ -20,7 +20,7 @@ namespace AndroidStandIn
         /// <summary>The other app's screen (picker, camera) that the caller waits on for a result.</summary>
         public (Activity Caller, int RequestCode, Intent Target)? Waiting { get; private set; }
 
-        /// <summary>The other app answers with the file the user picked or took: written to the camera's output, else returned as the result's data.</summary>
+        /// <summary>The other app answers with the file the user picked or took: written to the camera's output, else returned as the result's data (a document as the Downloads provider names it).</summary>
         public void Answer(string file)
         {
             var (caller, requestCode, target) = Waiting ?? throw new InvalidOperationException("No other app is waiting for a file.");
@@ -28,6 +28,14 @@ namespace AndroidStandIn
             var data = new Intent();
             var output = target.ExtrasBundle.GetRaw(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
             if (output != null) System.IO.File.Copy(file, output.Path, true);
+            else if (target.Action == Intent.ActionOpenDocument && !(target.ExtrasBundle.GetRaw(Intent.ExtraMimeTypes) is string[] types && types.Any(t => t.StartsWith("image/"))))
+            {
+                // The documents picker answers from the Downloads provider: the file lands in Download, named by a raw document id.
+                var copy = System.IO.Path.Combine(Device.StoragePath, "Download", System.IO.Path.GetFileName(file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+                System.IO.File.Copy(file, copy, true);
+                data.SetData(Android.Net.Uri.Parse("content://com.android.providers.downloads.documents/document/" + Uri.EscapeDataString("raw:" + copy)));
+            }
             else data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(file))));
             caller.PerformActivityResult(requestCode, Result.Ok, data);
         }

@@ -167,8 +167,8 @@ namespace AndroidStandIn
                 Click(chips[index.Value]);
                 return;
             }
+            if (index.HasValue && first is Android.Support.Design.Widget.TabLayout tabs) { tabs.GetTabAt(index.Value)?.Select(); return; }
             var view = Find(id, index ?? 0);
-            if (view is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
             Click(view);
         }
 

@@ -319,7 +319,7 @@ namespace GarteVel.Droid.Activity.CRM
                     ResModelId = _isFromQuotation ? resId.FirstOrDefault(x => x.Model.Equals("sale.order")).Id : _isFromInvoice ? resId.FirstOrDefault(x => x.Model.Equals("account.invoice")).Id : resId.FirstOrDefault(x => x.Model.Equals("crm.lead")).Id,
                     ActivityTypeId = _activityId,
                     Summary = edtSummary.Text,
-                    DateDeadline = txtDueDate.Text,
+                    DateDeadline = Convert.ToDateTime(txtDueDate.Text).ToString(Utils.YearFormat),
                     RefId = _leadId,
                     UserId = _activityName.Equals("Meeting") ? Settings.UserId : _assignId,
                     Description = edtDescription.Text
@@ -327,7 +327,7 @@ namespace GarteVel.Droid.Activity.CRM
                 bool isEdit = false;
                 if (_activityName.Equals("Meeting"))
                 {
-                    createScheduleReq.DateDeadline = txtDueDate.Text;
+                    createScheduleReq.DateDeadline = Convert.ToDateTime(txtDueDate.Text).ToString(Utils.YearFormat);
                 }
                 // The meeting flag is taken from the visible activity text, while the UserId rule
                 // above uses _activityName. Both are set from the same name in AddActivity and in
