@@ -1,11 +1,12 @@
 // Stand-in for Android's main looper: one UI thread with a message queue and a
 // SynchronizationContext, so `await` resumes on it and Handler/RunOnUiThread queue on it.
-// The device waits for it to settle (no message due, no async handler running, no HTTP request in
-// flight) before it reports the screen.
+// The device waits for it to settle (no message due, no async handler running unless it awaits the
+// user's answer to an alert, no HTTP request in flight) before it reports the screen.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.Metrics;
+using System.Linq;
 using System.Threading;
 
 namespace AndroidStandIn
@@ -157,8 +158,11 @@ namespace AndroidStandIn
                 if (m.Due <= now) due = true;
                 else nextDelayed = Math.Min(nextDelayed, m.Due);
             }
-            return running || due || Volatile.Read(ref operations) > 0 || Volatile.Read(ref httpInFlight) > 0;
+            return running || due || (Volatile.Read(ref operations) > 0 && !AwaitsUser()) || Volatile.Read(ref httpInFlight) > 0;
         }
+
+        /// <summary>An alert dialog shows over the top activity: async handlers awaiting its answer wait on the user, not on work.</summary>
+        static bool AwaitsUser() => Device.TopActivity?.Dialogs.Any(d => d is Android.App.AlertDialog) == true;
 
         /// <summary>
         /// Waits until the UI thread has nothing to do: no message due, no async handler running, no
