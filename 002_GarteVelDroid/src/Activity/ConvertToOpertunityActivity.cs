@@ -155,7 +155,7 @@ namespace GarteVel.Droid.Activity
                 if (response != null)
                 {
                     // _customerId is set here even when the action turns out to be Create or
-                    // DonotLinkCreateCustomer, so the request can still carry this partner id.
+                    // Nothing, so the request can still carry this partner id.
                     _customerId = response.Id;
                     txtCustomer.Text = response.Title;
 
@@ -167,8 +167,8 @@ namespace GarteVel.Droid.Activity
                 if (_opportunityViewModel.OpportunityCustomer != null)
                 {
                     // Actions are compared case-insensitively with the enum names, so the server
-                    // value must match one of Create, Link or DonotLinkCreateCustomer. Any other
-                    // value leaves no radio checked and keeps the DonotLinkCreateCustomer default
+                    // value must match one of Create, Exist or Nothing. Any other
+                    // value leaves no radio checked and keeps the Nothing default
                     // set above.
                     if (_opportunityViewModel.OpportunityCustomer.action.ToLower() == OpportunityAction.Create.ToString().ToLower())
                     {
@@ -290,7 +290,7 @@ namespace GarteVel.Droid.Activity
 
             try
             {
-                // The customer picker is shown only for Link; Create and DonotLinkCreateCustomer
+                // The customer picker is shown only for Exist; Create and Nothing
                 // hide it but keep the previous selection.
                 rltCustomerLayout.Visibility = ViewStates.Visible;
                 txtCustomerLabel.Visibility = ViewStates.Visible;
