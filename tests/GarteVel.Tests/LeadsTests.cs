@@ -50,9 +50,9 @@ namespace GarteVel.Tests
             throw new Xunit.Sdk.XunitException($"\"{text}\" is not in {listId}.");
         }
 
-        /// <summary>Index of the chip with this text among the chips on the screen.</summary>
+        /// <summary>Index of the chip with this text among the views without an id on the screen (tap "-" n taps it).</summary>
         static int ChipIndex(string text) =>
-            Array.IndexOf(Regex.Matches(Device.Screen(), @"^\s*-: Chip ""(.*)""", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray(), text);
+            Array.IndexOf(Regex.Matches(Device.Screen(), @"^\s*-: (\w+) (.*)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value == "Chip" ? m.Groups[2].Value.Split('"')[1] : null).ToArray(), text);
 
         /// <summary>Dashboard CRM tile, then Leads in the CRM hub.</summary>
         static void OpenLeads()
@@ -215,7 +215,7 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "5 Lake View, Pune, Maharashtra, India" }, Screen.Texts("txtAddress"));
             Device.Tap("layoutTag");
             Assert.IsType<LeadTagListActivity>(Device.TopActivity);
-            Device.Tap("flexboxLayout", ChipIndex("Software"));
+            Device.Tap("-", ChipIndex("Software"));
             Device.Tap("imgSave");
             Assert.Equal(0, ChipIndex("Software"));
             Device.Tap("imgStar3");
@@ -334,7 +334,7 @@ namespace GarteVel.Tests
             Device.Tap("imgSearchAdd");
             Device.Button("positive");
             Device.Tap("imgCloseSearch");
-            Device.Tap("flexboxLayout", ChipIndex(name));
+            Device.Tap("-", ChipIndex(name));
             Device.Tap("imgSave");
 
             Assert.IsType<CreateLeadActivity>(Device.TopActivity);
