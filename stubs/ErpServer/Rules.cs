@@ -122,6 +122,11 @@ namespace ErpServer
                 case "res.partner.onchange": return PartnerOnchange(env, args);
                 case "res.partner.unlink": return PartnerUnlink(env, ids);
                 case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
+                case "crm.lead.create": return CreateLead(env, args, kwargs);
+                case "crm.lead.tag.create": return CreateLeadTag(env, args, kwargs);
+                case "mail.activity.onchange": return ActivityOnchange(env, args);
+                case "crm.lead2opportunity.partner.default_get": return Lead2OpportunityDefaults(env);
+                case "crm.lead2opportunity.partner.action_apply": return Lead2OpportunityApply(env, args);
                 case "calendar.event.create": case "calendar.event.write": case "res.partner.get_attendee_detail": return Meeting(env, model, method, args, kwargs);
                 case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
                 case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
