@@ -54,6 +54,8 @@ namespace ErpServer
                 case "project.task.description": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
+                case "res.partner.opportunity_count": case "res.partner.meeting_count": case "res.partner.sale_order_count": case "res.partner.total_invoiced":
+                    return PartnerCount(env, rec, field);
                 case "res.partner.commercial_partner_id":
                     var p = rec;
                     while (p["is_company"]?.Type != JTokenType.Boolean || !(bool)p["is_company"])
@@ -117,6 +119,9 @@ namespace ErpServer
                 case "ir.attachment.create": return ProjectMethod(env, model, method, args, kwargs);
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "res.partner.onchange": return PartnerOnchange(env, args);
+                case "res.partner.unlink": return PartnerUnlink(env, ids);
+                case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
                 case "crm.lead.create": return CreateLead(env, args, kwargs);
                 case "crm.lead.tag.create": return CreateLeadTag(env, args, kwargs);
                 case "mail.activity.onchange": return ActivityOnchange(env, args);
