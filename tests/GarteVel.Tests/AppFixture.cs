@@ -62,6 +62,13 @@ namespace GarteVel.Tests
             Device.Type("edtUserName", login);
             Device.Type("edtPassword", password);
             Device.Tap("btnSignIn");
+            // The landing screen's preload may pause between its requests longer than the device's
+            // quiet time; the user waits until it has opened the dashboard.
+            for (int i = 0; i < 100 && Device.TopActivity is GarteVel.Droid.Activity.LandingActivity; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                Device.Settle();
+            }
         }
 
         /// <summary>A JSON-RPC call with the app's session, as another client of the same server would make it.</summary>
