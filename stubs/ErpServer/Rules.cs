@@ -104,6 +104,9 @@ namespace ErpServer
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "sale.order.read": case "sale.order.default_get": case "sale.order.onchange": case "sale.order.line.onchange": case "sale.order.create": case "sale.order.write":
+                case "sale.order.action_confirm": case "sale.order.action_cancel": case "sale.order.action_draft": case "sale.advance.payment.inv.default_get": case "sale.advance.payment.inv.create_invoices":
+                    return SalesMethod(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":

@@ -11,6 +11,9 @@ namespace GarteVel
         /// </summary>
         public static string Serialize<T>(this T value) => JsonConvert.SerializeObject(value, serializeSettings);
 
-        public static T Deserialize<T>(this string json) => JsonConvert.DeserializeObject<T>(json);
+        /// <summary>
+        /// Reads the object from JSON; null members are skipped, as Serialize leaves them out.
+        /// </summary>
+        public static T Deserialize<T>(this string json) => JsonConvert.DeserializeObject<T>(json, serializeSettings);
     }
 }

@@ -677,9 +677,7 @@ namespace GarteVel.Services
                     objNoBranchRequest.CustomerReference = createQuotation.CustomerReference;
                     objNoBranchRequest.OrderDate = createQuotation.OrderDate;
                     objNoBranchRequest.Note = createQuotation.Note;
-                    // WareHouseId is filled from FiscalPositionId. Both request objects carry that
-                    // same value.
-                    objNoBranchRequest.WareHouseId = createQuotation.FiscalPositionId;
+                    objNoBranchRequest.WareHouseId = createQuotation.WareHouseId;
                     objNoBranchRequest.ApplyRoundOff = createQuotation.ApplyRoundOff;
                     objNoBranchRequest.RoundOffAmount = createQuotation.RoundOffAmount;
                     objNoBranchRequest.opportunity_id = createQuotation.opportunity_id;

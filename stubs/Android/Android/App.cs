@@ -372,6 +372,13 @@ namespace Android.App
         internal override void OnShown()
         {
             lock (Device.Alerts) Device.Alerts.Add(Message);
+            lock (UiThread.AlertsShowing) UiThread.AlertsShowing.Add(this);
+        }
+
+        public override void Dismiss()
+        {
+            lock (UiThread.AlertsShowing) UiThread.AlertsShowing.Remove(this);
+            base.Dismiss();
         }
 
         internal void SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)

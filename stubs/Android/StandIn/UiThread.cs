@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.Metrics;
+using System.Linq;
 using System.Threading;
 
 namespace AndroidStandIn
@@ -30,6 +31,13 @@ namespace AndroidStandIn
         bool running;
         int operations;
         static int httpInFlight;
+        /// <summary>Alerts on the screen: an async handler awaiting the user's answer to one does not keep the device busy.</summary>
+        internal static readonly List<Android.App.AlertDialog> AlertsShowing = new List<Android.App.AlertDialog>();
+
+        static bool WaitingForUser()
+        {
+            lock (AlertsShowing) return AlertsShowing.Any(a => a.IsShowing && a.OwnerActivity?.IsDestroyed == false);
+        }
         static MeterListener httpListener;
         long lastActivity;
 
@@ -157,7 +165,7 @@ namespace AndroidStandIn
                 if (m.Due <= now) due = true;
                 else nextDelayed = Math.Min(nextDelayed, m.Due);
             }
-            return running || due || Volatile.Read(ref operations) > 0 || Volatile.Read(ref httpInFlight) > 0;
+            return running || due || (Volatile.Read(ref operations) > 0 && !WaitingForUser()) || Volatile.Read(ref httpInFlight) > 0;
         }
 
         /// <summary>

@@ -92,6 +92,7 @@ namespace Android.Support.V7.Widget
         LayoutManager layout;
         readonly List<ViewHolder> holders = new List<ViewHolder>();
         bool dirty;
+        readonly HashSet<int> changedItems = new HashSet<int>();
 
         public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -100,11 +101,11 @@ namespace Android.Support.V7.Widget
 
         public void SetAdapter(Adapter adapter)
         {
-            if (this.adapter != null) this.adapter.Changed -= MarkDirty;
+            if (this.adapter != null) { this.adapter.Changed -= MarkDirty; this.adapter.ItemChanged -= MarkItemDirty; }
             this.adapter = adapter;
             foreach (var h in holders) RemoveView(h.ItemView);
             holders.Clear();
-            if (adapter != null) adapter.Changed += MarkDirty;
+            if (adapter != null) { adapter.Changed += MarkDirty; adapter.ItemChanged += MarkItemDirty; }
             MarkDirty();
         }
 
@@ -136,12 +137,33 @@ namespace Android.Support.V7.Widget
             Device.Ui.Post(LayoutItems);
         }
 
-        internal void FlushLayout() { if (dirty) LayoutItems(); }
+        /// <summary>One item changed: only its holder is bound again, as Android does.</summary>
+        void MarkItemDirty(int position)
+        {
+            if (dirty) return;
+            if (position < 0 || position >= holders.Count) { MarkDirty(); return; }
+            if (changedItems.Add(position) && changedItems.Count == 1) Device.Ui.Post(BindChangedItems);
+        }
+
+        void BindChangedItems()
+        {
+            var items = changedItems.ToList();
+            changedItems.Clear();
+            if (dirty || adapter == null) return;
+            foreach (var i in items)
+            {
+                if (i >= holders.Count || i >= adapter.ItemCount || holders[i].ItemViewType != adapter.GetItemViewType(i)) { MarkDirty(); return; }
+                adapter.OnBindViewHolder(holders[i], i);
+            }
+        }
+
+        internal void FlushLayout() { if (dirty) LayoutItems(); else if (changedItems.Count > 0) BindChangedItems(); }
 
         /// <summary>The layout pass: a holder per item, created by type and bound to its position.</summary>
         internal void LayoutItems()
         {
             dirty = false;
+            changedItems.Clear();
             if (adapter == null) return;
             int count = adapter.ItemCount;
             var old = holders.ToList();
@@ -172,6 +194,7 @@ namespace Android.Support.V7.Widget
         public abstract partial class Adapter : Java.Lang.Object
         {
             internal event Action Changed;
+            internal event Action<int> ItemChanged;
 
             public abstract int ItemCount { get; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
@@ -180,7 +203,7 @@ namespace Android.Support.V7.Widget
             public virtual long GetItemId(int position) => -1;
 
             public void NotifyDataSetChanged() => Changed?.Invoke();
-            public void NotifyItemChanged(int position) => Changed?.Invoke();
+            public void NotifyItemChanged(int position) => ItemChanged?.Invoke(position);
         }
 
         public abstract partial class ViewHolder : Java.Lang.Object

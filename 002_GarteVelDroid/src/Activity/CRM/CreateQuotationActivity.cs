@@ -1116,10 +1116,6 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
-                // The id is unused, but the cast still needs an int Tag on the layout; a missing
-                // Tag throws and is only logged.
-                var id = (int)(sender as RelativeLayout).Tag;
-
                 Intent intent = new Intent(this, typeof(CreateOrderLineActivity));
                 intent.AddFlags(ActivityFlags.ClearTop);
                 // The price list and branch travel with the intent so the line screen can use them
@@ -1147,8 +1143,6 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
-                var id = (int)(sender as RelativeLayout).Tag;
-
                 Intent intent = new Intent(this, typeof(CreateTermsandConditionActivity));
                 intent.PutExtra("TermsCondition", JsonConvert.SerializeObject(_createQuotationViewModel.SelectedtearmsandConductionItem));
                 intent.AddFlags(ActivityFlags.ClearTop);
@@ -1176,7 +1170,7 @@ namespace GarteVel.Droid.Activity.CRM
                     CustomerReference = edtCustomerReference.Text,
                     Note = edtTermsCondition.Text,
                     PickingPolicy = SelectedShippingPolicy.Key,
-                    SaleChannelId = SelectedSalesChannel.Id,
+                    SaleChannelId = _salesChannelId,
                     SalePersonId = SelectedSalesPerson.Id,
                     BranchId = SelectedBranch.Id,
                     WareHouseId = SelectedWareHouse.Id,
