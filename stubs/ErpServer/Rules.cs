@@ -39,6 +39,8 @@ namespace ErpServer
             }
             switch (model + "." + field)
             {
+                case "hr.holidays.user_id": case "hr.holidays.department_id": case "hr.holidays.number_of_days": case "hr.holidays.can_reset":
+                    return LeaveComputed(env, rec, field);
                 case "mail.activity.state":
                     var due = string.CompareOrdinal(((string)rec["date_deadline"] ?? Env.Today).Substring(0, 10), Env.Today);
                     return due < 0 ? "overdue" : due == 0 ? "today" : "planned";
@@ -46,6 +48,10 @@ namespace ErpServer
                     return rec["res_model"]?.Type == JTokenType.String ? rec["res_model"] : env.Rec("ir.model", Env.AsId(rec["res_model_id"]))?["model"] ?? false;
                 case "mail.activity.icon":
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
+                case "project.project.task_count":
+                case "project.task.subtask_count":
+                case "project.task.date_deadline":
+                case "project.task.description": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
                 case "res.partner.commercial_partner_id":
@@ -99,11 +105,25 @@ namespace ErpServer
             }
             switch (model + "." + method)
             {
+                case "hr.holidays.default_get": case "hr.holidays.onchange": case "hr.holidays.create": case "hr.holidays.write":
+                case "hr.holidays.action_confirm": case "hr.holidays.action_draft": case "hr.holidays.action_approve": case "hr.holidays.action_refuse":
+                    return LeaveMethod(env, method, args, kwargs);
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
+                case "project.task.default_get":
+                case "project.task.onchange":
+                case "project.task.create":
+                case "ir.attachment.create": return ProjectMethod(env, model, method, args, kwargs);
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "calendar.event.create": case "calendar.event.write": case "res.partner.get_attendee_detail": return Meeting(env, model, method, args, kwargs);
+                case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
+                case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
+                case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":
+                    return Invoicing(env, model, method, args, kwargs);
+                case "account.analytic.line.create": case "account.analytic.line.write": case "hr.employee.create":
+                    return TimesheetsEmployeesMethod(env, model, method, args, kwargs);
                 case "sale.order.read": case "sale.order.default_get": case "sale.order.onchange": case "sale.order.line.onchange": case "sale.order.create": case "sale.order.write":
                 case "sale.order.action_confirm": case "sale.order.action_cancel": case "sale.order.action_draft": case "sale.advance.payment.inv.default_get": case "sale.advance.payment.inv.create_invoices":
                     return SalesMethod(env, model, method, args, kwargs);
@@ -172,7 +192,7 @@ namespace ErpServer
                 ["res_id"] = m["res_id"],
                 ["record_name"] = env.Rec((string)m["model"], Env.AsId(m["res_id"])) is JObject r ? env.DisplayName((string)m["model"], r) : "",
                 ["attachment_ids"] = new JArray(Env.Ids(m["attachment_ids"]).Select(id => env.Rec("ir.attachment", id)).Where(a => a != null)
-                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? "application/octet-stream" })),
+                    .Select(a => new JObject { ["id"] = a["id"], ["name"] = a["name"], ["filename"] = a["datas_fname"] ?? a["name"], ["mimetype"] = a["mimetype"] ?? Mimetype((string)(a["datas_fname"] ?? a["name"])) })),
                 ["tracking_value_ids"] = new JArray(),
             };
         }

@@ -103,13 +103,13 @@ namespace ErpServer
 
         #region Prices
 
-        static double Num(JToken v) =>
+        static double SaleNum(JToken v) =>
             v == null ? 0 : v.Type == JTokenType.Integer || v.Type == JTokenType.Float ? (double)v
             : v.Type == JTokenType.String && double.TryParse((string)v, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
 
-        static double Round2(double v) => Math.Round(v, 2, MidpointRounding.AwayFromZero);
+        static double SaleRound(double v) => Math.Round(v, 2, MidpointRounding.AwayFromZero);
 
-        static JToken Pair(Env env, string model, int id) =>
+        static JToken SalePair(Env env, string model, int id) =>
             env.Rec(model, id) is JObject r ? new JArray(id, env.DisplayName(model, r)) : (JToken)false;
 
         /// <summary>The extra discounts of a line ("10,5": 10 % then 5 %); refuses what is not numbers and commas.</summary>
@@ -150,34 +150,34 @@ namespace ErpServer
         /// </summary>
         static void PriceLine(Env env, JObject line)
         {
-            var qty = Num(line["product_uom_qty"]);
-            var price = Num(line["price_unit"]);
+            var qty = SaleNum(line["product_uom_qty"]);
+            var price = SaleNum(line["price_unit"]);
             var gross = qty * price;
-            var net = MultiDiscounts(line["discount2"]).Aggregate(gross * (1 - Num(line["discount"]) / 100), (a, d) => a * (1 - d / 100));
-            var subtotal = Round2(net - Num(line["discount_fixed"]));
-            var rate = TaxIds(line["tax_id"]).Select(t => env.Rec("account.tax", t)).Where(t => t != null).Sum(t => Num(t["amount"]));
-            var tax = Round2(subtotal * rate / 100);
+            var net = MultiDiscounts(line["discount2"]).Aggregate(gross * (1 - SaleNum(line["discount"]) / 100), (a, d) => a * (1 - d / 100));
+            var subtotal = SaleRound(net - SaleNum(line["discount_fixed"]));
+            var rate = TaxIds(line["tax_id"]).Select(t => env.Rec("account.tax", t)).Where(t => t != null).Sum(t => SaleNum(t["amount"]));
+            var tax = SaleRound(subtotal * rate / 100);
             line["price_subtotal"] = subtotal;
-            line["discount_amount"] = Round2(gross - subtotal);
+            line["discount_amount"] = SaleRound(gross - subtotal);
             line["price_tax"] = tax;
-            line["price_total"] = Round2(subtotal + tax);
+            line["price_total"] = SaleRound(subtotal + tax);
         }
 
         /// <summary>The order totals of priced lines; round-off "auto" rounds to the rupee, "manual" keeps the amount given.</summary>
         static JObject OrderTotals(IEnumerable<JObject> lines, string roundOff, double manual)
         {
-            var untaxed = Round2(lines.Sum(l => Num(l["price_subtotal"])));
-            var tax = Round2(lines.Sum(l => Num(l["price_tax"])));
-            var total = Round2(untaxed + tax);
-            var round = roundOff == "auto" ? Round2(Math.Round(total, MidpointRounding.AwayFromZero) - total) : roundOff == "manual" ? manual : 0;
+            var untaxed = SaleRound(lines.Sum(l => SaleNum(l["price_subtotal"])));
+            var tax = SaleRound(lines.Sum(l => SaleNum(l["price_tax"])));
+            var total = SaleRound(untaxed + tax);
+            var round = roundOff == "auto" ? SaleRound(Math.Round(total, MidpointRounding.AwayFromZero) - total) : roundOff == "manual" ? manual : 0;
             return new JObject
             {
                 ["amount_untaxed"] = untaxed,
                 ["amount_after_discount"] = untaxed,
                 ["amount_tax"] = tax,
                 ["round_off_value"] = round,
-                ["rounded_total"] = Round2(total + round),
-                ["amount_total"] = Round2(total + round),
+                ["rounded_total"] = SaleRound(total + round),
+                ["amount_total"] = SaleRound(total + round),
             };
         }
 
@@ -188,7 +188,7 @@ namespace ErpServer
             if (order == null) return;
             var lines = env.Search("sale.order.line", new JArray { new JArray("order_id", "=", id) });
             foreach (var line in lines) PriceLine(env, line);
-            foreach (var p in OrderTotals(lines, (string)order["apply_round_off"] ?? "no", Num(order["round_off_value"])).Properties())
+            foreach (var p in OrderTotals(lines, (string)order["apply_round_off"] ?? "no", SaleNum(order["round_off_value"])).Properties())
                 if (p.Name != "rounded_total") order[p.Name] = p.Value;
             SetInvoiceStatus(env, order);
         }
@@ -198,8 +198,8 @@ namespace ErpServer
         {
             var lines = env.Search("sale.order.line", new JArray { new JArray("order_id", "=", order["id"]) });
             order["invoice_status"] = (string)order["state"] != "sale" && (string)order["state"] != "done" ? "no"
-                : lines.Any(l => Num(l["product_uom_qty"]) > Num(l["qty_invoiced"])) ? "to invoice"
-                : lines.Any(l => Num(l["qty_invoiced"]) > 0) ? "invoiced" : "no";
+                : lines.Any(l => SaleNum(l["product_uom_qty"]) > SaleNum(l["qty_invoiced"])) ? "to invoice"
+                : lines.Any(l => SaleNum(l["qty_invoiced"]) > 0) ? "invoiced" : "no";
         }
 
         /// <summary>
@@ -217,9 +217,9 @@ namespace ErpServer
                 {
                     var pricelist = Env.AsId(partner["property_product_pricelist"]);
                     if (pricelist == 0) pricelist = Env.AsId(env.Search("product.pricelist", null).FirstOrDefault()?["id"]);
-                    value["pricelist_id"] = Pair(env, "product.pricelist", pricelist);
-                    value["payment_term_id"] = Pair(env, "account.payment.term", Env.AsId(partner["property_payment_term_id"]));
-                    value["partner_invoice_id"] = value["partner_shipping_id"] = Pair(env, "res.partner", (int)partner["id"]);
+                    value["pricelist_id"] = SalePair(env, "product.pricelist", pricelist);
+                    value["payment_term_id"] = SalePair(env, "account.payment.term", Env.AsId(partner["property_payment_term_id"]));
+                    value["partner_invoice_id"] = value["partner_shipping_id"] = SalePair(env, "res.partner", (int)partner["id"]);
                 }
             }
             else if (field == "order_line" || field == "round_off_value")
@@ -227,7 +227,7 @@ namespace ErpServer
                 var lines = (values["order_line"] as JArray ?? new JArray()).OfType<JArray>()
                     .Where(c => c.Count > 2 && c[2] is JObject).Select(c => (JObject)c[2].DeepClone()).ToList();
                 foreach (var line in lines) PriceLine(env, line);
-                value = OrderTotals(lines, field == "round_off_value" ? (string)values["apply_round_off"] ?? "no" : "no", Num(values["round_off_value"]));
+                value = OrderTotals(lines, field == "round_off_value" ? (string)values["apply_round_off"] ?? "no" : "no", SaleNum(values["round_off_value"]));
                 value["order_line"] = new JArray(lines.Select(l => new JArray(1, 0, new JObject { ["price_subtotal"] = l["price_subtotal"], ["price_total"] = l["price_total"] })));
             }
             return new JObject { ["value"] = value, ["domain"] = new JObject() };
@@ -257,7 +257,7 @@ namespace ErpServer
                 else variant = variants.Count == 1 ? variants[0] : null;
                 value["product_id"] = variant == null ? (JToken)false : new JArray(variant["id"], env.DisplayName("product.product", variant));
                 value["name"] = variant != null ? env.DisplayName("product.product", variant) : template != null ? env.DisplayName("product.template", template) : "";
-                value["product_uom"] = Pair(env, "product.uom", Env.AsId((variant ?? template)?["uom_id"]));
+                value["product_uom"] = SalePair(env, "product.uom", Env.AsId((variant ?? template)?["uom_id"]));
                 value["product_uom_qty2"] = 1;
                 value["product_uom_qty2_uom"] = false;
                 value["discount_amount"] = 0;
@@ -270,8 +270,8 @@ namespace ErpServer
             var line = new JObject
             {
                 ["product_uom_qty"] = values["product_uom_qty"] ?? 1,
-                ["discount"] = Num(values["discount"]),
-                ["discount_fixed"] = Num(values["discount_fixed"]),
+                ["discount"] = SaleNum(values["discount"]),
+                ["discount_fixed"] = SaleNum(values["discount_fixed"]),
                 ["discount2"] = values["discount2"],
             };
             if (changed == "product_id")
@@ -287,16 +287,16 @@ namespace ErpServer
                 line["tax_id"] = new JArray(TaxIds(values["tax_id"]));
             }
             // The unit price: the pricelist's for a new product (or when none is typed), else the one typed.
-            var typed = Num(values["price_unit_per_sq_ft"]);
+            var typed = SaleNum(values["price_unit_per_sq_ft"]);
             var listed = ListPrice(env, product, Env.AsId(line["product_uom"]), Env.AsId((values["order_id"] as JObject)?["pricelist_id"]));
-            var price = changed == "product_id" ? listed : changed == "discount2" && Num(values["price_unit"]) > 0 ? Num(values["price_unit"]) : typed > 0 ? typed : listed;
+            var price = changed == "product_id" ? listed : changed == "discount2" && SaleNum(values["price_unit"]) > 0 ? SaleNum(values["price_unit"]) : typed > 0 ? typed : listed;
             line["price_unit"] = price;
             PriceLine(env, line);
 
             value["name"] = env.DisplayName("product.product", product);
             value["price_unit"] = price;
             value["price_unit_per_sq_ft"] = changed == "product_id" ? listed : typed > 0 ? typed : price;
-            value["product_uom"] = Pair(env, "product.uom", Env.AsId(line["product_uom"]));
+            value["product_uom"] = SalePair(env, "product.uom", Env.AsId(line["product_uom"]));
             value["product_uom_qty"] = line["product_uom_qty"];
             value["product_uom_qty2"] = line["product_uom_qty"];
             value["product_uom_qty2_uom"] = false;
@@ -315,9 +315,9 @@ namespace ErpServer
         {
             var from = env.Rec("product.uom", Env.AsId(product["uom_id"]));
             var to = env.Rec("product.uom", uomId) ?? from;
-            var factor = from == null || to == null || Num(to["factor"]) == 0 ? 1 : Num(from["factor"]) / Num(to["factor"]);
+            var factor = from == null || to == null || SaleNum(to["factor"]) == 0 ? 1 : SaleNum(from["factor"]) / SaleNum(to["factor"]);
             var pricelist = env.Rec("product.pricelist", pricelistId);
-            return Round2(Num(product["list_price"]) * factor * (1 - Num(pricelist?["discount"]) / 100));
+            return SaleRound(SaleNum(product["list_price"]) * factor * (1 - SaleNum(pricelist?["discount"]) / 100));
         }
 
         #endregion
@@ -338,12 +338,12 @@ namespace ErpServer
             var invoiceLines = new JArray();
             if (method == "percentage" || method == "fixed")
             {
-                var amount = method == "percentage" ? Round2(Num(order["amount_untaxed"]) * Num(wizard["amount"]) / 100) : Num(wizard["amount"]);
+                var amount = method == "percentage" ? SaleRound(SaleNum(order["amount_untaxed"]) * SaleNum(wizard["amount"]) / 100) : SaleNum(wizard["amount"]);
                 if (amount <= 0) throw new UserError("The value of the down payment amount must be positive.");
                 var account = Env.AsId(wizard["deposit_account_id"]);
                 if (env.Rec("account.account", account) == null) throw new UserError("There is no income account defined for the down payment: choose an income account.");
                 var taxes = TaxIds(wizard["deposit_taxes_id"]);
-                var name = method == "percentage" ? $"Down payment of {Num(wizard["amount"]).ToString(CultureInfo.InvariantCulture)}%" : "Down Payment";
+                var name = method == "percentage" ? $"Down payment of {SaleNum(wizard["amount"]).ToString(CultureInfo.InvariantCulture)}%" : "Down Payment";
                 var line = env.Create("sale.order.line", new JObject
                 {
                     ["order_id"] = orderId, ["name"] = name, ["product_uom_qty"] = 0, ["qty_invoiced"] = 1, ["price_unit"] = amount,
@@ -355,22 +355,22 @@ namespace ErpServer
             {
                 foreach (var l in lines)
                 {
-                    var qty = Num(l["product_uom_qty"]) - Num(l["qty_invoiced"]);
+                    var qty = SaleNum(l["product_uom_qty"]) - SaleNum(l["qty_invoiced"]);
                     if ((bool?)l["is_downpayment"] == true)
                     {
-                        if (method == "all" && Num(l["qty_invoiced"]) > 0)
+                        if (method == "all" && SaleNum(l["qty_invoiced"]) > 0)
                         {
-                            invoiceLines.Add(InvoiceLine((string)l["name"], 0, -Num(l["qty_invoiced"]), Num(l["price_unit"]), 0, TaxIds(l["tax_id"]), 2, (int)l["id"]));
+                            invoiceLines.Add(InvoiceLine((string)l["name"], 0, -SaleNum(l["qty_invoiced"]), SaleNum(l["price_unit"]), 0, TaxIds(l["tax_id"]), 2, (int)l["id"]));
                             l["qty_invoiced"] = 0;
                         }
                         continue;
                     }
                     if (qty <= 0) continue;
                     var product = env.Rec("product.product", Env.AsId(l["product_id"]));
-                    var discount = Num(l["product_uom_qty"]) * Num(l["price_unit"]) == 0 ? 0 : Num(l["discount_amount"]) / (Num(l["product_uom_qty"]) * Num(l["price_unit"])) * 100;
-                    invoiceLines.Add(InvoiceLine((string)l["name"], Env.AsId(l["product_id"]), qty, Num(l["price_unit"]), Round2(discount), TaxIds(l["tax_id"]),
+                    var discount = SaleNum(l["product_uom_qty"]) * SaleNum(l["price_unit"]) == 0 ? 0 : SaleNum(l["discount_amount"]) / (SaleNum(l["product_uom_qty"]) * SaleNum(l["price_unit"])) * 100;
+                    invoiceLines.Add(InvoiceLine((string)l["name"], Env.AsId(l["product_id"]), qty, SaleNum(l["price_unit"]), SaleRound(discount), TaxIds(l["tax_id"]),
                         Env.AsId(product?["property_account_income_id"]) is int a && a != 0 ? a : 2, (int)l["id"], Env.AsId(l["product_uom"])));
-                    l["qty_invoiced"] = Num(l["qty_invoiced"]) + qty;
+                    l["qty_invoiced"] = SaleNum(l["qty_invoiced"]) + qty;
                 }
                 if (invoiceLines.Count == 0) throw new UserError($"There is no invoiceable line on the order {order["name"]}.");
             }
@@ -403,15 +403,15 @@ namespace ErpServer
             var priced = env.Search("account.invoice.line", new JArray { new JArray("invoice_id", "=", invoice) });
             foreach (var l in priced)
             {
-                var subtotal = Round2(Num(l["quantity"]) * Num(l["price_unit"]) * (1 - Num(l["discount"]) / 100));
-                var rate = Env.Ids(l["invoice_line_tax_ids"]).Select(t => env.Rec("account.tax", t)).Where(t => t != null).Sum(t => Num(t["amount"]));
+                var subtotal = SaleRound(SaleNum(l["quantity"]) * SaleNum(l["price_unit"]) * (1 - SaleNum(l["discount"]) / 100));
+                var rate = Env.Ids(l["invoice_line_tax_ids"]).Select(t => env.Rec("account.tax", t)).Where(t => t != null).Sum(t => SaleNum(t["amount"]));
                 l["price_subtotal"] = subtotal;
-                l["price_tax"] = Round2(subtotal * rate / 100);
-                l["price_total"] = Round2(subtotal + Num(l["price_tax"]));
+                l["price_tax"] = SaleRound(subtotal * rate / 100);
+                l["price_total"] = SaleRound(subtotal + SaleNum(l["price_tax"]));
             }
-            rec["amount_untaxed"] = Round2(priced.Sum(l => Num(l["price_subtotal"])));
-            rec["amount_tax"] = Round2(priced.Sum(l => Num(l["price_tax"])));
-            rec["amount_total"] = rec["amount_total_signed"] = rec["residual"] = rec["residual_signed"] = Round2(Num(rec["amount_untaxed"]) + Num(rec["amount_tax"]));
+            rec["amount_untaxed"] = SaleRound(priced.Sum(l => SaleNum(l["price_subtotal"])));
+            rec["amount_tax"] = SaleRound(priced.Sum(l => SaleNum(l["price_tax"])));
+            rec["amount_total"] = rec["amount_total_signed"] = rec["residual"] = rec["residual_signed"] = SaleRound(SaleNum(rec["amount_untaxed"]) + SaleNum(rec["amount_tax"]));
             order["invoice_ids"] = new JArray(Env.Ids(order["invoice_ids"]).Append(invoice));
             order["invoice_count"] = Env.Ids(order["invoice_ids"]).Count;
             SetInvoiceStatus(env, order);

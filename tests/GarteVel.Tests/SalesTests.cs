@@ -231,7 +231,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void QuotationShowsItsDetailsLinesHistoryAndActivities()
+        public void QuotationShowsItsDetailsLinesAndHistoryAndPrintsAsPdf()
         {
             OpenOrder("SO1100");
             Assert.Equal(new[] { "Lakeside Offices" }, Screen.Texts("txtCustomerValue"));
@@ -248,6 +248,13 @@ namespace GarteVel.Tests
             Device.Tap("rltHistoryLine");
             Assert.IsType<LeadHistoryActivity>(Device.TopActivity);
             Assert.Contains("Quotation sent to the customer.", Screen.Texts("txtAttachmentsDescription"));
+            Device.Back();
+
+            SheetAction("Print");
+            Assert.Contains("intent for another app: Intent { act=android.intent.action.VIEW dat=content://com.gartevel.droid.provider/files/Quotation-SO1100.pdf typ=application/pdf }", Device.Screen());
+            var pdf = File.ReadAllText(Path.Combine(Device.StoragePath, "GarteVel", "PDFFolder", "Quotation-SO1100.pdf"));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("SO1100", pdf);
             Assert.Empty(Device.Alerts);
         }
 
@@ -315,18 +322,6 @@ namespace GarteVel.Tests
             Assert.Equal("draft", (string)(await Read("sale.order", 1106, "state"))["state"]);
             Assert.Contains("Confirm Sale", Screen.Texts("txtName"));
             Assert.Empty(Device.Alerts);
-        }
-
-        [Fact]
-        public void PrintQuotationSavesThePdfAndOpensItInAViewer()
-        {
-            OpenOrder("SO1100");
-            SheetAction("Print");
-
-            Assert.Contains("intent for another app: Intent { act=android.intent.action.VIEW dat=content://com.gartevel.droid.provider/files/Quotation-SO1100.pdf typ=application/pdf }", Device.Screen());
-            var pdf = File.ReadAllText(Path.Combine(Device.StoragePath, "GarteVel", "PDFFolder", "Quotation-SO1100.pdf"));
-            Assert.StartsWith("%PDF", pdf);
-            Assert.Contains("SO1100", pdf);
         }
 
         [Fact]
@@ -409,10 +404,14 @@ namespace GarteVel.Tests
             SheetAction("Schedule Activity");
             Device.Tap("rltActivityLayout");
             Device.Tap("lstProject", 1);
+            Device.Tap("rltAssignLayout");
+            Pick("Marc", "lstData");
             Device.Type("edtSummary", "Call about the delivery date");
             Device.Menu("menu_item_toolbar_action");
-            Assert.Contains("Call about the delivery date", string.Join("\n", Screen.Texts("txtTime")));
-            Assert.Single(await Search("mail.activity", new JArray { new JArray("res_id", "=", 1100), new JArray("summary", "=", "Call about the delivery date") }, "res_model"));
+            Assert.Contains("Call about the delivery date for Marc Demo", string.Join("\n", Screen.Texts("txtTime")));
+            var activity = (await Search("mail.activity", new JArray { new JArray("res_id", "=", 1100), new JArray("summary", "=", "Call about the delivery date") }, "res_model", "user_id")).Single();
+            Assert.Equal("sale.order", (string)activity["res_model"]);
+            Assert.Equal(6, (int)activity["user_id"][0]);
 
             Device.Tap("rltHistoryLine");
             Device.Tap("rltAttachments");
