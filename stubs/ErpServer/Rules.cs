@@ -134,6 +134,9 @@ namespace ErpServer
                     return Invoicing(env, model, method, args, kwargs);
                 case "account.analytic.line.create": case "account.analytic.line.write": case "hr.employee.create":
                     return TimesheetsEmployeesMethod(env, model, method, args, kwargs);
+                case "sale.order.read": case "sale.order.default_get": case "sale.order.onchange": case "sale.order.line.onchange": case "sale.order.create": case "sale.order.write":
+                case "sale.order.action_confirm": case "sale.order.action_cancel": case "sale.order.action_draft": case "sale.advance.payment.inv.default_get": case "sale.advance.payment.inv.create_invoices":
+                    return SalesMethod(env, model, method, args, kwargs);
                 case "mail.message.message_format":
                     return new JArray(ids.Select(id => env.Rec(model, id)).Where(m => m != null).Select(m => Format(env, m)));
                 case "mail.activity.action_done":
