@@ -4,6 +4,7 @@
 //   screen | tap <view-id> [n] | type <view-id> <text> | button positive|negative|neutral
 //   menu <item-id> | back | network on|off | pick <file> | quit
 // (pick: the picker or camera the app opened answers with that file)
+// (tap with n: the n-th item of a list, tab of a tab bar, chip of a flexbox, else the n-th view with that id)
 // The device keeps its own data (settings file, database) in its data folder; on first start its
 // settings point the app at the ERP server replacement, with Remember me on.
 using System;

@@ -39,6 +39,7 @@ namespace ErpServer
             }
             switch (model + "." + field)
             {
+                case "crm.lead.meeting_count": case "crm.lead.sale_number": case "crm.lead.sale_amount_total": return PipelineComputed(env, rec, field);
                 case "mail.activity.state":
                     var due = string.CompareOrdinal(((string)rec["date_deadline"] ?? Env.Today).Substring(0, 10), Env.Today);
                     return due < 0 ? "overdue" : due == 0 ? "today" : "planned";
@@ -99,6 +100,7 @@ namespace ErpServer
             }
             switch (model + "." + method)
             {
+                case "crm.lead.onchange": case "crm.lead.action_set_won_rainbowman": case "crm.lead.lost.action_lost_reason_apply": return PipelineMethod(env, model, method, ids, args, kwargs);
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;

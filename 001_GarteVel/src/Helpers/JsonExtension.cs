@@ -11,6 +11,10 @@ namespace GarteVel
         /// </summary>
         public static string Serialize<T>(this T value) => JsonConvert.SerializeObject(value, serializeSettings);
 
-        public static T Deserialize<T>(this string json) => JsonConvert.DeserializeObject<T>(json);
+        /// <summary>
+        /// Reads the object from JSON; null members are left at their defaults, so a model written with
+        /// JsonConvert.SerializeObject (nulls included) reads back through its property setters.
+        /// </summary>
+        public static T Deserialize<T>(this string json) => JsonConvert.DeserializeObject<T>(json, serializeSettings);
     }
 }

@@ -159,6 +159,14 @@ namespace AndroidStandIn
                 Click(target);
                 return;
             }
+            if (index.HasValue && first is Com.Google.Android.Flexbox.FlexboxLayout flex)
+            {
+                // A flexbox of chips: the index-th chip (tappable view) in it.
+                var chips = Visible(flex).Where(v => v != flex && v.HandlesTap).ToList();
+                if (index.Value >= chips.Count) throw new ArgumentException($"'{id}' has {chips.Count} chip(s).");
+                Click(chips[index.Value]);
+                return;
+            }
             var view = Find(id, index ?? 0);
             if (view is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
             Click(view);

@@ -37,8 +37,8 @@ namespace GarteVel.Droid.Activity.CRM
         TextView txtSalesPerson;
         TextView txtAddAddress;
         /// <summary>
-        /// Priority as a string from "0" to "3", the number of lit stars. Only the star click
-        /// handlers change it.
+        /// Priority as a string from "0" to "3", the number of lit stars: the loaded opportunity's
+        /// on edit, then what the star click handlers set.
         /// </summary>
         string priorityValue = "0";
         TextView txtSalesChannel;
@@ -285,6 +285,7 @@ namespace GarteVel.Droid.Activity.CRM
                         _salesId = _objOpportunity.UserId;
                         _salesChannelId = _objOpportunity.SalesChannelId;
                         _createOpportunityViewModel.SelectBranchId = _objOpportunity.BranchId;
+                        priorityValue = _objOpportunity.Priority;
                         // Only "0" to "3" are handled. Any other value leaves the stars as the
                         // layout draws them.
                         switch (_objOpportunity.Priority)

@@ -361,7 +361,7 @@ namespace GarteVel.Droid.Activity.CRM
                     // isUserFollowing is only recomputed when there is at least one follower. With
                     // an empty list it keeps its previous value, which decides between the Follow
                     // and Stop Following entries below.
-                    isUserFollowing = _opportunityViewModel.OpportunityFollowerItems.FindIndex(x => x.UserId == Settings.UserId) > -1;
+                    isUserFollowing = _opportunityViewModel.OpportunityFollowerItems.FindIndex(x => x.UserId == Settings.User.PartnerId) > -1;
                 }
 
                 List<BottomSheet> lstBottomSheet = new List<BottomSheet>();
@@ -415,10 +415,10 @@ namespace GarteVel.Droid.Activity.CRM
                         new BottomSheet
                         {
                             Id = 14,
-                            Name = Resources.GetString(Resource.String.AddAttachment),
+                            Name = Resources.GetString(Resource.String.NewQuotation),
                             NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.color_other)),
-                            Description = Resources.GetString(Resource.String.AttatchDocumentAndFiles),
-                            Image = Resource.Drawable.ic_add_attachment
+                            Description = Resources.GetString(Resource.String.CreateQuoteFromLead),
+                            Image = Resource.Drawable.ic_newquotation
                         });
                 }
 
@@ -456,40 +456,40 @@ namespace GarteVel.Droid.Activity.CRM
                         new BottomSheet
                         {
                             Id = 19,
-                            Name = Resources.GetString(Resource.String.Delete),
+                            Name = Resources.GetString(Resource.String.Duplicate),
                             NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.color_login)),
-                            Description = Resources.GetString(Resource.String.DeleteThisRecord),
-                            Image = Resource.Drawable.ic_garbage,
+                            Description = Resources.GetString(Resource.String.DuplicateTheLeadRecord),
+                            Image = Resource.Drawable.ic_newduplicate,
                         });
 
                     lstBottomSheet.Add(
                         new BottomSheet
                         {
                             Id = 18,
-                            Name = Resources.GetString(Resource.String.NewQuotation),
+                            Name = Resources.GetString(Resource.String.MarkLateDone),
                             NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.plum_purple)),
-                            Description = Resources.GetString(Resource.String.CreateQuoteFromLead),
-                            Image = Resource.Drawable.ic_newquotation
+                            Description = Resources.GetString(Resource.String.MarkLateDoneDescription),
+                            Image = Resource.Drawable.ic_done
                         });
 
                     lstBottomSheet.Add(
                         new BottomSheet
                         {
                             Id = 17,
-                            Name = Resources.GetString(Resource.String.Duplicate),
+                            Name = Resources.GetString(Resource.String.MarkAllDone),
                             NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.color_duplicate)),
-                            Description = Resources.GetString(Resource.String.DuplicateTheLeadRecord),
-                            Image = Resource.Drawable.ic_newduplicate
+                            Description = Resources.GetString(Resource.String.MarkAllDoneDescription),
+                            Image = Resource.Drawable.ic_done
                         });
 
                     lstBottomSheet.Add(
                         new BottomSheet
                         {
                             Id = 20,
-                            Name = Resources.GetString(Resource.String.Merge),
+                            Name = Resources.GetString(Resource.String.textShedule),
                             NameColor = new Color(ContextCompat.GetColor(this, Resource.Color.color_newmerge)),
-                            Description = Resources.GetString(Resource.String.MergeOpportunityDesc),
-                            Image = Resource.Drawable.ic_merge
+                            Description = Resources.GetString(Resource.String.ScheduleActivityDescription),
+                            Image = Resource.Drawable.scheduleActivity
                         });
                 }
 
@@ -1084,7 +1084,7 @@ namespace GarteVel.Droid.Activity.CRM
                 // call, not a fresh lookup.
                 if (isUserFollowing)
                 {
-                    bool Isres = await _opportunityViewModel.UnFollowOpportunityAsync(Settings.UserId);
+                    bool Isres = await _opportunityViewModel.UnFollowOpportunityAsync(Settings.User.PartnerId);
                     if (Isres)
                     {
                         _lstOpportunityFollower = _opportunityViewModel.OpportunityFollowerItems;
@@ -1094,7 +1094,7 @@ namespace GarteVel.Droid.Activity.CRM
                 }
                 else
                 {
-                    bool Isres = await _opportunityViewModel.FollowOpportunityAsync(Settings.UserId);
+                    bool Isres = await _opportunityViewModel.FollowOpportunityAsync(Settings.User.PartnerId);
                     if (Isres)
                     {
                         _lstOpportunityFollower = _opportunityViewModel.OpportunityFollowerItems;
