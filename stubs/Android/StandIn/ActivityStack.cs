@@ -20,14 +20,21 @@ namespace AndroidStandIn
         /// <summary>The other app's screen (picker, camera) that the caller waits on for a result.</summary>
         public (Activity Caller, int RequestCode, Intent Target)? Waiting { get; private set; }
 
-        /// <summary>The other app answers with the file the user picked or took: written to the camera's output, else returned as the result's data.</summary>
+        /// <summary>
+        /// The other app answers with the file the user picked or took: written to the camera's output,
+        /// else returned as the result's data (a file manager's downloads document, a gallery's file).
+        /// </summary>
         public void Answer(string file)
         {
             var (caller, requestCode, target) = Waiting ?? throw new InvalidOperationException("No other app is waiting for a file.");
             Waiting = null;
             var data = new Intent();
             var output = target.ExtrasBundle.GetRaw(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+            var types = target.ExtrasBundle.GetRaw(Intent.ExtraMimeTypes) as string[] ?? new string[0];
             if (output != null) System.IO.File.Copy(file, output.Path, true);
+            // The file manager, opened for documents rather than photos or videos, answers with its downloads document.
+            else if (target.Action == Intent.ActionOpenDocument && !types.Any(t => t.StartsWith("image/") || t.StartsWith("video/")))
+                data.SetData(Android.Net.Uri.Parse("content://com.android.providers.downloads.documents/document/raw:" + System.IO.Path.GetFullPath(file)));
             else data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(file))));
             caller.PerformActivityResult(requestCode, Result.Ok, data);
         }

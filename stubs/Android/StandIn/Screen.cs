@@ -167,9 +167,8 @@ namespace AndroidStandIn
                 Click(chips[index.Value]);
                 return;
             }
-            var view = Find(id, index ?? 0);
-            if (view is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
-            Click(view);
+            if (first is Android.Support.Design.Widget.TabLayout tabs && index.HasValue) { tabs.GetTabAt(index.Value)?.Select(); return; }
+            Click(Find(id, index ?? 0));
         }
 
         /// <summary>A tap lands on the view, or the nearest clickable view around it.</summary>

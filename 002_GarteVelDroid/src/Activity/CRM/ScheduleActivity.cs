@@ -319,7 +319,7 @@ namespace GarteVel.Droid.Activity.CRM
                     ResModelId = _isFromQuotation ? resId.FirstOrDefault(x => x.Model.Equals("sale.order")).Id : _isFromInvoice ? resId.FirstOrDefault(x => x.Model.Equals("account.invoice")).Id : resId.FirstOrDefault(x => x.Model.Equals("crm.lead")).Id,
                     ActivityTypeId = _activityId,
                     Summary = edtSummary.Text,
-                    DateDeadline = txtDueDate.Text,
+                    DateDeadline = Convert.ToDateTime(txtDueDate.Text).ToString(Utils.YearFormat),
                     RefId = _leadId,
                     UserId = _activityName.Equals("Meeting") ? Settings.UserId : _assignId,
                     Description = edtDescription.Text
