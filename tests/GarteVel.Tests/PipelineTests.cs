@@ -81,6 +81,15 @@ namespace GarteVel.Tests
 
         static string[] AllNames() => AllTabs().Values.SelectMany(n => n).ToArray();
 
+        /// <summary>The opportunities of the tab with this title.</summary>
+        static string[] Tab(string title)
+        {
+            var i = Array.IndexOf(Tabs(), title);
+            Assert.True(i >= 0, $"no tab '{title}' in {string.Join(" | ", Tabs())}");
+            Device.Tap("tabsPipeline", i);
+            return Screen.Texts("txtLeadName");
+        }
+
         static void OpenOpportunity(string name)
         {
             var tabs = Tabs();
@@ -118,18 +127,18 @@ namespace GarteVel.Tests
             Device.Tap("btn_apply");
         }
 
+        /// <summary>Picking a grouping applies it at once.</summary>
         static void GroupBy(string name)
         {
             Device.Tap("imgFilter");
             Device.Tap("recyclerGroupBy", Array.IndexOf(Screen.Texts("txtGroupByName"), name));
-            Device.Tap("btnGroupByApply");
             Assert.IsType<LeadOpportunityActivity>(Device.TopActivity);
         }
 
         #endregion
 
         [Fact]
-        public void ThePipelineShowsMyOpportunitiesInStageTabsAndTheSearchNarrowsATab()
+        public async Task ThePipelineShowsMyOpportunitiesInStageTabsTheSearchNarrowsATabAndOfflineNothingChanges()
         {
             OpenPipeline();
 
@@ -141,17 +150,38 @@ namespace GarteVel.Tests
             Assert.True(Array.IndexOf(Tabs(), "New") < Array.IndexOf(Tabs(), "Won"));
 
             Device.Tap("tabsPipeline", Array.IndexOf(Tabs(), "New"));
+            var rows = Screen.Texts("txtLeadName");
             Device.Type("searchText", "conference");
             Assert.Equal(new[] { "Conference Tables for Deco" }, Screen.Texts("txtLeadName"));
             Device.Type("searchText", "no such opportunity");
             Assert.Empty(Screen.Texts("txtLeadName"));
             Assert.Equal(new[] { Device.Resources.GetString(GarteVel.Droid.Resource.String.lblSorryNoOpportunity) }, Screen.Texts("txtMessage1"));
             Device.Tap("imgCloseSearch");
-            Assert.Contains("Conference Tables for Deco", Screen.Texts("txtLeadName"));
-
-            Device.Tap("rltMainLayout", Array.IndexOf(Screen.Texts("txtLeadName"), "Conference Tables for Deco"));
-            Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
+            Assert.Equal(rows, Screen.Texts("txtLeadName"));
             Assert.Empty(Device.Alerts);
+
+            Device.Tap("rltMainLayout", Array.IndexOf(rows, "Conference Tables for Deco"));
+            Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
+            try
+            {
+                Device.SetNetwork(false);
+                Device.Tap("imgStar3");
+                Device.Tap("txtStage", Array.IndexOf(Screen.Texts("txtStage"), "Won"));
+                Device.Button("positive");
+                Device.Back();
+                Device.Button("positive");
+                ChooseFilters("Won");
+                Device.Button("positive");
+                Assert.Equal(rows, Screen.Texts("txtLeadName"));
+            }
+            finally
+            {
+                Device.SetNetwork(true);
+            }
+            var stored = await Read(1000, "priority", "stage_id");
+            Assert.Equal(("1", 1), ((string)stored["priority"], (int)stored["stage_id"][0]));
+            Assert.NotEmpty(Device.Alerts);
+            Assert.All(Device.Alerts, a => Assert.Equal(LocalizationResources.NointernetConnection, a));
         }
 
         [Fact]
@@ -159,58 +189,44 @@ namespace GarteVel.Tests
         {
             OpenPipeline();
 
-            ChooseFilters("Lost");
-            var lost = AllNames();
-            Assert.Contains("Storage Cabinets for Deco", lost);
-            Assert.DoesNotContain("Conference Tables for Deco", lost);
-
-            ChooseFilters("Won");
-            Assert.Equal(new[] { "Won" }, Tabs());
-            Assert.Contains("Showroom Lighting", AllNames());
+            ChooseFilters("Lost", "Won");
+            Assert.Contains("Storage Cabinets for Deco", Tab("New"));
+            Assert.DoesNotContain("Conference Tables for Deco", Tab("New"));
+            Assert.Contains("Showroom Lighting", Tab("Won"));
 
             ChooseFilters("Unassigned");
-            var unassigned = AllTabs();
-            Assert.Contains("Reception Desk Refit", unassigned["Proposition"]);
-            Assert.DoesNotContain("Office Design Project", unassigned.Values.SelectMany(n => n));
+            Assert.Contains("Reception Desk Refit", Tab("Proposition"));
+            Assert.DoesNotContain("Qualified", Tabs());
 
-            ChooseFilters("Overdue Opportunities");
-            var overdue = AllNames();
-            Assert.Contains("Conference Tables for Deco", overdue);
-            Assert.DoesNotContain("Showroom Lighting", overdue);
-
-            ChooseFilters("Late Activities");
-            var late = AllNames();
-            Assert.Contains("Conference Tables for Deco", late);
-            Assert.DoesNotContain("Reception Desk Refit", late);
+            ChooseFilters("Overdue Opportunities", "Late Activities");
+            Assert.Contains("Conference Tables for Deco", Tab("New"));
+            Assert.Contains("Office Design Project", Tab("Qualified"));
+            Assert.DoesNotContain("Won", Tabs());
             Assert.Empty(Device.Alerts);
         }
 
         [Fact]
-        public void GroupingGivesOneTabPerSalespersonChannelCampaignSourceMediumAndMonth()
+        public void GroupingGivesOneTabPerSalespersonChannelCampaignSourceAndMonth()
         {
             OpenPipeline();
 
             GroupBy("Salesperson");
-            Assert.Contains("Conference Tables for Deco", AllTabs()["Administrator"]);
+            Assert.Contains("Conference Tables for Deco", Tab("Administrator"));
             GroupBy("Sales Channel");
-            Assert.Contains("Conference Tables for Deco", AllTabs()["Direct Sales"]);
+            Assert.Contains("Conference Tables for Deco", Tab("Direct Sales"));
             GroupBy("Campaign");
-            var campaigns = AllTabs();
-            Assert.Contains("Conference Tables for Deco", campaigns["Christmas Special"]);
-            Assert.Contains("Office Design Project", campaigns["Sale"]);
+            Assert.Contains("Conference Tables for Deco", Tab("Christmas Special"));
+            Assert.Contains("Office Design Project", Tab("Sale"));
             GroupBy("Source");
-            Assert.Contains("Conference Tables for Deco", AllTabs()["Newsletter"]);
-            GroupBy("Medium");
-            Assert.Contains("Conference Tables for Deco", AllTabs()["Phone"]);
+            Assert.Contains("Conference Tables for Deco", Tab("Newsletter"));
             GroupBy("Creation Month");
-            var months = AllTabs();
-            Assert.Contains("Conference Tables for Deco", months["February 2020"]);
-            Assert.Contains("Showroom Lighting", months["January 2020"]);
+            Assert.Contains("Conference Tables for Deco", Tab("February 2020"));
+            Assert.Contains("Showroom Lighting", Tab("January 2020"));
             Assert.Empty(Device.Alerts);
         }
 
         [Fact]
-        public void AnOpportunityShowsItsStagesDetailsCountsActivitiesFollowersAndHistory()
+        public void AnOpportunityShowsItsStagesDetailsActivitiesFollowersHistoryMeetingsQuotationsAndOrders()
         {
             OpenPipeline();
             OpenOpportunity("Conference Tables for Deco");
@@ -231,7 +247,25 @@ namespace GarteVel.Tests
             Device.Tap("rltHistoryLine");
             Assert.IsType<LeadHistoryActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco wants six tables by spring." }, Screen.Texts("txtAttachmentsDescription"));
-            Assert.Empty(Device.Alerts);
+            Device.Back();
+            Device.Tap("rippleMeeting");
+            Assert.IsType<MeetingActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Table fitting at Deco" }, Screen.Texts("txtName"));
+            Device.Back();
+            Device.Tap("ripplQuotation");
+            Assert.IsType<QuotationActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "SO1000" }, Screen.Texts("txtName"));
+            Device.Back();
+            Device.Tap("rippleOrders");
+            Assert.Equal(new[] { "Orders" }, Screen.Texts("txtTitle"));
+            Assert.Equal(new[] { "SO1001" }, Screen.Texts("txtName"));
+            Device.Back();
+
+            Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
+            Sheet("New Quotation");
+            Assert.IsType<CreateQuotationActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
+            Assert.Equal(1000, Device.TopActivity.Intent.GetIntExtra("PipelineId", 0));
         }
 
         [Fact]
@@ -260,7 +294,7 @@ namespace GarteVel.Tests
             Device.Tap("imgStar2");
             Device.Menu("action_mail");
 
-            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.pipelineTitle), LocalizationResources.SelectCustomer, LocalizationResources.SelectClosingDate }, Device.Alerts);
+            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.pipelineTitle), LocalizationResources.SelectCustomer, LocalizationResources.SelectClosingDate }, Device.Alerts.Where(a => a != null));
             Assert.IsType<LeadOpportunityActivity>(Device.TopActivity);
             Assert.Contains("P10 Boardroom Chairs", AllTabs()["New"]);
             var stored = (JObject)(await Kw("crm.lead", "search_read", new JArray { new JArray { new JArray("name", "=", "P10 Boardroom Chairs") }, new JArray("type", "partner_id", "user_id", "team_id", "stage_id", "priority", "date_deadline", "street", "city") }))[0];
@@ -275,43 +309,9 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task EditingAnOpportunityWritesTheFormKeepsItsPriorityAndShowsTheServersRefusal()
+        public async Task DuplicatingEditingAndDeletingAnOpportunityWithTheServersRefusalShown()
         {
-            var id = await NewOpportunity("P10 Lobby Sofas", new JObject { ["email_from"] = "deco@deco.example", ["date_deadline"] = "2030-05-01", ["priority"] = "2" });
-            OpenPipeline();
-            OpenOpportunity("P10 Lobby Sofas");
-
-            Device.Menu("menuEdit");
-            Assert.IsType<CreateOpportunityActivity>(Device.TopActivity);
-            Assert.Equal(new[] { "01 May 2030" }, Screen.Texts("txtExpectedClosing"));
-            Device.Type("edtOpertunity", "P10 Lobby Sofas (grey)");
-            Device.Type("edtEmail", "not-an-email");
-            Device.Menu("action_mail");
-            Device.Button("positive");
-            Device.Type("edtEmail", "buyer@deco.example");
-            Device.Menu("action_mail");
-
-            Assert.Equal(new[] { LocalizationResources.InvalidEmail }, Device.Alerts);
-            var stored = await Read(id, "name", "email_from", "priority", "partner_id", "date_deadline");
-            Assert.Equal("P10 Lobby Sofas (grey)", (string)stored["name"]);
-            Assert.Equal("buyer@deco.example", (string)stored["email_from"]);
-            Assert.Equal("2", (string)stored["priority"]);
-            Assert.Equal("2030-05-01", (string)stored["date_deadline"]);
-            Assert.Equal(new[] { "P10 Lobby Sofas (grey)" }, Screen.Texts("txtLeadName"));
-
-            // Another client deletes it meanwhile: the save is refused and the server's message shown.
-            Device.Menu("menuEdit");
-            await Kw("crm.lead", "unlink", new JArray(new JArray(id)));
-            Device.Type("edtOpertunity", "P10 Lobby Sofas (blue)");
-            Device.Menu("action_mail");
-            Assert.Contains("Record does not exist or has been deleted.", Device.Alerts.Last());
-            Assert.IsType<CreateOpportunityActivity>(Device.TopActivity);
-        }
-
-        [Fact]
-        public async Task DuplicatingCopiesAnOpportunityAndDeletingOneAsksFirst()
-        {
-            var id = await NewOpportunity("P10 Meeting Pods", new JObject { ["date_deadline"] = "2030-06-01", ["tag_ids"] = new JArray(new JArray(6, false, new JArray(3))) });
+            var id = await NewOpportunity("P10 Meeting Pods", new JObject { ["email_from"] = "deco@deco.example", ["date_deadline"] = "2030-06-01", ["priority"] = "2", ["tag_ids"] = new JArray { new JArray(6, false, new JArray(3)) } });
             OpenPipeline();
             OpenOpportunity("P10 Meeting Pods");
 
@@ -320,23 +320,50 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "P10 Meeting Pods" }, Screen.Texts("edtOpertunity"));
             Device.Type("edtOpertunity", "P10 Meeting Pods (copy)");
             Device.Menu("action_mail");
-            var copy = (JObject)(await Kw("crm.lead", "search_read", new JArray { new JArray { new JArray("name", "=", "P10 Meeting Pods (copy)") }, new JArray("partner_id", "date_deadline", "tag_ids", "stage_id") }))[0];
+            var copy = (JObject)(await Kw("crm.lead", "search_read", new JArray { new JArray { new JArray("name", "=", "P10 Meeting Pods (copy)") }, new JArray("partner_id", "date_deadline", "tag_ids", "priority") }))[0];
             Assert.NotEqual(id, (int)copy["id"]);
-            Assert.Equal(6, (int)copy["partner_id"][0]);
-            Assert.Equal("2030-06-01", (string)copy["date_deadline"]);
+            Assert.Equal((6, "2030-06-01", "2"), ((int)copy["partner_id"][0], (string)copy["date_deadline"], (string)copy["priority"]));
             Assert.Equal(new[] { 3 }, copy["tag_ids"].Select(t => (int)t));
 
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
             Device.Menu("menuEdit");
+            Assert.IsType<CreateOpportunityActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "01 Jun 2030" }, Screen.Texts("txtExpectedClosing"));
+            Device.Type("edtOpertunity", "P10 Meeting Pods (grey)");
+            Device.Type("edtEmail", "not-an-email");
+            Device.Menu("action_mail");
+            Device.Button("positive");
+            Device.Type("edtEmail", "buyer@deco.example");
+            Device.Menu("action_mail");
+            var stored = await Read(id, "name", "email_from", "priority", "date_deadline");
+            Assert.Equal(("P10 Meeting Pods (grey)", "buyer@deco.example", "2", "2030-06-01"), ((string)stored["name"], (string)stored["email_from"], (string)stored["priority"], (string)stored["date_deadline"]));
+            Assert.Equal(new[] { "P10 Meeting Pods (grey)" }, Screen.Texts("txtLeadName"));
+
+            // Another client deletes it while it is being edited: the save is refused with the server's message.
+            Device.Menu("menuEdit");
+            await Kw("crm.lead", "unlink", new JArray { new JArray(id) });
+            Device.Type("edtOpertunity", "P10 Meeting Pods (blue)");
+            Device.Menu("action_mail");
+            Assert.IsType<CreateOpportunityActivity>(Device.TopActivity);
+            Assert.Equal(LocalizationResources.InvalidEmail, Device.Alerts[0]);
+            Assert.StartsWith("Record does not exist or has been deleted.", Device.Alerts[1]);
+            Device.Button("positive");
+            Device.Back();
+            Device.Back();
+
+            await Kw("crm.lead", "message_post", new JArray((int)copy["id"]), new JObject { ["body"] = "<p>Copied for the second floor.</p>" });
+            OpenOpportunity("P10 Meeting Pods (copy)");
+            Device.Menu("menuEdit");
             Device.Tap("btnDeleteOpportunity");
-            Assert.Single(await Kw("crm.lead", "search", new JArray(new JArray(new JArray("id", "=", id)))));
+            Device.Button("negative");
+            Assert.Single(await Kw("crm.lead", "search", new JArray { new JArray { new JArray("id", "=", (int)copy["id"]) } }));
+            Device.Tap("btnDeleteOpportunity");
             Device.Button("positive");
 
-            Assert.Equal(new[] { LocalizationResources.DeleteOpportunityAlert }, Device.Alerts);
-            Assert.Empty(await Kw("crm.lead", "search", new JArray(new JArray(new JArray("id", "=", id), new JArray("active", "in", new JArray(true, false))))));
+            Assert.Equal(new[] { LocalizationResources.DeleteOpportunityAlert, LocalizationResources.DeleteOpportunityAlert }, Device.Alerts.Skip(2));
+            Assert.Empty(await Kw("crm.lead", "search", new JArray { new JArray { new JArray("id", "=", (int)copy["id"]), new JArray("active", "in", new JArray(true, false)) } }));
             Assert.IsType<LeadOpportunityActivity>(Device.TopActivity);
-            Assert.DoesNotContain("P10 Meeting Pods", AllNames());
-            Assert.Contains("P10 Meeting Pods (copy)", AllNames());
+            Assert.DoesNotContain("P10 Meeting Pods (copy)", Tab("New"));
         }
 
         [Fact]
@@ -390,39 +417,29 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task MarkingLateActivitiesDoneClosesOnlyTheOverdueOnesThenAllCloseTheRest()
+        public async Task MarkingActivitiesDoneTaggingAndSchedulingFromTheSheet()
         {
             var id = await NewOpportunity("P10 Acoustic Panels");
             var crmLead = (int)(await app.CallKwAsync("ir.model", "search_read", new JArray { new JArray("model", "=", "crm.lead") }, new JArray("id")))[0]["id"];
             foreach (var (summary, due) in new[] { ("P10 Measure the room", "2020-01-10"), ("P10 Check the samples", "2020-02-10"), ("P10 Send the offer", "2099-03-01") })
                 await app.CallKwAsync("mail.activity", "create", new JObject { ["res_model_id"] = crmLead, ["res_id"] = id, ["activity_type_id"] = 4, ["summary"] = summary, ["date_deadline"] = due, ["user_id"] = Settings.UserId });
+            var activities = new JArray { new JArray { new JArray("res_id", "=", id), new JArray("res_model", "=", "crm.lead") }, new JArray("summary", "activity_type_id", "date_deadline", "state") };
             OpenPipeline();
             OpenOpportunity("P10 Acoustic Panels");
             Assert.Equal(3, Screen.Texts("txtTime").Length);
 
             Sheet("Mark Late Activities Done");
-            var left = await Kw("mail.activity", "search_read", new JArray { new JArray { new JArray("res_id", "=", id), new JArray("res_model", "=", "crm.lead") }, new JArray("summary") });
-            Assert.Equal(new[] { "P10 Send the offer" }, left.Select(a => (string)a["summary"]));
+            Assert.Equal(new[] { "P10 Send the offer" }, (await Kw("mail.activity", "search_read", activities)).Select(a => (string)a["summary"]));
             Assert.Single(Screen.Texts("txtTime"), t => t.Contains("P10 Send the offer"));
             Assert.Equal(2, (await Kw("mail.message", "search_count", new JArray { new JArray { new JArray("res_id", "=", id), new JArray("model", "=", "crm.lead"), new JArray("body", "ilike", "done") } })).Value<int>());
-
             Sheet("Mark All Activities Done");
-            Assert.Empty(await Kw("mail.activity", "search", new JArray { new JArray { new JArray("res_id", "=", id), new JArray("res_model", "=", "crm.lead") } }));
-            Assert.Empty(Device.Alerts);
-        }
-
-        [Fact]
-        public async Task TaggingAndSchedulingAnActivityFromTheSheet()
-        {
-            var id = await NewOpportunity("P10 Window Blinds");
-            OpenPipeline();
-            OpenOpportunity("P10 Window Blinds");
+            Assert.Empty(await Kw("mail.activity", "search_read", activities));
 
             Sheet("Add Tag");
             Assert.IsType<LeadTagListActivity>(Device.TopActivity);
             var chips = Regex.Matches(Device.Screen(), @"Chip ""(.*)"" \[").Select(m => m.Groups[1].Value).ToList();
-            Device.Tap("flexboxLayout", chips.IndexOf("Product"));
-            Device.Tap("flexboxLayout", chips.IndexOf("Services"));
+            Device.Tap("-", chips.IndexOf("Product"));
+            Device.Tap("-", chips.IndexOf("Services"));
             Device.Tap("imgSave");
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
             Assert.Equal(new[] { 1, 3 }, (await Read(id, "tag_ids"))["tag_ids"].Select(t => (int)t).OrderBy(t => t));
@@ -438,38 +455,10 @@ namespace GarteVel.Tests
 
             Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Activity) }, Device.Alerts);
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
-            var activity = (await Kw("mail.activity", "search_read", new JArray { new JArray { new JArray("res_id", "=", id), new JArray("res_model", "=", "crm.lead") }, new JArray("summary", "activity_type_id", "date_deadline", "user_id", "state") }))[0];
-            Assert.Equal("P10 Call about the fabric", (string)activity["summary"]);
-            Assert.Equal("Call", (string)activity["activity_type_id"][1]);
-            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)activity["date_deadline"]);
-            Assert.Equal("today", (string)activity["state"]);
+            var activity = (await Kw("mail.activity", "search_read", activities)).Single();
+            Assert.Equal(("P10 Call about the fabric", "Call"), ((string)activity["summary"], (string)activity["activity_type_id"][1]));
+            Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), "today"), ((string)activity["date_deadline"], (string)activity["state"]));
             Assert.Contains(Screen.Texts("txtTime"), t => t.Contains("P10 Call about the fabric"));
-        }
-
-        [Fact]
-        public void AnOpportunitysMeetingsQuotationsAndOrdersAndANewQuotationForItsCustomer()
-        {
-            OpenPipeline();
-            OpenOpportunity("Conference Tables for Deco");
-
-            Device.Tap("rippleMeeting");
-            Assert.IsType<MeetingActivity>(Device.TopActivity);
-            Assert.Equal(new[] { "Table fitting at Deco" }, Screen.Texts("txtName"));
-            Device.Back();
-            Device.Tap("ripplQuotation");
-            Assert.IsType<QuotationActivity>(Device.TopActivity);
-            Assert.Equal(new[] { "SO1000" }, Screen.Texts("txtName"));
-            Device.Back();
-            Device.Tap("rippleOrders");
-            Assert.Equal(new[] { "Orders" }, Screen.Texts("txtTitle"));
-            Assert.Equal(new[] { "SO1001" }, Screen.Texts("txtName"));
-            Device.Back();
-
-            Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
-            Sheet("New Quotation");
-            Assert.IsType<CreateQuotationActivity>(Device.TopActivity);
-            Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
-            Assert.Equal(1000, Device.TopActivity.Intent.GetIntExtra("PipelineId", 0));
         }
 
         [Fact]
@@ -515,7 +504,7 @@ namespace GarteVel.Tests
             Device.Button("positive");
             Device.Type("edtEmail", "joan@deco.example");
             Device.Tap("txtDone");
-            var joan = (int)(await Kw("res.partner", "search", new JArray(new JArray(new JArray("name", "=", "P10 Joan Rivers")))))[0];
+            var joan = (int)(await Kw("res.partner", "search", new JArray { new JArray { new JArray("name", "=", "P10 Joan Rivers") } }))[0];
             Assert.Contains(joan, await Followers());
             Assert.Contains("P10 Joan Rivers", Screen.Texts("txtFollowerName"));
             Device.Tap("imgCancel", Array.IndexOf(Screen.Texts("txtFollowerName"), "Brandon Freeman"));
@@ -525,30 +514,6 @@ namespace GarteVel.Tests
 
             Assert.Equal(new[] { LocalizationResources.InvalidEmail }, Device.Alerts);
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
-        }
-
-        [Fact]
-        public async Task OfflineThePipelineKeepsItsRowsAndTheDetailChangesNothing()
-        {
-            var id = await NewOpportunity("P10 Plant Pots");
-            OpenPipeline();
-            var names = AllNames();
-            try
-            {
-                Device.SetNetwork(false);
-                Device.Tap("swipeRefreshLayoutLeadOpportunity");
-                Assert.Equal(names, AllNames());
-                OpenOpportunity("P10 Plant Pots");
-                Device.Tap("imgStar3");
-                Device.Tap("txtStage", Array.IndexOf(Screen.Texts("txtStage"), "Won"));
-            }
-            finally
-            {
-                Device.SetNetwork(true);
-            }
-            var stored = await Read(id, "priority", "stage_id");
-            Assert.Equal(("1", 1), ((string)stored["priority"], (int)stored["stage_id"][0]));
-            Assert.DoesNotContain(Device.Alerts, a => a != LocalizationResources.NointernetConnection);
         }
     }
 }

@@ -12,8 +12,7 @@ namespace GarteVel
         public static string Serialize<T>(this T value) => JsonConvert.SerializeObject(value, serializeSettings);
 
         /// <summary>
-        /// Reads the object from JSON; null members are left at their defaults, so a model written with
-        /// JsonConvert.SerializeObject (nulls included) reads back through its property setters.
+        /// Reads the object from JSON; null members are left out, as Serialize leaves them out.
         /// </summary>
         public static T Deserialize<T>(this string json) => JsonConvert.DeserializeObject<T>(json, serializeSettings);
     }
