@@ -40,6 +40,8 @@ namespace ErpServer
             switch (model + "." + field)
             {
                 case "crm.lead.meeting_count": case "crm.lead.sale_number": case "crm.lead.sale_amount_total": return PipelineComputed(env, rec, field);
+                case "hr.holidays.user_id": case "hr.holidays.department_id": case "hr.holidays.number_of_days": case "hr.holidays.can_reset":
+                    return LeaveComputed(env, rec, field);
                 case "mail.activity.state":
                     var due = string.CompareOrdinal(((string)rec["date_deadline"] ?? Env.Today).Substring(0, 10), Env.Today);
                     return due < 0 ? "overdue" : due == 0 ? "today" : "planned";
@@ -47,6 +49,10 @@ namespace ErpServer
                     return rec["res_model"]?.Type == JTokenType.String ? rec["res_model"] : env.Rec("ir.model", Env.AsId(rec["res_model_id"]))?["model"] ?? false;
                 case "mail.activity.icon":
                     return env.Rec("mail.activity.type", Env.AsId(rec["activity_type_id"]))?["icon"] ?? "fa-tasks";
+                case "project.project.task_count":
+                case "project.task.subtask_count":
+                case "project.task.date_deadline":
+                case "project.task.description": return ProjectComputed(env, model, rec, field);
                 case "ir.ui.menu.count":
                     return rec["model"]?.Type == JTokenType.String ? env.Search((string)rec["model"], null).Count : 0;
                 case "res.partner.commercial_partner_id":
@@ -101,11 +107,19 @@ namespace ErpServer
             switch (model + "." + method)
             {
                 case "crm.lead.onchange": case "crm.lead.action_set_won_rainbowman": case "crm.lead.lost.action_lost_reason_apply": return PipelineMethod(env, model, method, ids, args, kwargs);
+                case "hr.holidays.default_get": case "hr.holidays.onchange": case "hr.holidays.create": case "hr.holidays.write":
+                case "hr.holidays.action_confirm": case "hr.holidays.action_draft": case "hr.holidays.action_approve": case "hr.holidays.action_refuse":
+                    return LeaveMethod(env, method, args, kwargs);
                 case "res.users.has_group":
                     var group = (string)(args.Count > 0 ? args[0] : kwargs["group_ext_id"]);
                     return (env.Rec("res.users", env.Uid)?["groups"] as JArray)?.Any(g => (string)g == group) == true;
+                case "project.task.default_get":
+                case "project.task.onchange":
+                case "project.task.create":
+                case "ir.attachment.create": return ProjectMethod(env, model, method, args, kwargs);
                 case "res.users.activity_user_count":
                     return ActivityUserCount(env);
+                case "calendar.event.create": case "calendar.event.write": case "res.partner.get_attendee_detail": return Meeting(env, model, method, args, kwargs);
                 case "account.invoice.create": case "account.invoice.write": case "account.invoice.onchange": case "account.invoice.action_invoice_open": case "account.invoice.action_invoice_cancel": case "account.invoice.action_invoice_draft":
                 case "account.invoice.line.onchange": case "account.invoice.line.default_get": case "account.invoice.refund.default_get": case "account.invoice.refund.create": case "account.invoice.refund.invoice_refund":
                 case "account.payment.default_get": case "account.payment.onchange": case "account.payment.create": case "account.payment.action_validate_invoice_payment":
