@@ -451,13 +451,17 @@ namespace GarteVel.Tests
             Device.Tap("rltActivityLayout");
             Device.Tap("lstProject", Array.IndexOf(Screen.Texts("txtActivityName"), "Call"));
             Device.Type("edtSummary", "P10 Call about the fabric");
+            Device.Tap("rltdueDateLayout");
+            Device.Type("-", "2030-01-15");
+            Device.Button("positive");
+            Assert.Equal(new[] { "15 Jan 2030" }, Screen.Texts("txtDueDate"));
             Device.Menu("menu_item_toolbar_action");
 
-            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Activity) }, Device.Alerts);
+            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Activity) }, Device.Alerts.Where(a => a != null));
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
             var activity = (await Kw("mail.activity", "search_read", activities)).Single();
             Assert.Equal(("P10 Call about the fabric", "Call"), ((string)activity["summary"], (string)activity["activity_type_id"][1]));
-            Assert.Equal((DateTime.Now.ToString("yyyy-MM-dd"), "today"), ((string)activity["date_deadline"], (string)activity["state"]));
+            Assert.Equal(("2030-01-15", "planned"), ((string)activity["date_deadline"], (string)activity["state"]));
             Assert.Contains(Screen.Texts("txtTime"), t => t.Contains("P10 Call about the fabric"));
         }
 

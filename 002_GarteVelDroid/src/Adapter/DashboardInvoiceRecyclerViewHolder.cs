@@ -117,7 +117,7 @@ namespace GarteVel.Droid.Adapter
                 }
                 else if (_item.Model.Equals("crm.lead"))
                 {
-                    // Leads always open with both revenue filters, whatever the counts.
+                    // Leads always open with the today and late activity filters, whatever the counts.
                     List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
                     PipelineList.Add(PipelineFilterType.TodayActivities);
                     PipelineList.Add(PipelineFilterType.LateActivities);
@@ -194,7 +194,7 @@ namespace GarteVel.Droid.Adapter
                     else if (_item.Model.Equals("crm.lead"))
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
-                        // For leads, the late tap maps to Expendedrevenue.
+                        // For leads, the late tap filters on late activities.
                         PipelineList.Add(PipelineFilterType.LateActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
@@ -264,7 +264,7 @@ namespace GarteVel.Droid.Adapter
                     else if (_item.Model.Equals("crm.lead"))
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
-                        // For leads, the today tap maps to Totalrevenue.
+                        // For leads, the today tap filters on today's activities.
                         PipelineList.Add(PipelineFilterType.TodayActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
@@ -334,7 +334,7 @@ namespace GarteVel.Droid.Adapter
                     else if (_item.Model.Equals("crm.lead"))
                     {
                         List<PipelineFilterType> PipelineList = new List<PipelineFilterType>();
-                        // For leads, the future tap maps to Expectedwinning.
+                        // For leads, the future tap filters on future activities.
                         PipelineList.Add(PipelineFilterType.FutureActivities);
                         Intent intent = new Intent(_context, typeof(GarteVel.Droid.Activity.CRM.LeadOpportunityActivity));
                         intent.AddFlags(ActivityFlags.SingleTop);
