@@ -327,7 +327,7 @@ namespace GarteVel.Droid.Activity.CRM
                 bool isEdit = false;
                 if (_activityName.Equals("Meeting"))
                 {
-                    createScheduleReq.DateDeadline = txtDueDate.Text;
+                    createScheduleReq.DateDeadline = Convert.ToDateTime(txtDueDate.Text).ToString(Utils.YearFormat);
                 }
                 // The meeting flag is taken from the visible activity text, while the UserId rule
                 // above uses _activityName. Both are set from the same name in AddActivity and in
