@@ -356,13 +356,9 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
-                if (_opportunityViewModel.OpportunityFollowerItems.Count > 0)
-                {
-                    // isUserFollowing is only recomputed when there is at least one follower. With
-                    // an empty list it keeps its previous value, which decides between the Follow
-                    // and Stop Following entries below.
-                    isUserFollowing = _opportunityViewModel.OpportunityFollowerItems.FindIndex(x => x.UserId == Settings.User.PartnerId) > -1;
-                }
+                // isUserFollowing is recomputed from the follower list, also when it is empty, and
+                // decides between the Follow and Stop Following entries below.
+                isUserFollowing = _opportunityViewModel.OpportunityFollowerItems.FindIndex(x => x.UserId == Settings.User.PartnerId) > -1;
 
                 List<BottomSheet> lstBottomSheet = new List<BottomSheet>();
 
