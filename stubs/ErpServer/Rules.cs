@@ -39,6 +39,7 @@ namespace ErpServer
             }
             switch (model + "." + field)
             {
+                case "crm.lead.meeting_count": case "crm.lead.sale_number": case "crm.lead.sale_amount_total": return PipelineComputed(env, rec, field);
                 case "hr.holidays.user_id": case "hr.holidays.department_id": case "hr.holidays.number_of_days": case "hr.holidays.can_reset":
                     return LeaveComputed(env, rec, field);
                 case "mail.activity.state":
@@ -107,6 +108,7 @@ namespace ErpServer
             }
             switch (model + "." + method)
             {
+                case "crm.lead.onchange": case "crm.lead.action_set_won_rainbowman": case "crm.lead.lost.action_lost_reason_apply": return PipelineMethod(env, model, method, ids, args, kwargs);
                 case "hr.holidays.default_get": case "hr.holidays.onchange": case "hr.holidays.create": case "hr.holidays.write":
                 case "hr.holidays.action_confirm": case "hr.holidays.action_draft": case "hr.holidays.action_approve": case "hr.holidays.action_refuse":
                     return LeaveMethod(env, method, args, kwargs);
