@@ -199,6 +199,8 @@ namespace GarteVel.Tests
             Device.Alerts.Clear();
             Device.Type("edtContactName", "Iris Vale");
             Device.Type("edtEmail", "iris@nova.example");
+            Device.Tap("rltSalesChannelLayout");
+            Device.Tap("lstProject", ItemIndex("lstProject", "Website"));
             Device.Tap("rltTitleLayout");
             Device.Tap("LstPopuList", ItemIndex("LstPopuList", "Madam"));
             Device.Tap("rltSalesPersonLayout");
@@ -219,9 +221,7 @@ namespace GarteVel.Tests
             Device.Tap("imgSave");
             Assert.Equal(0, ChipIndex("Software"));
             Device.Tap("imgStar3");
-            // The form puts the first sales channel back on every return to it, so the channel is picked last.
-            Device.Tap("rltSalesChannelLayout");
-            Device.Tap("lstProject", ItemIndex("lstProject", "Website"));
+            Assert.Equal(new[] { "Website" }, Screen.Texts("txtSalesChannel"));
             Device.Menu("MenuSave");
 
             Assert.IsType<LeadsActivity>(Device.TopActivity);

@@ -282,10 +282,18 @@ namespace GarteVel.Tests
             Device.Type("edtOpertunity", "P10 Boardroom Chairs");
             Device.Menu("action_mail");
             Device.Button("positive");
+            Device.Tap("rltSalesChannelLayout");
+            Device.Tap("lstTrack", 1);
+            Device.Tap("rltCustomerLayout");
+            Device.Type("edtSearch", "Brandon Freeman");
+            Device.Tap("lstData", 0);
+            Assert.Equal(new[] { "Creative Director" }, Screen.Texts("edtJobPosition"));
             Device.Tap("rltCustomerLayout");
             Device.Type("edtSearch", "Deco Addict");
             Device.Tap("lstData", 0);
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
+            Assert.Equal(new[] { "deco@deco.example" }, Screen.Texts("edtEmail"));
+            Assert.Equal(new[] { "Website" }, Screen.Texts("txtSalesChannel"));
             Assert.Equal(new[] { "77 Santa Barbara Rd, Pleasant Hill, California, United States" }, Screen.Texts("txtAddress"));
             Device.Menu("action_mail");
             Device.Button("positive");
@@ -301,7 +309,7 @@ namespace GarteVel.Tests
             Assert.Equal("opportunity", (string)stored["type"]);
             Assert.Equal(6, (int)stored["partner_id"][0]);
             Assert.Equal(Settings.UserId, (int)stored["user_id"][0]);
-            Assert.Equal(1, (int)stored["team_id"][0]);
+            Assert.Equal(2, (int)stored["team_id"][0]);
             Assert.Equal(1, (int)stored["stage_id"][0]);
             Assert.Equal("2", (string)stored["priority"]);
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)stored["date_deadline"]);
@@ -311,7 +319,7 @@ namespace GarteVel.Tests
         [Fact]
         public async Task DuplicatingEditingAndDeletingAnOpportunityWithTheServersRefusalShown()
         {
-            var id = await NewOpportunity("P10 Meeting Pods", new JObject { ["email_from"] = "deco@deco.example", ["date_deadline"] = "2030-06-01", ["priority"] = "2", ["tag_ids"] = new JArray { new JArray(6, false, new JArray(3)) } });
+            var id = await NewOpportunity("P10 Meeting Pods", new JObject { ["email_from"] = "deco@deco.example", ["date_deadline"] = "2030-06-01", ["priority"] = "2", ["team_id"] = 2, ["tag_ids"] = new JArray { new JArray(6, false, new JArray(3)) } });
             OpenPipeline();
             OpenOpportunity("P10 Meeting Pods");
 
@@ -320,9 +328,9 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "P10 Meeting Pods" }, Screen.Texts("edtOpertunity"));
             Device.Type("edtOpertunity", "P10 Meeting Pods (copy)");
             Device.Menu("action_mail");
-            var copy = (JObject)(await Kw("crm.lead", "search_read", new JArray { new JArray { new JArray("name", "=", "P10 Meeting Pods (copy)") }, new JArray("partner_id", "date_deadline", "tag_ids", "priority") }))[0];
+            var copy = (JObject)(await Kw("crm.lead", "search_read", new JArray { new JArray { new JArray("name", "=", "P10 Meeting Pods (copy)") }, new JArray("partner_id", "date_deadline", "tag_ids", "priority", "team_id") }))[0];
             Assert.NotEqual(id, (int)copy["id"]);
-            Assert.Equal((6, "2030-06-01", "2"), ((int)copy["partner_id"][0], (string)copy["date_deadline"], (string)copy["priority"]));
+            Assert.Equal((6, "2030-06-01", "2", 2), ((int)copy["partner_id"][0], (string)copy["date_deadline"], (string)copy["priority"], (int)copy["team_id"][0]));
             Assert.Equal(new[] { 3 }, copy["tag_ids"].Select(t => (int)t));
 
             Assert.IsType<LeadsOpportunityDetailActivity>(Device.TopActivity);
@@ -334,9 +342,11 @@ namespace GarteVel.Tests
             Device.Menu("action_mail");
             Device.Button("positive");
             Device.Type("edtEmail", "buyer@deco.example");
+            Device.Type("edtMobile", "+1 555 0177");
             Device.Menu("action_mail");
-            var stored = await Read(id, "name", "email_from", "priority", "date_deadline");
+            var stored = await Read(id, "name", "email_from", "priority", "date_deadline", "mobile", "team_id");
             Assert.Equal(("P10 Meeting Pods (grey)", "buyer@deco.example", "2", "2030-06-01"), ((string)stored["name"], (string)stored["email_from"], (string)stored["priority"], (string)stored["date_deadline"]));
+            Assert.Equal(("+1 555 0177", 2), ((string)stored["mobile"], (int)stored["team_id"][0]));
             Assert.Equal(new[] { "P10 Meeting Pods (grey)" }, Screen.Texts("txtLeadName"));
 
             // Another client deletes it while it is being edited: the save is refused with the server's message.

@@ -28,6 +28,7 @@ namespace GarteVel.Models
         }
 
         string function { get; set; }
+        [JsonProperty("function")]
         public string JobPosition
         {
             get { return function.ToEmptyString(); }
@@ -50,6 +51,7 @@ namespace GarteVel.Models
         }
 
         string email_from { get; set; }
+        [JsonProperty("email_from")]
         public string EmailFrom
         {
             get { return email_from.ToEmptyString(); }

@@ -324,11 +324,11 @@ namespace GarteVel.Droid.Activity
                 rtlAddressLayout.Click += RtlAddressLayout_Click;
 
                 // This runs on every resume, including the return from the tag, address and
-                // salesperson screens. Each time, the sales channel is reset to the first loaded
-                // channel and any earlier choice is replaced. If the list is empty, Items[0]
-                // throws, and the exception is logged.
+                // salesperson screens. The first loaded channel is set only while no channel is
+                // set yet. If the list is empty, Items[0] throws, and the exception is logged.
                 await _createLeadViewModel.LoadSalesChannelApiAsync();
-                AddChannel(_createLeadViewModel.Items[0]);
+                if (_salesChannelId == 0)
+                    AddChannel(_createLeadViewModel.Items[0]);
             }
             catch (Exception e)
             {

@@ -383,8 +383,8 @@ namespace GarteVel.Droid.Activity.CRM
 
                 rtlAddressLayout.Click += RtlAddressLayout_Click;
                 // This runs on every resume, including after returning from a picker or the
-                // address screen. Each time, it sets the sales channel to the first entry of the
-                // loaded list.
+                // address screen. It sets the sales channel to the first entry of the loaded list
+                // only while no channel is set yet.
                 await ApiCall();
             }
             catch (Exception ex)
@@ -563,7 +563,8 @@ namespace GarteVel.Droid.Activity.CRM
                 await _createOpportunityViewModel.LoadSaleschannelApiAsync();
                 // Takes index 0 without checking. An empty list throws, and the exception is
                 // caught and logged, leaving the channel unchanged.
-                AddChannel(_createOpportunityViewModel.SalesChannelList[0]);
+                if (_salesChannelId == 0)
+                    AddChannel(_createOpportunityViewModel.SalesChannelList[0]);
             }
             catch (Exception ex)
             {
@@ -609,7 +610,6 @@ namespace GarteVel.Droid.Activity.CRM
                 // screen has no widgets for revenue, probability, active, type or stage.
                 if (_objOpportunity != null)
                 {
-                    objCreateOpportunity.Mobile = _objOpportunity.Mobile;
                     objCreateOpportunity.PlannedRevenue = _objOpportunity.PlannedRevenue;
                     objCreateOpportunity.Probability = _objOpportunity.Probability;
                     objCreateOpportunity.Active = _objOpportunity.Active;
