@@ -203,6 +203,9 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "Office Chair (Wood)" }, Screen.Texts("txt_product"));
             Assert.Equal(new[] { "Unit(s)" }, Screen.Texts("txt_uomValue"));
             Assert.Equal(new[] { "170" }, Screen.Texts("edt_unitprice"));
+            Device.Type("edt_orderedqty", "2");
+            Assert.Equal(new[] { "170" }, Screen.Texts("edt_unitprice"));
+            Assert.Equal(new[] { "₹ 340" }, Screen.Texts("txt_sub_total"));
 
             Device.Type("edt_unitprice", "0");
             Device.Type("edt_discount", "5");
@@ -219,7 +222,7 @@ namespace GarteVel.Tests
             Device.Type("edt_multiDiscount", "10,5");
             Device.Menu("action_done");
 
-            Assert.Equal(new[] { "₹ 129.96" }, Screen.Texts("txtTotal").Where(t => t != "").ToArray()); // 160 less 5 %, 10 % and 5 %
+            Assert.Equal(new[] { "₹ 259.92" }, Screen.Texts("txtTotal").Where(t => t != "").ToArray()); // 2 x 160 less 5 %, 10 % and 5 %
             Device.Tap("lytNext");
             Device.Tap("lytNext");
             var order = (JObject)(await Search("sale.order", new JArray { new JArray("client_order_ref", "=", reference) }, "order_line", "amount_untaxed"))[0];
@@ -227,7 +230,7 @@ namespace GarteVel.Tests
             Assert.Equal(2, (int)line["product_id"][0]);
             Assert.Equal("Office Chair (Wood) for the lobby", (string)line["name"]);
             Assert.Equal("10,5", (string)line["discount2"]);
-            Assert.Equal(129.96, (double)order["amount_untaxed"]);
+            Assert.Equal(259.92, (double)order["amount_untaxed"]);
         }
 
         [Fact]

@@ -683,8 +683,8 @@ namespace GarteVel.Droid.Activity.CRM
                 {
                     _orderqtydefault = Convert.ToDouble(e.Text.ToString());
                     // The unit price is reset to "0" before the recalculation so the view model
-                    // treats it as unset and derives a fresh price. This fires
-                    // EdtUnitPrice_TextChanged, which ignores "0".
+                    // treats it as unset and derives a fresh price, which is written back below.
+                    // This fires EdtUnitPrice_TextChanged, which ignores "0".
                     edtUnitPrice.Text = "0"; //unitprice should be set default,if unitprice is zero it will check for sales history price check
                     edtDiscountFixed.Text = "0";
                     _createOrderLineViewModel.ProductItem.PriceUnit = 0;
@@ -716,6 +716,7 @@ namespace GarteVel.Droid.Activity.CRM
                         _discountamount = _createOrderLineViewModel.ProductItem.DiscountAmount;
                         edtAltQuantity.Text = _createOrderLineViewModel.ProductItem.ALTQuantity.ToString();
                         priceSubTotal = Convert.ToDouble(_createOrderLineViewModel.ProductItem.PriceSubtotal.ToString());
+                        edtUnitPrice.Text = _createOrderLineViewModel.ProductItem.PriceUnitPerSqFt.ToString();
                     }
                 }
             }
