@@ -115,6 +115,15 @@ namespace GarteVel.Tests
             var tabs = Device.Screen().Split('\n').Single(l => l.Contains("tabsQuotation:"));
             Assert.Contains("Lakeside Offices", tabs);
             Assert.Contains("Harbor Cafe", tabs);
+            Device.Back();
+
+            Device.Tap("rltMain", 1);
+            Device.Tap("imgFilter");
+            Device.Tap("rippleQuotationGroupBy", Array.IndexOf(Screen.Texts("txtQuotationGroupByName"), "Salesperson"));
+            Assert.Contains("tabsQuotation: TabLayout *Administrator | Marc Demo", Device.Screen());
+            Assert.Contains("SO1102", Screen.Texts("txtQuotationName"));
+            Device.Tap("tabsQuotation", 1);
+            Assert.Equal(new[] { "SO1101" }, Screen.Texts("txtQuotationName"));
             Assert.Empty(Device.Alerts);
         }
 

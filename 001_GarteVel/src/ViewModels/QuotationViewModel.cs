@@ -71,15 +71,12 @@ namespace GarteVel.ViewModels
                 .ThenBy(x => x.Id).ToList();
         }
 
-        /// <summary>
-        /// The stage_id grouping filters on the salesperson name, not on a stage field.
-        /// </summary>
         public void FilterByStage(string stage, string searchText, GroupByType groupByType = GroupByType.stage_id)
         {
             try
             {
                 FilterItems = Items;
-                if (groupByType == GroupByType.stage_id)
+                if (groupByType == GroupByType.user_id)
                 {
                     FilterItems = FilterItems.Where(x => x.SalePersonName.EqualsIgnoreCase(stage)).ToList();
                 }
@@ -117,7 +114,7 @@ namespace GarteVel.ViewModels
             // Basic condition for KANBAN VIEW
             var grByStages = new List<GroupByDictionary>();
             var filter = FilterItems.OrderByDescending(x => x.DateOrder).ThenBy(x =>x.Id).ToList();
-            if (groupByType == GroupByType.stage_id)
+            if (groupByType == GroupByType.user_id)
             {
                 // Columns come from the server list in its order; if that list is null this
                 // throws, so LoadQuotationGroupByStagesApiAsync has to have succeeded first.
