@@ -439,6 +439,7 @@ namespace GarteVel.Tests
             Assert.Empty(await Meetings(second));
             Assert.DoesNotContain(second, Screen.Texts("txtName"));
             Assert.Empty(await app.CallKwAsync("calendar.event", "read", new JArray(secondId)));
+            Assert.Equal(new[] { LocalizationResources.DeleteMeetingAlert, LocalizationResources.DeleteMeetingAlert }, Device.Alerts);
         }
 
         [Fact]

@@ -305,11 +305,12 @@ namespace GarteVel.Tests
         {
             OpenOrder("SO1105");
             Device.Menu("menu_edit");
+            Assert.Contains("menu: menuRolesDone \"Delete\"", Device.Screen());
             Device.Menu("menuRolesDone");
             Device.Button("positive");
 
             Assert.Empty(await Search("sale.order", new JArray { new JArray("id", "=", 1105) }, "name"));
-            Assert.Equal(LocalizationResources.DeleteQuotationAlert, Device.Alerts[0]);
+            Assert.Equal(new[] { LocalizationResources.DeleteQuotationAlert }, Device.Alerts);
             Assert.IsType<QuotationActivity>(Device.TopActivity);
         }
 

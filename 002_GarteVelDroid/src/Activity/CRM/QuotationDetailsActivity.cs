@@ -130,8 +130,10 @@ namespace GarteVel.Droid.Activity.CRM
                 txtWriteComment.Click += TxtWriteComment_Click;
                 overlayView.Click += OverlayView_Click;
                 // The data is reloaded on every resume, which picks up changes made in the edit,
-                // message, schedule and invoice screens that start from here.
-                await ApiCall();
+                // message, schedule and invoice screens that start from here, unless this screen
+                // is closing.
+                if (!IsFinishing)
+                    await ApiCall();
             }
             catch (Exception ex)
             {

@@ -136,8 +136,8 @@ namespace GarteVel.Droid.Activity.Meeting
         #region Set Events
         /// <summary>
         /// Handlers are attached here and detached in OnPause, so each one is subscribed exactly
-        /// once while the screen is visible. The load runs on every resume, which picks up changes
-        /// made on screens opened from here, such as a new comment.
+        /// once while the screen is visible. The load runs on every resume unless the screen is
+        /// closing, which picks up changes made on screens opened from here, such as a new comment.
         /// </summary>
         protected async override void OnResume()
         {
@@ -149,7 +149,8 @@ namespace GarteVel.Droid.Activity.Meeting
                 txtWriteComment.Click += TxtWriteComment_Click;
                 overlayView.Click += OverlayView_Click;
                 fabMeeting.Click += FabMeeting_Click;
-                await ApiCall();
+                if (!IsFinishing)
+                    await ApiCall();
             }
             catch (Exception ex)
             {
