@@ -116,6 +116,11 @@ namespace GarteVel.Tests
             Assert.Contains("draft", tabs);
             Assert.Contains("open", tabs);
             Assert.Contains("paid", tabs);
+            Device.Tap("imgfilter");
+            Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
+            Assert.Contains("tabs: TabLayout *Administrator | Bella Billing", Device.Screen());
+            Assert.Contains("INV/2020/0001", Screen.Texts("textInvoiceNumber"));
+            Assert.DoesNotContain("INV/2020/0101", Screen.Texts("textInvoiceNumber"));
             Assert.Empty(Alerts());
         }
 
@@ -134,6 +139,11 @@ namespace GarteVel.Tests
             Assert.Empty(Screen.Texts("textPartnerTitle"));
             Device.Tap("imgCloseSearch");
             Assert.Contains("Wood Corner", Screen.Texts("textPartnerTitle"));
+            Device.Tap("imgFilter");
+            Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
+            Device.Tap("tabsInvoicePurchase", 1);
+            Assert.Contains("tabsInvoicePurchase: TabLayout Administrator | *Marc Demo", Device.Screen());
+            Assert.Equal(new[] { "draft" }, Screen.Texts("textState"));
             Assert.Empty(Alerts());
         }
 

@@ -49,7 +49,7 @@ namespace GarteVel.Invoice
 
         /// <summary>
         /// Keeps invoices whose display value for the chosen grouping equals stage, ignoring case.
-        /// stage_id compares userName, so it filters by salesperson and not by a stage field.
+        /// user_id compares userName, so it filters by salesperson.
         /// </summary>
         public void FilterByStage(string stage, string searchText, GroupByType groupByType = GroupByType.stage_id)
         {
@@ -58,7 +58,7 @@ namespace GarteVel.Invoice
                 // This starts as the same list instance as Items, not a copy; each Where below
                 // then builds a new list, so Items itself is left unchanged.
                 FilterItems = this.Items;
-                if (groupByType == GroupByType.stage_id)
+                if (groupByType == GroupByType.user_id)
                 {
                     FilterItems = FilterItems.Where(x => x.userName.EqualsIgnoreCase(stage)).ToList();
                 }
@@ -110,7 +110,7 @@ namespace GarteVel.Invoice
             // earlier category or search filter before grouping.
             FilterData();
             List<InvoicePurchaseModel> _FilteredItems = this.FilterItems;
-            if (groupByType == GroupByType.stage_id)
+            if (groupByType == GroupByType.user_id)
             {
                 lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {

@@ -45,8 +45,8 @@ namespace GarteVel.Invoice
         } 
        
         /// <summary>
-        /// For the stage_id grouping, stage is compared against userName, not a stage field; each
-        /// other grouping compares its own display text.
+        /// For the user_id grouping, stage is compared against userName; each other grouping
+        /// compares its own display text.
         /// </summary>
         public void FilterByStage(string stage, string searchText, GroupByType groupByType = GroupByType.stage_id)
         {
@@ -55,7 +55,7 @@ namespace GarteVel.Invoice
                 // FilterItems is pointed at the same list instance as Items here; the Where calls
                 // below build new lists, so Items itself is not narrowed.
                 FilterItems = Items;
-                if (groupByType == GroupByType.stage_id)
+                if (groupByType == GroupByType.user_id)
                 {
                     FilterItems = FilterItems.Where(x => x.userName.EqualsIgnoreCase(stage)).ToList();
                 }
@@ -109,7 +109,7 @@ namespace GarteVel.Invoice
             // list.
             FilterData("");
             var values = FilterItems;
-            if (groupByType == GroupByType.stage_id)
+            if (groupByType == GroupByType.user_id)
             {
                 // Id groupings match on the string form of the id, so an int id 7 and a key id "7"
                 // land in the same bucket.
