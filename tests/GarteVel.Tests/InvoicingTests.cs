@@ -193,6 +193,12 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "₹ 200.6" }, Screen.Texts("txtTotalValue"));
             Assert.Equal(new[] { "Print", "Register Payment", "Add Credit Note", "Cancel" }, Screen.Texts("txtName"));
             Assert.DoesNotContain("menu_edit", Device.Screen());
+
+            // The customer is the invoice's partner, not its (unset) delivery address.
+            Device.Back();
+            Device.Tap("rippleInvoiceId", Array.IndexOf(Screen.Texts("txtDate"), "07 Mar 2020"));
+            Assert.Equal(new[] { "Invoice INV/2020/0001" }, Screen.Texts("txtTitleToolbar"));
+            Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
         }
 
         [Fact]

@@ -202,7 +202,7 @@ namespace GarteVel.ViewModels
                             // The customer name is fetched before Item is assigned, so Customer is
                             // already filled when the setter recomputes the buttons. A null or
                             // empty name keeps the previous Customer value.
-                            var cust = await objService.GetInvoiceCustomer(result.Result.PartnerShippingId);
+                            var cust = await objService.GetInvoiceCustomer(result.Result.PartnerId);
                             if (cust != null)
                             {
                                 if (!cust.Result.IsEmpty())
