@@ -251,8 +251,9 @@ namespace GarteVel.Tests
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 121);
+            await app.CallKwAsync("account.invoice", "write", new JArray(id), new JObject { ["invoice_line_ids"] = new JArray(new JArray(0, 0, new JObject { ["name"] = "Office Chair (Steel)", ["product_id"] = 1, ["quantity"] = 1, ["price_unit"] = 150 })) });
             TapInvoicingTile();
-            TapInvoiceRow("₹ 142.78");
+            TapInvoiceRow("₹ 292.78");
             Device.Menu("menu_edit");
             Assert.IsType<CreateInvoiceActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txt_customer_name"));
@@ -260,9 +261,11 @@ namespace GarteVel.Tests
             Device.Tap("recycler_invoice_line", 0);
             Device.Type("edtOrderedQty", "2");
             Device.Menu("save");
+            Device.Tap("imgDelete", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)"));
             Device.Menu("menu_action_create");
 
             Assert.IsType<InvoiceDetailActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Large Desk" }, Screen.Texts("txtArticle"));
             Assert.Equal(new[] { "₹ 285.56" }, Screen.Texts("txtTotalValue"));
             var invoice = await ReadInvoiceAsync(id);
             Assert.Equal(285.56, (double)invoice["amount_total"]);

@@ -195,7 +195,7 @@ namespace GarteVel.Models.Request
 
                     // This step sets IsEdited on the item itself. The flag therefore persists on
                     // the caller's InvoiceLineModel objects after the call.
-                    if ((!item.IsEdited && !item.IsAdded) || !item.IsDeleted)
+                    if ((!item.IsEdited && !item.IsAdded) && !item.IsDeleted)
                     {
                         item.IsEdited = true;
                     }
@@ -254,10 +254,10 @@ namespace GarteVel.Models.Request
                     }
                     else if (item.IsDeleted)
                     {
-                            // The deletion tuple puts item.ProductId in the id slot and false in
+                            // The deletion tuple puts the line's id in the id slot and false in
                             // the values slot.
                             lineItemContent.Add(2);
-                            lineItemContent.Add( item.ProductId);
+                            lineItemContent.Add( item.Id);
                             lineItemContent.Add(false);
                     }
 

@@ -720,9 +720,9 @@ namespace GarteVel.Droid.Activity.Invoice
             try
             {
                 base.OnActivityResult(requestCode, resultCode, data);
-                // The result of the line screen either deletes, replaces or adds one line in
-                // UpdatedOderlineItems, matched by ProductId. Lines are treated as unique per
-                // product.
+                // The result of the line screen either deletes (a saved line stays, flagged
+                // IsDeleted), replaces or adds one line in UpdatedOderlineItems, matched by
+                // ProductId. Lines are treated as unique per product.
                 if (requestCode == InvoiceLineCode && resultCode == Result.Ok)
                 {
                     InvoiceLineModel updateInvoice = null;
@@ -750,7 +750,8 @@ namespace GarteVel.Droid.Activity.Invoice
                         if (isDeleteInvoiceLine)
                         {
                             int deletePosition = _createInvoiceViewModel.UpdatedOderlineItems.FindIndex(x => x.ProductId == productId);
-                            _createInvoiceViewModel.UpdatedOderlineItems.RemoveAt(deletePosition);
+                            if (invoiceLineModel.Id == 0) _createInvoiceViewModel.UpdatedOderlineItems.RemoveAt(deletePosition);
+                            else _createInvoiceViewModel.UpdatedOderlineItems[deletePosition].IsDeleted = true;
                         }
                         else
                         {
@@ -808,24 +809,24 @@ namespace GarteVel.Droid.Activity.Invoice
             }
         }
         /// <summary>
-        /// The adapter is created once and then given the updated list. The list is hidden when
-        /// there are no lines.
+        /// The adapter is created once and then given the updated lines not deleted. The list is
+        /// hidden when there are none.
         /// </summary>
         public void BindInvoiceLineData()
         {
             try
             {
-                if (_createInvoiceViewModel.UpdatedOderlineItems.Any())
+                if (_createInvoiceViewModel.UpdatedOderlineItems.Any(x => !x.IsDeleted))
                 {
                     recyclerInvoicesLine.Visibility = Android.Views.ViewStates.Visible;
                     if (createinvoicelineadapter == null)
                     {
-                        createinvoicelineadapter = new CreateInvoiceLineAdapter(this, _createInvoiceViewModel.UpdatedOderlineItems);
+                        createinvoicelineadapter = new CreateInvoiceLineAdapter(this, _createInvoiceViewModel.UpdatedOderlineItems.Where(x => !x.IsDeleted).ToList());
                         recyclerInvoicesLine.SetAdapter(createinvoicelineadapter);
                     }
                     else
                     {
-                        createinvoicelineadapter.UpdateItem(_createInvoiceViewModel.UpdatedOderlineItems);
+                        createinvoicelineadapter.UpdateItem(_createInvoiceViewModel.UpdatedOderlineItems.Where(x => !x.IsDeleted).ToList());
                     }
                 }
                 else

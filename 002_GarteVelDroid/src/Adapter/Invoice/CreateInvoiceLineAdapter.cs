@@ -194,15 +194,16 @@ namespace GarteVel.Droid.Adapter.Invoice
         }
 
         /// <summary>
-        /// Marks the line deleted, removes it from the view model's updated lines, then has the
-        /// activity rebind the list.
+        /// Marks the line deleted, removes it from the view model's updated lines if it is not
+        /// saved yet (a saved one stays there to be deleted on save), then has the activity
+        /// rebind the list.
         /// </summary>
         void BtnDeleteOrderLine_Click(object sender, EventArgs e)
         {
             try
             {
                 _item.IsDeleted = true;
-                (_context as Activity.Invoice.CreateInvoiceActivity)._createInvoiceViewModel.UpdatedOderlineItems.Remove(_item);
+                if (_item.Id == 0) (_context as Activity.Invoice.CreateInvoiceActivity)._createInvoiceViewModel.UpdatedOderlineItems.Remove(_item);
                 (_context as Activity.Invoice.CreateInvoiceActivity).BindInvoiceLineData();
             }
             catch (System.Exception ex)
