@@ -403,6 +403,15 @@ namespace GarteVel.Tests
             Assert.Equal(178.18, (double)refund["amount_total"]);
             Assert.Equal("paid", (string)(await ReadInvoiceAsync(id))["state"]);
             Assert.Empty(Alerts());
+
+            // Modifying the now reconciled invoice is refused: the message shows, the screen stays.
+            TapAction("Add Credit Note");
+            Device.Type("edtReason", "Wrong price");
+            Device.Tap("ModifyDraft");
+            Device.Tap("btnAddCreditNotes");
+            Assert.IsType<CreditNotesActivity>(Device.TopActivity);
+            Assert.StartsWith("Cannot refund invoice which is already reconciled", Alerts().Single());
+            Assert.Single(await app.CallKwAsync("account.invoice", "search_read", new JArray { new JArray("refund_invoice_id", "=", id) }, new JArray("id")));
         }
 
         [Fact]

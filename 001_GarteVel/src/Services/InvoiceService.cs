@@ -774,14 +774,13 @@ namespace GarteVel.Services
                 {
                     if (response.Error == null)
                     {
-                        // The apply step swallows its own errors, so Success is reported once the
-                        // wizard record exists, even if no credit note was produced.
-                        await this.OnChangeCreditNote(response.Result, invoiceId);
+                        // A refusal of the apply step is reported with the server's message.
+                        var okk = await this.OnChangeCreditNote(response.Result, invoiceId);
                         objModel = new ServiceResult<bool>
                         {
-                            Status = StatusType.Success,
-                            Result = true,
-                            Message = string.Empty
+                            Status = okk?.Error == null ? StatusType.Success : StatusType.Failed,
+                            Result = okk?.Error == null,
+                            Message = okk?.Error?.Data?.Arguments.Count > 0 ? okk.Error.Data.Arguments[0] : okk?.Error?.Message
                         };
                     }
                     else
@@ -808,21 +807,22 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// Presses the credit note wizard's button for the given wizard id and invoice. The
-        /// response is discarded and exceptions are only logged, so callers cannot detect failure.
+        /// Presses the credit note wizard's button for the given wizard id and invoice and returns
+        /// the server's answer; exceptions are only logged and give null.
         /// </summary>
-        public async Task OnChangeCreditNote(int id, int invoiceID)
+        public async Task<ServiceResult<bool>> OnChangeCreditNote(int id, int invoiceID)
         {
             try
             {
                 var objRequest = new GarteVel.Models.Request.InvoiceRequest(0, false);
                 var request = objRequest.AddCreditNotesOnChangesPayload(id, invoiceID);
-                var response = await this.PostAsync<ServiceResult<bool>>("web/dataset/call_button", request);
+                return await this.PostAsync<ServiceResult<bool>>("web/dataset/call_button", request);
             }
             catch (Exception ex)
             {
                 ex.LogException();
             }
+            return null;
         }
         #endregion
 

@@ -808,7 +808,7 @@ namespace GarteVel.ViewModels
             }
         }
 
-        public async Task AddCreditNotes(CreateCreditNotes creditNotes)
+        public async Task<bool> AddCreditNotes(CreateCreditNotes creditNotes)
         {
             try
             {
@@ -817,11 +817,11 @@ namespace GarteVel.ViewModels
                 if (creditNotes.Reason.IsEmpty())
                 {
                     NotifierHelper.ShowAlert(LocalizationResources.ReasonEmpty);
-                    return;
+                    return false;
                 }
                 if (!ConnectivityHelper.IsNetworkAvailable())
                 {
-                    return;
+                    return false;
                 }
                 LoadingIndicator.Show("Loading...");
                 using (InvoiceService objService = new InvoiceService())
@@ -833,6 +833,8 @@ namespace GarteVel.ViewModels
                         if (result.Result)
                         {
                             await LoadApiAsync();
+                            LoadingIndicator.Dismiss();
+                            return true;
                         }
                         else
                         {
@@ -850,6 +852,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 ex.LogException();
             }
+            return false;
         }
 
         public async Task GetDefaultReason()

@@ -244,10 +244,10 @@ namespace GarteVel.Droid.Activity.Invoice
                         InvoiceDate = _expiryDate,
                         RefundMethos = _selectedRefund
                     };
-                    // Only after the credit note call completes does the screen close; if it
-                    // throws, the catch logs it and the user stays on this screen.
-                    await _invoiceDetailViewModel.AddCreditNotes(createCreditNotes);
-                    OnBackPressed();
+                    // The screen closes only when the credit note was made; on a refusal the
+                    // server's message is shown and the user stays on this screen.
+                    if (await _invoiceDetailViewModel.AddCreditNotes(createCreditNotes))
+                        OnBackPressed();
                 }
             }
             catch (System.Exception ex) { ex.LogException(sourceFilePath: CurrentFilePath); }
