@@ -281,6 +281,17 @@ namespace GarteVel.Tests
             var pdf = File.ReadAllText(Directory.GetFiles(Device.DataPath, file, SearchOption.AllDirectories).Single());
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("partner_ids: Orbit Fixtures", pdf);
+
+            // A vendor's ledger is made for payables, with the box left unticked.
+            Device.Back();
+            Device.Back();
+            OpenContact("Pine Supplies");
+            Device.Tap("btngeneratepartnerLedger");
+            Assert.Equal(new[] { "Payable Account" }, Screen.Texts("txtPartnersValue"));
+            Device.Menu("itmPrint");
+            ledger = (await app.CallKwAsync("account.report.partner.ledger", "search_read", new JArray(), new JArray("result_selection", "reconciled"))).OrderBy(l => (int)l["id"]).Last();
+            Assert.Equal("supplier", (string)ledger["result_selection"]);
+            Assert.False((bool)ledger["reconciled"]);
             Assert.Equal(new string[] { null }, Device.Alerts); // the date picker, a dialog without a message
         }
 

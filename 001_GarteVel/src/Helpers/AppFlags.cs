@@ -741,9 +741,9 @@ namespace GarteVel.Helpers
     {
         customer,
 
-        supplire,
+        supplier,
 
-        customer_supplire
+        customer_supplier
     }
 
     public enum patnerLedgerTargetMoves

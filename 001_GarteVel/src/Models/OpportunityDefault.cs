@@ -679,11 +679,11 @@ namespace GarteVel.Models
                 {
                     if (!string.IsNullOrEmpty(_result_selection))
                     {
-                        // Falls back to customer_and_supplire for any text that is neither
-                        // customer nor supplire, so an unknown value never throws.
+                        // Falls back to customer_supplier for any text that is neither
+                        // customer nor supplier, so an unknown value never throws.
                         ResultSelection = _result_selection.ToLower() == patnerLedgerResultSelection.customer.ToString().ToLower() ? patnerLedgerResultSelection.customer :
-                            _result_selection.ToLower() == patnerLedgerResultSelection.supplire.ToString().ToLower() ? patnerLedgerResultSelection.supplire :
-                            patnerLedgerResultSelection.customer_supplire;
+                            _result_selection.ToLower() == patnerLedgerResultSelection.supplier.ToString().ToLower() ? patnerLedgerResultSelection.supplier :
+                            patnerLedgerResultSelection.customer_supplier;
                     }
                 }
             }

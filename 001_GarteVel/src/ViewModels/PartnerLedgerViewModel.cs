@@ -46,8 +46,8 @@ namespace GarteVel.ViewModels
             if (_Patners.Count == 0)
             {
                 _Patners.Add(new PartnerLedgerPatners { type = patnerLedgerResultSelection.customer, value = "Receivable Account" });
-                _Patners.Add(new PartnerLedgerPatners { type = patnerLedgerResultSelection.supplire, value = "Payable Account" });
-                _Patners.Add(new PartnerLedgerPatners { type = patnerLedgerResultSelection.customer_supplire, value = "Receivable and Payable Account" });
+                _Patners.Add(new PartnerLedgerPatners { type = patnerLedgerResultSelection.supplier, value = "Payable Account" });
+                _Patners.Add(new PartnerLedgerPatners { type = patnerLedgerResultSelection.customer_supplier, value = "Receivable and Payable Account" });
 
             }
 

@@ -142,9 +142,9 @@ namespace GarteVel.Droid.Activity.Contacts
                 if (customerType == 0)
                     _customerType = patnerLedgerResultSelection.customer;
                 else if (customerType == 1)
-                    _customerType = patnerLedgerResultSelection.supplire;
+                    _customerType = patnerLedgerResultSelection.supplier;
                 else if (customerType == 2)
-                    _customerType = patnerLedgerResultSelection.customer_supplire;
+                    _customerType = patnerLedgerResultSelection.customer_supplier;
                 else
                     _customerType = patnerLedgerResultSelection.customer;
                 _PatnerName.Add(PatnerName);
@@ -278,7 +278,6 @@ namespace GarteVel.Droid.Activity.Contacts
                 var sdds = _partnerLedgerViewModel._Patners.Where(x => x.type == _customerType).Select(x => x.value);
                 txtPartnersValue.Text = !string.IsNullOrEmpty(sdds.FirstOrDefault()) ? sdds.FirstOrDefault() : string.Empty;
                 imgCheck.Selected = _partnerLedgerViewModel._item.reconciled;
-                _partnerLedgerViewModel._item.reconciled = true;
                 imgCheck.SetImageResource(imgCheck.Selected ? Resource.Drawable.checkbox_ticked : Resource.Drawable.checkbox);
                 txtStartDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_from) ? string.Empty : _partnerLedgerViewModel._item.date_from.ToString(Utils.DateFormat);
                 txtStartDateLabel.Visibility = !string.IsNullOrEmpty(txtStartDate.Text) ? ViewStates.Visible : ViewStates.Invisible;
@@ -495,7 +494,7 @@ namespace GarteVel.Droid.Activity.Contacts
             {
                 Models.Request.PartnerLedgerRequest.CreatePartnerLedgerRequest request = new Models.Request.PartnerLedgerRequest.CreatePartnerLedgerRequest();
                 request.target_move = _partnerLedgerViewModel._item.TargetMove.ToString();
-                request.result_selection = _partnerLedgerViewModel._item.result_selection;
+                request.result_selection = _customerType.ToString();
                 request.reconciled = _partnerLedgerViewModel._item.reconciled;
                 request.partner_ids = _PatnerID;
                 // The server dates use YearFormat, while the screen uses DateFormat. An unset date
