@@ -107,7 +107,9 @@ namespace GarteVel.Tests
             Device.Button("positive");
             Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Global_Projectname), LocalizationResources.SelectProjectLeader }, Device.Alerts);
 
+            Device.Type("edt_desc", "Two more bays");
             Device.Tap("rlt_start_date");
+            Device.Type("-", "2026-12-21");
             Device.Button("positive");
             Device.Tap("rlt_project_leader");
             Device.Tap("lstData", Array.IndexOf(Screen.Texts("txt_FollowerName"), "Marc Demo"));
@@ -116,8 +118,10 @@ namespace GarteVel.Tests
 
             Assert.IsType<ProjectsActivity>(Device.TopActivity);
             Assert.Contains("Loading Dock Extension", Screen.Texts("txtProjectsName"));
-            var stored = await app.CallKwAsync("project.project", "search_read", new JArray { new JArray("name", "=", "Loading Dock Extension") }, new JArray("user_id"));
+            var stored = await app.CallKwAsync("project.project", "search_read", new JArray { new JArray("name", "=", "Loading Dock Extension") }, new JArray("user_id", "date_start", "description"));
             Assert.Equal(6, (int)stored.Single()["user_id"][0]);
+            Assert.Equal("2026-12-21", (string)stored.Single()["date_start"]);
+            Assert.Equal("Two more bays", (string)stored.Single()["description"]);
         }
 
         [Fact]

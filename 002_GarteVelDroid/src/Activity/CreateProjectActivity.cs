@@ -196,10 +196,10 @@ namespace GarteVel.Droid.Activity
             try
             {
                 // Nothing is validated before the request is sent. If no date was picked, Date
-                // carries whatever text the label has; if no leader was picked, UserId stays 0.
+                // is null and left out; if no leader was picked, UserId stays 0.
                 var request = new CreateProjectRequest()
                 {
-                    Date = txtStartDate.Text,
+                    Date = string.IsNullOrEmpty(txtStartDate.Text) ? null : Convert.ToDateTime(txtStartDate.Text).ToString(Utils.YearFormat),
                     Description = edtDescription.Text,
                     Name = edtProjectName.Text,
                     UserId = projectLeaderId

@@ -64,7 +64,7 @@ namespace GarteVel.Models.Request
         }
     }
     /// <summary>
-    /// Only name and user_id are sent; Date and Description stay on the client.
+    /// Sends name, user_id, description and, when one was picked, Date as date_start.
     /// </summary>
     public class CreateProjectRequest
     {
@@ -72,9 +72,9 @@ namespace GarteVel.Models.Request
         public string Name { get; set; }
         [JsonProperty("user_id")]
         public int UserId { get; set; }
-        [JsonIgnore]
+        [JsonProperty("date_start")]
         public string Date { get; set; }
-        [JsonIgnore]
+        [JsonProperty("description")]
         public string Description { get; set; }
     }
 }
