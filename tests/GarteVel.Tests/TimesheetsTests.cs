@@ -117,6 +117,13 @@ namespace GarteVel.Tests
             Assert.DoesNotContain("Write the site map", Screen.Texts("txtDistributionName"));
             Pick("Choose the furniture");
             Assert.Equal(new[] { "Choose the furniture" }, Screen.Texts("txtTask"));
+            // Another project asks for a task of its own.
+            Device.Tap("rltProjectNameLayout");
+            Pick("Website Redesign");
+            Device.Menu("actionSave");
+            Alerted(LocalizationResources.SelectTaskName);
+            Device.Tap("rltTaskLayout");
+            Pick("Write the site map");
             Device.Type("edtQuantity", "0");
             Device.Menu("actionSave");
             Alerted(LocalizationResources.QuantityEmpty);
@@ -131,8 +138,8 @@ namespace GarteVel.Tests
             Assert.IsType<TimesheetActivity>(Device.TopActivity);
             Assert.Contains(description, Screen.Texts("txtDescription"));
             var line = await LineAsync(description);
-            Assert.Equal(1, (int)line["project_id"][0]);
-            Assert.Equal(2, (int)line["task_id"][0]);
+            Assert.Equal(2, (int)line["project_id"][0]);
+            Assert.Equal(1500, (int)line["task_id"][0]);
             Assert.Equal(1.5, (double)line["unit_amount"]);
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)line["date"]);
             Assert.Equal(Settings.UserId, (int)line["user_id"][0]);

@@ -228,8 +228,9 @@ namespace GarteVel.Droid.Activity
                 txtProjectName.Text = obj.Name;
                 projectName = obj.Name;
                 projectId = obj.Id;
-                // A new project makes the previous task invalid, so the task name and selection
-                // are cleared. _taskId and taskId keep their old values.
+                // A new project makes the previous task invalid, so the task name, ids and
+                // selection are cleared.
+                _taskId = taskId = 0;
                 taskName = string.Empty;
                 txtTask.Text = string.Empty;
                 SelectedTaskModel = null;
