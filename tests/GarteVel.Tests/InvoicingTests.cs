@@ -102,6 +102,8 @@ namespace GarteVel.Tests
             Assert.Contains("Azure Interior", Screen.Texts("textPartnerTitle"));
 
             Device.Tap("imgsearch");
+            Assert.Equal(new[] { "Clear" }, Screen.Texts("txt_clear"));
+            Assert.Equal(new[] { "Apply" }, Screen.Texts("btn_apply"));
             Device.Tap("ripple_distChannel", Array.IndexOf(Screen.Texts("txt_filter_name"), "Paid"));
             Device.Tap("btn_apply");
             Assert.Equal(new[] { "paid" }, Screen.Texts("textState").Distinct());
@@ -118,7 +120,9 @@ namespace GarteVel.Tests
             Assert.Contains("paid", tabs);
             Device.Tap("imgfilter");
             Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
-            Assert.Contains("tabs: TabLayout *Administrator | Bella Billing", Device.Screen());
+            tabs = Device.Screen().Split('\n').Single(l => l.Contains("tabs: TabLayout"));
+            Assert.Contains("*Administrator", tabs);
+            Assert.Contains("Bella Billing", tabs);
             Assert.Contains("INV/2020/0001", Screen.Texts("textInvoiceNumber"));
             Assert.DoesNotContain("INV/2020/0101", Screen.Texts("textInvoiceNumber"));
             Assert.Empty(Alerts());

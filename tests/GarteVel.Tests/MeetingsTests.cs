@@ -202,6 +202,7 @@ namespace GarteVel.Tests
             OpenMeeting(name);
 
             Assert.Equal(new[] { name }, Screen.Texts("txtMeetingName"));
+            Assert.Equal(new[] { "Starting At" }, Screen.Texts("txtStartingAt"));
             Assert.Equal(new[] { "04 May 2099 10:00 AM" }, Screen.Texts("txtStartingAtValue"));
             Assert.Equal(new[] { "1" }, Screen.Texts("txtDurationValue"));
             var chips = Chips();
@@ -247,6 +248,7 @@ namespace GarteVel.Tests
             OpenContactMeetings();
             Device.Tap("fabMeeting");
             Assert.Equal(new[] { "Administrator", "Deco Addict" }, Chips());
+            Assert.Equal(new[] { "Subject" }, Screen.Texts("txtMeetingSubject"));
 
             Device.Type("edtMeetingSubject", name);
             Device.Tap("rltStartingAt");

@@ -329,6 +329,8 @@ namespace GarteVel.Tests
         {
             OpenOrder("SO1101", orders: true);
             SheetAction("Create Invoice");
+            foreach (var option in new[] { "Invoiceable lines", "Invoiceable lines (deduct down payments)", "Down payment (percentage)", "Down payment (fixed amount)" })
+                Assert.Contains($"RadioButton \"{option}\" [ ]", Device.Screen());
             Device.Tap("InvoiceableLine");
             Device.Tap("btnCreateInvoice");
             Assert.Equal(new[] { LocalizationResources.createInvoiceAlert }, Device.Alerts);
