@@ -102,6 +102,8 @@ namespace GarteVel.Tests
             Assert.Contains("Azure Interior", Screen.Texts("textPartnerTitle"));
 
             Device.Tap("imgsearch");
+            Assert.Equal(new[] { "Clear" }, Screen.Texts("txt_clear"));
+            Assert.Equal(new[] { "Apply" }, Screen.Texts("btn_apply"));
             Device.Tap("ripple_distChannel", Array.IndexOf(Screen.Texts("txt_filter_name"), "Paid"));
             Device.Tap("btn_apply");
             Assert.Equal(new[] { "paid" }, Screen.Texts("textState").Distinct());
@@ -116,6 +118,13 @@ namespace GarteVel.Tests
             Assert.Contains("draft", tabs);
             Assert.Contains("open", tabs);
             Assert.Contains("paid", tabs);
+            Device.Tap("imgfilter");
+            Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
+            tabs = Device.Screen().Split('\n').Single(l => l.Contains("tabs: TabLayout"));
+            Assert.Contains("*Administrator", tabs);
+            Assert.Contains("Bella Billing", tabs);
+            Assert.Contains("INV/2020/0001", Screen.Texts("textInvoiceNumber"));
+            Assert.DoesNotContain("INV/2020/0101", Screen.Texts("textInvoiceNumber"));
             Assert.Empty(Alerts());
         }
 
@@ -134,6 +143,11 @@ namespace GarteVel.Tests
             Assert.Empty(Screen.Texts("textPartnerTitle"));
             Device.Tap("imgCloseSearch");
             Assert.Contains("Wood Corner", Screen.Texts("textPartnerTitle"));
+            Device.Tap("imgFilter");
+            Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
+            Device.Tap("tabsInvoicePurchase", 1);
+            Assert.Contains("tabsInvoicePurchase: TabLayout Administrator | *Marc Demo", Device.Screen());
+            Assert.Equal(new[] { "draft" }, Screen.Texts("textState"));
             Assert.Empty(Alerts());
         }
 
@@ -183,6 +197,12 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "₹ 200.6" }, Screen.Texts("txtTotalValue"));
             Assert.Equal(new[] { "Print", "Register Payment", "Add Credit Note", "Cancel" }, Screen.Texts("txtName"));
             Assert.DoesNotContain("menu_edit", Device.Screen());
+
+            // The customer is the invoice's partner, not its (unset) delivery address.
+            Device.Back();
+            Device.Tap("rippleInvoiceId", Array.IndexOf(Screen.Texts("txtDate"), "07 Mar 2020"));
+            Assert.Equal(new[] { "Invoice INV/2020/0001" }, Screen.Texts("txtTitleToolbar"));
+            Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
         }
 
         [Fact]
@@ -235,8 +255,9 @@ namespace GarteVel.Tests
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 121);
+            await app.CallKwAsync("account.invoice", "write", new JArray(id), new JObject { ["invoice_line_ids"] = new JArray(new JArray(0, 0, new JObject { ["name"] = "Office Chair (Steel)", ["product_id"] = 1, ["quantity"] = 1, ["price_unit"] = 150 })) });
             TapInvoicingTile();
-            TapInvoiceRow("₹ 142.78");
+            TapInvoiceRow("₹ 292.78");
             Device.Menu("menu_edit");
             Assert.IsType<CreateInvoiceActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txt_customer_name"));
@@ -244,9 +265,11 @@ namespace GarteVel.Tests
             Device.Tap("recycler_invoice_line", 0);
             Device.Type("edtOrderedQty", "2");
             Device.Menu("save");
+            Device.Tap("imgDelete", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)"));
             Device.Menu("menu_action_create");
 
             Assert.IsType<InvoiceDetailActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Large Desk" }, Screen.Texts("txtArticle"));
             Assert.Equal(new[] { "₹ 285.56" }, Screen.Texts("txtTotalValue"));
             var invoice = await ReadInvoiceAsync(id);
             Assert.Equal(285.56, (double)invoice["amount_total"]);
@@ -384,6 +407,15 @@ namespace GarteVel.Tests
             Assert.Equal(178.18, (double)refund["amount_total"]);
             Assert.Equal("paid", (string)(await ReadInvoiceAsync(id))["state"]);
             Assert.Empty(Alerts());
+
+            // Modifying the now reconciled invoice is refused: the message shows, the screen stays.
+            TapAction("Add Credit Note");
+            Device.Type("edtReason", "Wrong price");
+            Device.Tap("ModifyDraft");
+            Device.Tap("btnAddCreditNotes");
+            Assert.IsType<CreditNotesActivity>(Device.TopActivity);
+            Assert.StartsWith("Cannot refund invoice which is already reconciled", Alerts().Single());
+            Assert.Single(await app.CallKwAsync("account.invoice", "search_read", new JArray { new JArray("refund_invoice_id", "=", id) }, new JArray("id")));
         }
 
         [Fact]

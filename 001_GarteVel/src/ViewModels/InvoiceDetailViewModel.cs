@@ -202,7 +202,7 @@ namespace GarteVel.ViewModels
                             // The customer name is fetched before Item is assigned, so Customer is
                             // already filled when the setter recomputes the buttons. A null or
                             // empty name keeps the previous Customer value.
-                            var cust = await objService.GetInvoiceCustomer(result.Result.PartnerShippingId);
+                            var cust = await objService.GetInvoiceCustomer(result.Result.PartnerId);
                             if (cust != null)
                             {
                                 if (!cust.Result.IsEmpty())
@@ -808,7 +808,7 @@ namespace GarteVel.ViewModels
             }
         }
 
-        public async Task AddCreditNotes(CreateCreditNotes creditNotes)
+        public async Task<bool> AddCreditNotes(CreateCreditNotes creditNotes)
         {
             try
             {
@@ -817,11 +817,11 @@ namespace GarteVel.ViewModels
                 if (creditNotes.Reason.IsEmpty())
                 {
                     NotifierHelper.ShowAlert(LocalizationResources.ReasonEmpty);
-                    return;
+                    return false;
                 }
                 if (!ConnectivityHelper.IsNetworkAvailable())
                 {
-                    return;
+                    return false;
                 }
                 LoadingIndicator.Show("Loading...");
                 using (InvoiceService objService = new InvoiceService())
@@ -833,6 +833,8 @@ namespace GarteVel.ViewModels
                         if (result.Result)
                         {
                             await LoadApiAsync();
+                            LoadingIndicator.Dismiss();
+                            return true;
                         }
                         else
                         {
@@ -850,6 +852,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 ex.LogException();
             }
+            return false;
         }
 
         public async Task GetDefaultReason()
