@@ -295,20 +295,17 @@ namespace GarteVel.Droid
         }
 
         /// <summary>
-        /// IsUserFollowing is worked out again on each menu open, from the current followers. With
-        /// an empty follower list it keeps its previous value.
+        /// IsUserFollowing is worked out again on each menu open, from the current followers, also
+        /// when the follower list is empty.
         /// </summary>
         void ImgFilter_Click(object sender, EventArgs e)
         {
             try
             {
-                if (_taskDetailViewModel.TasksFollowerItems.Count > 0)
-                {
-                    if (_taskDetailViewModel.TasksFollowerItems.FindIndex(x => x.UserId == Helpers.Settings.User.PartnerId) > -1)
-                        IsUserFollowing = true;
-                    else
-                        IsUserFollowing = false;
-                }
+                if (_taskDetailViewModel.TasksFollowerItems.FindIndex(x => x.UserId == Helpers.Settings.User.PartnerId) > -1)
+                    IsUserFollowing = true;
+                else
+                    IsUserFollowing = false;
 
                 var context = new ContextThemeWrapper(this, Resource.Style.DialogPopupMenuStyle);
 
@@ -1316,13 +1313,14 @@ namespace GarteVel.Droid
             try
             {
                 rltFollow.Visibility = ViewStates.Visible;
-                // Index 0 is read in both branches, so this assumes at least one follower.
+                // With no follower neither the avatar nor the count is shown.
                 if (_lstTaskFollower.Count > 1)
                 {
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstTaskFollower.Count - 1).ToString();
 
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
 
                     var layoutParams = imgFollowProfile.LayoutParameters as RelativeLayout.LayoutParams;
                     layoutParams.RightMargin = Utils.DpToPixels(55);
@@ -1330,10 +1328,17 @@ namespace GarteVel.Droid
 
                     imgFollowProfile.SetRemoteImage(_lstTaskFollower[0].ImageUrl, true, false, Android.Support.V4.Content.ContextCompat.GetDrawable(this, Resource.Drawable.ic_action_user), 0, 0, 3);
                 }
+                else if (_lstTaskFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
+                }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
 
                     var layoutParams = imgFollowProfile.LayoutParameters as RelativeLayout.LayoutParams;
                     layoutParams.RightMargin = Utils.DpToPixels(33);

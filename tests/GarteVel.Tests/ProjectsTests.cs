@@ -276,6 +276,7 @@ namespace GarteVel.Tests
         [Fact]
         public async Task MarkingATaskDoneAndFollowingItToggleOnTheServer()
         {
+            await app.CallKwAsync("project.task", "message_unsubscribe", new JArray(1404), new JArray(8));
             OpenTask("Sweep the mezzanine");
             Assert.Equal("right_normal", Image("imgTaskDone"));
 
@@ -292,11 +293,13 @@ namespace GarteVel.Tests
             Device.Tap("imgFilter");
             Assert.Contains("Follow \"Unfollow\"", Device.Screen());
             Device.Menu("Follow");
-            Assert.DoesNotContain(partner, Ids((await Read("project.task", 1404, "message_partner_ids"))["message_partner_ids"]));
+            Assert.Empty((await Read("project.task", 1404, "message_partner_ids"))["message_partner_ids"]);
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
             Device.Tap("imgFilter");
             Assert.Contains("Follow \"Follow\"", Device.Screen());
             Device.Menu("Follow");
             Assert.Contains(partner, Ids((await Read("project.task", 1404, "message_partner_ids"))["message_partner_ids"]));
+            Assert.Contains("imgFollowProfile", Device.Screen());
             Assert.Empty(Device.Alerts);
         }
 
