@@ -446,17 +446,20 @@ namespace GarteVel.Tests
         {
             var name = $"Design sprint {Stamp}";
             var id = await NewMeeting(name);
+            await app.CallKwAsync("calendar.event", "message_unsubscribe", new JArray(id), new JArray(6));
             OpenContactMeetings();
             OpenMeeting(name);
-            Assert.Contains(3, await Followers(id));
+            Assert.Equal(new[] { 3 }, await Followers(id));
 
             Sheet("Unfollow");
-            Assert.DoesNotContain(3, await Followers(id));
+            Assert.Empty(await Followers(id));
             Assert.Contains("Follow", Screen.Texts("txtName"));
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
 
             Sheet("Follow");
             Assert.Contains(3, await Followers(id));
             Assert.Contains("Unfollow", Screen.Texts("txtName"));
+            Assert.Contains("imgFollowProfile", Device.Screen());
             Assert.Empty(Alerts());
         }
 

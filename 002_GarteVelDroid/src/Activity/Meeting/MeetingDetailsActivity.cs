@@ -536,10 +536,9 @@ namespace GarteVel.Droid.Activity.Meeting
         {
             try
             {
-                // IsUserFollowing is recomputed only when followers were loaded. With a null or
-                // empty list it keeps its previous value, so the sheet shows whatever was last
-                // decided.
-                if (_viewModel.MeetingFollowerItems?.Count > 0)
+                // IsUserFollowing is recomputed when followers were loaded, also when the list is
+                // empty. With a null list it keeps its previous value.
+                if (_viewModel.MeetingFollowerItems != null)
                 {
                     // The current user counts as following when their PartnerId appears as a
                     // follower's UserId.
@@ -666,8 +665,7 @@ namespace GarteVel.Droid.Activity.Meeting
             try
             {
                 rltFollow.Visibility = ViewStates.Visible;
-                // Expects at least one follower, because index 0 is read in both branches. An
-                // empty list throws there, and the exception is only logged by the catch below.
+                // With no follower neither the avatar nor the count is shown.
                 RelativeLayout.LayoutParams layoutParams = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
 
                 // With N followers, the first follower's avatar is shown and the count shows N -
@@ -678,14 +676,22 @@ namespace GarteVel.Droid.Activity.Meeting
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstMeetingFollower.Count - 1).ToString();
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     layoutParams.RightMargin = Utils.DpToPixels(43);
                     imgFollowProfile.LayoutParameters = layoutParams;
                     Utils.SetRemoteImage(imgFollowProfile, _lstMeetingFollower[0].ImageUrl, true, false, ContextCompat.GetDrawable(this, Resource.Drawable.default_profile));
+                }
+                else if (_lstMeetingFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
                 }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     layoutParams.RightMargin = Utils.DpToPixels(22);
                     imgFollowProfile.LayoutParameters = layoutParams;
                     Utils.SetRemoteImage(imgFollowProfile, _lstMeetingFollower[0].ImageUrl, true, false, ContextCompat.GetDrawable(this, Resource.Drawable.default_profile));
