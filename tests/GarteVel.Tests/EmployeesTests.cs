@@ -120,6 +120,17 @@ namespace GarteVel.Tests
             Device.Tap("txtFollowStatus");
             Assert.Equal(new[] { following ? "FOLLOWING" : "FOLLOW" }, Screen.Texts("txtFollowStatus"));
             Assert.Equal(following, await FollowingAsync(Nora));
+
+            // Marc Demo's only follower is the user: unfollowing him leaves no avatar.
+            Device.Back();
+            Device.Type("searchText", "marc");
+            OpenEmployee("Marc Demo");
+            Device.Tap("txtFollowStatus");
+            Assert.Equal(new[] { "FOLLOW" }, Screen.Texts("txtFollowStatus"));
+            Assert.Empty(await FollowerPartnersAsync(2));
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
+            Device.Tap("txtFollowStatus");
+            Assert.Contains("imgFollowProfile", Device.Screen());
             Assert.Empty(Device.Alerts);
         }
 

@@ -1064,8 +1064,7 @@ namespace GarteVel.Droid.Activity.Employee
 
         /// <summary>
         /// The header shows the first follower's photo plus a count of the other followers: 4
-        /// followers shows "3". _lstEmployeeFollower must hold at least one entry, or indexing [0]
-        /// throws and is logged.
+        /// followers shows "3". With no follower neither the photo nor the count is shown.
         /// </summary>
         private void SetFollowerView()
         {
@@ -1077,6 +1076,7 @@ namespace GarteVel.Droid.Activity.Employee
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstEmployeeFollower.Count - 1).ToString();
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     RelativeLayout.LayoutParams relativeParams = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     // The wider right margin makes room for the count text; 55dp is used with the
                     // count and 33dp without it.
@@ -1084,10 +1084,17 @@ namespace GarteVel.Droid.Activity.Employee
                     imgFollowProfile.LayoutParameters = relativeParams;
                     Utils.SetRemoteImage(imgFollowProfile, _lstEmployeeFollower[0].ImageUrl, true, false, Android.Support.V4.Content.ContextCompat.GetDrawable(this, Resource.Drawable.icon_defaultprofile), 0, 0, 3);
                 }
+                else if (_lstEmployeeFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
+                }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     RelativeLayout.LayoutParams relativeParams = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     relativeParams.RightMargin = Utils.DpToPixels(33);
                     imgFollowProfile.LayoutParameters = relativeParams;
