@@ -432,6 +432,14 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { LocalizationResources.InvalidEmail }, Device.Alerts);
             var followers = await Search("mail.followers", new JArray { new JArray("res_model", "=", "sale.order"), new JArray("res_id", "=", 1100) }, "partner_id");
             Assert.Contains(5, followers.Select(f => (int)f["partner_id"][0]));
+
+            Device.Button("positive");
+            Device.Tap("txt_cancel");
+            Device.Tap("imgCancel", 0);
+            Device.Tap("imgCancel", 0);
+            Device.Tap("txt_save");
+            Assert.Empty(await Search("mail.followers", new JArray { new JArray("res_model", "=", "sale.order"), new JArray("res_id", "=", 1100) }, "partner_id"));
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
         }
     }
 }

@@ -731,7 +731,7 @@ namespace GarteVel.Droid.Activity.CRM
             try
             {
                 rltFollow.Visibility = ViewStates.Visible;
-                // The first follower is always shown as the avatar. The count badge shows only the
+                // The first follower is shown as the avatar. The count badge shows only the
                 // others. For example, 4 followers show one picture and "3", with a 43dp right
                 // margin that leaves room for the badge.
                 if (_lstOpportunityFollower.Count > 1)
@@ -739,6 +739,7 @@ namespace GarteVel.Droid.Activity.CRM
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstOpportunityFollower.Count - 1).ToString();
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     RelativeLayout.LayoutParams lp = ((RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters);
                     lp.RightMargin = Utils.DpToPixels(43);
                     imgFollowProfile.LayoutParameters = lp;
@@ -746,15 +747,21 @@ namespace GarteVel.Droid.Activity.CRM
                     // image arrives.
                     Utils.SetRemoteImage(imgFollowProfile, _lstOpportunityFollower[0].ImageUrl, true, false, ContextCompat.GetDrawable(this, Resource.Drawable.placeholder));
                 }
+                else if (_lstOpportunityFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
+                }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     RelativeLayout.LayoutParams lp = ((RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters);
                     lp.RightMargin = Utils.DpToPixels(22);
                     imgFollowProfile.LayoutParameters = lp;
-                    // With zero or one follower the badge is hidden and the margin drops to 22dp.
-                    // An empty follower list makes index 0 throw here, which the catch only logs.
+                    // With one follower the badge is hidden and the margin drops to 22dp.
                     Utils.SetRemoteImage(imgFollowProfile, _lstOpportunityFollower[0].ImageUrl, true, false, ContextCompat.GetDrawable(this, Resource.Drawable.placeholder));
                 }
             }

@@ -706,10 +706,9 @@ namespace GarteVel.Droid.Activity.CRM
         }
 
         /// <summary>
-        /// Element [0] is read in both branches, so a null or empty follower list throws into the
-        /// catch and the follower row stays half-updated. The count shown excludes the first
-        /// follower, whose image is used. For example, 3 followers show the image of [0] and the
-        /// number "2".
+        /// With no follower neither the image nor the count is shown. The count shown excludes the
+        /// first follower, whose image is used. For example, 3 followers show the image of [0] and
+        /// the number "2".
         /// </summary>
         private void SetFollowerView()
         {
@@ -721,6 +720,7 @@ namespace GarteVel.Droid.Activity.CRM
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstQuotationFollower.Count - 1).ToString();
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     var layoutParams = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     // The margin is wider here, 43 dp versus 22 dp, to leave room for the count
                     // text.
@@ -729,10 +729,17 @@ namespace GarteVel.Droid.Activity.CRM
                     Utils.SetRemoteImage(imgFollowProfile, _lstQuotationFollower[0].ImageUrl, true, false, Android.Support.V4.Content.ContextCompat.GetDrawable(this, Resource.Drawable.ic_account_login));
 
                 }
+                else if (_lstQuotationFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
+                }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     var layoutParams = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     layoutParams.RightMargin = Utils.DpToPixels(22);
                     imgFollowProfile.LayoutParameters = layoutParams;
