@@ -229,6 +229,10 @@ namespace GarteVel.Tests
         public void AnOpportunityShowsItsStagesDetailsActivitiesFollowersHistoryMeetingsQuotationsAndOrders()
         {
             OpenPipeline();
+            OpenOpportunity("Showroom Lighting");
+            Assert.Equal(new[] { "Azure Interior" }, Screen.Texts("txtContactNameValue"));
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
+            Device.Back();
             OpenOpportunity("Conference Tables for Deco");
 
             Assert.Equal(new[] { "New", "Qualified", "Proposition", "Won" }, Screen.Texts("txtStage"));

@@ -847,26 +847,22 @@ namespace GarteVel.Droid.Activity.CRM
                     }
                 }
 
-                // The detail adapter is created only once there is at least one message. Schedules
-                // and the opportunity header appear only through it, so with no messages nothing
-                // is bound.
-                if (_lstOpportunityMessage.Count > 0)
+                // The detail adapter is created also when there is no message. Schedules and the
+                // opportunity header appear only through it.
+                if (_leadsOpportunityDetailAdapter == null)
                 {
-                    if (_leadsOpportunityDetailAdapter == null)
-                    {
-                        _leadsOpportunityDetailAdapter = new LeadsOpportunityDetailAdapter(this, _lstOpportunityMessage, objOpportunityDetail, _lstleadschedule, isSchedule);
-                        recyclerViewLeadDetails.SetAdapter(_leadsOpportunityDetailAdapter);
-                    }
-                    else
-                    {
-                        _leadsOpportunityDetailAdapter.UpdateItems(_lstOpportunityMessage, objOpportunityDetail, _lstleadschedule, isSchedule);
-                    }
-
-                    // The handler is removed before it is added, so repeated BindData calls leave
-                    // exactly one MarkDone subscription.
-                    _leadsOpportunityDetailAdapter.MarkDoneLoad -= MarkDone;
-                    _leadsOpportunityDetailAdapter.MarkDoneLoad += MarkDone;
+                    _leadsOpportunityDetailAdapter = new LeadsOpportunityDetailAdapter(this, _lstOpportunityMessage, objOpportunityDetail, _lstleadschedule, isSchedule);
+                    recyclerViewLeadDetails.SetAdapter(_leadsOpportunityDetailAdapter);
                 }
+                else
+                {
+                    _leadsOpportunityDetailAdapter.UpdateItems(_lstOpportunityMessage, objOpportunityDetail, _lstleadschedule, isSchedule);
+                }
+
+                // The handler is removed before it is added, so repeated BindData calls leave
+                // exactly one MarkDone subscription.
+                _leadsOpportunityDetailAdapter.MarkDoneLoad -= MarkDone;
+                _leadsOpportunityDetailAdapter.MarkDoneLoad += MarkDone;
             }
             catch (Exception ex)
             {
