@@ -1,7 +1,7 @@
 // Replacement for the ERP server: the contacts rules of stubs/ErpServer (joined from Rules.cs): a
 // partner's counts of opportunities, meetings, sale orders and its invoiced total, the contact form's
-// onchange (a person takes its company's address), the refusal to delete a user's partner, and the
-// partner ledger wizard's defaults.
+// onchange (a person takes its company's address), the refusal to delete a user's partner, the
+// partner ledger wizard's defaults, and name_create of "Name <email>".
 using Newtonsoft.Json.Linq;
 
 namespace ErpServer
@@ -67,6 +67,20 @@ namespace ErpServer
             if (user != null)
                 throw new UserError($"The operation cannot be completed: another model requires the record being deleted. If possible, archive it instead.\n\nModel: User (res.users), Record: {user["name"]}");
             return null;
+        }
+
+        /// <summary>
+        /// res.partner name_create: "Name &lt;email&gt;" creates the partner with that name and e-mail, any
+        /// other text a partner of that name; answers [id, display name].
+        /// </summary>
+        static JToken PartnerNameCreate(Env env, JArray args, JObject kwargs)
+        {
+            var text = (string)(args.Count > 0 ? args[0] : kwargs["name"]) ?? "";
+            var match = System.Text.RegularExpressions.Regex.Match(text, @"^(.*?)\s*<([^<>]+)>\s*$");
+            var id = env.Create("res.partner", match.Success
+                ? new JObject { ["name"] = match.Groups[1].Value != "" ? match.Groups[1].Value : match.Groups[2].Value, ["email"] = match.Groups[2].Value }
+                : new JObject { ["name"] = text });
+            return new JArray(id, env.DisplayName("res.partner", env.Rec("res.partner", id)));
         }
 
         /// <summary>

@@ -123,6 +123,7 @@ namespace ErpServer
                     return ActivityUserCount(env);
                 case "res.partner.onchange": return PartnerOnchange(env, args);
                 case "res.partner.unlink": return PartnerUnlink(env, ids);
+                case "res.partner.name_create": return PartnerNameCreate(env, args, kwargs);
                 case "account.report.partner.ledger.default_get": return PartnerLedgerDefaults(env, args, kwargs);
                 case "crm.lead.create": return CreateLead(env, args, kwargs);
                 case "crm.lead.tag.create": return CreateLeadTag(env, args, kwargs);

@@ -515,6 +515,8 @@ namespace GarteVel.Tests
             Device.Type("edtEmail", "nina@holt.example");
             Device.Tap("txtDone");
             Assert.Contains("Nina Holt", Screen.Texts("txtFollowerName"));
+            Assert.Contains("nina@holt.example", Screen.Texts("txtFollowerEmail"));
+            Assert.Equal("nina@holt.example", (string)(await Find("res.partner", new JArray { new JArray("name", "=", "Nina Holt") }, "email")).Single()["email"]);
             Device.Tap("imgCancel", ItemIndex("lstLeadFollowers", "Deco Addict"));
             Assert.DoesNotContain("Deco Addict", Screen.Texts("txtFollowerName"));
             Device.Tap("txtSave");

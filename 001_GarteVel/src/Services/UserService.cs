@@ -313,8 +313,8 @@ namespace GarteVel.Services
             try
             {
                 var model = new UserSearchRequest();
-                // Only the name goes into the payload; the email parameter is not used.
-                var data = model.AddUserSearchRequestPayload(name);
+                // With an email the payload name is "Name <email>", which name_create stores as both.
+                var data = model.AddUserSearchRequestPayload(string.IsNullOrEmpty(email) ? name : $"{name} <{email}>");
                 var result = await PostAsync<ServiceResult<object>>("web/dataset/call_kw/res.partner/name_create", data);
                 if (result != null && result.Result != null)
                 {
@@ -325,7 +325,8 @@ namespace GarteVel.Services
                         var objUserModel = new UserSearchModel()
                         {
                             Id = Convert.ToInt32(userObj[0].ToString()),
-                            Name = userObj[1].ToString()
+                            Name = userObj[1].ToString(),
+                            Email = email
                         };
                         objUserList.Add(objUserModel);
                     }
