@@ -525,6 +525,11 @@ namespace GarteVel.Tests
             var followers = await Find("mail.followers", new JArray { new JArray("res_model", "=", "crm.lead"), new JArray("res_id", "=", 912) }, "partner_id");
             Assert.Equal(new[] { "Administrator", "Nina Holt" }, followers.Select(f => (string)f["partner_id"][1]).OrderBy(n => n));
             Assert.Equal(new[] { LocalizationResources.InvalidEmail }, Device.Alerts);
+
+            // The sheet never offers follow (hidden entry); started as its code starts it, it unfollows the user's partner.
+            Device.Do(() => ((LeadDetailsActivity)Device.TopActivity).FollowerLead());
+            followers = await Find("mail.followers", new JArray { new JArray("res_model", "=", "crm.lead"), new JArray("res_id", "=", 912) }, "partner_id");
+            Assert.Equal(new[] { "Nina Holt" }, followers.Select(f => (string)f["partner_id"][1]));
         }
     }
 }

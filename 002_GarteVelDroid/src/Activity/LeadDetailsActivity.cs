@@ -593,12 +593,8 @@ namespace GarteVel.Droid.Activity
         {
             try
             {
-                // IsUserFollowing is only recomputed when followers exist. With an empty list it
-                // keeps its previous value.
-                if (_leadDetailViewModel.LeadFollowerItems.Count > 0)
-                {
-                    IsUserFollowing = _leadDetailViewModel.LeadFollowerItems.FindIndex(x => x.UserId == Settings.UserId) > -1;
-                }
+                // IsUserFollowing is recomputed from the followers, also when the list is empty.
+                IsUserFollowing = _leadDetailViewModel.LeadFollowerItems.FindIndex(x => x.UserId == Settings.User.PartnerId) > -1;
 
                 List<BottomSheet> lst = new List<BottomSheet>();
 
@@ -894,7 +890,7 @@ namespace GarteVel.Droid.Activity
                 // when the view model reports success.
                 if (IsUserFollowing)
                 {
-                    if (await _leadDetailViewModel.UnFollowLeadAsync(Settings.UserId))
+                    if (await _leadDetailViewModel.UnFollowLeadAsync(Settings.User.PartnerId))
                     {
                         _lstLeadFollower = _leadDetailViewModel.LeadFollowerItems;
                         SetFollowerView();
@@ -903,7 +899,7 @@ namespace GarteVel.Droid.Activity
                 }
                 else
                 {
-                    if (await _leadDetailViewModel.FollowLeadAsync(Settings.UserId))
+                    if (await _leadDetailViewModel.FollowLeadAsync(Settings.User.PartnerId))
                     {
                         _lstLeadFollower = _leadDetailViewModel.LeadFollowerItems;
                         SetFollowerView();
