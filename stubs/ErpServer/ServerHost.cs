@@ -116,7 +116,7 @@ namespace ErpServer
                 if (HttpMethods.IsGet(request.Method))
                 {
                     if (path == "web/csrf") await Text(ctx, Csrf());
-                    else if (path.StartsWith("web/image")) await Image(ctx, path);
+                    else if (path == "web/image" || path.StartsWith("web/image/")) await Image(ctx, path);
                     else if (path.Contains("/static/")) await Bytes(ctx, PlaceholderPng, "image/png");
                     else ctx.Response.StatusCode = 404;
                     return;
@@ -280,8 +280,8 @@ namespace ErpServer
         #region Images and reports
 
         /// <summary>
-        /// web/image?model=&amp;id=&amp;field=, web/image/&lt;attachment id&gt;[/WxH], web/image/&lt;model&gt;/&lt;id&gt;/&lt;field&gt;
-        /// (also without the slash after "image"); the stored base64 image, else a placeholder PNG.
+        /// web/image?model=&amp;id=&amp;field=, web/image/&lt;attachment id&gt;[/WxH], web/image/&lt;model&gt;/&lt;id&gt;/&lt;field&gt;;
+        /// the stored base64 image, else a placeholder PNG.
         /// </summary>
         async Task Image(HttpContext ctx, string path)
         {

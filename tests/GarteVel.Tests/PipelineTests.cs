@@ -251,6 +251,7 @@ namespace GarteVel.Tests
             Device.Tap("rltHistoryLine");
             Assert.IsType<LeadHistoryActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco wants six tables by spring." }, Screen.Texts("txtAttachmentsDescription"));
+            Assert.Matches(@"imgAssignIcon: ImageView image=\S+/web/image/res\.partner/3/image_small\?", Device.Screen());
             Device.Back();
             Device.Tap("rippleMeeting");
             Assert.IsType<MeetingActivity>(Device.TopActivity);

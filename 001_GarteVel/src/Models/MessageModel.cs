@@ -212,7 +212,7 @@ namespace GarteVel.Models
         public string AuthorUserUrl {
             // Builds the partner image path from the configured base path, then passes it through
             // ToSessionApplied.
-            get { return string.Format("{0}res.partner/{1}/image_small", Configuration.APIImagePath, AuthorUserId).ToSessionApplied(); }
+            get { return string.Format("{0}/res.partner/{1}/image_small", Configuration.APIImagePath, AuthorUserId).ToSessionApplied(); }
         }
 
         /// <summary>
