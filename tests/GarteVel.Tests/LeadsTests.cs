@@ -149,7 +149,12 @@ namespace GarteVel.Tests
         [Fact]
         public void LeadDetailsShowTheLeadItsActivitiesFollowersAndFullHistory()
         {
-            OpenLead("Chairs for the new campus");
+            OpenLead("Interest in your chairs");
+            Assert.EndsWith("Send the catalogue for Administrator", Screen.Texts("txtTime").Single());
+            Assert.DoesNotContain("imgFollowProfile", Device.Screen());
+            Device.Back();
+            Device.Type("searchText", "new campus");
+            Device.Tap("RecyclerLead", ItemIndex("RecyclerLead", "Chairs for the new campus"));
 
             Assert.Equal(new[] { "Campus Works" }, Screen.Texts("txtLeadPatnerName"));
             Assert.Equal(new[] { "Ravi Shah Mister" }, Screen.Texts("txtContactNameValue"));

@@ -800,24 +800,33 @@ namespace GarteVel.Droid.Activity
             try
             {
                 rltFollow.Visibility = ViewStates.Visible;
-                // The first follower's picture is shown, and the count shows how many others there
-                // are. For example, 4 followers display "3", and the picture's right margin grows
-                // from 22dp to 43dp to make room for the count.
+                // With no follower neither picture nor count is shown. Otherwise the first
+                // follower's picture is shown, and the count shows how many others there are. For
+                // example, 4 followers display "3", and the picture's right margin grows from 22dp
+                // to 43dp to make room for the count.
                 if (_lstLeadFollower.Count > 1)
                 {
                     txtFollowCount.Visibility = ViewStates.Visible;
                     txtFollowCount.Text = (_lstLeadFollower.Count - 1).ToString();
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     var layoutparam = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     layoutparam.RightMargin = Utils.DpToPixels(43);
                     imgFollowProfile.LayoutParameters = layoutparam;
                     Utils.SetRemoteImage(imgFollowProfile, _lstLeadFollower[0].ImageUrl, true, false, ContextCompat.GetDrawable(this, Resource.Mipmap.single_user), 0, 0, 3);
 
                 }
+                else if (_lstLeadFollower.Count == 0)
+                {
+                    txtFollowCount.Visibility = ViewStates.Gone;
+                    imgFollowProfile.Visibility = ViewStates.Gone;
+                    imgPlus.Visibility = ViewStates.Visible;
+                }
                 else
                 {
                     txtFollowCount.Visibility = ViewStates.Gone;
                     imgPlus.Visibility = ViewStates.Visible;
+                    imgFollowProfile.Visibility = ViewStates.Visible;
                     var layoutparam = (RelativeLayout.LayoutParams)imgFollowProfile.LayoutParameters;
                     layoutparam.RightMargin = Utils.DpToPixels(22);
                     imgFollowProfile.LayoutParameters = layoutparam;
@@ -835,24 +844,21 @@ namespace GarteVel.Droid.Activity
         {
             try
             {
-                // With no messages, no adapter is created or updated, so schedules are not shown
-                // either.
-                if (_lstLeadMessage.Count > 0)
+                // The adapter is created or updated also when there is no message, so the lead
+                // and its schedules show.
+                if (leadDetailsAdapter == null)
                 {
-                    if (leadDetailsAdapter == null)
-                    {
-                        leadDetailsAdapter = new LeadDetailsAdapter(this, _lstLeadMessage, objLeaddetail, _lstleadSchedule, isSchedule);
-                        recyclerViewLeadDetails.SetAdapter(leadDetailsAdapter);
-                    }
-                    else
-                    {
-                        leadDetailsAdapter.UpdateItems(_lstLeadMessage, objLeaddetail, _lstleadSchedule, isSchedule);
-                    }
-                    // Removing before adding keeps exactly one MarkDone subscription, however many
-                    // times BindData runs against the same adapter.
-                    leadDetailsAdapter.MarkDoneLoad -= MarkDone;
-                    leadDetailsAdapter.MarkDoneLoad += MarkDone;
+                    leadDetailsAdapter = new LeadDetailsAdapter(this, _lstLeadMessage, objLeaddetail, _lstleadSchedule, isSchedule);
+                    recyclerViewLeadDetails.SetAdapter(leadDetailsAdapter);
                 }
+                else
+                {
+                    leadDetailsAdapter.UpdateItems(_lstLeadMessage, objLeaddetail, _lstleadSchedule, isSchedule);
+                }
+                // Removing before adding keeps exactly one MarkDone subscription, however many
+                // times BindData runs against the same adapter.
+                leadDetailsAdapter.MarkDoneLoad -= MarkDone;
+                leadDetailsAdapter.MarkDoneLoad += MarkDone;
             }
             catch (Exception ex)
             {
