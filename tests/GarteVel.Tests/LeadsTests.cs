@@ -351,7 +351,7 @@ namespace GarteVel.Tests
             OpenLead("Meeting room tables");
             Device.Tap("ConvertToOpertunity");
             Assert.IsType<Droid.Activity.ConvertToOpertunityActivity>(Device.TopActivity);
-            Assert.Contains("createCustomer: RadioButton \"\" [x]", Device.Screen());
+            Assert.Contains("createCustomer: RadioButton \"Create a new customer\" [x]", Device.Screen());
             Assert.Equal(new[] { "Administrator" }, Screen.Texts("txtSalesPerson"));
             Assert.Equal(new[] { "Direct Sales" }, Screen.Texts("txtSalesChannel"));
             Device.Tap("btnCreateOpertunity");
@@ -360,7 +360,7 @@ namespace GarteVel.Tests
             app.Launch<DashboardActivity>();
             OpenLead("Cafeteria benches");
             Device.Tap("ConvertToOpertunity");
-            Assert.Contains("linkCustomer: RadioButton \"\" [x]", Device.Screen());
+            Assert.Contains("linkCustomer: RadioButton \"Link to an existing customer\" [x]", Device.Screen());
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txtCustomer"));
             Device.Tap("btnCreateOpertunity");
 
