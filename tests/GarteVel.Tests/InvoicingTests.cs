@@ -390,7 +390,7 @@ namespace GarteVel.Tests
             Assert.IsType<CreditNotesActivity>(Device.TopActivity);
 
             Device.Type("edtReason", "");
-            Assert.Contains("btnAddCreditNotes: Button \"\" (disabled)", Device.Screen());
+            Assert.Contains("btnAddCreditNotes: Button \"Add Credit Note\" (disabled)", Device.Screen());
             Device.Tap("btnAddCreditNotes");
             Assert.IsType<CreditNotesActivity>(Device.TopActivity);
 

@@ -231,7 +231,7 @@ namespace GarteVel.Tests
             Device.Type("edt_multiDiscount", "10,5");
             Device.Menu("action_done");
 
-            Assert.Equal(new[] { "₹ 259.92" }, Screen.Texts("txtTotal").Where(t => t != "").ToArray()); // 2 x 160 less 5 %, 10 % and 5 %
+            Assert.Equal(new[] { "₹ 259.92" }, Screen.Texts("txtTotal").Where(t => t != "Total").ToArray()); // 2 x 160 less 5 %, 10 % and 5 %
             Device.Tap("lytNext");
             Device.Tap("lytNext");
             var order = (JObject)(await Search("sale.order", new JArray { new JArray("client_order_ref", "=", reference) }, "order_line", "amount_untaxed"))[0];
