@@ -452,7 +452,7 @@ namespace GarteVel.Tests
             Assert.Equal(3, Screen.Texts("txtTime").Length);
 
             Device.Tap("rltMarkDone", 0);
-            Assert.Contains("bt_submit: AppCompatButton \"\" (disabled)", Device.Screen());
+            Assert.Contains("bt_submit: AppCompatButton \"Submit\" (disabled)", Device.Screen());
             Device.Type("et_post", "Measured: 6 by 4 m");
             Device.Tap("bt_submit");
             Assert.Equal(2, Screen.Texts("txtTime").Length);
