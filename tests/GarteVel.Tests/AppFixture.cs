@@ -90,6 +90,6 @@ namespace GarteVel.Tests
     {
         /// <summary>The texts the screen shows in the visible views with this id, top to bottom.</summary>
         public static string[] Texts(string id) =>
-            Regex.Matches(Device.Screen(), $@"^\s*{id}: \w+ ""(.*)""$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+            Regex.Matches(Device.Screen(), $@"^\s*{id}: \w+ ""(.*?)""( hint="".*"")?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
     }
 }
