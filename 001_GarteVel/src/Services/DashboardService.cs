@@ -106,13 +106,18 @@ namespace GarteVel.Services
                         Result = modelList
                     };
 
-                    // The cached tiles are always replaced. The insert depends on the server
+                    // The cached tiles are always replaced, under the database lock, so a load
+                    // running side by side (the dashboard's own and InitializationAPI's) never
+                    // reads or inserts into a half-replaced table. The insert depends on the server
                     // record count, not on modelList, so it can run with an empty list when no
                     // records matched the config.
-                    DataManager<DashboardModel>.Instance.DeleteAll();
-                    if (objResult.Result.Records.Count > 0)
+                    lock (DataBase.SyncObject)
                     {
-                        DataManager<DashboardModel>.Instance.InsertAll(modelList);
+                        DataManager<DashboardModel>.Instance.DeleteAll();
+                        if (objResult.Result.Records.Count > 0)
+                        {
+                            DataManager<DashboardModel>.Instance.InsertAll(modelList);
+                        }
                     }
                 }
             }
