@@ -95,9 +95,6 @@ namespace GarteVel.Tests
                 CrossLatestVersion.StoreVersionNumber = new Version(installed.Major + 1, 0, 0).ToString(3);
                 app.Launch<DashboardActivity>();
                 Assert.Contains(prompt, Device.Screen());
-                // The dashboard's own loads, run side by side, may put an alert of theirs over the
-                // prompt ("UNIQUE constraint failed: DashboardModel.ModuleName"); the user closes it first.
-                while (!Device.Screen().Split("-- dialog --").Last().Contains(prompt)) Device.Button("positive");
                 Device.Button("positive");
                 Assert.IsType<LoginActivity>(Device.TopActivity);
                 Assert.False(Settings.IsLogin);
