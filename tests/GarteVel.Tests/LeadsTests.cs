@@ -208,6 +208,8 @@ namespace GarteVel.Tests
             Device.Tap("lstProject", ItemIndex("lstProject", "Website"));
             Device.Tap("rltTitleLayout");
             Device.Tap("LstPopuList", ItemIndex("LstPopuList", "Madam"));
+            Assert.Equal(new[] { "Madam" }, Screen.Texts("txtTitleValue"));
+            Assert.Equal(new[] { "Create Lead" }, Screen.Texts("txtTitle"));
             Device.Tap("rltSalesPersonLayout");
             Device.Tap("lstData", ItemIndex("lstData", "Marc Demo"));
             Assert.Equal(new[] { "Marc Demo" }, Screen.Texts("txtSalesPerson"));
@@ -255,6 +257,7 @@ namespace GarteVel.Tests
             Device.Menu("action_edit");
             Assert.IsType<CreateLeadActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Olga Berg" }, Screen.Texts("edtContactName"));
+            Assert.Equal(new[] { "Edit Lead" }, Screen.Texts("txtTitle"));
 
             Device.Type("edtLead", "Shelving for the city archive");
             Device.Type("edtPhone", "+91 20 5555 0908");

@@ -222,6 +222,11 @@ namespace GarteVel.Tests
             GroupBy("Creation Month");
             Assert.Contains("Conference Tables for Deco", Tab("February 2020"));
             Assert.Contains("Showroom Lighting", Tab("January 2020"));
+            Device.Tap("imgFilter");
+            Device.Tap("txtGroupByClear");
+            Device.Tap("btnGroupByApply");
+            Assert.Contains("Conference Tables for Deco", Tab("New"));
+            Assert.Contains("Showroom Lighting", Tab("Won"));
             Assert.Empty(Device.Alerts);
         }
 

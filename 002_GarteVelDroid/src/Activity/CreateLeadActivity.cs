@@ -104,7 +104,7 @@ namespace GarteVel.Droid.Activity
                 var txtBranchLabel = FindViewById<TextView>(Resource.Id.txtBranchLabel);
                 txtBranch = FindViewById<TextView>(Resource.Id.txtBranch);
 
-                txtTitle = FindViewById<TextView>(Resource.Id.txtTitle);
+                txtTitle = FindViewById<TextView>(Resource.Id.txtTitleValue);
                 txtTitleLabel = FindViewById<TextView>(Resource.Id.txtTitleLabel);
                 txtAddress = FindViewById<TextView>(Resource.Id.txtAddress);
 

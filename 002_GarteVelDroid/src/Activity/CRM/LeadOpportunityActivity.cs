@@ -325,8 +325,10 @@ namespace GarteVel.Droid.Activity.CRM
                 else if (requestCode == GroupByViewCode && resultCode == Result.Ok)
                 {
                     // The returned group-by list replaces the current one, and BindData reads its
-                    // first entry.
+                    // first entry. A cleared list goes back to the Stage default that OnCreate adds.
                     _lstPipelineSelectedGroupByItems = JsonExtension.Deserialize<List<GroupByModel>>(data.GetStringExtra("LeadOpportunityGroupBy"));
+                    if (_lstPipelineSelectedGroupByItems.Count == 0)
+                        _lstPipelineSelectedGroupByItems.Add(new GroupByModel() { GroupByType = GroupByType.stage_id, Name = "Stage", IsSelected = true });
                 }
             }
             catch (Exception ex)
@@ -631,9 +633,8 @@ namespace GarteVel.Droid.Activity.CRM
 
 
                     lstLeadOpportunityHeader = new List<string>();
-                    // Only the first group-by entry drives grouping. OnCreate always adds one, but
-                    // a list returned from the group-by screen replaces it, so this relies on that
-                    // list not being empty.
+                    // Only the first group-by entry drives grouping. OnCreate adds one, and a cleared
+                    // list returned from the group-by screen gets it back in OnActivityResult.
                     _leadsOpportunityDictionary = _opportunityViewModel.GetListGroupBy(_lstPipelineSelectedGroupByItems[0].GroupByType);
                     _lstLeadsOpportunity = new List<LeadsOpportunityItems>();
                     // Headers and rows are flattened in group order. Each row carries its header
