@@ -74,7 +74,7 @@ namespace Android.Widget
             string shown = Text;
             if (TransformationMethod is Android.Text.Method.PasswordTransformationMethod) shown = new string('•', shown.Length);
             string d = "\"" + shown.Replace("\n", "\\n") + "\"";
-            if (this is EditText && !string.IsNullOrEmpty(Hint)) d += " hint=\"" + Hint + "\"";
+            if ((this is EditText || shown.Length == 0) && !string.IsNullOrEmpty(Hint)) d += " hint=\"" + Hint + "\"";
             return d;
         }
 
