@@ -151,6 +151,8 @@ namespace GarteVel.Tests
 
             Device.Tap("tabsPipeline", Array.IndexOf(Tabs(), "New"));
             var rows = Screen.Texts("txtLeadName");
+            var dates = Screen.Texts("txtDate");
+            Assert.Equal("03 Feb", dates[Array.IndexOf(rows, "Conference Tables for Deco")]);
             Device.Type("searchText", "conference");
             Assert.Equal(new[] { "Conference Tables for Deco" }, Screen.Texts("txtLeadName"));
             Device.Type("searchText", "no such opportunity");
@@ -173,6 +175,7 @@ namespace GarteVel.Tests
                 ChooseFilters("Won");
                 Device.Button("positive");
                 Assert.Equal(rows, Screen.Texts("txtLeadName"));
+                Assert.Equal(dates, Screen.Texts("txtDate"));
             }
             finally
             {

@@ -51,11 +51,11 @@ namespace GarteVel.Models
         }
         /// <summary>
         /// Has no JsonProperty or Ignore attribute, so this is the column that stores the date. It
-        /// holds the display text from CreateDate and writes it back through the same setter.
+        /// holds the creation date as the server sent it, from which CreateDate gives the label.
         /// </summary>
         public string CreatedDate
         {
-            get { return CreateDate.ToEmptyString(); }
+            get { return createddate.ToEmptyString(); }
             set { CreateDate = value; }
         }
         [Ignore]
