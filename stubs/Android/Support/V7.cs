@@ -362,6 +362,7 @@ namespace Android.Support.Design.Widget
             if (adapter != null)
                 for (int i = 0; i < adapter.Count; i++) tabs.Add(new Tab(this, i) { Text = adapter.GetPageTitleFormatted(i)?.ToString() });
             if (viewPager != null) viewPager.PageSelected += (s, e) => SelectedTabPosition = e.Position;
+            SelectedTabPosition = viewPager?.CurrentItem ?? 0;
         }
 
         internal void SelectTab(int index)
