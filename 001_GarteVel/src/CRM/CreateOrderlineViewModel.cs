@@ -165,7 +165,7 @@ namespace GarteVel.CRM
                     SelecteAttributeIdsFilterList = SelecteAttributeIds;
                 }
 
-                SelecteAttributeIdsFilterList = TaxFilterList.Select(x =>
+                SelecteAttributeIdsFilterList = SelecteAttributeIdsFilterList.Select(x =>
                 {
                     //check item match currennt item
                     x.IsSelected = SelecteTaxIds.Any(c => c.Id == x.Id);
