@@ -83,11 +83,10 @@ namespace GarteVel.Invoice
                     FilterItems = FilterItems.Where(x => x.DueDate1.EqualsIgnoreCase(stage)).ToList();
                 }
 
-                // The search runs over Items, not over the category result above, so a non-empty
-                // search discards the category filter entirely.
+                // The search runs over the category result above, so both filters apply together.
                 if (!searchText.IsEmpty())
                 {
-                    FilterItems = Items.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
+                    FilterItems = FilterItems.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
                 }
             }
             catch (Exception ex)
