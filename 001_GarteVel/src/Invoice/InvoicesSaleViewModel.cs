@@ -79,13 +79,12 @@ namespace GarteVel.Invoice
                 {
                     FilterItems = FilterItems.Where(x => x.DueDate1.EqualsIgnoreCase(stage)).ToList();
                 }
-                // A non-empty search restarts from all Items, so it replaces the bucket filter
-                // above instead of narrowing it.
+                // A non-empty search narrows the bucket filter above.
                 if (!string.IsNullOrEmpty(searchText))
                 {
                     // A null PartnerName throws here; the catch below logs it and FilterItems
                     // keeps whatever it held at that moment.
-                    FilterItems = Items.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
+                    FilterItems = FilterItems.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
                 }
 
                 FilterItems = FilterItems;
@@ -99,11 +98,12 @@ namespace GarteVel.Invoice
 
         /// <summary>
         /// Needs LoadInvoicesSaleGroupByStagesApiAsync to have run first; with the bucket list
-        /// still null, the Select below throws.
+        /// still null, an empty list is returned.
         /// </summary>
         public List<GroupByDictionary> GetListGroupBy(GroupByType groupByType)
         {
             List<GroupByDictionary> itemsDict = new List<GroupByDictionary>();
+            if (_opportunityOpportunityGroupByStagesitem == null) return itemsDict;
             var _lststages = _opportunityOpportunityGroupByStagesitem.Select(x => x.StateName);
             // Clears any search or bucket filter, so every bucket is built from the full Items
             // list.
