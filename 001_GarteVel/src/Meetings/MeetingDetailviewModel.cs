@@ -286,7 +286,7 @@ namespace GarteVel.Meetings
         public async Task<bool> UnFollowMeetingAsync(int userId)
         {
             // The completion source lets early exits and the final return share one result; if the
-            // reply is null no result is set and the final await never completes.
+            // reply is null or the call throws, the final return completes it with false.
             var tcs = new TaskCompletionSource<bool>();
             try
             {
@@ -333,6 +333,7 @@ namespace GarteVel.Meetings
                 // Hide Loading.
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -384,6 +385,7 @@ namespace GarteVel.Meetings
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -395,42 +397,54 @@ namespace GarteVel.Meetings
             var tcs = new TaskCompletionSource<bool>();
             try
             {
-                // The task completes only from the button callback; choosing No, being offline or
-                // a null reply leaves it pending forever.
+                // The task completes only from the button callback; choosing No, being offline,
+                // a null reply or an exception completes it with false.
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteMeetingAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
-                    if (obj)
+                    try
                     {
-                        if (!ConnectivityHelper.IsNetworkAvailable(true))
+                        if (obj)
                         {
-                            return;
-                        }
-                        LoadingIndicator.Show();
-
-                        using (var objService = new MeetingService())
-                        {
-                            ServiceResult<bool> objServiceResult = await objService.DeleteMeeting(Item.Id);
-                            // Dismissed straight after the call, so an exception inside the
-                            // callback escapes the outer catch and the indicator is not dismissed.
-                            LoadingIndicator.Dismiss();
-
-                            if (objServiceResult != null)
+                            if (!ConnectivityHelper.IsNetworkAvailable(true))
                             {
-                                if (objServiceResult.Status == StatusType.Success && objServiceResult.Result)
-                                {
-                                    tcs.SetResult(true);
-                                }
-                                else
-                                {
-                                    tcs.SetResult(false);
-                                    if (!objServiceResult.Message.IsEmpty())
-                                    {
-                                        NotifierHelper.ShowAlert(objServiceResult.Message);
-                                    }
-                                }
+                                return;
+                            }
+                            LoadingIndicator.Show();
 
+                            using (var objService = new MeetingService())
+                            {
+                                ServiceResult<bool> objServiceResult = await objService.DeleteMeeting(Item.Id);
+                                // Dismissed straight after the call; an exception inside the
+                                // callback is caught below, which also dismisses the indicator.
+                                LoadingIndicator.Dismiss();
+
+                                if (objServiceResult != null)
+                                {
+                                    if (objServiceResult.Status == StatusType.Success && objServiceResult.Result)
+                                    {
+                                        tcs.SetResult(true);
+                                    }
+                                    else
+                                    {
+                                        tcs.SetResult(false);
+                                        if (!objServiceResult.Message.IsEmpty())
+                                        {
+                                            NotifierHelper.ShowAlert(objServiceResult.Message);
+                                        }
+                                    }
+
+                                }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoadingIndicator.Dismiss();
+                        ex.LogException();
+                    }
+                    finally
+                    {
+                        tcs.TrySetResult(false);
                     }
                 });
             }
@@ -493,6 +507,7 @@ namespace GarteVel.Meetings
                             tcs.SetResult(false);
                         }
                     }
+                    tcs.TrySetResult(false);
                     return await tcs.Task;
                 }
             }
