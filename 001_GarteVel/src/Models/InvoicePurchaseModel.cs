@@ -211,6 +211,7 @@ namespace GarteVel.Models
         /// "2024-03-15"; date_invoice is only cleared. Convert.ToDateTime uses the current culture,
         /// and the label follows it too.
         /// </summary>
+        [Ignore]
         [JsonProperty("date_invoice")]
         public Object DateInvoice { get { return _date_invoice; } set { _date_invoice = value;
                 date_invoice1 = string.Empty;
@@ -252,6 +253,7 @@ namespace GarteVel.Models
         /// Same rule as DateInvoice: DueDate1 gets the month-and-year label or Undefined, and
         /// DueDate is left empty.
         /// </summary>
+        [Ignore]
         [JsonProperty("date_due")]
         public Object duedate { get { return _datedue; } set { _datedue = value;
                 DueDate1 = string.Empty;
