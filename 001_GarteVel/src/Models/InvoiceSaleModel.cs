@@ -197,6 +197,7 @@ namespace GarteVel.Models
         /// Sets only date_invoice1, e.g. "2024-03-15" becomes "March 2024" in the current culture.
         /// date_invoice is always left empty.
         /// </summary>
+        [Ignore]
         [JsonProperty("date_invoice")]
         public Object DateInvoice { get { return _date_invoice; } set { _date_invoice = value;
                 date_invoice1 = string.Empty;
@@ -236,6 +237,7 @@ namespace GarteVel.Models
         /// <summary>
         /// DueDate1 gets the month-and-year label or Undefined, and DueDate stays empty.
         /// </summary>
+        [Ignore]
         [JsonProperty("date_due")]
         public Object duedate { get { return _datedue; } set { _datedue = value;
                 DueDate1 = string.Empty;
