@@ -145,10 +145,24 @@ namespace GarteVel.Models
         /// Gets or sets the category identifier.
         /// </summary>
         /// <value>The category identifier.</value>
-        [JsonProperty("category_id")]
+        [JsonIgnore]
         public bool CategoryId {
             get;
             set;
+        }
+
+        object _categoryId;
+        /// <summary>
+        /// Reads the category relation, sent as false or as an id and name array, into CategoryId.
+        /// </summary>
+        [JsonProperty("category_id")]
+        [Ignore]
+        object CategoryObject {
+            get { return _categoryId; }
+            set {
+                _categoryId = value;
+                CategoryId = value is bool b ? b : value != null;
+            }
         }
 
         /// <summary>
