@@ -150,14 +150,13 @@ namespace GarteVel.Models
         /// </summary>
         /// <value>The stop date.</value>
         public DateTime StopDate {
-            // Same precedence as StartDate, but only stop_datetime is checked for the text false;
-            // a false in stop_date or stop reaches Convert.ToDateTime.
+            // Same precedence as StartDate, and the text false is skipped in each field.
             get {
                 if (!string.IsNullOrEmpty(stoptime) && stoptime != "false")
                     return TimeZoneInfo.ConvertTimeFromUtc(Convert.ToDateTime(stoptime), TimeZoneInfo.Local);
-                else if (!stopdatetime.IsEmpty())
+                else if (!stopdatetime.IsEmpty() && stopdatetime != "false")
                     return TimeZoneInfo.ConvertTimeFromUtc(Convert.ToDateTime(stopdatetime), TimeZoneInfo.Local);
-                else if (!stop.IsEmpty())
+                else if (!stop.IsEmpty() && stop != "false")
                     return TimeZoneInfo.ConvertTimeFromUtc(Convert.ToDateTime(stop), TimeZoneInfo.Local);
                 else
                     return DateTime.MinValue;
