@@ -609,7 +609,7 @@ namespace GarteVel.Models
             {
                 _target_move = value;
                 bool b;
-                if (!Boolean.TryParse(_target_move.ToString(), out b))
+                if (!Boolean.TryParse(_target_move?.ToString(), out b))
                 {
                     if (!string.IsNullOrEmpty(_target_move))
                     {
@@ -641,7 +641,7 @@ namespace GarteVel.Models
                 bool b;
                 // The list's ToString is a type name, so this check always passes; only the count
                 // checks guard the indexing.
-                if (!Boolean.TryParse(_journal_id.ToString(), out b))
+                if (!Boolean.TryParse(_journal_id?.ToString(), out b))
                 {
                     if (_journal_id?.Count > 0)
                     {
@@ -677,7 +677,7 @@ namespace GarteVel.Models
             {
                 _result_selection = value;
                 bool b;
-                if (!Boolean.TryParse(_result_selection.ToString(), out b))
+                if (!Boolean.TryParse(_result_selection?.ToString(), out b))
                 {
                     if (!string.IsNullOrEmpty(_result_selection))
                     {
