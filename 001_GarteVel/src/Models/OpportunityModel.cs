@@ -56,7 +56,7 @@ namespace GarteVel.Models
         public string CreatedDate
         {
             get { return createddate.ToEmptyString(); }
-            set { CreateDate = value; }
+            set { CreateDate = value != LocalizationResources.Undefined ? value : null; }
         }
         [Ignore]
         [JsonProperty("stage_id")]
