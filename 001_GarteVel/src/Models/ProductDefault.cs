@@ -12,13 +12,14 @@ namespace GarteVel.Models
     {
         [JsonProperty("discount")]
         public double Discount { get; set; }
-        private object accountid { get; set; }
         [JsonProperty("account_id")]
+        private object accountid { get; set; }
+        [JsonIgnore]
         public int AccountId
         {
-            // Converted on each read through ToEmptyInt, so a value that is not an int can still
-            // be read.
-            get => accountid.ToEmptyInt();
+            // Converted on each read, so a value that is not a number, such as false, reads as
+            // 0. The JSON reader stores a whole number as a long.
+            get => accountid is long id ? (int)id : accountid.ToEmptyInt();
             set => accountid = value;
         }
         [JsonProperty("sequence")]
