@@ -135,7 +135,7 @@ namespace GarteVel.Models.Request
 					};
 				domains.Add(todayFilter);
 			}
-			if (!string.IsNullOrEmpty(UpdatedLastdate))
+			if (isFromActivity || !string.IsNullOrEmpty(UpdatedLastdate))
 			{
 				paramObject.Add("domain", domains);
 			}
