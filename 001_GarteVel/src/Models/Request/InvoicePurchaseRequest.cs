@@ -421,8 +421,13 @@ namespace GarteVel.Models.Request
 
             domain.Add(projectQueryArray);
 
-            // In this method the state and deadline terms get no "|" operators, so choosing
-            // several of them ANDs them together; two different states therefore match no invoice.
+            // State terms are alternatives, so n of them need n-1 leading "|" entries; with Overdue
+            // one more "|" joins the state group to the overdue "&" group that follows.
+            int stateCount = (_lstSelectedFilterItems.Contains(InvoiceFilterType.Draft) ? 1 : 0) + (_lstSelectedFilterItems.Contains(InvoiceFilterType.Open) ? 1 : 0) + (_lstSelectedFilterItems.Contains(InvoiceFilterType.Paid) ? 1 : 0);
+            for (int i = 1; i < stateCount; i++)
+                domain.Add("|");
+            if (stateCount > 0 && _lstSelectedFilterItems.Contains(InvoiceFilterType.Overdue))
+                domain.Add("|");
             if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Draft))
             {
 
@@ -495,6 +500,10 @@ namespace GarteVel.Models.Request
 
             }
 
+            // Deadline terms are alternatives too, so n of them need n-1 leading "|" entries.
+            int deadlineCount = (_lstSelectedFilterItems.Contains(InvoiceFilterType.LateActivities) ? 1 : 0) + (_lstSelectedFilterItems.Contains(InvoiceFilterType.TodayActivities) ? 1 : 0) + (_lstSelectedFilterItems.Contains(InvoiceFilterType.FutureActivities) ? 1 : 0);
+            for (int i = 1; i < deadlineCount; i++)
+                domain.Add("|");
             if (_lstSelectedFilterItems.Contains(InvoiceFilterType.LateActivities))
             {
 
