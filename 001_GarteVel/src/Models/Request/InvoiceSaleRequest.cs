@@ -270,8 +270,8 @@ namespace GarteVel.Models.Request
 
 
 		/// <summary>
-		/// Builds a read_group call grouped by strGroupByType. The terms here get no "|" operators,
-		/// so every selected filter is ANDed with the journal term.
+		/// Builds a read_group call grouped by strGroupByType. The state terms (with Overdue) and the
+		/// activity-date terms are ORed within their group, as in SearchPayload; the groups are ANDed.
 		/// </summary>
 		public string InvoiceSaleGroupByStagesPayload(string strGroupByType, int journal_id, List<InvoiceFilterType> _lstSelectedFilterItems)
 		{
@@ -293,8 +293,18 @@ namespace GarteVel.Models.Request
                         domain.Add(activeDomain);
 
 
-                        // Selecting two states here (for example Draft and Open) ANDs two state
-                        // equalities on the same field.
+                        // Draft, Open, Paid and the Overdue group are ORed together: n terms need
+                        // n-1 leading "|" operators.
+                        int nCountOfStatusFilter = 0;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Draft)) nCountOfStatusFilter++;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Open)) nCountOfStatusFilter++;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Paid)) nCountOfStatusFilter++;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Overdue)) nCountOfStatusFilter++;
+                        for (int i = 1; i < nCountOfStatusFilter; i++)
+                        {
+                            domain.Add("|");
+                        }
+
                         if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Draft))
                         {
                             activeDomain = new JArray("state", "=", "draft");
@@ -315,8 +325,8 @@ namespace GarteVel.Models.Request
 
                         if (_lstSelectedFilterItems.Contains(InvoiceFilterType.Overdue))
                         {
-                            // "&" pairs the next two terms; with only ANDs around it, the effect
-                            // is the same as adding both terms.
+                            // "&" pairs the next two terms into one operand, so that the "|"
+                            // above treats them as a single alternative.
                             domain.Add("&");
 
                             activeDomain = new JArray("date_due", "<", DateTime.Now.ToString("yyyy-MM-dd"));
@@ -331,6 +341,17 @@ namespace GarteVel.Models.Request
                         {
                             activeDomain = new JArray("user_id", "=", Settings.UserId);
                             domain.Add(activeDomain);
+                        }
+
+                        // The Late, Today and Future activity terms are ORed: n terms need n-1
+                        // leading "|".
+                        int tempCount = 0;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.LateActivities)) tempCount++;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.TodayActivities)) tempCount++;
+                        if (_lstSelectedFilterItems.Contains(InvoiceFilterType.FutureActivities)) tempCount++;
+                        for (int i = 1; i < tempCount; i++)
+                        {
+                            domain.Add("|");
                         }
 
                         if (_lstSelectedFilterItems.Contains(InvoiceFilterType.LateActivities))
