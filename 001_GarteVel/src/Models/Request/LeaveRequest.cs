@@ -200,15 +200,19 @@ namespace GarteVel.Models.Request
                 datadomain.Add(subvCurrYear);
             }
 
-            // Choosing both Leaves and Allocations gives "type = remove" AND "type = add", which
-            // no record can match, and a non-manager's base term already demands "remove".
+            // Choosing both Leaves and Allocations joins "type = remove" and "type = add" with OR,
+            // and Allocations replaces a non-manager's base "type = remove" term.
             if (filterTypes.Contains(LeaveFilterType.Leaves))
             {
+                if (filterTypes.Contains(LeaveFilterType.Allocations))
+                    datadomain.Add("|");
                 JArray structappdomain = new JArray("type", "=", "remove");
                 datadomain.Add(structappdomain);
             }
             if (filterTypes.Contains(LeaveFilterType.Allocations))
             {
+                if ((string)subvalueType[0] == "type")
+                    datadomain.Remove(subvalueType);
                 JArray structappdomain = new JArray("type", "=", "add");
                 datadomain.Add(structappdomain);
             }
