@@ -168,7 +168,7 @@ namespace GarteVel.Models.Request
                 , {"stop",createTask.EndDate}
                 , {"duration",createTask.Duration}
                 , {"categ_ids",_args}
-                , {"alarm_ids",alarmIds }
+                , {"alarm_ids",new JArray { alarmIds } }
                 , {"location",createTask.Location }
                 , {"description",createTask.Description }
                 , {"opportunity_id",createTask.default_opportunity_id}
@@ -228,7 +228,7 @@ namespace GarteVel.Models.Request
                 , {"stop",createMeeting.EndDate}
                 , {"duration",createMeeting.Duration}
                 , {"categ_ids",_args}
-                , {"alarm_ids",alarmIds }
+                , {"alarm_ids",new JArray { alarmIds } }
                 , {"location",createMeeting.Location }
                 , {"description",createMeeting.Description }
             };
