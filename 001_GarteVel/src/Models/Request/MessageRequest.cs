@@ -92,7 +92,7 @@ namespace GarteVel.Models.Request
                 {"name",filename },
                 {"datas",imagedata },
                 {"datas_fname",filename },
-                {"res_model",moduleTypes == Helpers.ModuleTypes.Lead || moduleTypes==Helpers.ModuleTypes.Opportunity?"crm.lead": moduleTypes == Helpers.ModuleTypes.Leave ? "hr.holidays": moduleTypes == Helpers.ModuleTypes.Invoice?"account.invoice": moduleTypes == Helpers.ModuleTypes.Quotation?"sale.order":moduleTypes==Helpers.ModuleTypes.Employee?"hr.employee":"project.task" },
+                {"res_model",moduleTypes == Helpers.ModuleTypes.Lead || moduleTypes==Helpers.ModuleTypes.Opportunity?"crm.lead": moduleTypes == Helpers.ModuleTypes.calendar?"calendar.event": moduleTypes == Helpers.ModuleTypes.Leave ? "hr.holidays": moduleTypes == Helpers.ModuleTypes.Invoice?"account.invoice": moduleTypes == Helpers.ModuleTypes.Quotation?"sale.order":moduleTypes==Helpers.ModuleTypes.Employee?"hr.employee":"project.task" },
                 { "res_id", refId }
             };
             _args.Add(attachmentElements);
