@@ -245,14 +245,9 @@ namespace GarteVel.Models.Request
             else
             {
                 // Only the first entry of masterDomain.ProductsId is used, and an empty list
-                // throws. The arrCondition added after this branch is empty in this path, so
-                // newArg ends with an empty array.
+                // throws.
                 newArg.Add(masterDomain.ProductsId[0]);
             }
-
-            // When masterDomain is null this adds the same sale_ok condition a second time,
-            // because arrCondition already went into newArg above.
-            newArg.Add(arrCondition);
 
 
             productArg.Add("args", newArg);
@@ -753,16 +748,16 @@ namespace GarteVel.Models.Request
 
             var args = new JArray();
             var IdsArr = new JArray();
-            // The whole set of onchange arguments is wrapped in one extra array, so the server
-            // receives a single list as args. The other onchange builders here do not do this.
+            // The onchange arguments are sent positionally as args, like the other onchange
+            // builders here.
             IdsArr.Add(new JArray());
             IdsArr.Add(context);
             // fields is assigned to the shared property above and also sent positionally here as
             // the third element.
-            IdsArr.Add(fields);
+            IdsArr.Add(new JArray(fields));
             IdsArr.Add(new JObject());
 
-            args.Add(IdsArr);
+            args = IdsArr;
 
             var agrs = new JObject();
             agrs.Add("model", model);
@@ -885,10 +880,10 @@ namespace GarteVel.Models.Request
 
             var arrArg = new JArray();
             var arrCondition = new JArray();
-            // attributevalues is nested inside an extra array, so the domain is sent as
-            // [[attributevalues]]. Each inner list is expected to be a domain triple.
-            arrCondition.Add(attributevalues);
-            arrArg.Add(arrCondition);
+            // Each inner list of attributevalues becomes one term of the domain and is expected
+            // to be a domain triple.
+            arrCondition.Add(attributevalues.Select(condition => JArray.FromObject(condition)));
+            arrArg = arrCondition;
             args.Add("args", arrArg);
             args.Add("operator", "ilike");
             args.Add("limit", 0);
