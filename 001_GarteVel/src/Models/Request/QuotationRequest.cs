@@ -1568,10 +1568,9 @@ namespace GarteVel.Models.Request
             JObject y = new JObject();
             JArray domains = new JArray();
 
-            // Only one "|" is added however many filters are chosen. With two filters they are
-            // ORed; with three or more, the first two are ORed and the result is ANDed with the
-            // rest. For example, [A, B, C] becomes (A OR B) AND C.
-            if (_lstquotationFilters.Count > 1) { domains.Add("|"); }
+            // One "|" per added term after the first is placed in front of the terms once they
+            // are collected, so all chosen filters are ORed. For example, [A, B, C] becomes
+            // A OR B OR C.
             JArray ActiveArray = new JArray();
             if (_lstquotationFilters.Contains(QuotationFilterType.MyOrders))
             {
@@ -1678,6 +1677,9 @@ namespace GarteVel.Models.Request
                 ActiveArray.Add(false);
                 domains.Add(ActiveArray);
             }
+
+            int iTermCount = domains.Count;
+            for (int i = 1; i < iTermCount; i++) { domains.Insert(0, "|"); }
 
 			y.Add("domain", domains);
 
