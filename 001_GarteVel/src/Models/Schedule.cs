@@ -196,8 +196,10 @@ namespace GarteVel.Models
             get
             {
                 string Icon = string.Empty;
-                // Throws when ActivityName is null, as after a false activity_type_id; names not
+                // A null ActivityName, as after a false activity_type_id, gives an empty icon; names not
                 // listed give an empty icon.
+                if (ActivityName == null)
+                    return Icon;
                 if (ActivityName.Equals("Email"))
                     Icon = "\uf0e0";
                 else if (ActivityName.Equals("Meeting"))
