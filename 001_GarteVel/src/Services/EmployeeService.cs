@@ -362,7 +362,7 @@ namespace GarteVel.Services
                 if (objResult.Status == StatusType.Success)
                 {
                     var employeeObj = await GetEmployeeById(refId);
-                    if (employeeObj.Status == StatusType.Success && employeeObj.Result != null)
+                    if (employeeObj?.Status == StatusType.Success && employeeObj.Result != null)
                     {
                         await GetEmployeeFollowers(refId, employeeObj.Result.MessageFollowerIds.ToArray());
                     }
