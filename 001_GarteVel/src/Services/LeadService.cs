@@ -413,7 +413,7 @@ namespace GarteVel.Services
                 else
                 {
                     var currentLead = await GetLeadById(leadId);
-                    if (currentLead.Status == StatusType.Success && currentLead.Result != null)
+                    if (currentLead != null && currentLead.Status == StatusType.Success && currentLead.Result != null)
                     {
                         await GetLeadMessageByMessageIds(leadId, currentLead.Result.MessageIds.ToArray());
                     }
@@ -423,14 +423,22 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// Always reports success with the given scheduleId, because the result of UpdateSchedule
-        /// is not inspected.
+        /// Reports success with the given scheduleId when UpdateSchedule succeeds, and Failed
+        /// otherwise.
         /// </summary>
         public async Task<ServiceResult<int>> UpdateScheduleActivity(int leadId, int scheduleId, CreateScheduleRequest createScheduleRequest, bool isMarkDone = false)
         {
             using (var scheduleServices = new ScheduleServices<int>())
             {
-                await scheduleServices.UpdateSchedule(ModuleTypes.Lead, scheduleId, createScheduleRequest);
+                var updateResult = await scheduleServices.UpdateSchedule(ModuleTypes.Lead, scheduleId, createScheduleRequest);
+                if (updateResult == null || updateResult.Status != StatusType.Success || !updateResult.Result)
+                {
+                    return new ServiceResult<int>
+                    {
+                        Status = StatusType.Failed,
+                        Message = updateResult?.Message
+                    };
+                }
                 if (isMarkDone)
                 {
                     await ScheduleMarkAsDoneActivity(leadId, scheduleId);
