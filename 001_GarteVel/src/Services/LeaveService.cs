@@ -204,7 +204,7 @@ namespace GarteVel.Services
             {
                 ServiceResult<bool> result = await followerService.DeleteFollower(ModuleTypes.Leave, leadId, userId);
                 ServiceResult<LeaveModel> objResult = await GetLeaveById(leadId);
-                if (objResult.Status == StatusType.Success && objResult.Result != null)
+                if (objResult?.Status == StatusType.Success && objResult.Result != null)
                 {
                     // The refreshed follower result is discarded; the call is made only for its
                     // side effects in the follower service.
@@ -225,7 +225,7 @@ namespace GarteVel.Services
                 if (result.Status == StatusType.Success)
                 {
                     ServiceResult<LeaveModel> objResult = await GetLeaveById(leadId);
-                    if (objResult.Status == StatusType.Success && objResult.Result != null)
+                    if (objResult?.Status == StatusType.Success && objResult.Result != null)
                     {
                         await GetLeaveFollowers(leadId, objResult.Result.MessageFollowerIds.ToArray());
                     }
