@@ -422,9 +422,8 @@ namespace GarteVel.Services
                     {
                         var strCustomername = string.Empty;
                         // The result is a nested array, and only its first inner array is read.
-                        // Element 0 is followed directly by element 1 with no separator, so
-                        // ["A","B"] gives "AB". A missing or empty array yields an empty string
-                        // with Success.
+                        // Element 1, the name, is used when present; otherwise element 0. A
+                        // missing or empty array yields an empty string with Success.
                         var arrResult = JArray.Parse(ObjResult.Result.ToString());
                         if (arrResult?.Count > 0)
                         {
@@ -434,7 +433,7 @@ namespace GarteVel.Services
                                 strCustomername = arrNestedResult[0].ToString();
                                 if (arrNestedResult?.Count > 1)
                                 {
-                                    strCustomername += arrNestedResult[1].ToString();
+                                    strCustomername = arrNestedResult[1].ToString();
                                 }
                             }
                         }
@@ -683,7 +682,7 @@ namespace GarteVel.Services
                         // null and the method returns null, not Failed.
                         if (result.Count > 0 && result.LastOrDefault() is List<object>)
                         {
-                            var lst = result.LastOrDefault() as List<int>;
+                            var lst = (result.LastOrDefault() as List<object>).Select(x => Convert.ToInt32(x)).ToList();
                             objTaskModel = new ServiceResult<List<int>> { Status = StatusType.Success, Result = lst, Message = string.Empty };
                         }
                     }
