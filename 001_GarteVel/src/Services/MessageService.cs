@@ -22,9 +22,9 @@ namespace GarteVel.Services
                 MessageRequest objMessageRequest = new MessageRequest();
                 string strRequestParam = objMessageRequest.MessageRequestPayload(messageIds);
 
-                // The batch fetch posts to the calendar.event message_post route rather than a
-                // message-format route, whatever T is.
-                var objResult = await PostAsync<ServiceResult<List<T>>>("web/dataset/call_kw/calendar.event/message_post", strRequestParam);
+                // The batch fetch posts to the mail.message message_format route,
+                // whatever T is.
+                var objResult = await PostAsync<ServiceResult<List<T>>>("web/dataset/call_kw/mail.message/message_format", strRequestParam);
                 if (objResult != null)
                 {
                     // A null or non-empty Result leaves Message empty. Only a list of zero items
