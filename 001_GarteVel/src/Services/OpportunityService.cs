@@ -20,8 +20,8 @@ namespace GarteVel.Services
 
         /// <summary>
         /// Converts a lead in two calls. The first creates the conversion wizard record, and the
-        /// second runs its action against the lead. A Success result only means the wizard record
-        /// got a positive id.
+        /// second runs its action against the lead. A Success result means the wizard record got a
+        /// positive id and the action call reported no failure.
         /// </summary>
         public async Task<ServiceResult<bool>> ConvertToOpportunity(int leadId, ConvertToOpportunityRequest convertToOpportunityRequest)
         {
@@ -41,15 +41,21 @@ namespace GarteVel.Services
                         // call is skipped.
                         if(objResponse.Result > 0)
                         {
-                            // The outcome of the action call is ignored. Conversion reports
-                            // Success even if this second step failed, because OpportunityAction
-                            // reports errors through its return value rather than by throwing.
-                            await OpportunityAction(objResponse.Result, leadId);
-                            objOpportunityModel = new ServiceResult<bool>
+                            // OpportunityAction reports errors through its return value rather
+                            // than by throwing, so a failed second step is passed back here.
+                            var actionResult = await OpportunityAction(objResponse.Result, leadId);
+                            if (actionResult != null && actionResult.Status == Helpers.StatusType.Failed)
                             {
-                                Status = Helpers.StatusType.Success,
-                                Result = true
-                            };
+                                objOpportunityModel = actionResult;
+                            }
+                            else
+                            {
+                                objOpportunityModel = new ServiceResult<bool>
+                                {
+                                    Status = Helpers.StatusType.Success,
+                                    Result = true
+                                };
+                            }
                         }
                         else
                         {
@@ -88,8 +94,8 @@ namespace GarteVel.Services
 
         /// <summary>
         /// Runs the wizard's button action for the given wizard id and lead. It returns null on
-        /// success and only produces a result on an exception. The server response is never
-        /// inspected.
+        /// success and a Failed result when the call gives no response, a server error or an
+        /// exception.
         /// </summary>
         public async Task<ServiceResult<bool>> OpportunityAction(int id, int leadID)
         {
@@ -98,7 +104,15 @@ namespace GarteVel.Services
             {
                 LeadRequest leadRequest = new LeadRequest();
                 string payload = leadRequest.OpportunityActionPayload(id, leadID);
-                await PostAsync<ServiceResult<object>>("web/dataset/call_button", payload);
+                var objResponse = await PostAsync<ServiceResult<object>>("web/dataset/call_button", payload);
+                if (objResponse == null || objResponse.Error != null)
+                {
+                    objUserSearchModel = new ServiceResult<bool>()
+                    {
+                        Status = StatusType.Failed,
+                        Message = objResponse?.Error?.Data?.Arguments?.Count > 0 ? objResponse.Error.Data.Arguments[0] : objResponse?.Error?.Message
+                    };
+                }
             }
             catch (Exception ex)
             {
