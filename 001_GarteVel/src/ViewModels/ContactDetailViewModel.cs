@@ -97,27 +97,40 @@ namespace GarteVel.ViewModels
 
                              LoadingIndicator.Show("Loading...");
 
-                             using (var objService = new ContactService())
+                             try
                              {
-                                 var objServiceData = await objService.DeleteContact(Item.Id);
-                                 LoadingIndicator.Dismiss();
-                                 if (objServiceData != null)
+                                 using (var objService = new ContactService())
                                  {
-                                     if (objServiceData.Status == StatusType.Success && objServiceData.Result)
+                                     var objServiceData = await objService.DeleteContact(Item.Id);
+                                     LoadingIndicator.Dismiss();
+                                     if (objServiceData != null)
                                      {
-                                         // SetResult throws if a result was already set; the
-                                         // callback is expected to run only once.
-                                         tcs.SetResult(true);
+                                         if (objServiceData.Status == StatusType.Success && objServiceData.Result)
+                                         {
+                                             // SetResult throws if a result was already set; the
+                                             // callback is expected to run only once.
+                                             tcs.SetResult(true);
+                                         }
+                                         else
+                                         {
+                                             tcs.SetResult(false);
+                                             if (!objServiceData.Message.IsEmpty())
+                                             {
+                                                 NotifierHelper.ShowAlert(objServiceData.Message);
+                                             }
+                                         }
                                      }
                                      else
                                      {
-                                         tcs.SetResult(false);
-                                         if (!objServiceData.Message.IsEmpty())
-                                         {
-                                             NotifierHelper.ShowAlert(objServiceData.Message);
-                                         }
+                                         tcs.TrySetResult(false);
                                      }
                                  }
+                             }
+                             catch (Exception ex)
+                             {
+                                 LoadingIndicator.Dismiss();
+                                 tcs.TrySetResult(false);
+                                 ex.LogException();
                              }
                          }
                          else
@@ -131,8 +144,7 @@ namespace GarteVel.ViewModels
                 ex.LogException();
             }
 
-            // This never completes when the response is null or the callback throws, because
-            // neither path sets a result.
+            // Every path of the callback sets a result, so this completes once the alert is answered.
             return await tcs.Task;
         }
         #endregion
