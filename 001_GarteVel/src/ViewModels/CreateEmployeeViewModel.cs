@@ -202,8 +202,7 @@ namespace GarteVel.ViewModels
                         // behind the indicator; if the call throws it is not dismissed here.
                         LoadingIndicator.Dismiss();
 
-                        // A null result sets no value on tcs, so the awaiting caller never
-                        // completes.
+                        // A null result completes tcs with false.
                         if (result != null)
                         {
                             if (result.Result && result.Status == StatusType.Success)
@@ -216,12 +215,17 @@ namespace GarteVel.ViewModels
                                 tcs.SetResult(false);
                             }
                         }
+                        else
+                        {
+                            tcs.SetResult(false);
+                        }
                     };
                 }
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
                 // TrySetResult is used because a result may already have been set before the
                 // exception.
                 tcs.TrySetResult(false);
@@ -343,6 +347,8 @@ namespace GarteVel.ViewModels
             {
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteEmployeeAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
+                    try
+                    {
                     if (obj)
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable())
@@ -355,12 +361,11 @@ namespace GarteVel.ViewModels
                             using (var objService = new EmployeeService())
                             {
                                 // Deletes by Item.Id, so Item must resolve from RefId; a null Item
-                                // throws inside the callback, where it is not caught here.
+                                // throws inside the callback and is handled by its catch below.
                                 var model = await objService.DeleteEmployee(Item.Id);
                                 LoadingIndicator.Dismiss();
 
-                                // A null response leaves tcs unset, so the awaiting caller waits
-                                // indefinitely.
+                                // A null response completes tcs with false.
                                 if (model != null)
                                 {
                                     if (model.Status == StatusType.Success && model.Result)
@@ -379,12 +384,23 @@ namespace GarteVel.ViewModels
 
                                     }
                                 }
+                                else
+                                {
+                                    tcs.SetResult(false);
+                                }
                             }
 
                         }
                     }
                     else
                     {
+                        tcs.TrySetResult(false);
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                        LoadingIndicator.Dismiss();
                         tcs.TrySetResult(false);
                     }
                 });
