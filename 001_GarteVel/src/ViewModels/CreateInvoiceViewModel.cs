@@ -285,7 +285,9 @@ namespace GarteVel.ViewModels
                 // thrown, for example from Dismiss after a result was set. SetResult would throw a
                 // second time there.
                 tcs.TrySetResult(false);
+                LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -329,6 +331,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
             }
         }
 
