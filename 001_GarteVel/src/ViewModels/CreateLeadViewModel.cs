@@ -277,8 +277,7 @@ namespace GarteVel.ViewModels
                         result = await objService.CreateLead(request,SelectBranchId);
 
                     LoadingIndicator.Dismiss();
-                    // If the result is null or an exception is caught, the completion source is
-                    // never set, so the returned task never completes.
+                    // A null result or a caught exception completes the task with false.
                     if (result != null)
                     {
                         if (result.Result && result.Status == StatusType.Success)
@@ -291,11 +290,17 @@ namespace GarteVel.ViewModels
                             tcs.SetResult(false);
                         }
                     }
+                    else
+                    {
+                        tcs.SetResult(false);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
+                tcs.TrySetResult(false);
             }
 
             return await tcs.Task;
@@ -358,8 +363,8 @@ namespace GarteVel.ViewModels
         }
 
         /// <summary>
-        /// The dialog callback settles the task. If the user picks No, or the delete result is
-        /// null, it is never set, so the await never returns.
+        /// The dialog callback settles the task. If the user picks No, the delete result is
+        /// null, or the delete fails, it completes with false.
         /// </summary>
         public async Task<bool> DeleteLeadAsync()
         {
@@ -368,6 +373,8 @@ namespace GarteVel.ViewModels
             {
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteLeadAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
+                    try
+                    {
                     if (obj)
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable())
@@ -379,8 +386,8 @@ namespace GarteVel.ViewModels
 
                         using (var objService = new LeadService())
                         {
-                            // Item is read lazily here and must not be null, otherwise the access
-                            // throws inside the callback, outside the try block.
+                            // Item is read lazily here; if it is null, the access throws and is
+                            // handled in the callback's catch block.
                             var result = await objService.DeleteLead(Item.Id);
 
                             LoadingIndicator.Dismiss();
@@ -399,7 +406,22 @@ namespace GarteVel.ViewModels
                                     }
                                 }
                             }
+                            else
+                            {
+                                tcs.SetResult(false);
+                            }
                         }
+                    }
+                    else
+                    {
+                        tcs.SetResult(false);
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                        LoadingIndicator.Dismiss();
+                        tcs.TrySetResult(false);
                     }
                 });
             }
