@@ -141,6 +141,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
             }
             tcs.SetResult(false);
             return await tcs.Task;
@@ -155,6 +156,8 @@ namespace GarteVel.ViewModels
                 // the button callback completes.
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteLeaveAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                   {
+                      try
+                      {
                       if (obj)
                       {
                           if (!ConnectivityHelper.IsNetworkAvailable())
@@ -167,8 +170,8 @@ namespace GarteVel.ViewModels
                           using (var objService = new LeaveService())
                           {
                               // Item is resolved through the RefId lookup; if no record matches,
-                              // this throws inside the callback, and the awaited task is never
-                              // completed.
+                              // this throws inside the callback, and the awaited task is
+                              // completed with false.
                               var response = await objService.DeleteLeave(Item.Id);
                               LoadingIndicator.Dismiss();
                               if (response is not null)
@@ -190,7 +193,13 @@ namespace GarteVel.ViewModels
                       }
                       else
                           tcs.SetResult(false);
-
+                      }
+                      catch (Exception ex)
+                      {
+                          ex.LogException();
+                          LoadingIndicator.Dismiss();
+                          tcs.TrySetResult(false);
+                      }
                   });
             }
             catch (Exception ex)
