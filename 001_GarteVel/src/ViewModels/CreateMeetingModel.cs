@@ -157,7 +157,7 @@ namespace GarteVel.ViewModels
                     tcs.SetResult(false);
                     return await tcs.Task;
                 }
-                else if (request.Allday && StringExtension.IsEmpty(request.EndDate))
+                else if (StringExtension.IsEmpty(request.EndDate))
                 {
                     NotifierHelper.ShowAlert(LocalizationResources.SelectEndDate, "", "");
                     tcs.SetResult(false);
@@ -174,8 +174,8 @@ namespace GarteVel.ViewModels
                 if (IsDuplicate) { IsUpdateTask = false; }
 
                 // Input is read in the device culture and converted from local time to UTC; a
-                // string that does not parse throws and ends in false. An empty EndDate on a
-                // non-all-day meeting reaches this point and is converted too.
+                // string that does not parse throws and ends in false. An empty EndDate is
+                // stopped by the checks above.
                 _startDate = TimeZoneInfo.ConvertTimeToUtc(Convert.ToDateTime(request.StartDate));
                 _endDate = TimeZoneInfo.ConvertTimeToUtc(Convert.ToDateTime(request.EndDate));
                
@@ -210,6 +210,7 @@ namespace GarteVel.ViewModels
                             tcs.SetResult(false);
                         }
                     }
+                    tcs.TrySetResult(false);
                     return await tcs.Task;
                 }
             }
@@ -254,8 +255,8 @@ namespace GarteVel.ViewModels
         }
 
         /// <summary>
-        /// Asks for confirmation first and awaits the callback's outcome; the returned task
-        /// completes only when the delete call returns a non-null result.
+        /// Asks for confirmation first and awaits the callback's outcome; choosing No or having
+        /// no network completes it with false.
         /// </summary>
         public async Task<bool> DeleteMeetingAsync()
         {
@@ -265,12 +266,13 @@ namespace GarteVel.ViewModels
                
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteMeetingAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
-                    // Choosing No, having no network, a null result or an exception inside the
-                    // callback never completes tcs, so the awaiting caller waits with no end.
+                    // Choosing No or having no network completes tcs with false; a null result or
+                    // an exception inside the callback never completes it.
                     if (obj)
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable(true))
                         {
+                            tcs.TrySetResult(false);
                             return;
                         }
 
@@ -299,6 +301,10 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        tcs.TrySetResult(false);
                     }
                 }, "");
             }
