@@ -281,8 +281,7 @@ namespace GarteVel.ViewModels
 							else
 								result = await objService.CreateOpportunity(request, SelectBranchId);
 							LoadingIndicator.Dismiss();
-							// With a null result the task is never completed and the await below
-							// does not return.
+							// A null result completes the task with false.
 							if (result != null)
 							{
 								if (result.Result && result.Status == StatusType.Success)
@@ -295,6 +294,8 @@ namespace GarteVel.ViewModels
 									tcs.SetResult(false);
 								}
 							}
+							else
+								tcs.SetResult(false);
 						}
 					}
 				}
@@ -302,6 +303,8 @@ namespace GarteVel.ViewModels
 			catch (Exception ex)
 			{
 				ex.LogException();
+				LoadingIndicator.Dismiss();
+				tcs.TrySetResult(false);
 			}
 			return await tcs.Task;
 		}
@@ -356,6 +359,8 @@ namespace GarteVel.ViewModels
 							 return;
 						 }
 						 LoadingIndicator.Show("Loading...");
+						 try
+						 {
 						 using (var objService = new OpportunityService())
 						 {
 							 var respone = await objService.DeleteOpportunity(Item.Id);
@@ -374,6 +379,15 @@ namespace GarteVel.ViewModels
 								 }
 
 							 }
+							 else
+								 tcs.SetResult(false);
+						 }
+						 }
+						 catch (Exception ex)
+						 {
+							 LoadingIndicator.Dismiss();
+							 ex.LogException();
+							 tcs.TrySetResult(false);
 						 }
 					 }
 				 }, "");
