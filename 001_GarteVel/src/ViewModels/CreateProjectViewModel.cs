@@ -45,8 +45,15 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Show("Loading...");
                 using (ProjectService objService = new ProjectService())
                 {
-                    ServiceResult<bool> objModel = await objService.CreateProject(request);
-                    LoadingIndicator.Dismiss();
+                    ServiceResult<bool> objModel;
+                    try
+                    {
+                        objModel = await objService.CreateProject(request);
+                    }
+                    finally
+                    {
+                        LoadingIndicator.Dismiss();
+                    }
                     // Success is judged on Result only; Status is not checked here.
                     if (objModel != null && objModel.Result)
                     {
