@@ -164,6 +164,11 @@ namespace GarteVel.ViewModels
 							tcs.SetResult(false);
 						}
 					}
+					else
+					{
+						LoadingIndicator.Dismiss();
+						tcs.TrySetResult(false);
+					}
 				}
 			}
 			catch (Exception ex)
@@ -172,6 +177,7 @@ namespace GarteVel.ViewModels
 				// calls.
 				LoadingIndicator.Dismiss();
 				ex.LogException();
+				tcs.TrySetResult(false);
 			}
 			return await tcs.Task;
 		}
