@@ -426,8 +426,8 @@ namespace GarteVel.ViewModels
         public async Task<bool> CreateOrUpdateQuotationAsync(CreateQuotationRequest request, bool IsUpdateLead)
         {
 
-            // The task source is completed on every path that reaches the final await. A null
-            // service result or an exception leaves it unset, so that await then never finishes.
+            // The task source is completed on every path that reaches the final await; a path
+            // that left it unset is completed with false there.
             TaskCompletionSource<Boolean> tcs = new TaskCompletionSource<bool>();
 
             try
@@ -482,7 +482,7 @@ namespace GarteVel.ViewModels
                         result = await objService.CreateQuotation(request, UpdatedOderlineItems, testdata, SelectedtearmsandConductionItem.Select(x => x.id).ToList());
                     }
                     // The loader is dismissed before the result is checked, so it closes on both
-                    // success and failure, but not when an exception is thrown.
+                    // success and failure; an exception closes it in the catch block.
                     LoadingIndicator.Dismiss();
                     if (result != null)
                     {
@@ -503,8 +503,10 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -539,6 +541,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
         }
@@ -740,8 +743,7 @@ namespace GarteVel.ViewModels
 
         /// <summary>
         /// The returned task completes only after the user has answered the confirmation dialog.
-        /// Choosing No, or a null service result, leaves it unset, so awaiting callers do not
-        /// resume.
+        /// Choosing No, a null service result or an exception completes it with false.
         /// </summary>
         public async Task<Boolean> DeleteQuotationAsync()
         {
@@ -750,6 +752,8 @@ namespace GarteVel.ViewModels
             {
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteQuotationAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
+                    try
+                    {
                     if (obj)
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable())
@@ -781,6 +785,16 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoadingIndicator.Dismiss();
+                        ex.LogException();
+                    }
+                    finally
+                    {
+                        tcs.TrySetResult(false);
                     }
                 });
             }
