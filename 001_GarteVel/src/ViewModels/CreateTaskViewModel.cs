@@ -179,7 +179,7 @@ namespace GarteVel.ViewModels
                             }
                         }
                     }
-                    // Reached only when no exception is thrown; the catch below does not dismiss
+                    // Reached only when no exception is thrown; the catch below also dismisses
                     // the indicator.
                     LoadingIndicator.Dismiss();
                 }
@@ -187,10 +187,12 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             // If an exception is thrown before a result is set, or the service returns null,
-            // nothing completes tcs and this await never finishes.
+            // the result is false.
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -340,8 +342,8 @@ namespace GarteVel.ViewModels
             {
                 ex.LogException();
             }
-            // Has no network check; a null response or an exception leaves tcs incomplete and this
-            // await never returns.
+            // Has no network check; a null response or an exception gives a false result.
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public DefaultGetTaskModel GetStageModel { get; set; }
@@ -381,6 +383,7 @@ namespace GarteVel.ViewModels
             {
                 ex.LogException();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
     }
