@@ -41,8 +41,8 @@ namespace GarteVel.ViewModels
         /// <returns></returns>
         public async Task<bool> CreateOrUpdateTimsheetAsync(CreateTimesheetRequest request, bool IsUpdateTimesheet)
         {
-            // Every exit sets this source exactly once; if an exception is caught before that, the
-            // await at the end never completes.
+            // Every exit sets this source exactly once; if an exception is caught before that, it is
+            // set to false after the catch.
             var tcs = new TaskCompletionSource<bool>();
             try
             {
@@ -128,9 +128,11 @@ namespace GarteVel.ViewModels
             catch (Exception e)
             {
                 e.LogException();
+                LoadingIndicator.Dismiss();
             }
-            // Reached after a caught exception or a null service result; in both cases the task is
-            // never completed.
+            // Reached after a caught exception or a null service result; in both cases the result is
+            // false.
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -147,8 +149,10 @@ namespace GarteVel.ViewModels
             {
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteTimesheetAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
-                    // Choosing No returns without completing the task, and neither does an offline
-                    // device nor a null service result.
+                    // Choosing No, an offline device, a null service result or an exception all
+                    // complete the task with false.
+                    try
+                    {
                     if (obj)
                     {
                         //Check Intenet Connection
@@ -161,7 +165,7 @@ namespace GarteVel.ViewModels
                         using (var objService = new TimesheetService())
                         {
                             // Item reloads from the database if not yet set, so a missing local
-                            // entry makes this throw inside the callback, outside the try below.
+                            // entry makes this throw, which is caught within the callback.
                             var objResult = await objService.DeleteTimesheet(Item.Id);
                             LoadingIndicator.Dismiss();
                             if (objResult != null)
@@ -180,6 +184,16 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                        LoadingIndicator.Dismiss();
+                    }
+                    finally
+                    {
+                        tcs.TrySetResult(false);
                     }
                 });
             }
