@@ -357,8 +357,14 @@ namespace GarteVel.ViewModels
                     foreach (var attachment in MessageAttachments)
                     {
                         var result = await objService.UploadAttachment(Item.Id, attachment.FileName, attachment.ImageData);
-                        // Reads result.Result without checking result for null or its Status. A
-                        // null response throws into the catch, which aborts the send.
+                        // A failed upload status aborts the send. A null response throws into the
+                        // catch, which aborts the send as well.
+                        if (result.Status != StatusType.Success)
+                        {
+                            LoadingIndicator.Dismiss();
+                            tcs.SetResult(false);
+                            return await tcs.Task;
+                        }
                         lstAttachmentIds.Add(result.Result);
 
                     }
@@ -419,8 +425,8 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Show();
                 using var objService = new UserService();
                 var response = await objService.AddUserSearchByName(name, email);
-                // Dismissed only on the normal path. If the search call throws, the catch only
-                // logs the exception and returns null, and the indicator is not dismissed.
+                // Dismissed here on the normal path. If the search call throws, the catch logs
+                // the exception, dismisses the indicator and returns null.
                 LoadingIndicator.Dismiss();
                 if (response != null)
                 {
@@ -437,6 +443,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
                 return null;
             }
         }
