@@ -155,6 +155,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
                 return false;
             }
         }
@@ -222,8 +223,8 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Show();
                 using var objService = new EmployeeService();
                 var response = await objService.UpdateEmployee(Item.Id, request);
-                // Dismissed only on the normal path. An exception from UpdateEmployee skips this
-                // line, and the catch does not dismiss the indicator.
+                // Dismissed here on the normal path. An exception from UpdateEmployee skips this
+                // line, and the catch dismisses the indicator instead.
                 LoadingIndicator.Dismiss();
                 if (response != null)
                 {
@@ -247,6 +248,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
                 tcs.TrySetResult(false);
                 return await tcs.Task;
             }
