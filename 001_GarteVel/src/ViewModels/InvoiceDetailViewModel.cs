@@ -491,6 +491,8 @@ namespace GarteVel.ViewModels
                         }
                         else
                         {
+                            try
+                            {
                             LoadingIndicator.Show("Loading...");
                             using (LeadService objService = new LeadService())
                             {
@@ -511,6 +513,12 @@ namespace GarteVel.ViewModels
                                         }
                                     }
                                 }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                LoadingIndicator.Dismiss();
+                                ex.LogException();
                             }
                         }
                     }
@@ -618,6 +626,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             return null;
