@@ -332,6 +332,7 @@ namespace GarteVel.ViewModels
 				LoadingIndicator.Dismiss();
 			}
 
+			tcs.TrySetResult(false);
 			return await tcs.Task;
 		}
 
@@ -383,6 +384,7 @@ namespace GarteVel.ViewModels
 				LoadingIndicator.Dismiss();
 			}
 
+			tcs.TrySetResult(false);
 			return await tcs.Task;
 		}
 
@@ -392,7 +394,7 @@ namespace GarteVel.ViewModels
 			try
 			{
 				// The dialog returns immediately, and tcs is completed inside the callback. The
-				// awaited task therefore finishes only once the user answers and the request
+				// awaited task therefore finishes only once the user answers and any request
 				// finishes.
 				NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteLeadAlert,
 					LocalizationResources.Yes, LocalizationResources.No,
@@ -408,6 +410,8 @@ namespace GarteVel.ViewModels
 							{
 								LoadingIndicator.Show("Loading...");
 
+								try
+								{
 								using (LeadService objService = new LeadService())
 								{
 									var objResult = await objService.DeleteLead(Item.Id);
@@ -434,7 +438,18 @@ namespace GarteVel.ViewModels
 										}
 									}
 								}
+								}
+								catch (Exception ex)
+								{
+									LoadingIndicator.Dismiss();
+									ex.LogException();
+								}
+								tcs.TrySetResult(false);
 							}
+						}
+						else
+						{
+							tcs.SetResult(false);
 						}
 					});
 			}
@@ -511,6 +526,7 @@ namespace GarteVel.ViewModels
 				ex.LogException();
 			}
 
+			tcs.TrySetResult(false);
 			return await tcs.Task;
 		}
 
@@ -535,8 +551,8 @@ namespace GarteVel.ViewModels
 				using (UserService objService = new UserService())
 				{
 					var objResult = await objService.AddUserSearchByName(name, email);
-					// Dismissed right after the call. If the call throws, the catch does not
-					// dismiss it.
+					// Dismissed right after the call. If the call throws, the catch
+					// dismisses it.
 					LoadingIndicator.Dismiss();
 					if (objResult != null && objResult.Status == StatusType.Success && objResult.Result != null)
 					{
@@ -546,6 +562,7 @@ namespace GarteVel.ViewModels
 			}
 			catch (Exception ex)
 			{
+				LoadingIndicator.Dismiss();
 				ex.LogException();
 			}
 
@@ -625,7 +642,7 @@ namespace GarteVel.ViewModels
 			try
 			{
 				// Like DeleteLeadAsync, the returned task completes from the dialog callback after
-				// the user confirms.
+				// the user answers.
 				NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.CancelSchedule,
 					LocalizationResources.Yes, LocalizationResources.No,
 					async obj =>
@@ -665,6 +682,10 @@ namespace GarteVel.ViewModels
 									}
 								}
 							}
+						}
+						else
+						{
+							tcs.SetResult(false);
 						}
 					});
 			}
@@ -723,6 +744,7 @@ namespace GarteVel.ViewModels
 				LoadingIndicator.Dismiss();
 			}
 
+			tcs.TrySetResult(false);
 			return await tcs.Task;
 		}
 
