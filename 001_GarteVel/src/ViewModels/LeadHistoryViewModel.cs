@@ -17,12 +17,10 @@ namespace GarteVel.ViewModels
     {
         public LeadHistoryViewModel()
         {
-            // Three of the message lists start empty rather than null, so their getters never run
-            // a store lookup until a list is set back to null. The invoice list is left null and
-            // loads on first read.
-            OpportunityMessageItems = new List<OpportunityMessageModel>();
-            QuotationMessageItems = new List<QuotationMessageModel>();
-            LeadMessageItems = new List<LeadMessageModel>();
+            // All message lists start null, so each getter runs a store lookup on first read.
+            OpportunityMessageItems = null;
+            QuotationMessageItems = null;
+            LeadMessageItems = null;
         }
 
         private LeadModel _item { get; set; }
