@@ -429,6 +429,8 @@ namespace GarteVel.ViewModels
                         {
                             LoadingIndicator.Show("Loading...");
 
+                            try
+                            {
                             using (LeadService objService = new LeadService())
                             {
                                 var response = await objService.CancelScheduleActivity(scheduleid);
@@ -456,6 +458,13 @@ namespace GarteVel.ViewModels
                                 {
                                     tcs.SetResult(false);
                                 }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                LoadingIndicator.Dismiss();
+                                ex.LogException();
+                                tcs.TrySetResult(false);
                             }
                         }
                     }
