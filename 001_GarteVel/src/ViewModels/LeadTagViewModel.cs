@@ -178,7 +178,7 @@ namespace GarteVel.ViewModels
 
                     // Dismissed right after the call returns and before the result is checked, so
                     // the alert below is never shown under the busy indicator. If the call throws,
-                    // this line is skipped and the catch block does not dismiss it.
+                    // this line is skipped and the catch block dismisses it.
                     LoadingIndicator.Dismiss();
 
                     if (result != null)
@@ -200,6 +200,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             return false;
@@ -265,6 +266,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
@@ -338,6 +340,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
@@ -396,6 +399,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
@@ -452,6 +456,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
