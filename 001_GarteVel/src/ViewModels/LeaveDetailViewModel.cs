@@ -349,12 +349,14 @@ namespace GarteVel.ViewModels
 						{
 							LoadingIndicator.Show("Loading...");
 
+							try
+							{
 							using (var objService = new LeaveService())
 							{
 								var result = await objService.DeleteLeave(Item.Id);
-								// The indicator is dismissed here rather than in a finally block,
-								// so a throw inside this async callback leaves it showing and the
-								// task never completes.
+								// The indicator is dismissed here rather than in a finally block;
+								// a throw inside this async callback is caught below, which also
+								// dismisses it.
 								LoadingIndicator.Dismiss();
 								if (result != null)
 								{
@@ -368,6 +370,12 @@ namespace GarteVel.ViewModels
 									if (!result.Message.IsEmpty())
 										NotifierHelper.ShowAlert(result.Message);
 								}
+							}
+							}
+							catch (Exception ex)
+							{
+								LoadingIndicator.Dismiss();
+								ex.LogException();
 							}
 						}
 					}
@@ -407,8 +415,14 @@ namespace GarteVel.ViewModels
 						{
 							// Attachments upload one at a time before the message is sent, and
 							// each returned id is collected so the message can reference the
-							// attachments in upload order.
+							// attachments in upload order. A failed upload aborts the send.
 							var result = await objService.UploadAttachment(Item.Id, item.FileName, item.ImageData);
+							if (result.Status != StatusType.Success)
+							{
+								LoadingIndicator.Dismiss();
+								tcs.SetResult(false);
+								return await tcs.Task;
+							}
 							lstAttachmentIds.Add(result.Result);
 						}
 					}
@@ -472,6 +486,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             return null;
