@@ -135,6 +135,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             return false;
@@ -174,8 +175,7 @@ namespace GarteVel.ViewModels
                 {
                     ServiceResult<bool> objMeetingModel = await objService.UpdateMeeting(Item.Id, objRequest);
                     LoadingIndicator.Dismiss();
-                    // A null service result leaves tcs unset, so the awaiting caller waits with no
-                    // end.
+                    // A null service result leaves tcs unset here; it is completed with false below.
                     if (objMeetingModel != null)
                     {
                         if (objMeetingModel.Status == StatusType.Success && objMeetingModel.Result)
@@ -201,6 +201,7 @@ namespace GarteVel.ViewModels
                 ex.LogException();
                 tcs.TrySetResult(false);
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
     }
