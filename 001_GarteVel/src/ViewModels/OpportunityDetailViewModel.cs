@@ -346,6 +346,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> FollowOpportunityAsync(int followerId)
@@ -393,6 +394,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
             }
 
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> DeleteOpportunityAsync()
@@ -416,6 +418,8 @@ namespace GarteVel.ViewModels
                         // Show and Dismiss are paired inside the callback because the outer method
                         // has already finished its try block when this runs.
                         LoadingIndicator.Show("Loading...");
+                        try
+                        {
                         using (var objService = new OpportunityService())
                         {
                             var dd = await objService.DeleteOpportunity(Item.Id);
@@ -439,7 +443,14 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            LoadingIndicator.Dismiss();
+                            ex.LogException();
+                        }
                     }
+                    tcs.TrySetResult(false);
                     return;
                 });
             }
@@ -509,6 +520,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 ex.LogException();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<UserSearchModel> CreateFollowerBySearchAsync(string name, string email)
@@ -543,6 +555,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
@@ -645,6 +658,7 @@ namespace GarteVel.ViewModels
                             }
                         }
                     }
+                    tcs.TrySetResult(false);
                     return;
                 });
             }
@@ -701,6 +715,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> MarkWonAsync()
@@ -747,6 +762,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -886,13 +902,14 @@ namespace GarteVel.ViewModels
                     }
 
                     // The indicator is dismissed only after all three reloads, so it stays up for
-                    // the whole refresh. An exception skips this line, because the catch does not
-                    // dismiss.
+                    // the whole refresh. An exception skips this line, and the catch dismisses
+                    // instead.
                     LoadingIndicator.Dismiss();
                 }
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
         }
@@ -971,6 +988,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         #endregion
