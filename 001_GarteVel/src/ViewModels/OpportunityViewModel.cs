@@ -131,6 +131,10 @@ namespace GarteVel.ViewModels
         {
             FilterOpportunityData("");
             List<GroupByDictionary> lstdict = new List<GroupByDictionary>();
+            if (_opportunityOpportunityGroupByStagesitem == null)
+            {
+                return lstdict;
+            }
             var opportunitylist = FilterOpportunityItems.OrderBy(x => x.StageId).ThenBy(x => x.CreatedDate).ToList();
             if (groupByType == GroupByType.stage_id)
             {
@@ -287,6 +291,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             tcs.TrySetResult(false);
