@@ -149,8 +149,7 @@ namespace GarteVel.ViewModels
 
         /// <summary>
         /// Returns true only when the server reports success with a positive id. If the result is
-        /// null or an exception is caught, the completion source is never set, so awaiting it never
-        /// finishes.
+        /// null or an exception is caught, false is returned.
         /// </summary>
         public async Task<bool> CreateAPIAsync(CreatePartnerLedgerRequest request)
         {
@@ -184,11 +183,17 @@ namespace GarteVel.ViewModels
                             tcs.SetResult(false);
                         }
                     }
+                    else
+                    {
+                        tcs.SetResult(false);
+                    }
                 }
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
+                tcs.TrySetResult(false);
             }
 
             return await tcs.Task;
