@@ -495,6 +495,8 @@ namespace GarteVel.ViewModels
 							return;
 						}
 						LoadingIndicator.Show();
+						try
+						{
 						using (var objService = new QuotationService())
 						{
 							var value = await objService.DeleteQuotation(this.Item.Id);
@@ -517,6 +519,13 @@ namespace GarteVel.ViewModels
 							{
 								NotifierHelper.ShowAlert(value.Message);
 							}
+						}
+						}
+						catch (Exception ex)
+						{
+							ex.LogException();
+							LoadingIndicator.Dismiss();
+							tcs.TrySetResult(false);
 						}
 					}
 					else
@@ -593,6 +602,8 @@ namespace GarteVel.ViewModels
 							return;
 						}
 						LoadingIndicator.Show();
+						try
+						{
 						using (var objService = new LeadService())
 						{
 							var value = await objService.CancelScheduleActivity(scheduleid);
@@ -613,6 +624,13 @@ namespace GarteVel.ViewModels
 							{
 								NotifierHelper.ShowAlert(value.Message);
 							}
+						}
+						}
+						catch (Exception ex)
+						{
+							ex.LogException();
+							LoadingIndicator.Dismiss();
+							tcs.TrySetResult(false);
 						}
 					}
 					else
@@ -654,7 +672,14 @@ namespace GarteVel.ViewModels
 						foreach (var mitem in MessageAttachments)
 						{
 							var rmsg = await objService.UploadAttachment(Item.Id, mitem.FileName, mitem.ImageData);
-							// The upload result is added without a status check.
+							// The upload result is added only after a successful upload.
+							if (rmsg == null || rmsg.Status != StatusType.Success)
+							{
+								LoadingIndicator.Dismiss();
+								NotifierHelper.ShowAlert(LocalizeStrings.LocalizationResources.SomethingWentWrong);
+								tcs.SetResult(false);
+								return false;
+							}
 							lstAttachmentIds.Add(rmsg.Result);
 						}
 					}
