@@ -7,6 +7,7 @@ using GarteVel.Models;
 using GarteVel.Models.Request;
 using GarteVel.Services;
 using GarteVel.LocalizeStrings;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Settings;
@@ -134,7 +135,7 @@ namespace GarteVel.ViewModels
 
                 // PaymentDate is parsed with the current culture and rewritten as month/day/year;
                 // an unparsable date throws and ends in the catch, returning false.
-                registerPayment.PaymentDate = DateTime.Parse(registerPayment.PaymentDate).ToString("MM/dd/yyyy");
+                registerPayment.PaymentDate = DateTime.Parse(registerPayment.PaymentDate).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                 // With KeepOpenSelected any payment difference leaves the invoice open; otherwise
                 // the difference is reconciled.
                 registerPayment.PaymentDifferenceHandling = KeepOpenSelected ? "open" : "reconcile";
@@ -159,7 +160,7 @@ namespace GarteVel.ViewModels
                     var response = await objService.RegisterPaymentApi(registerPayment);
                     // The indicator is dismissed right after the call, before the response is
                     // checked, so every result path leaves it hidden. If the call throws, the
-                    // dismiss is skipped.
+                    // catch dismisses it.
                     LoadingIndicator.Dismiss();
 
                     if (response is not null)
@@ -175,6 +176,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
             return false;
@@ -424,6 +426,8 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                if (isShowLoaer)
+                    LoadingIndicator.Dismiss();
                 ex.LogException();
             }
         }
