@@ -189,11 +189,13 @@ namespace GarteVel.ViewModels
             catch (System.Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
                 // TrySetResult is used because the result may already be set before the exception
                 // happens.
                 tcs.TrySetResult(false);
             }
-            // If the response is null, no result is set and this await never finishes.
+            // If the response is null, the result is false.
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -264,7 +266,8 @@ namespace GarteVel.ViewModels
                 ex.LogException();
                 tcs.TrySetResult(false);
             }
-            // As when saving, a null response leaves the task unset and the caller waits forever.
+            // As when saving, a null response gives false.
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -304,6 +307,7 @@ namespace GarteVel.ViewModels
                 ex.LogException();
                 tcs.TrySetResult(false);
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         #endregion METHODS
