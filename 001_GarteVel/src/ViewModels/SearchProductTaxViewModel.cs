@@ -189,7 +189,7 @@ namespace GarteVel.ViewModels
                 {
                     // The branch lookup has to finish before the product request so that
                     // SelectedBranchProductID holds that branch's warehouses. If the lookup fails,
-                    // the ids from any earlier branch are used.
+                    // the list is empty.
                     if (isBranch)
                     {
                         await LoadOnChangeBranchApiAsync(branchid);
@@ -256,6 +256,7 @@ namespace GarteVel.ViewModels
         /// </summary>
         public async Task LoadOnChangeBranchApiAsync(int branchid)
         {
+            this.SelectedBranchProductID = new List<int>();
             try
             {
                 if (!ConnectivityHelper.IsNetworkAvailable()) return;
@@ -279,9 +280,8 @@ namespace GarteVel.ViewModels
                                     var warehouseIds = dynamicArray[2] as JArray;
                                     if (warehouseIds != null && warehouseIds.Count > 0)
                                     {
-                                        // The list is replaced only when at least one id arrives.
-                                        // An empty or badly shaped reply keeps the previous
-                                        // branch's ids.
+                                        // The list is cleared before the lookup, so an empty or
+                                        // badly shaped reply leaves it empty.
                                         this.SelectedBranchProductID = new List<int>();
                                         foreach (var item in warehouseIds)
                                         {
