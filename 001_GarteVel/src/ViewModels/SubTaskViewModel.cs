@@ -154,7 +154,7 @@ namespace GarteVel.ViewModels
         }
         /// <summary>
         /// Asks for confirmation and completes only after the user answers. Choosing No, being
-        /// offline or a null response never sets tcs, so the returned task stays pending.
+        /// offline, a null response or an error completes the returned task with false.
         /// </summary>
         public async Task<bool> DeleteTaskAsync(int taskId)
         {
@@ -166,44 +166,57 @@ namespace GarteVel.ViewModels
                 // by the surrounding try.
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteTaskAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
-                    if (obj)
+                    try
                     {
-                        if (!ConnectivityHelper.IsNetworkAvailable(true))
+                        if (obj)
                         {
-                            return;
-                        }
-
-                        LoadingIndicator.Show("Loading...");
-
-                        using (var objService = new TaskService())
-                        {
-                            ServiceResult<bool> response = await objService.DeleteTask(taskId);
-                            LoadingIndicator.Dismiss();
-
-                            if (response != null)
+                            if (!ConnectivityHelper.IsNetworkAvailable(true))
                             {
-                                // Both a Success status and a true result are required to count as
-                                // deleted.
-                                if (response.Status == StatusType.Success && response.Result)
+                                return;
+                            }
+
+                            LoadingIndicator.Show("Loading...");
+
+                            using (var objService = new TaskService())
+                            {
+                                ServiceResult<bool> response = await objService.DeleteTask(taskId);
+                                LoadingIndicator.Dismiss();
+
+                                if (response != null)
                                 {
-                                    tcs.SetResult(true);
-                                }
-                                else
-                                {
-                                    tcs.SetResult(false);
-                                    if (!response.Message.IsEmpty())
+                                    // Both a Success status and a true result are required to count as
+                                    // deleted.
+                                    if (response.Status == StatusType.Success && response.Result)
                                     {
-                                        NotifierHelper.ShowAlert(response.Message);
+                                        tcs.TrySetResult(true);
+                                    }
+                                    else
+                                    {
+                                        tcs.TrySetResult(false);
+                                        if (!response.Message.IsEmpty())
+                                        {
+                                            NotifierHelper.ShowAlert(response.Message);
+                                        }
                                     }
                                 }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        LoadingIndicator.Dismiss();
+                        ex.LogException();
+                    }
+                    finally
+                    {
+                        tcs.TrySetResult(false);
                     }
                 });
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                tcs.TrySetResult(false);
             }
             return await tcs.Task;
         }
