@@ -26,8 +26,8 @@ namespace GarteVel.ViewModels
             }
         }
         /// <summary>
-        /// Returns true only when the server confirms the removal. A null response leaves tcs
-        /// unset, and the await does not return.
+        /// Returns true only when the server confirms the removal. A null response returns
+        /// false.
         /// </summary>
         public async Task<bool> DeleteAttachment(int id)
         {
@@ -61,6 +61,10 @@ namespace GarteVel.ViewModels
                             }
                             tcs.SetResult(false);
                         }
+                    }
+                    else
+                    {
+                        tcs.SetResult(false);
                     }
                 }
             }
