@@ -324,12 +324,14 @@ namespace GarteVel.ViewModels
                         }
                     }
                 }
+                tcs.TrySetResult(false);
                 return await tcs.Task;
             }
           
             catch (Exception o)
             {
                 o.LogException();
+                tcs.TrySetResult(false);
                 return await tcs.Task;
             }
             finally
@@ -375,12 +377,14 @@ namespace GarteVel.ViewModels
                         }
                     }
                 }
+                tcs.TrySetResult(false);
                 return await tcs.Task;
             }
 
             catch (Exception o)
             {
                 o.LogException();
+                tcs.TrySetResult(false);
                 return await tcs.Task;
             }
             finally
@@ -412,6 +416,8 @@ namespace GarteVel.ViewModels
                             return;
                         }
                         LoadingIndicator.Show("Loading...");
+                        try
+                        {
                         using (var objService = new TaskService())
                         {
                             var result = await objService.DeleteTask(Item.Id);
@@ -434,6 +440,13 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                        }
+                        catch (Exception e)
+                        {
+                            e.LogException();
+                            LoadingIndicator.Dismiss();
+                        }
+                        tcs.TrySetResult(false);
                     }
                     else
                     {
@@ -515,7 +528,9 @@ namespace GarteVel.ViewModels
             catch (Exception o)
             {
                 o.LogException();
+                LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -544,6 +559,12 @@ namespace GarteVel.ViewModels
                         foreach (var item in MessageAttachments)
                         {
                             var resultAttachement = await objService.UploadAttachment(Item.Id, item.FileName, item.ImageData);
+                            if (resultAttachement != null && resultAttachement.Status != StatusType.Success)
+                            {
+                                LoadingIndicator.Dismiss();
+                                tcs.SetResult(false);
+                                return await tcs.Task;
+                            }
                             // Each upload's Result is taken as the new attachment id. A null
                             // upload result throws here, and the catch block reports false.
                             lstAttachmentIds.Add(resultAttachement.Result);
@@ -571,6 +592,7 @@ namespace GarteVel.ViewModels
                     }
                   
                 }
+                tcs.TrySetResult(false);
                 return await tcs.Task;
             }
 
