@@ -146,6 +146,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception o)
             {
+                LoadingIndicator.Dismiss();
                 o.LogException();
             }
             return false;
@@ -204,6 +205,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 o.LogException();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
     }
