@@ -239,6 +239,8 @@ namespace GarteVel.ViewModels
 
                         LoadingIndicator.Show("Loading...");
 
+                        try
+                        {
                         using (TaskService objService = new TaskService())
                         {
                             var result = await objService.DeleteTask(taskId);
@@ -268,6 +270,13 @@ namespace GarteVel.ViewModels
                                 tcs.TrySetResult(false);
                             }
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            LoadingIndicator.Dismiss();
+                            ex.LogException();
+                            tcs.TrySetResult(false);
+                        }
                     }
                     else
                     {
@@ -280,7 +289,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 ex.LogException();
                 // Only covers exceptions thrown while showing the dialog; exceptions inside the
-                // async callback are not caught here and tcs would stay incomplete.
+                // async callback are not caught here and are handled inside the callback.
                 tcs.TrySetResult(false);
             }
 
