@@ -380,8 +380,9 @@ namespace GarteVel.Droid.Activity.CRM
 				// "delivered" and "all" the request carries only the method.
 				if (_selectedInvoice == "percentage" || _selectedInvoice == "fixed")
 				{
+					// A dot is read as the decimal point; text with a comma is read in the device's format.
 					if(!string.IsNullOrEmpty(edtDownPaymentAmount.Text))
-						createQuotationInvoiceRequestModel.Amount = Convert.ToDouble(edtDownPaymentAmount.Text);
+						createQuotationInvoiceRequestModel.Amount = Convert.ToDouble(edtDownPaymentAmount.Text, edtDownPaymentAmount.Text.Contains(",") ? System.Globalization.CultureInfo.CurrentCulture : System.Globalization.CultureInfo.InvariantCulture);
 					
 					if (string.IsNullOrEmpty(_createQuotationInvoiceViewModel.ProductDefault.ProductId))
 					{
