@@ -1188,10 +1188,13 @@ namespace GarteVel.Droid.Activity.CRM
                 if (!string.IsNullOrEmpty(txtOrderDate.Text))
                 {
                     // The chosen day is joined to the current UTC clock time, giving "<YearFormat
-                    // date> HH:mm:ss". The text is parsed with the invariant culture, so
-                    // Utils.DateFormat must stay parseable there.
+                    // date> HH:mm:ss". The text is parsed with the invariant culture, falling back
+                    // to the current culture in which it may have been displayed.
                     var time = DateTime.UtcNow.ToString("HH:mm:ss");
-                    var date = DateTime.Parse(txtOrderDate.Text, CultureInfo.InvariantCulture).ToString(Utils.YearFormat);
+                    DateTime parsedOrderDate;
+                    if (!DateTime.TryParse(txtOrderDate.Text, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedOrderDate))
+                        parsedOrderDate = DateTime.Parse(txtOrderDate.Text, CultureInfo.CurrentCulture);
+                    var date = parsedOrderDate.ToString(Utils.YearFormat);
                     obj.OrderDate = $"{date} {time}";
                 }
                 if (_createQuotationViewModel.OrderlineCounting != null)
