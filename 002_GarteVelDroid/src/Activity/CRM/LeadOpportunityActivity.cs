@@ -147,8 +147,16 @@ namespace GarteVel.Droid.Activity.CRM
                 {
                     // The filter preset arrives as JSON under the extra key "SlectedList"; the key
                     // must match the sender exactly as spelled.
-                    var SelectedFilter = JsonExtension.Deserialize<List<PipelineFilterType>>(Intent.GetStringExtra("SlectedList"));
-                    _lstPipelineSelectedFilterItems = SelectedFilter;
+                    List<PipelineFilterType> SelectedFilter = null;
+                    try
+                    {
+                        SelectedFilter = JsonExtension.Deserialize<List<PipelineFilterType>>(Intent.GetStringExtra("SlectedList"));
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                    }
+                    _lstPipelineSelectedFilterItems = SelectedFilter ?? new List<PipelineFilterType>();
                     // A filter list that cannot be read clears the flag, so later loads run as if
                     // this screen was not opened with a preset filter.
                     IsFromActivity = SelectedFilter != null;
@@ -586,17 +594,8 @@ namespace GarteVel.Droid.Activity.CRM
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    lnrTapToRetry.Click += delegate (object sender1, EventArgs e1)
-                    {
-                        progress_bar.Visibility = ViewStates.Visible;
-                        Action action = () =>
-                        {
-                            progress_bar.Visibility = ViewStates.Gone;
-                        };
-                        Android.OS.Handler handler = new Android.OS.Handler();
-                        handler.PostDelayed(action, 2000);
-                        LoadApi();
-                    };
+                    lnrTapToRetry.Click -= LnrTapToRetry_Click;
+                    lnrTapToRetry.Click += LnrTapToRetry_Click;
                     return;
                 }
 
@@ -617,6 +616,18 @@ namespace GarteVel.Droid.Activity.CRM
 
                 ex.LogException();
             }
+        }
+
+        private void LnrTapToRetry_Click(object sender1, EventArgs e1)
+        {
+            progress_bar.Visibility = ViewStates.Visible;
+            Action action = () =>
+            {
+                progress_bar.Visibility = ViewStates.Gone;
+            };
+            Android.OS.Handler handler = new Android.OS.Handler();
+            handler.PostDelayed(action, 2000);
+            LoadApi();
         }
 
         public void BindData(bool IsPullTorefresh = true)
