@@ -134,6 +134,7 @@ namespace Android.Content
         public string GetStringExtra(string name) => extras?.GetRaw(name) as string;
         public int GetIntExtra(string name, int defaultValue) => extras != null ? extras.GetInt(name, defaultValue) : defaultValue;
         public bool GetBooleanExtra(string name, bool defaultValue) => extras != null ? extras.GetBoolean(name, defaultValue) : defaultValue;
+        public void RemoveExtra(string name) => extras?.Remove(name);
 
         public override string ToString()
         {

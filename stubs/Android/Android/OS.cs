@@ -58,6 +58,7 @@ namespace Android.OS
 
         internal object GetRaw(string key) => key != null && values.TryGetValue(key, out var v) ? v : null;
 
+        public void Remove(string key) => values.Remove(key);
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;

@@ -550,11 +550,12 @@ namespace GarteVel.Droid.Activity.CRM
                 {
                     lnrEmptyView.Visibility = ViewStates.Gone;
 
-                    // A non-empty "selectedTags" extra replaces the current selection on every
-                    // rebind. An empty or missing extra keeps the selection made on this screen.
+                    // A non-empty "selectedTags" extra replaces the current selection on the first
+                    // rebind only, then the extra is removed. An empty or missing extra keeps the selection made on this screen.
                     string tags = Intent.GetStringExtra("selectedTags");
                     if (tags != null)
                     {
+                        Intent.RemoveExtra("selectedTags");
                         var _selectedTags = JsonExtension.Deserialize<List<LeadTagModel>>(tags);
                         if (_selectedTags != null && _selectedTags.Any())
                         {
