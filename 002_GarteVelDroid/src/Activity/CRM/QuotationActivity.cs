@@ -175,6 +175,10 @@ namespace GarteVel.Droid.Activity.CRM
                     // Stays true only if the passed filter list deserialized to a non-null list.
                     // This flag is later passed to both FilterAPIAsync and LoadApiAsync.
                     IsFromActivity = _lstQuotationSelectedFilterItems != null;
+                    if (!IsFromActivity)
+                    {
+                        _lstQuotationSelectedFilterItems = new List<QuotationFilterType>();
+                    }
                 }
 
                 _quotationViewModel = new QuotationViewModel();
@@ -843,10 +847,9 @@ namespace GarteVel.Droid.Activity.CRM
             {
                 var intent = new Intent(this, typeof(QuotationDetailsActivity));
                 intent.AddFlags(ActivityFlags.SingleTop);
-                // The clicked position is used as an index into the view model's FilterItems to
-                // pick the record id passed to the details screen.
-                List<QuotationModel> lstQuotationItem = _quotationViewModel.FilterItems;
-                intent.PutExtra("QuotationId", lstQuotationItem[position].Id);
+                // The clicked position is used as an index into the flattened, grouped and searched
+                // list bound to the sticky list to pick the record id passed to the details screen.
+                intent.PutExtra("QuotationId", _lstQuotation[position].quotation.Id);
                 intent.PutExtra("IsSalesOrder", IsSalesOrder);
                 base.StartActivity(intent);
                 Utils.EnterAnim(this);
