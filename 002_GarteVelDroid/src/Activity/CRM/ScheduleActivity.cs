@@ -169,10 +169,11 @@ namespace GarteVel.Droid.Activity.CRM
                         _userSearchModel.Name = actData.Name;
                     }
 
-                    // Due date and assignee default to today and the signed-in user. _assignId and
-                    // _assignTo come from different Settings members.
+                    // Due date defaults to today unless the backend gave one, and assignee to the
+                    // signed-in user. _assignId and _assignTo come from different Settings members.
                     var dateTimeNow = DateTime.Now;
-                    txtDueDate.Text = dateTimeNow.ToString(Utils.DateFormat);
+                    if (string.IsNullOrEmpty(_leadScheduleViewModel._DefaultScheduleModel.DateDeadline))
+                        txtDueDate.Text = dateTimeNow.ToString(Utils.DateFormat);
                     txtAssign.Text = Settings.User.Name;
 
                     _assignName = Settings.User.Name;
@@ -331,8 +332,8 @@ namespace GarteVel.Droid.Activity.CRM
                 }
                 // The meeting flag is taken from the visible activity text, while the UserId rule
                 // above uses _activityName. Both are set from the same name in AddActivity and in
-                // OnCreate, so they normally agree. isEdit is always false here, even when the
-                // screen was opened with an existing entry.
+                // OnCreate, so they normally agree. isEdit fills the isMarkDone argument and stays
+                // false; the view model itself updates an existing entry (its Item, from RefId).
                 var isSuccess = await _leadScheduleViewModel.CreateScheduleAPIAsync(_leadId, createScheduleReq, isEdit, txtActivity.Text == "Meeting");
                 if (isSuccess)
                 {
