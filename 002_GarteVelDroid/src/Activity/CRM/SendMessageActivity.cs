@@ -277,10 +277,14 @@ namespace GarteVel.Droid.Activity.CRM
                     // allowed) and holds every item. A single pick may come only through Data.
                     if (data.ClipData != null)
                     {
-                        // Entries from multi-select are added even when the path resolves to null
-                        // or empty. The single-pick branch below filters those out.
+                        // Entries from multi-select whose path resolves to null or empty are
+                        // skipped, as in the single-pick branch below.
                         for (int i = 0; i < data.ClipData.ItemCount; i++)
-                            _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = Utils.GetPathToImage(this, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://","")) });
+                        {
+                            var clipPath = Utils.GetPathToImage(this, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://",""));
+                            if (!string.IsNullOrEmpty(clipPath))
+                                _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = clipPath });
+                        }
                     }
                     else
                     {
@@ -297,8 +301,8 @@ namespace GarteVel.Droid.Activity.CRM
                 // since data may be null for a full-size capture.
                 if (requestCode == RequestAttachmentId && resultCode == Result.Ok)
                 {
-                    // The capture always writes to the same file name, so a second shot overwrites
-                    // the first on disk while both list entries point at the same path.
+                    // Each capture writes to its own file name, so earlier shots stay intact on
+                    // disk.
                     var firstFileUri = Android.Net.Uri.FromFile(photo);
                     _filename = System.IO.Path.GetFileName(firstFileUri.Path);
                     _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = Utils.GetPathToImage(this, firstFileUri.ToString().Replace("file://", "")) });
@@ -321,14 +325,21 @@ namespace GarteVel.Droid.Activity.CRM
                     _lstSendAttach.Add(new GalleryImageModel() { Image = Utils.getThumnailPath(iPath.Replace("file://","")), ImageUrl = iPath.Replace("file://", ""), IsVideo = true });
                 }
 
-                // Code 3 as an activity result means the document picker, not video. Only
-                // data.Data is read, so with multiple documents only the single Data entry, if
-                // any, is taken.
+                // Code 3 as an activity result means the document picker, not video. Several
+                // documents arrive in ClipData; a single one may come only through Data.
                 if ((requestCode == RequestVideoId && resultCode == Result.Ok))
                 {
-                    Android.Net.Uri uri = data.Data;
-                    String realPath = Utils.getPDFPath(this, uri);
-                    _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = realPath });
+                    if (data.ClipData != null)
+                    {
+                        for (int i = 0; i < data.ClipData.ItemCount; i++)
+                            _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = Utils.getPDFPath(this, data.ClipData.GetItemAt(i).Uri) });
+                    }
+                    else
+                    {
+                        Android.Net.Uri uri = data.Data;
+                        String realPath = Utils.getPDFPath(this, uri);
+                        _lstSendAttach.Add(new GalleryImageModel() { ImageUrl = realPath });
+                    }
                 }
 
                 // Runs after every result, including cancels, so the grid and send button always
@@ -497,10 +508,9 @@ namespace GarteVel.Droid.Activity.CRM
                 });
                 txtCameraPhoto.Click += ((sender3, e3) =>
                 {
-                    // The check here is greater than 23, while the gallery and video checks use
-                    // less than 23. On API 23 exactly, the camera therefore opens without a
-                    // runtime check.
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    // Runtime permissions apply from API 23 on, matching the gallery and video
+                    // checks.
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -544,7 +554,7 @@ namespace GarteVel.Droid.Activity.CRM
                     file.Mkdirs();
                 }
                 var intent = new Intent(MediaStore.ActionImageCapture);
-                _filename = storagePath + "GarteVel.jpg";
+                _filename = storagePath + "GarteVel_" + DateTime.Now.Ticks + ".jpg";
                 photo = new File(_filename);
                 // new File never returns null, so this check always passes.
                 if (photo != null)
@@ -566,9 +576,8 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
-                // Like the camera path, this uses greater than 23. API 23 skips the runtime check
-                // and opens the picker directly.
-                if ((int)Build.VERSION.SdkInt > 23)
+                // Like the camera path, runtime permissions are checked from API 23 on.
+                if ((int)Build.VERSION.SdkInt >= 23)
                 {
                     try
                     {
@@ -647,7 +656,7 @@ namespace GarteVel.Droid.Activity.CRM
                                         FileName = System.IO.Path.GetFileName(attachModel.ImageUrl),
                                     });
                                 }
-                                else if (Extentsion == ".pdf" || Extentsion == ".doc" || Extentsion == ".txt")
+                                else if (IsDocumentExtension(Extentsion))
                                 {
                                     byte[] fileName = Utils.GetByteFromImagePath(attachModel.ImageUrl);
                                     _leadDetailViewModel.MessageAttachments.Add(new MessageAttachmentModel
@@ -693,7 +702,7 @@ namespace GarteVel.Droid.Activity.CRM
                                         FileName = System.IO.Path.GetFileName(attachModel.ImageUrl),
                                     });
                                 }
-                                else if (Extentsion == ".pdf" || Extentsion == ".doc" || Extentsion == ".txt")
+                                else if (IsDocumentExtension(Extentsion))
                                 {
                                     byte[] fileName = Utils.GetByteFromImagePath(attachModel.ImageUrl);
                                     _opportunityDetailsModel.MessageAttachments.Add(new MessageAttachmentModel
@@ -733,7 +742,7 @@ namespace GarteVel.Droid.Activity.CRM
                                         FileName = System.IO.Path.GetFileName(attachModel.ImageUrl),
                                     });
                                 }
-                                else if (Extentsion == ".pdf" || Extentsion == ".doc" || Extentsion == ".txt")
+                                else if (IsDocumentExtension(Extentsion))
                                 {
                                     byte[] fileName = Utils.GetByteFromImagePath(attachModel.ImageUrl);
                                     _quotationDetailsModel.MessageAttachments.Add(new MessageAttachmentModel
@@ -773,7 +782,7 @@ namespace GarteVel.Droid.Activity.CRM
                                         FileName = System.IO.Path.GetFileName(attachModel.ImageUrl),
                                     });
                                 }
-                                else if (Extentsion == ".pdf" || Extentsion == ".doc" || Extentsion == ".txt")
+                                else if (IsDocumentExtension(Extentsion))
                                 {
                                     byte[] fileName = Utils.GetByteFromImagePath(attachModel.ImageUrl);
                                     _invoiceDetailViewModel.MessageAttachments.Add(new MessageAttachmentModel
@@ -813,7 +822,7 @@ namespace GarteVel.Droid.Activity.CRM
                                         FileName = System.IO.Path.GetFileName(attachModel.ImageUrl),
                                     });
                                 }
-                                else if (Extentsion == ".pdf" || Extentsion == ".doc" || Extentsion == ".txt")
+                                else if (IsDocumentExtension(Extentsion))
                                 {
                                     byte[] fileName = Utils.GetByteFromImagePath(attachModel.ImageUrl);
                                     _meetingDetailViewModel.MessageAttachments.Add(new MessageAttachmentModel
@@ -975,10 +984,17 @@ namespace GarteVel.Droid.Activity.CRM
                 else
                 {
                     recyclerViewGallery.Visibility = ViewStates.Gone;
-                    // Removing the last attachment disables sending even when the text box has
-                    // content. Typing again turns it back on.
-                    imgFilter.Enabled = false;
-                    imgFilter.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    // With no attachments, sending stays enabled only for non-blank text.
+                    if (edtWrite.Text.Trim().Length > 0)
+                    {
+                        imgFilter.Enabled = true;
+                        imgFilter.SetColorFilter(Color.White, PorterDuff.Mode.SrcAtop);
+                    }
+                    else
+                    {
+                        imgFilter.Enabled = false;
+                        imgFilter.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    }
                 }
 
             }
@@ -986,6 +1002,12 @@ namespace GarteVel.Droid.Activity.CRM
             {
                 ex.LogException();
             }
+        }
+
+        // Gallery and camera pictures are resized; any other picked file is sent unchanged.
+        private static bool IsDocumentExtension(string extension)
+        {
+            return !new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" }.Contains(extension.ToLowerInvariant());
         }
 
         /// <summary>
