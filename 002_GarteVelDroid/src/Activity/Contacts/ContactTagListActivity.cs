@@ -445,10 +445,10 @@ namespace GarteVel.Droid.Activity.Contacts
             {
                 flexboxLayout.RemoveAllViews();
 
-                // Each rebind replaces the current selection with the "selectedTags" extra
-                // whenever that extra holds at least one tag, so the passed-in list is applied
-                // again on every search keystroke and reload. If the extra is missing or empty,
-                // the in-memory selection is left as it is.
+                // The first rebind with tags replaces the current selection with the
+                // "selectedTags" extra when that extra holds at least one tag. The extra is then
+                // removed, so later search keystrokes and reloads keep the in-memory selection.
+                // If the extra is missing or empty, the in-memory selection is left as it is.
                 if (_lstSearchTags.Count > 0)
                 {
                     lnrEmptyView.Visibility = ViewStates.Gone;
@@ -456,6 +456,7 @@ namespace GarteVel.Droid.Activity.Contacts
                     String lstvalue = Intent.GetStringExtra("selectedTags");
                     if (lstvalue != null)
                     {
+                        Intent.RemoveExtra("selectedTags");
                         // A null result or an empty list leaves _lstSelectedTags untouched rather
                         // than clearing it.
                         var result = lstvalue.Deserialize<List<ContactTagModel>>();
