@@ -236,9 +236,18 @@ namespace GarteVel.Droid.Activity.Employee
                     {
                         for (int i = 0; i < data.ClipData.ItemCount; i++)
                         {
-                            // Multi-select items are always stored as images, so videos picked
-                            // together with other items get no thumbnail and no IsVideo flag.
-                            _lstGallery.Add(new GalleryImageModel { Image = Utils.GetPathToImage(this, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://", "")) });
+                            // Multi-select items are checked by type like a single pick, so a
+                            // video gets a thumbnail and the IsVideo flag.
+                            var itemUri = data.ClipData.GetItemAt(i).Uri;
+                            if (Utils.IsIntentTypeVideo(Utils.GetMimeType(this, itemUri)))
+                            {
+                                var videopath = Utils.GetPathToImage(this, itemUri.ToString()).Replace("file://", "");
+                                _lstGallery.Add(new GalleryImageModel { Image = Utils.getThumnailPath(videopath), ImageUrl = videopath, IsVideo = true });
+                            }
+                            else
+                            {
+                                _lstGallery.Add(new GalleryImageModel { Image = Utils.GetPathToImage(this, itemUri.ToString().Replace("file://", "")) });
+                            }
                         }
                     }
                     else
@@ -270,8 +279,8 @@ namespace GarteVel.Droid.Activity.Employee
                 // saved at `photo`, not from `data`.
                 if (requestCode == 2 && resultCode == Result.Ok)
                 {
-                    // OpenCamera always writes to the same file name, so each capture overwrites
-                    // the previous file while its path is added to _lstCamera again.
+                    // OpenCamera writes each capture to a new file, whose path is added to
+                    // _lstCamera.
                     var uri = Android.Net.Uri.FromFile(photo);
                     _filename = Path.GetFileName(uri.Path);
                     var path = uri.Path;
@@ -279,16 +288,28 @@ namespace GarteVel.Droid.Activity.Employee
                     UpdateCameraBadgeCount();
                 }
 
-                // Code 3 is the document picker started in OpenAttachments; only data.Data is
-                // read, so a multi-select returns just one document here.
+                // Code 3 is the document picker started in OpenAttachments; ClipData holds the
+                // documents of a multi-select and data.Data a single one.
                 if (requestCode == 3 && resultCode == Result.Ok)
                 {
-                    var uri = data.Data;
-                    var attachmentpath = Utils.getPDFPath(this, uri);
-                    _lstAttach.Add(new GalleryImageModel { Image = attachmentpath });
+                    var uris = new List<Android.Net.Uri>();
+                    if (data.ClipData != null)
+                    {
+                        for (int i = 0; i < data.ClipData.ItemCount; i++)
+                            uris.Add(data.ClipData.GetItemAt(i).Uri);
+                    }
+                    else
+                    {
+                        uris.Add(data.Data);
+                    }
+                    foreach (var uri in uris)
+                    {
+                        var attachmentpath = Utils.getPDFPath(this, uri);
+                        _lstAttach.Add(new GalleryImageModel { Image = attachmentpath });
 
-                    var filename = Path.GetFileName(uri.Path);
-                    filename += Path.GetExtension(attachmentpath);
+                        var filename = Path.GetFileName(uri.Path);
+                        filename += Path.GetExtension(attachmentpath);
+                    }
 
                     UpdateAttachBadgeCount();
                 }
@@ -535,9 +556,9 @@ namespace GarteVel.Droid.Activity.Employee
                 }
                 else
                 {
-                    // Runtime permission checks run only above API 23; older devices rely on
+                    // Runtime permission checks run from API 23; older devices rely on
                     // manifest permissions.
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -595,7 +616,7 @@ namespace GarteVel.Droid.Activity.Employee
                 }
                 else
                 {
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -705,7 +726,7 @@ namespace GarteVel.Droid.Activity.Employee
                 }
                 else
                 {
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -911,6 +932,8 @@ namespace GarteVel.Droid.Activity.Employee
                 if (!Utils.IsNetworkAvailable)
                     return;
 
+                _employeeDetailViewModel.MessageAttachments.Clear();
+
                 if (_lstCamera.Count > 0)
                 {
                     foreach (var item in _lstCamera)
@@ -946,9 +969,8 @@ namespace GarteVel.Droid.Activity.Employee
                     }
                 }
                 var resp = await _employeeDetailViewModel.SendMessage(edtWrite.Text);
-                // The lists and badges are cleared only after a successful send; on failure
-                // MessageAttachments keeps its entries, and the next send adds the same files
-                // again.
+                // The lists and badges are cleared only after a successful send; MessageAttachments
+                // is rebuilt on each send, so a retry after a failure sends each file once.
                 if (resp)
                 {
                     edtWrite.Text = string.Empty;
@@ -973,7 +995,7 @@ namespace GarteVel.Droid.Activity.Employee
         {
             try
             {
-                // The capture always goes to one fixed file in a folder on external storage,
+                // Each capture goes to a new file in a folder on external storage,
                 // created first if it is missing.
                 var imagesDir = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/GarteVel/";
                 var file = new Java.IO.File(imagesDir);
@@ -982,7 +1004,7 @@ namespace GarteVel.Droid.Activity.Employee
                     file.Mkdirs();
                 }
                 var imageIntent = new Intent(MediaStore.ActionImageCapture);
-                _filename = imagesDir + "GarteVel.jpg";
+                _filename = imagesDir + "GarteVel_" + DateTime.Now.Ticks + ".jpg";
                 photo = new Java.IO.File(_filename);
 
                 if (photo != null)
