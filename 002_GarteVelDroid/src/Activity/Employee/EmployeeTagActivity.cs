@@ -44,6 +44,8 @@ namespace GarteVel.Droid.Activity.Employee
         
         bool IsDetails;
         bool IsNotBack;
+        bool IsRetryHooked;
+        bool IsSelectionSeeded;
         int _employeeId = 0;
         
         RelativeLayout rltNoInternet;
@@ -252,8 +254,10 @@ namespace GarteVel.Droid.Activity.Employee
                     lnrLoaderView.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
 
-                    // Each offline pass adds one more click handler. After several retries, a
-                    // single tap starts LoadApi once for every handler added.
+                    // The click handler is added on the first offline pass only, so a single tap
+                    // starts LoadApi once.
+                    if (IsRetryHooked) { return; }
+                    IsRetryHooked = true;
                     lnrTapToRetry.Click += (sender1, e1) => {
                         progress_bar.Visibility = ViewStates.Visible;
                         
@@ -309,11 +313,11 @@ namespace GarteVel.Droid.Activity.Employee
                 flexboxLayout.RemoveAllViews();
                 if (lstEmployeeSearchTags.Count > 0) {
                     lnrEmptyView.Visibility = ViewStates.Gone;
-                    // The incoming "selectedTags" extra replaces the current selection on every
-                    // rebind, whenever it holds at least one tag. Chips tapped since the last
-                    // rebind are lost once the search text changes or a reload finishes.
+                    // The incoming "selectedTags" extra seeds the selection on the first rebind
+                    // only, whenever it holds at least one tag.
                     var tagListData = Intent.GetStringExtra( "selectedTags" );
-                    if (tagListData != null) {
+                    if (tagListData != null && !IsSelectionSeeded) {
+                        IsSelectionSeeded = true;
                         var tags = JsonExtension.Deserialize<List<EmployeeTagModel>>( tagListData );
                         if (tags != null && tags.Any()) {
                             lstEmployeeSelectedTags.Clear();
