@@ -228,7 +228,7 @@ namespace GarteVel.Droid.Activity
                 {
                     request.AllowScanningByMediaScanner();
                     request.SetNotificationVisibility(DownloadVisibility.VisibleNotifyCompleted);
-                    request.SetDestinationInExternalPublicDir(dir.AbsolutePath, (Resource.String.app_name + DateTime.Now.Millisecond).ToString() + ".png");
+                    request.SetDestinationInExternalPublicDir(dir.Name, (Resource.String.app_name + DateTime.Now.Millisecond).ToString() + ".png");
                     DownloadManager managerremp = (DownloadManager)GetSystemService(
                         Context.DownloadService);
                     // The download runs in the system DownloadManager after this returns, with a
