@@ -216,7 +216,7 @@ namespace GarteVel.Droid.Activity
                 {
                     request.AllowScanningByMediaScanner();
                     request.SetNotificationVisibility(Android.App.DownloadVisibility.VisibleNotifyCompleted);
-                    request.SetDestinationInExternalPublicDir(storagePath.AbsolutePath, this.Resources.GetString(Resource.String.downloadFile) + DateTime.Now.Millisecond + ".png");
+                    request.SetDestinationInExternalPublicDir(storagePath.Name, this.Resources.GetString(Resource.String.downloadFile) + DateTime.Now.Millisecond + ".png");
                     var manager = (Android.App.DownloadManager)GetSystemService(DownloadService);
                     manager.Enqueue(request);
                 }
