@@ -132,8 +132,8 @@ namespace GarteVel.Droid.Activity.Invoice
                 // the user has chosen an invoice date.
                 _datePickerDialog = new DatePickerDialog(this, Resource.Style.DatePicker, this, day.Year, day.Month - 1, day.Day);
                 // The due date picker has its own listener, so picking a due date changes only the
-                // due date text. The invoice date, expiryDate and dueDate stay as they are.
-                _dueDatePicker = new DatePickerDialog(this, Resource.Style.DatePicker, new InvoiceDueDate(txtDueDate), day.Year, day.Month - 1, day.Day);
+                // due date text and dueDate. The invoice date and expiryDate stay as they are.
+                _dueDatePicker = new DatePickerDialog(this, Resource.Style.DatePicker, new InvoiceDueDate(txtDueDate) { DateSelected = d => dueDate = d.ToString(Utils.YearFormat) }, day.Year, day.Month - 1, day.Day);
 
                 _createInvoiceViewModel = new CreateInvoiceViewModel();
                 _searchDataViewModel = new SearchDataViewModel();
@@ -405,7 +405,7 @@ namespace GarteVel.Droid.Activity.Invoice
                         DateTime dateTime = DateTime.Parse(strDate);
                         // A fresh picker is built each time so it opens on the date currently
                         // shown.
-                        _dueDatePicker = new DatePickerDialog(this, Resource.Style.DatePicker, new InvoiceDueDate(txtDueDate), dateTime.Year, dateTime.Month - 1, dateTime.Day);
+                        _dueDatePicker = new DatePickerDialog(this, Resource.Style.DatePicker, new InvoiceDueDate(txtDueDate) { DateSelected = d => dueDate = d.ToString(Utils.YearFormat) }, dateTime.Year, dateTime.Month - 1, dateTime.Day);
                     }
                     _dueDatePicker.Show();
                 }
@@ -909,9 +909,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 else
                 {
                     // Any other term text falls back to the due date of the invoice being edited.
-                    // This branch sets only the displayed text and leaves dueDate unchanged.
+                    // This branch sets both the displayed text and dueDate from that date.
                     DateTime dateTime = DateTime.Parse(_objInvoice.DueDate, CultureInfo.InvariantCulture);
                     txtDueDate.Text = dateTime.ToString(Utils.DateFormat);
+                    dueDate = dateTime.ToString(Utils.YearFormat);
                 }
             }
             catch (Exception ex)
@@ -945,13 +946,13 @@ namespace GarteVel.Droid.Activity.Invoice
             }
         }
 
-        private void SetDefaultCustomer()
+        private async void SetDefaultCustomer()
         {
             try
             {
-                _createInvoiceViewModel.LoadCustomerApiAsync();
+                await _createInvoiceViewModel.LoadCustomerApiAsync();
                 _createInvoiceViewModel.QutationCustomerFilterData("");
-                if (_createInvoiceViewModel.CustomerFiltertems != null && _createInvoiceViewModel.InvoiceFiltertems.Count > 0)
+                if (_createInvoiceViewModel.CustomerFiltertems != null && _createInvoiceViewModel.CustomerFiltertems.Count > 0)
                 {
                     // The contact passed in the intent is preset as both customer and delivery
                     // address.
@@ -978,11 +979,12 @@ namespace GarteVel.Droid.Activity.Invoice
 
         /// <summary>
         /// This is a separate Java listener, so the due date picker writes only to the due date
-        /// text view it was given.
+        /// text view it was given and reports the picked date through DateSelected.
         /// </summary>
         public class InvoiceDueDate : Java.Lang.Object, DatePickerDialog.IOnDateSetListener
         {
             TextView _txtDueDate;
+            public Action<DateTime> DateSelected;
 
             public InvoiceDueDate(TextView txtDueDate)
             {
@@ -997,6 +999,7 @@ namespace GarteVel.Droid.Activity.Invoice
                     // month 11 with day 5 gives 5 December.
                     DateTime dateTime = new DateTime(year, month + 1, dayOfMonth);
                     _txtDueDate.Text = dateTime.ToString(Utils.DateFormat);
+                    DateSelected?.Invoke(dateTime);
                 }
                 catch (Exception ex)
                 {
