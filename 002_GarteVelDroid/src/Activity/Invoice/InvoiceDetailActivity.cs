@@ -175,7 +175,8 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                PrintInvoice();
+                _bottomSheetBehavior.State = BottomSheetBehavior.StateExpanded;
+                overlayView.Visibility = ViewStates.Visible;
             }
             catch (Exception ex)
             {
