@@ -246,14 +246,8 @@ namespace GarteVel.Droid.Activity.Invoice
                     // Tapping retry shows the small progress bar for two seconds and starts
                     // another load without awaiting it. The bar hides on the timer, not when the
                     // load finishes.
-                    lnrTapToRetry.Click += (object sender1, EventArgs e1) =>
-                    {
-                        progress_bar.Visibility = ViewStates.Visible;
-                        Action action = () => { progress_bar.Visibility = ViewStates.Gone; };
-                        Handler handler = new Handler();
-                        handler.PostDelayed(action, 2000);
-                        LoadApi();
-                    };
+                    lnrTapToRetry.Click -= LnrTapToRetry_Click;
+                    lnrTapToRetry.Click += LnrTapToRetry_Click;
                     return;
 
                 }
@@ -269,6 +263,15 @@ namespace GarteVel.Droid.Activity.Invoice
                 lnrLoader.Visibility = ViewStates.Gone;
                 ex.LogException();
             }
+        }
+
+        private void LnrTapToRetry_Click(object sender1, EventArgs e1)
+        {
+            progress_bar.Visibility = ViewStates.Visible;
+            Action action = () => { progress_bar.Visibility = ViewStates.Gone; };
+            Handler handler = new Handler();
+            handler.PostDelayed(action, 2000);
+            LoadApi();
         }
 
         private void BindData()
