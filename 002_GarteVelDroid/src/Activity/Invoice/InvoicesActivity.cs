@@ -44,6 +44,7 @@ namespace GarteVel.Droid.Activity.Invoice
         private Clans.Fab.FloatingActionButton fabInvoices;
 
         private bool refreshInProgress = false;
+        private EventHandler retryClickHandler;
         /// <summary>
         /// IsContact limits the list to one contact. IsFromActivity means filters were passed in by
         /// the caller screen.
@@ -493,7 +494,8 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action mAction = () =>
