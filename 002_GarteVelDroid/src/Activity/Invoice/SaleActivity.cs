@@ -410,10 +410,9 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                // The selected page index is used directly as an index into the records passed in
-                // the intent, so the tab order and the record order must stay aligned for the
-                // right journal to load.
-                journalId = _invoiceOpctionRecords[(sender as ViewPager).CurrentItem].id;
+                // The selected page index picks the tab header, and the journal comes from the
+                // first record grouped under that header.
+                journalId = _saleDictionary[lstSaleHeader[(sender as ViewPager).CurrentItem]][0].id;
                 if (_invoiceSaleFilters.Count > 0)
                 {
                     await LoadFilterApi();
