@@ -44,6 +44,7 @@ namespace GarteVel.Droid.Activity
         private ImageView imgSearch, imgFilter;
         private RelativeLayout rltNoInternet;
         private LinearLayout lnrTapToRetry;
+        private EventHandler tapToRetryHandler;
         private ProgressBar progress_bar;
         private LeadViewModel _leadViewModel;
         private RecyclerView RecyclerLead;
@@ -559,9 +560,10 @@ namespace GarteVel.Droid.Activity
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new click handler is added each time the offline branch runs, so repeated
-                    // retries stack handlers and one tap can start several loads.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The previous retry handler is removed before a new one is added, so one tap
+                    // starts a single load.
+                    lnrTapToRetry.Click -= tapToRetryHandler;
+                    tapToRetryHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = () =>
@@ -574,6 +576,7 @@ namespace GarteVel.Droid.Activity
                         handler.PostDelayed(action, 2000);
                         LoadApi();
                     };
+                    lnrTapToRetry.Click += tapToRetryHandler;
                     return;
                 }
                 rltNoInternet.Visibility = ViewStates.Gone;
