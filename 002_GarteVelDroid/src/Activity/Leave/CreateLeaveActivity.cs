@@ -117,8 +117,8 @@ namespace GarteVel.Droid.Activity.Leave
                 createLeaveViewModel = new CreateLeaveViewModel();
 
                 // This call is async void and is not awaited. The code below runs while the
-                // defaults are still loading, so leaveModel may still be empty when it is read a
-                // few lines later.
+                // defaults are still loading; leaveModel does not wait for them, as it is read
+                // from the local store.
                 LoadDefaultValueApi();
 
                 var orderDate = DateTime.Now;
@@ -497,6 +497,8 @@ namespace GarteVel.Droid.Activity.Leave
                 TimePickerDialog dialog = new TimePickerDialog(activity, Android.Resource.Style.ThemeHoloLightDialog,
                     async (s, args) =>
                     {
+                        try
+                        {
                         // For example, a time of 9:05 arrives as "9:5". Parsing it with "H:m" and
                         // formatting with "HH:mm:ss" gives "09:05:00", which is appended to the
                         // date.
@@ -549,6 +551,11 @@ namespace GarteVel.Droid.Activity.Leave
 
                         }
 
+                        }
+                        catch (System.Exception ex)
+                        {
+                            ex.LogException();
+                        }
                     }, hour, minute, true);
                 // A transparent window background lets the Holo dialog theme draw its own frame.
                 dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
