@@ -243,7 +243,7 @@ namespace GarteVel.Droid.Activity.Meeting
                     // midnight.
                     _date = Convert.ToDateTime(Item.AllDay ? Item.StartDate.ToString(Utils.DateFormat) : Item.StartDate.ToString(Utils.DateTimeFormat));
                     tvToolbarTitle.Text = Resources.GetString(Resource.String.txtEditMeeting);
-                    if (IsDuplicate && ModulePermission.Meeting.CanUnlink)
+                    if (!IsDuplicate && ModulePermission.Meeting.CanUnlink)
                     {
                         btnDeleteMeeting.Visibility = ViewStates.Visible;
                     }
