@@ -332,18 +332,8 @@ namespace GarteVel.Droid.Activity.Meeting
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    lnrTapToRetry.Click += (sender1, e1) =>
-                    {
-                        progress_bar.Visibility = ViewStates.Visible;
-
-                        Action action = new Action(() =>
-                        {
-                            progress_bar.Visibility = ViewStates.Gone;
-                        });
-                        Handler handler = new Handler();
-                        handler.PostDelayed(action, 2000);
-                        LoadApi();
-                    };
+                    lnrTapToRetry.Click -= LnrTapToRetry_Click;
+                    lnrTapToRetry.Click += LnrTapToRetry_Click;
                 }
                 else
                 {
@@ -362,6 +352,19 @@ namespace GarteVel.Droid.Activity.Meeting
                 lnrLoader.Visibility = ViewStates.Gone;
                 ex.LogException();
             }
+        }
+
+        private void LnrTapToRetry_Click(object sender1, EventArgs e1)
+        {
+            progress_bar.Visibility = ViewStates.Visible;
+
+            Action action = new Action(() =>
+            {
+                progress_bar.Visibility = ViewStates.Gone;
+            });
+            Handler handler = new Handler();
+            handler.PostDelayed(action, 2000);
+            LoadApi();
         }
 
         private void BindData()
