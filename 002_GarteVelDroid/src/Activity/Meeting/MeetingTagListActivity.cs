@@ -456,13 +456,13 @@ namespace GarteVel.Droid.Activity.Meeting
                 {
                     lnrEmptyView.Visibility = ViewStates.Gone;
 
-                    // Each bind re-reads "selectedTags" from the intent and replaces the current
-                    // selection whenever that list is non-empty. When the caller passed any tags,
-                    // choices made here are reset to that list by the next search keystroke or
-                    // reload.
+                    // The first bind reads "selectedTags" from the intent and seeds the current
+                    // selection when that list is non-empty. The extra is then removed, so
+                    // choices made here are kept across later searches and reloads.
                     var tagList = this.Intent.GetStringExtra("selectedTags");
                     if (tagList != null)
                     {
+                        this.Intent.RemoveExtra("selectedTags");
                         var lstSelectedTags = tagList.Deserialize<List<MeetingTagModel>>();
                         if (lstSelectedTags != null && lstSelectedTags.Any())
                         {
