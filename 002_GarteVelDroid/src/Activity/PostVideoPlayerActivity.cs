@@ -44,6 +44,10 @@ namespace GarteVel.Droid.Activity
                 mVideoView.SetVideoPath(video);
                 mVideoView.RequestFocus();
                 mVideoView.SetVideoViewCallback(this);
+                if (savedInstanceState != null)
+                {
+                    mSeekPosition = savedInstanceState.GetInt(SEEK_POSITION_KEY);
+                }
                 // On a fresh launch the field is still zero, so this seek is skipped; a position
                 // of zero is never sought to.
                 if (mSeekPosition > 0)
@@ -162,8 +166,8 @@ namespace GarteVel.Droid.Activity
             try
             {
                 base.OnRestoreInstanceState(savedInstanceState);
-                // Runs after OnCreate, so the restored position only takes effect on the next
-                // seek, not the one in OnCreate.
+                // Runs after OnCreate, which has already read and sought to the same restored
+                // position.
                 mSeekPosition = savedInstanceState.GetInt(SEEK_POSITION_KEY);
             }
             catch (Exception ex)
