@@ -33,6 +33,7 @@ namespace GarteVel.Droid.Activity
         /// Guards against overlapping refreshes from repeated swipe events.
         /// </summary>
         bool refreshInProgress;
+        EventHandler tapToRetryHandler;
         RecyclerView activityRecycleView;
         RelativeLayout rltNoInternet;
         ProgressBar progress_bar;
@@ -118,7 +119,7 @@ namespace GarteVel.Droid.Activity
             }
 
         }
-        private void SwipeRefreshLayout_Refresh(object sender, EventArgs e)
+        private async void SwipeRefreshLayout_Refresh(object sender, EventArgs e)
         {
             try
             {
@@ -128,9 +129,9 @@ namespace GarteVel.Droid.Activity
                     swipeRefreshLayout.Refreshing = true;
                     if (Utils.IsNetworkAvailable)
                     {
-                        // LoadApi is not awaited, so the flag and spinner below are reset as soon
-                        // as the request starts, not when it finishes.
-                        LoadApi();
+                        // LoadApi is awaited, so the flag and spinner below are reset only
+                        // when the request finishes.
+                        await LoadApi();
                     }
                     else
                     {
@@ -214,9 +215,9 @@ namespace GarteVel.Droid.Activity
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new delegate is added on every offline load and never removed, so one tap
-                    // can run several retries.
-                    lnrTapToRetry.Click += delegate (object sender1, EventArgs e1)
+                    // The delegate is added only once, so one tap runs a single retry.
+                    if (tapToRetryHandler == null)
+                        lnrTapToRetry.Click += tapToRetryHandler = delegate (object sender1, EventArgs e1)
                     {
                         // The retry spinner shows for a fixed 2 seconds (2000 ms), however long
                         // the retry takes.
