@@ -65,8 +65,8 @@ namespace GarteVel.Droid.Adapter
         }
 
         /// <summary>
-        /// Replaces the backing list and redraws every row. Holders that already exist keep the
-        /// list they were built with, so their image paths stay stale until they are rebuilt.
+        /// Replaces the backing list and redraws every row. Holders that already exist read the
+        /// current list again when an image is tapped.
         /// </summary>
         public void UpdateIetm(List<TaskAttachmentModel> lstgallery)
         {
@@ -86,8 +86,8 @@ namespace GarteVel.Droid.Adapter
         {
             View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.TaskAttachmentLayout, parent, false);
-            // Each holder gets the list as it is at creation time and builds its image-path list
-            // from it only once.
+            // Each holder gets the list as it is at creation time and rebuilds its image-path list
+            // from the adapter's current list when an image is tapped.
             var vh = new GalleryViewHolder(itemView, _context, _lstgallery);
             return vh;
 
@@ -197,6 +197,7 @@ namespace GarteVel.Droid.Adapter
                 try
                 {
                     _item = item;
+                    rltVideo.Visibility = ViewStates.Gone;
                     var file = new Java.IO.File(_item.FileName);
                     var extension = System.IO.Path.GetExtension(file.Path);
                     // Documents get fixed icons by extension. Anything else is treated as a video
@@ -239,6 +240,23 @@ namespace GarteVel.Droid.Adapter
                 }
             }
 
+            void RefreshImagePaths()
+            {
+                var adapter = (ItemView.Parent as RecyclerView)?.GetAdapter() as AttachmentsTaskAdapter;
+                if (adapter == null)
+                    return;
+                _lstgallery = adapter._lstgallery;
+                _lstImagePath.Clear();
+                foreach (var item in _lstgallery)
+                {
+                    var extension = System.IO.Path.GetExtension(new Java.IO.File(item.FileName).Path);
+                    if (extension.Equals(".png") || extension.Equals(".jpg") || extension.Equals(".jpeg") || extension.Equals(".PNG") || extension.Equals(".JPG") || extension.Equals(".JPEG"))
+                    {
+                        _lstImagePath.Add(item.FileUrl);
+                    }
+                }
+            }
+
             void ImgRadiusAttach_Click(object sender, EventArgs e)
             {
                 try
@@ -255,6 +273,7 @@ namespace GarteVel.Droid.Adapter
                         // this image. For example, with three image URLs and this item second, the
                         // position passed is 1. If the URL is not found, no position extra is
                         // sent.
+                        RefreshImagePaths();
                         if (_lstImagePath.Count > 1)
                         {
                             int pos = _lstImagePath.FindIndex((x) => { return x.Equals(_item.FileUrl); });
