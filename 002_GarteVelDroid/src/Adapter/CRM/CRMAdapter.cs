@@ -73,8 +73,8 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// Only the adapter's list is replaced; holders made earlier still keep the list they were
-        /// given.
+        /// Only the adapter's list is replaced; holders made earlier read it from the adapter when a
+        /// tile is tapped.
         /// </summary>
         public void UpdateItem(List<CRMOptionsModel> listCRM)
         {
@@ -92,8 +92,7 @@ namespace GarteVel.Droid.Adapter.CRM
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             View itemView = LayoutInflater.FromContext(parent.Context).Inflate(Resource.Layout.li_dashboard_list, parent, false);
-            // The holder gets the list as it is now; after UpdateItem a reused holder looks up the
-            // tapped position in the old list.
+            // The holder gets the list as it is now; on a tap it takes the adapter's current list.
             CRMViewHolder vh = new CRMViewHolder(itemView, _context, _listCRM);
             return vh;
         }
@@ -151,6 +150,10 @@ namespace GarteVel.Droid.Adapter.CRM
                     // The Tag must be the boxed int set in OnBindViewHolder; any other value fails
                     // the cast and the error is logged.
                     int pos = (int)(sender as RelativeLayout).Tag;
+
+                    CRMAdapter adapter = (ItemView.Parent as RecyclerView)?.GetAdapter() as CRMAdapter;
+                    if (adapter != null)
+                        _listCRM = adapter._listCRM;
 
                     // The screen is chosen by comparing the tile title with the localized strings,
                     // so titles must match them exactly; any other title does nothing.
