@@ -229,7 +229,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // Writing "0" while the field is enabled makes TextChanged reset it to "1".
                     // With that field enabled, minus never leaves the line at 0 on screen.
                     txtQuantity.Text = "0";
-                    intQuantity = 0;
+                    intQuantity = Integer.ParseInt(txtQuantity.Text);
                 }
 
                 _item.ProductUOMQty = intQuantity;
@@ -277,6 +277,7 @@ namespace GarteVel.Droid.Adapter.CRM
                         {
                             qty = Integer.ParseInt(txtQuantity.Text);
                             _item.ProductUOMQty = qty;
+                            OrderLineModel item = _item;
                             (_context as CreateQuotationActivity)._createQuotationViewModel.UpdatedOderlineItems.RemoveAt(_position);
                             (_context as CreateQuotationActivity)._createQuotationViewModel.UpdatedOderlineItems.Insert(_position, _item);
                             ProductModel baseTitleModel = new ProductModel { Id = _item.ProductId };
@@ -292,19 +293,20 @@ namespace GarteVel.Droid.Adapter.CRM
                                               true, _item.PriceUnit, _item.UOMId);
                                 if (_createOrderlineViewModel.ProductItem != null)
                                 {
-                                    _item.ALTQuantity = _createOrderlineViewModel.ProductItem.ALTQuantity;
+                                    item.ALTQuantity = _createOrderlineViewModel.ProductItem.ALTQuantity;
                                 }
-                                await _createOrderlineViewModel.ProductSelected(baseTitleModel, _priceList, false, Convert.ToDouble(qty), _item.PriceUnitPerSqFt, _item.Discount, _item.DiscountFixed, _item.ALTQuantity,
-                                                                _item.UOMId, _item.Discount2, _item.PriceUnit, "price_unit", true, _item.PriceUnit, 0);
+                                await _createOrderlineViewModel.ProductSelected(baseTitleModel, _priceList, false, Convert.ToDouble(qty), item.PriceUnitPerSqFt, item.Discount, item.DiscountFixed, item.ALTQuantity,
+                                                                item.UOMId, item.Discount2, item.PriceUnit, "price_unit", true, item.PriceUnit, 0);
                             }
                             // The total and discount are taken from the view model's last result.
                             // When ProductItem is null, the shown total stays as it was.
                             if (_createOrderlineViewModel.ProductItem != null)
                             {
-                                txtTotal.Text = string.Format("{0} {1}", "₹", _createOrderlineViewModel.ProductItem.PriceSubtotal);
-                                _item.PriceSubtotal = _createOrderlineViewModel.ProductItem.PriceSubtotal;
+                                if (_item == item)
+                                    txtTotal.Text = string.Format("{0} {1}", "₹", _createOrderlineViewModel.ProductItem.PriceSubtotal);
+                                item.PriceSubtotal = _createOrderlineViewModel.ProductItem.PriceSubtotal;
 
-                                _item.DiscountAmount = _createOrderlineViewModel.ProductItem.DiscountAmount;
+                                item.DiscountAmount = _createOrderlineViewModel.ProductItem.DiscountAmount;
                             }
                         }
 
