@@ -100,8 +100,8 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// Replaces the list and redraws every row. Holders that already exist keep the list
-        /// reference they were created with.
+        /// Replaces the list and redraws every row. Holders that already exist take this list
+        /// from the adapter when a row button is tapped.
         /// </summary>
         public void UpdateItems(List<LeadScheduleModel> lstLeadSchedule)
         {
@@ -245,6 +245,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 {
                     // Position and schedule id are saved in fields because the confirmation
                     // callback runs later, after the alert closes.
+                    _lstLeadSchedule = _leadDetailsScheduleAdapter._lstLeadSchedule;
                     cancelId = (int)(sender as RelativeLayout).Tag;
                     scheduleid = _lstLeadSchedule[cancelId].Id;
                     Utils.ShowAlert(_activity, _activity.Resources.GetString(Resource.String.lead_scheduler_cancel_confirmation), _activity.Resources.GetString(Resource.String.Ok), _activity.Resources.GetString(Resource.String.lbl_cancel), Cancelclick, _activity.Resources.GetString(Resource.String.MessageSchedulerCancelConfirmationInformation));
@@ -318,6 +319,7 @@ namespace GarteVel.Droid.Adapter.CRM
             {
                 try
                 {
+                    _lstLeadSchedule = _leadDetailsScheduleAdapter._lstLeadSchedule;
                     var pos = (int)(sender as RelativeLayout).Tag;
                     var intent = new Intent(_activity, typeof(ScheduleActivity));
                     intent.AddFlags(ActivityFlags.SingleTop);
@@ -358,6 +360,7 @@ namespace GarteVel.Droid.Adapter.CRM
             {
                 try
                 {
+                    _lstLeadSchedule = _leadDetailsScheduleAdapter._lstLeadSchedule;
                     var pos = (int)(sender as RelativeLayout).Tag;
                     var dialog = new Android.App.Dialog(_activity);
                     // Feature 1 is Android's no-title window feature. It must be requested before
@@ -557,8 +560,8 @@ namespace GarteVel.Droid.Adapter.CRM
                     var txtAssignToDetail = (TextView)dialog.FindViewById(Resource.Id.txtAssignToDetail);
                     var txtDueLabel = (TextView)dialog.FindViewById(Resource.Id.txtDueLabel);
                     var txtDueToDetail = (TextView)dialog.FindViewById(Resource.Id.txtDueToDetail);
-                    imgUserIcon = (ImageView)dialog.FindViewById(Resource.Id.imgUserIcon);
-                    txtDescription = (TextView)dialog.FindViewById(Resource.Id.txtDescription);
+                    var imgUserIcon = (ImageView)dialog.FindViewById(Resource.Id.imgUserIcon);
+                    var txtDescription = (TextView)dialog.FindViewById(Resource.Id.txtDescription);
                     var txtSummary = (TextView)dialog.FindViewById(Resource.Id.txtSummary);
                     var lnrDesc = (LinearLayout)dialog.FindViewById(Resource.Id.lnrDesc);
                     var svDescription = (ScrollView)dialog.FindViewById(Resource.Id.svDescription);
