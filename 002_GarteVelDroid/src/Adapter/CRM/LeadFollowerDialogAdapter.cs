@@ -235,6 +235,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     // The position is read before any await, because _position is a shared field
                     // that another tap can overwrite.
                     _position = (int)(sender as LinearLayout).Tag;
+                    UserSearchModel selectedUser = _lstLeadSearchFollower[_position];
                     if (Utils.IsNetworkAvailable)
                     {
                         bool IsAlreadyFollower;
@@ -249,7 +250,7 @@ namespace GarteVel.Droid.Adapter.CRM
                             IsAlreadyFollower = await _followerDialog._leadDetailViewModel.FollowLeadAsync(_lstLeadSearchFollower[_position].Id);
                             if (IsAlreadyFollower)
                             {
-                                _followerDialog.AddFollower(_lstLeadSearchFollower[_position]);
+                                _followerDialog.AddFollower(selectedUser);
                             }
                         }
                         else
@@ -278,12 +279,13 @@ namespace GarteVel.Droid.Adapter.CRM
                 if(Utils.IsNetworkAvailable)
                 {
                     bool isUnFollow;
-                    // This runs across an await. If the list changes during that time, _position
-                    // may point at a different follower when RemoveAt runs.
-                    isUnFollow = await _followerDialog._leadDetailViewModel.UnFollowLeadAsync(_lstLeadFollower[_position].UserId);
+                    // This runs across an await, so the tapped follower is kept and removed by
+                    // reference rather than by position.
+                    LeadFollowerModel selectedFollower = _lstLeadFollower[_position];
+                    isUnFollow = await _followerDialog._leadDetailViewModel.UnFollowLeadAsync(selectedFollower.UserId);
                     if (isUnFollow)
                     {
-                        _lstLeadFollower.RemoveAt(_position);
+                        _lstLeadFollower.Remove(selectedFollower);
                         NotifyDataSetChanged();
                     }
                 }
