@@ -82,9 +82,8 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// An unrecognised MessageType returns its position as the view type. Positions 2, 3 and 4
-        /// would collide with the known types, and OnCreateViewHolder returns null for any other
-        /// value.
+        /// An unrecognised MessageType is shown with the notification layout, so every position
+        /// maps to one of the known view types.
         /// </summary>
         public override int GetItemViewType(int position)
         {
@@ -95,7 +94,7 @@ namespace GarteVel.Droid.Adapter.CRM
             else if (_lstLeadMessage[position].MessageType == Helpers.MessageType.Email)
                  return ITEM_TYPE_EMAIL;
             else
-                 return position;
+                 return ITEM_TYPE_NOTIFICATION;
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
