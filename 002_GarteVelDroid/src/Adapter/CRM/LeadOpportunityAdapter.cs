@@ -81,12 +81,17 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// The header id is the HeaderKey string itself. Items with equal keys fall under one
-        /// header.
+        /// The header id is the position where the run of items sharing this HeaderKey starts.
+        /// Items with equal keys fall under one header.
         /// </summary>
-        public string GetHeaderId(int position)
+        public long GetHeaderId(int position)
         {
-            return _lstLeadsOpportunity[position].HeaderKey;
+            int start = position;
+            while (start > 0 && _lstLeadsOpportunity[start - 1].HeaderKey == _lstLeadsOpportunity[position].HeaderKey)
+            {
+                start--;
+            }
+            return start;
         }
 
         public override int Count
