@@ -110,15 +110,17 @@ namespace GarteVel.Droid.Adapter.CRM
 
         /// <summary>
         /// The stage change request is awaited before the activity updates its stage display with
-        /// the tapped id and position. The boolean result is not checked, so the display updates
-        /// whatever the server answered.
+        /// the tapped id and position. The display updates only when the stage change succeeded.
         /// </summary>
         private async void TxtStage_Click(object sender, EventArgs e)
         {
             try
             {
                 bool is_Stage_Change = await (_context as GarteVel.Droid.Activity.CRM.LeadsOpportunityDetailActivity)._opportunityViewModel.ChangeStageAsync(item.Id);
-                (_context as GarteVel.Droid.Activity.CRM.LeadsOpportunityDetailActivity).LeadStageValue(item.Id, _position);
+                if (is_Stage_Change)
+                {
+                    (_context as GarteVel.Droid.Activity.CRM.LeadsOpportunityDetailActivity).LeadStageValue(item.Id, _position);
+                }
             }
             catch (Exception ex)
             {
