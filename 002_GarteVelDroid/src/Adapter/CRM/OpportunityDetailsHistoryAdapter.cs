@@ -111,8 +111,7 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// Unknown message types return their position as the view type, which matches none of the
-        /// constants above.
+        /// Unknown message types are shown with the notification row type.
         /// </summary>
         public override int GetItemViewType(int position)
         {
@@ -130,7 +129,7 @@ namespace GarteVel.Droid.Adapter.CRM
             }
             else
             {
-                return position;
+                return ITEM_TYPE_NOTIFICATION;
             }
         }
 
