@@ -222,7 +222,8 @@ namespace GarteVel.Droid.Adapter.CRM
             {
                 if (_isSearch)
                 {
-                    pos = (int)(sender as LinearLayout).Tag;
+                    int pos = (int)(sender as LinearLayout).Tag;
+                    var searchUser = _lstOpportunitySearchFollower[pos];
                     if (!Utils.IsNetworkAvailable)
                     {
                         // With no network the tap is silently ignored.
@@ -233,9 +234,9 @@ namespace GarteVel.Droid.Adapter.CRM
                     // and the fragment is only updated if that call succeeds.
                     if (lst.Count == 0)
                     {
-                        if (await (_context as LeadsOpportunityDetailActivity)._opportunityViewModel.FollowOpportunityAsync(_lstOpportunitySearchFollower[pos].Id))
+                        if (await (_context as LeadsOpportunityDetailActivity)._opportunityViewModel.FollowOpportunityAsync(searchUser.Id))
                         {
-                            _opportunityFollowerDialogFragment.AddFollower(_lstOpportunitySearchFollower[pos]);
+                            _opportunityFollowerDialogFragment.AddFollower(searchUser);
                         }
                     }
                     else
@@ -261,16 +262,17 @@ namespace GarteVel.Droid.Adapter.CRM
         {
             try
             {
-                pos = (int)(sender as ImageView).Tag;
+                int pos = (int)(sender as ImageView).Tag;
                 if (!Utils.IsNetworkAvailable)
                 {
                     return;
                 }
                 // Assumes _context is a LeadsOpportunityDetailActivity. Any other activity gives a
                 // null here, and the resulting exception is logged.
-                if (await (_context as LeadsOpportunityDetailActivity)._opportunityViewModel.UnFollowOpportunityAsync(_lstOpportunityFollow[pos].UserId))
+                var follower = _lstOpportunityFollow[pos];
+                if (await (_context as LeadsOpportunityDetailActivity)._opportunityViewModel.UnFollowOpportunityAsync(follower.UserId))
                 {
-                    _lstOpportunityFollow.RemoveAt(pos);
+                    _lstOpportunityFollow.Remove(follower);
                     NotifyDataSetChanged();
                 }
             }
