@@ -24,7 +24,7 @@ namespace GarteVel.Droid.Adapter.CRM
         public QuotationModel quotation { get; set; }
     }
     /// <summary>
-    /// Quotations shown under sticky headers. The header id is the item's HeaderKey, so items with
+    /// Quotations shown under sticky headers. The header id is derived from the item's HeaderKey, so items with
     /// the same key have to sit next to each other to form one group.
     /// </summary>
     public class QuotationAdapter : BaseAdapter<QuotationItem>, IStickyListHeadersAdapter
@@ -54,12 +54,15 @@ namespace GarteVel.Droid.Adapter.CRM
         }
 
         /// <summary>
-        /// Uses the string key as the group id. A change in key between neighbouring rows starts a
-        /// new header.
+        /// Uses the position of the first row in the run of equal keys as the group id. A change in key
+        /// between neighbouring rows starts a new header.
         /// </summary>
-        public string GetHeaderId(int position)
+        public long GetHeaderId(int position)
         {
-            return _lstQuotation[position].HeaderKey;
+            int first = position;
+            while (first > 0 && _lstQuotation[first - 1].HeaderKey == _lstQuotation[position].HeaderKey)
+                first--;
+            return first;
         }
 
         public void updateItem(List<QuotationItem> lstQuotation)
