@@ -528,7 +528,8 @@ namespace GarteVel.Droid.Adapter.CRM
                 if (_isSearch)
                 {
                     // The position is read before the network check and stored in the shared pos
-                    // field, which a later tap can overwrite while the await is pending.
+                    // field; the tapped user is taken from it before the await, so a later tap
+                    // cannot change who is added.
                     pos = (int)((LinearLayout)sender).Tag;
 
                     if (!Utils.IsNetworkAvailable) return;
@@ -539,10 +540,11 @@ namespace GarteVel.Droid.Adapter.CRM
                     if (result.Count == 0)
                     {
 
-                        bool isSuccess = await (_context as QuotationDetailsActivity)._quotationViewModel.FollowQuotationAsync(_lstSearchFollower[pos].Id);
+                        UserSearchModel selectedUser = _lstSearchFollower[pos];
+                        bool isSuccess = await (_context as QuotationDetailsActivity)._quotationViewModel.FollowQuotationAsync(selectedUser.Id);
                         if (isSuccess)
                         {
-                            _quotationFollowerDialog.AddFollower(_lstSearchFollower[pos]);
+                            _quotationFollowerDialog.AddFollower(selectedUser);
                         }
                     }
                     else
@@ -567,13 +569,14 @@ namespace GarteVel.Droid.Adapter.CRM
 
                 if (!Utils.IsNetworkAvailable) return;
 
-                bool isSuccess = await (_context as QuotationDetailsActivity)._quotationViewModel.UnFollowQuotationAsync(_lstQuotationFollow[pos].UserId);
+                QuotationFollowerModel selectedFollower = _lstQuotationFollow[pos];
+                bool isSuccess = await (_context as QuotationDetailsActivity)._quotationViewModel.UnFollowQuotationAsync(selectedFollower.UserId);
                 if (isSuccess)
                 {
 
-                    // RemoveAt uses the position saved at tap time. The indexes of the rows after
+                    // Remove uses the follower captured at tap time. The indexes of the rows after
                     // it shift down, and NotifyDataSetChanged rebinds their tags.
-                    _lstQuotationFollow.RemoveAt(pos);
+                    _lstQuotationFollow.Remove(selectedFollower);
                     NotifyDataSetChanged();
 
                 }
