@@ -216,13 +216,14 @@ namespace GarteVel.Droid.Adapter.Employee
                     
                     // A match on UserId against the search result's Id means that person already
                     // follows the employee.
-                    var searchData =  _lstSearchEmployeeFollow.Where(x=>x.UserId.Equals(_lstSearchFollower[pos].Id)).ToList();
+                    var tappedUser = _lstSearchFollower[pos];
+                    var searchData =  _lstSearchEmployeeFollow.Where(x=>x.UserId.Equals(tappedUser.Id)).ToList();
                     if (searchData.Count == 0) {
-						bool result = await _employeeFollowerDialogFragment._employeeDetailViewModel.FollowEmployeeAsync( _lstSearchFollower[pos].Id);
+						bool result = await _employeeFollowerDialogFragment._employeeDetailViewModel.FollowEmployeeAsync( tappedUser.Id);
 						// The fragment is told about the new follower only after the server call
 						// reports success.
 						if (result) 
-							_employeeFollowerDialogFragment.AddFollower(_lstSearchFollower[pos]);
+							_employeeFollowerDialogFragment.AddFollower(tappedUser);
                     }else{
 						_employeeFollowerDialogFragment.RefreshData();
                     }
@@ -246,10 +247,11 @@ namespace GarteVel.Droid.Adapter.Employee
 
                 // Position is read from the tag before the await, so a tap uses the row it was
                 // bound to at the time of the tap.
-                bool result = await _employeeFollowerDialogFragment._employeeDetailViewModel.UnFollowEmployeeAsync(_lstEmployeeFollow[pos].UserId);
+                var follower = _lstEmployeeFollow[pos];
+                bool result = await _employeeFollowerDialogFragment._employeeDetailViewModel.UnFollowEmployeeAsync(follower.UserId);
                 if (result){ 
 					// The list is changed only on success, so on failure the row stays visible.
-					_lstEmployeeFollow.RemoveAt(pos);
+					_lstEmployeeFollow.Remove(follower);
 					NotifyDataSetChanged();
 				}	
             }
