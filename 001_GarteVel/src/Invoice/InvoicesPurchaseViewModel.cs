@@ -36,8 +36,8 @@ namespace GarteVel.Invoice
             }
         }
         /// <summary>
-        /// Filled only by LoadInvoicesPurchaseGroupByStagesApiAsync; GetListGroupBy reads it
-        /// without a null check, so that load must succeed first.
+        /// Filled only by LoadInvoicesPurchaseGroupByStagesApiAsync; until that load succeeds,
+        /// GetListGroupBy returns an empty list.
         /// </summary>
         public List<InvoicePurchaseGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
         public List<InvoicePurchaseModel> FilterItems { get; set; }
@@ -105,6 +105,7 @@ namespace GarteVel.Invoice
         public List<GroupByDictionary> GetListGroupBy(GroupByType groupByType)
         {
             List<GroupByDictionary> lstDic = new List<GroupByDictionary>();
+            if (_opportunityOpportunityGroupByStagesitem == null) return lstDic;
             // Called with no search text, so this resets FilterItems to all of Items and drops any
             // earlier category or search filter before grouping.
             FilterData();
