@@ -286,7 +286,10 @@ namespace GarteVel.Tests
             // With the accounting group the sheet offers printing only.
             Assert.Equal(new[] { "Print" }, Screen.Texts("txtName"));
 
+            // The button opens the action sheet; Print is tapped there.
             Device.Tap("fabLeadMore");
+            Assert.True(Assert.IsType<InvoiceDetailActivity>(Device.TopActivity).IsFabExpanded);
+            TapAction("Print");
 
             var screen = Device.Screen();
             Assert.Contains("intent for another app: Intent { act=android.intent.action.VIEW", screen);
