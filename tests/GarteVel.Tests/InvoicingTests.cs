@@ -125,6 +125,23 @@ namespace GarteVel.Tests
             Assert.Contains("Bella Billing", tabs);
             Assert.Contains("INV/2020/0001", Screen.Texts("textInvoiceNumber"));
             Assert.DoesNotContain("INV/2020/0101", Screen.Texts("textInvoiceNumber"));
+            // A search narrows the tab's group: Azure's paid invoice is Bella's, not the Administrator's.
+            Device.Type("edtSearchView", "Azure");
+            Assert.Equal(new[] { "Azure Interior" }, Screen.Texts("textPartnerTitle").Distinct());
+            Assert.DoesNotContain("INV/2020/0101", Screen.Texts("textInvoiceNumber"));
+            Device.Tap("imgCloseSearch");
+
+            // Two status filters are alternatives in the groups too, as in the list.
+            Device.Tap("imgsearch");
+            Device.Tap("ripple_distChannel", Array.IndexOf(Screen.Texts("txt_filter_name"), "Draft"));
+            Device.Tap("ripple_distChannel", Array.IndexOf(Screen.Texts("txt_filter_name"), "Paid"));
+            Device.Tap("btn_apply");
+            Device.Tap("imgfilter");
+            Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Status"));
+            tabs = Device.Screen().Split('\n').Single(l => l.Contains("tabs: TabLayout"));
+            Assert.Contains("draft", tabs);
+            Assert.Contains("paid", tabs);
+            Assert.DoesNotContain("open", tabs);
             Assert.Empty(Alerts());
         }
 
@@ -147,6 +164,9 @@ namespace GarteVel.Tests
             Device.Tap("rippleInvoiceGroupBy", Array.IndexOf(Screen.Texts("txtInvoiceGroupByName"), "Salesperson"));
             Device.Tap("tabsInvoicePurchase", 1);
             Assert.Contains("tabsInvoicePurchase: TabLayout Administrator | *Marc Demo", Device.Screen());
+            Assert.Equal(new[] { "draft" }, Screen.Texts("textState"));
+            // A search narrows the tab's group: Wood Corner's open bill is the Administrator's.
+            Device.Type("edtSearchView", "Wood");
             Assert.Equal(new[] { "draft" }, Screen.Texts("textState"));
             Assert.Empty(Alerts());
         }
@@ -173,6 +193,12 @@ namespace GarteVel.Tests
             Assert.Contains("Azure Interior", Screen.Texts("txtName"));
             Assert.DoesNotContain("draft", Screen.Texts("txtStatus"));
             Assert.DoesNotContain("Deco Addict", Screen.Texts("txtName"));
+            // A new invoice from the contact's invoices has the contact as its customer.
+            Device.Tap("fabInvoices");
+            Assert.IsType<CreateInvoiceActivity>(Device.TopActivity);
+            Assert.Equal(new[] { "Azure Interior" }, Screen.Texts("txt_customer_name"));
+            Device.Back();
+
             Device.Type("txtSearch", "Brandon");
             Assert.Equal(new[] { "Brandon Freeman" }, Screen.Texts("txtName").Distinct());
             Assert.Empty(Alerts());
