@@ -48,6 +48,7 @@ namespace GarteVel.Droid.Activity.Invoice
         private SaleTabAdapter _saleTabAdapter;
         private RelativeLayout rltNoInternet;
         private ProgressBar progress_bar;
+        private EventHandler retryClickHandler;
         private TabLayout _tabsSale;
         private FrameLayout frame;
         private bool IsFromActivity;
@@ -373,8 +374,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = Android.Views.ViewStates.Gone;
                     rltNoInternet.Visibility = Android.Views.ViewStates.Visible;
-                    // This handler is added each time a load runs while offline.
-                    lnrTapToRetry.Click += delegate
+                    // This handler is added once, by the first load that runs while offline.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = delegate
                     {
                         progress_bar.Visibility = Android.Views.ViewStates.Visible;
                         Action action = () =>
