@@ -287,6 +287,10 @@ namespace GarteVel.Tests
             Pick("Wood", "lstTaxes");
             Device.Menu("action_done");
             Assert.Equal(new[] { "Large Desk", "Office Chair (Wood)" }, Screen.Texts("txtProductName"));
+            Device.Tap("rltPlusNew", 1);
+            Device.Tap("rltMinusNew", 1);
+            Device.Tap("rltMinusNew", 1); // minus at 1 keeps the line at 1, on screen and when saved
+            Assert.Equal(new[] { "2", "1" }, Screen.Texts("txtQuantity"));
             Device.Tap("lytNext");
             Device.Tap("lytNext");
 
