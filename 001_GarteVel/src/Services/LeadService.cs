@@ -367,7 +367,7 @@ namespace GarteVel.Services
                 if (result.Status == StatusType.Success)
                 {
                     var currentLead = await GetLeadById(leadId);
-                    if (currentLead.Status == StatusType.Success && currentLead.Result != null)
+                    if (currentLead != null && currentLead.Status == StatusType.Success && currentLead.Result != null)
                     {
                         // MessageFollowerIds comes from the freshly read lead, so it already
                         // includes the followers just added.
@@ -446,7 +446,7 @@ namespace GarteVel.Services
                 else
                 {
                     var currentLead = await GetLeadById(leadId);
-                    if (currentLead.Status == StatusType.Success && currentLead.Result != null)
+                    if (currentLead != null && currentLead.Status == StatusType.Success && currentLead.Result != null)
                     {
                         await GetLeadMessageByMessageIds(leadId, currentLead.Result.MessageIds.ToArray());
                     }
@@ -472,7 +472,7 @@ namespace GarteVel.Services
                 if (result != null && result.Status == StatusType.Success)
                 {
                     var currentLead = await GetLeadById(leadId);
-                    if (currentLead.Status == StatusType.Success && currentLead.Result != null)
+                    if (currentLead != null && currentLead.Status == StatusType.Success && currentLead.Result != null)
                     {
                         await GetLeadMessageByMessageIds(leadId, currentLead.Result.MessageIds.ToArray());
                     }
@@ -502,7 +502,7 @@ namespace GarteVel.Services
                 if (result != null && result.Status == StatusType.Success)
                 {
                     var currentLead = await GetLeadById(leadId);
-                    if (currentLead.Status == StatusType.Success && currentLead.Result != null)
+                    if (currentLead != null && currentLead.Status == StatusType.Success && currentLead.Result != null)
                     {
                         await GetLeadMessageByMessageIds(leadId, currentLead.Result.MessageIds.ToArray());
                         await GetLeadsSchedulesByIds(leadId, currentLead.Result.ActivityIds.ToArray());
