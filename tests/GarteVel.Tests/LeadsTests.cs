@@ -176,6 +176,20 @@ namespace GarteVel.Tests
             Assert.IsType<LeadHistoryActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Sent the catalogue by mail.", "Ravi asked for a catalogue." }, Screen.Texts("txtAttachmentsDescription"));
             Assert.Equal(new[] { "Lead created" }, Screen.Texts("txtBody"));
+
+            // Offline the history shows the stored messages.
+            Device.Back();
+            try
+            {
+                Device.SetNetwork(false);
+                Device.Tap("rltHistoryLine");
+                Assert.Equal(new[] { "Sent the catalogue by mail.", "Ravi asked for a catalogue." }, Screen.Texts("txtAttachmentsDescription"));
+                Assert.Equal(new[] { "Lead created" }, Screen.Texts("txtBody"));
+            }
+            finally
+            {
+                Device.SetNetwork(true);
+            }
             Assert.Empty(Device.Alerts);
         }
 
@@ -347,6 +361,15 @@ namespace GarteVel.Tests
 
             Assert.IsType<CreateLeadActivity>(Device.TopActivity);
             Assert.Equal(0, ChipIndex(name));
+
+            // Reopened with that tag, a tag picked before a search stays picked.
+            Device.Tap("layoutTag");
+            Device.Tap("-", ChipIndex(name + " bar"));
+            Device.Type("searchText", "bar");
+            Device.Tap("imgCloseSearch");
+            Device.Tap("imgSave");
+            Assert.True(ChipIndex(name) >= 0);
+            Assert.True(ChipIndex(name + " bar") >= 0);
             Assert.Single(await Find("crm.lead.tag", new JArray { new JArray("name", "=", name) }, "id"));
             Assert.Single(await Find("crm.lead.tag", new JArray { new JArray("name", "=", name + " bar") }, "id"));
             Assert.Single(await Find("crm.lead.tag", new JArray { new JArray("name", "=", "Software") }, "id"));
