@@ -339,8 +339,8 @@ namespace GarteVel.ViewModels
 		}
 
 		/// <summary>
-		/// The result is set only when the user confirms; choosing No leaves the returned task
-		/// pending.
+		/// The result is set from the dialog callback; choosing No completes the returned task
+		/// with false.
 		/// </summary>
 		public async Task<bool> DeleteOpportunityAsync()
 		{
@@ -390,6 +390,8 @@ namespace GarteVel.ViewModels
 							 tcs.TrySetResult(false);
 						 }
 					 }
+					 else
+						 tcs.SetResult(false);
 				 }, "");
 
 				return await tcs.Task;
