@@ -463,6 +463,7 @@ namespace GarteVel.ViewModels
 			}
 			catch (Exception ex)
 			{
+				LoadingIndicator.Dismiss();
 				ex.LogException();
 			}
 		}
