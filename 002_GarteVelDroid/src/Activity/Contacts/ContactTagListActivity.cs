@@ -35,7 +35,7 @@ namespace GarteVel.Droid.Activity.Contacts
         List<ContactTagModel> _lstSearchTags;
         List<ContactTagModel> _lstSelectedTags;
 
-        bool _isDetails, _isNotBack;
+        bool _isDetails, _isNotBack, _isRetryHooked;
 
         //No Internet Access
         RelativeLayout rltNoInternet;
@@ -399,8 +399,9 @@ namespace GarteVel.Droid.Activity.Contacts
                     lnrLoaderView.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
                     // A tap on retry shows the progress bar for 2000 ms, then tries the load
-                    // again. If the device is still offline, another retry handler is added to the
-                    // same view.
+                    // again. The handler is added on the first offline pass only.
+                    if (_isRetryHooked) return;
+                    _isRetryHooked = true;
                     lnrTapToRetry.Click += (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
