@@ -283,7 +283,15 @@ namespace GarteVel.Droid.Activity.Leave
                     {
                         for (int i = 0; i < data.ClipData.ItemCount; i++)
                         {
-                            _lstGallery.Add(new GalleryImageModel { Image = GarteVel.Droid.Utils.GetPathToImage(this, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://", "")) });
+                            // A video among several picked items keeps a thumbnail and its file, as a single pick does.
+                            var itemUri = data.ClipData.GetItemAt(i).Uri;
+                            if (GarteVel.Droid.Utils.IsIntentTypeVideo(GarteVel.Droid.Utils.GetMimeType(this, itemUri)))
+                            {
+                                var videoPath = GarteVel.Droid.Utils.GetPathToImage(this, itemUri.ToString()).Replace("file://", "");
+                                _lstGallery.Add(new GalleryImageModel { Image = GarteVel.Droid.Utils.getThumnailPath(videoPath), ImageUrl = videoPath, IsVideo = true });
+                            }
+                            else
+                                _lstGallery.Add(new GalleryImageModel { Image = GarteVel.Droid.Utils.GetPathToImage(this, itemUri.ToString().Replace("file://", "")) });
                         }
                     }
                     else
@@ -330,10 +338,15 @@ namespace GarteVel.Droid.Activity.Leave
                 // Attachment
                 if (requestCode == 3 && resultCode == Result.Ok)
                 {
-                    var uri = data.Data;
-                    var docPath = GarteVel.Droid.Utils.getPDFPath(this, uri);
-
-                    _lstAttach.Add(new GalleryImageModel { Image = docPath });
+                    // Several picked documents come in ClipData, a single one in Data.
+                    var uris = new List<Android.Net.Uri>();
+                    if (data.ClipData != null)
+                        for (int i = 0; i < data.ClipData.ItemCount; i++)
+                            uris.Add(data.ClipData.GetItemAt(i).Uri);
+                    else
+                        uris.Add(data.Data);
+                    foreach (var uri in uris)
+                        _lstAttach.Add(new GalleryImageModel { Image = GarteVel.Droid.Utils.getPDFPath(this, uri) });
                     UpdateAttachBadgeCount();
 
                 }
@@ -1183,6 +1196,7 @@ namespace GarteVel.Droid.Activity.Leave
             {
                 if (GarteVel.Droid.Utils.IsNetworkAvailable)
                 {
+                    _leaveDetailViewModel.MessageAttachments.Clear();
                     // Camera and gallery images are resized to 400 by 400 before base64 encoding.
                     // Videos and file attachments are encoded at full size.
                     if (_lstCamera.Count > 0)
@@ -1234,9 +1248,8 @@ namespace GarteVel.Droid.Activity.Leave
                         }
                     }
 
-                    // Attachments build up in the view model's list and are cleared only after a
-                    // successful send. After a failure the local lists and badges are left as they
-                    // were.
+                    // The view model's list is rebuilt on each send and cleared after a successful
+                    // one. After a failure the local lists and badges are left as they were.
                     var complete = await _leaveDetailViewModel.SendMessage(edtWrite.Text);
                     if (complete)
                     {
@@ -1263,8 +1276,7 @@ namespace GarteVel.Droid.Activity.Leave
         {
             try
             {
-                // The photo is written to a fixed file under external storage, so every capture
-                // writes to the same path.
+                // Each photo is written to a new file under external storage.
                 var dirPath = global::Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/GarteVel/";
 
                 Java.IO.File directory = new Java.IO.File(dirPath);
@@ -1273,7 +1285,7 @@ namespace GarteVel.Droid.Activity.Leave
                     directory.Mkdirs();
                 }
                 Intent intent = new Intent(MediaStore.ActionImageCapture);
-                _filename = dirPath + "GarteVel.jpg";
+                _filename = dirPath + "GarteVel_" + DateTime.Now.Ticks + ".jpg";
                 photo = new Java.IO.File(_filename);
                 if (photo != null)
                 {
