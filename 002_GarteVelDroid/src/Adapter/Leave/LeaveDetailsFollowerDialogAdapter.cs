@@ -231,15 +231,16 @@ namespace GarteVel.Droid.Adapter.Leave
 					{
 						// Matches the search user's Id against follower UserId to detect an
 						// existing follow.
-						var lstFol = _lstSearchLeaveFollow.Where(x => x.UserId.Equals(_lstSearchFollower[pos].Id)).ToList();
+						var tappedUser = _lstSearchFollower[pos];
+						var lstFol = _lstSearchLeaveFollow.Where(x => x.UserId.Equals(tappedUser.Id)).ToList();
 						if (lstFol.Count == 0)
 						{
-							var result = await _leaveDetailsFollowerDialogFragment._leaveDetailViewModel.FollowLeaveAsync(_lstSearchFollower[pos].Id);
+							var result = await _leaveDetailsFollowerDialogFragment._leaveDetailViewModel.FollowLeaveAsync(tappedUser.Id);
 							if (result)
 							{
 								// The fragment updates its follower list only after the server
 								// reports success.
-								_leaveDetailsFollowerDialogFragment.AddFollower(_lstSearchFollower[pos]);
+								_leaveDetailsFollowerDialogFragment.AddFollower(tappedUser);
 							}
 						}
 						else {
@@ -262,15 +263,16 @@ namespace GarteVel.Droid.Adapter.Leave
 		{
 			try
 			{
-				// Position comes from the tag set at bind time; the list is indexed again after
-				// the await, so it must not change in between.
+				// Position comes from the tag set at bind time; the follower is taken before the
+				// await and removed by reference after it.
 				pos = (int)(sender as ImageView).Tag;
 				if (Utils.IsNetworkAvailable)
 				{
-					var result = await _leaveDetailsFollowerDialogFragment._leaveDetailViewModel.UnFollowLeaveAsync(_lstLeaveFollow[pos].UserId);
+					var follower = _lstLeaveFollow[pos];
+					var result = await _leaveDetailsFollowerDialogFragment._leaveDetailViewModel.UnFollowLeaveAsync(follower.UserId);
 					if (result)
 					{
-						_lstLeaveFollow.RemoveAt(pos);
+						_lstLeaveFollow.Remove(follower);
 						NotifyDataSetChanged();
 					}
 				}
