@@ -149,6 +149,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                ex.LogException();
+               LoadingIndicator.Dismiss();
             }
 
             return false;

@@ -445,14 +445,18 @@ namespace GarteVel.ViewModels
                             taskCompletion.SetResult(false);
                         }
                     }
+                    else
+                    {
+                        taskCompletion.SetResult(false);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
+                taskCompletion.TrySetResult(false);
             }
-            // If an exception is caught above before the source is set, this await does not
-            // complete.
             return await taskCompletion.Task;
         }
 
@@ -547,10 +551,12 @@ namespace GarteVel.ViewModels
                         }
                         LoadingIndicator.Show("Loading...");
 
+                        try
+                        {
                         using (ContactService objService = new ContactService())
                         {
-                            // Item must be non-null here; it is resolved from RefId through the
-                            // local store.
+                            // Item is resolved from RefId through the local store; a null Item
+                            // throws into the catch below.
                             ServiceResult<bool> objServiceResult = await objService.DeleteContact(Item.Id);
                             LoadingIndicator.Dismiss();
                             if (objServiceResult != null)
@@ -569,6 +575,17 @@ namespace GarteVel.ViewModels
                                     }
                                 }
                             }
+                            else
+                            {
+                                taskCompletion.SetResult(false);
+                            }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            ex.LogException();
+                            LoadingIndicator.Dismiss();
+                            taskCompletion.TrySetResult(false);
                         }
                     }
                 });
@@ -612,6 +629,7 @@ namespace GarteVel.ViewModels
             catch (Exception ex)
             {
                 ex.LogException();
+                LoadingIndicator.Dismiss();
             }
         }
         public async Task LoadFiscalPositionApiAsync()
