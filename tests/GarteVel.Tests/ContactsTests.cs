@@ -236,6 +236,17 @@ namespace GarteVel.Tests
             var tags = (await app.CallKwAsync("res.partner.category", "read", saved["category_id"], new JArray("name"))).Select(t => (string)t["name"]);
             Assert.Equal(new[] { "Prospect", tag }, tags.OrderBy(t => t == tag));
 
+            // A chip tapped off before a search stays off.
+            Device.Menu("action_edit");
+            Device.Tap("rltGstinLayout");
+            Device.Type("searchEmailList", "Prospect");
+            Device.Tap("-", 0);
+            Device.Type("searchEmailList", "");
+            Device.Tap("imgDone");
+            Device.Menu("action_save");
+            saved = await Partner(name, "id", "category_id");
+            Assert.Equal(new[] { tag }, (await app.CallKwAsync("res.partner.category", "read", saved["category_id"], new JArray("name"))).Select(t => (string)t["name"]));
+
             Device.Menu("action_edit");
             Device.Tap("btnDeleteContact");
             Assert.Equal(LocalizationResources.DeleteContactAlert, Device.Alerts.Last());

@@ -236,6 +236,8 @@ namespace GarteVel.Tests
             Device.Tap("layoutTag");
             Assert.Contains("Consultant [x]", Chips());
             TapChip("Employee");
+            Device.Type("searchText", "Con");
+            Device.Type("searchText", "");
             Device.Tap("imgDone");
             Device.Menu("action_done");
 

@@ -92,6 +92,24 @@ namespace GarteVel.Tests
             Assert.IsType<LeaveActivity>(Device.TopActivity);
             Assert.Equal(new[] { "20" }, Screen.Texts("txtNumberOfDayValue"));
             Assert.Equal(new[] { "Approved" }, Screen.Texts("txtStatusValue"));
+
+            // An employee who is no manager gets his own allocations too.
+            OpenLeaves("demo@sampleco.example", "demo");
+            Device.Tap("imgFilter");
+            Device.Tap("recyclerView", Array.IndexOf(Screen.Texts("txt_filter_name"), "Allocations"));
+            Device.Tap("btn_apply");
+            Assert.Equal(new[] { "20" }, Screen.Texts("txtNumberOfDayValue"));
+        }
+
+        [Fact]
+        public async Task ARequestOfAnEmployeeCategoryIsListedAndOpens()
+        {
+            SignIn();
+            int id = await Request(1, "Team offsite", "2099-10-01 03:30:00");
+            await app.CallKwAsync("hr.holidays", "write", new JArray(id), new JObject { ["category_id"] = 1 });
+            OpenTile();
+            TapRow("rcvLeave", "2099-10-01 03:30:00");
+            Assert.Equal(new[] { "Team offsite" }, Screen.Texts("txtLeaveName"));
         }
 
         [Fact]
