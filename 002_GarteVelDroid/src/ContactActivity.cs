@@ -49,7 +49,7 @@ namespace GarteVel.Droid
         LinearLayout lnrTapToRetry;
         ProgressBar progress_bar;
         ContactViewModel _contactViewModel;
-        bool IsFromActivity;
+        bool IsFromActivity, IsRetryHooked;
         Handler mUiHandler = new Handler();
         int previousCount = 0;
         int _currentCount = 0;
@@ -508,8 +508,10 @@ namespace GarteVel.Droid
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new retry handler is attached each time this runs offline and none is ever
-                    // removed, so one tap can start several loads.
+                    // The retry handler is attached on the first offline pass only, so one tap
+                    // starts one load.
+                    if (IsRetryHooked) return;
+                    IsRetryHooked = true;
                     lnrTapToRetry.Click += (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;

@@ -35,7 +35,7 @@ namespace GarteVel.Droid
     {
         private LinearLayout lnrEmptyView, lnrLoader, lnrListView;
         private SwipeRefreshLayout swipeRefreshLayoutEmployee;
-        bool refreshInProgress;
+        bool refreshInProgress, IsRetryHooked;
         EditText searchText;
         ImageView imgCloseSearch;
         RelativeLayout rltNoInternet;
@@ -278,12 +278,14 @@ namespace GarteVel.Droid
         {
             try
             {
-                // Offline: shows the retry panel and returns without loading. Each offline call
-                // adds one more retry handler, so one tap can start several loads.
+                // Offline: shows the retry panel and returns without loading. The retry handler
+                // is added on the first offline call only, so one tap starts one load.
                 if (!Utils.IsNetworkAvailable)
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
+                    if (IsRetryHooked) return;
+                    IsRetryHooked = true;
                     lnrTapToRetry.Click += (sender1, e1) =>
                            {
                                // The retry spinner hides after 2000 ms whether or not the load has

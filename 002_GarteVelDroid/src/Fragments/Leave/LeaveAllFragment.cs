@@ -32,6 +32,7 @@ namespace GarteVel.Droid.Fragments.Leave
         private SwipeRefreshLayout swipeRefreshLayout;
         private bool refreshInProgress;
         private bool _isMyTask;
+        private bool _isRetryHooked;
         private LeaveAdapter leaveadapter;
         private EditText edtSearchView;
         private ImageView imgClose;
@@ -75,6 +76,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 swipeRefreshLayout.SetColorSchemeColors(Utils.colorSchemes);
                 rltNoInternet = view.FindViewById<RelativeLayout>(Resource.Id.rltNoInternet);
                 lnrTapToRetry = view.FindViewById<LinearLayout>(Resource.Id.lnrTapToRetry);
+                _isRetryHooked = false;
                 progress_bar = view.FindViewById<ProgressBar>(Resource.Id.progress_bar);
                 progress_bar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
 
@@ -368,8 +370,10 @@ namespace GarteVel.Droid.Fragments.Leave
                     viewTab.Visibility = ViewStates.Visible;
                     rltNoInternet.Visibility = ViewStates.Visible;
 
-                    // A new Click handler is added on every offline attempt, so after n failures
-                    // one tap starts n reloads.
+                    // The Click handler is added on the first offline attempt on this view only,
+                    // so one tap starts one reload.
+                    if (_isRetryHooked) return;
+                    _isRetryHooked = true;
                     lnrTapToRetry.Click += (object sender1, EventArgs e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;

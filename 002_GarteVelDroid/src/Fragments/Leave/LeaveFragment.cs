@@ -33,6 +33,7 @@ namespace GarteVel.Droid.Fragments.Leave
         bool refreshInProgress;
         LeaveAdapter leaveadapter;
         private bool _isMyTask;
+        private bool _isRetryHooked;
         private EditText edtSearchView;
         private ImageView imgClose;
         private View viewTab;
@@ -83,6 +84,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 swipeRefreshLayout.SetColorSchemeColors(Utils.colorSchemes);
                 rltNoInternet = view.FindViewById<RelativeLayout>(Resource.Id.rltNoInternet);
                 lnrTapToRetry = view.FindViewById<LinearLayout>(Resource.Id.lnrTapToRetry);
+                _isRetryHooked = false;
                 progress_bar = view.FindViewById<ProgressBar>(Resource.Id.progress_bar);
                 progress_bar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
 
@@ -375,6 +377,9 @@ namespace GarteVel.Droid.Fragments.Leave
                     viewTab.Visibility = ViewStates.Visible;
                     rltNoInternet.Visibility = ViewStates.Visible;
 
+                    // The Click handler is added on the first offline attempt on this view only.
+                    if (_isRetryHooked) return;
+                    _isRetryHooked = true;
                     lnrTapToRetry.Click += (object sender1, EventArgs e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
