@@ -355,6 +355,9 @@ namespace GarteVel.Tests
             Device.Button("positive");
             Assert.Equal(new[] { "socket-plan.png", "walkthrough.mp4" }, (await Attachments(1406)).Select(f => (string)f["name"]));
             Assert.Equal(2, Regex.Matches(Device.Screen(), "imgRadiusAttach:").Count);
+            // The one image left opens alone, not in a pager that still holds the deleted one.
+            Device.Tap("imgRadiusAttach", 0);
+            Assert.IsType<FullScreenImageViewActivity>(Device.TopActivity);
         }
 
         [Fact]
