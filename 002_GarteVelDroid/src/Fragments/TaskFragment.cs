@@ -27,6 +27,7 @@ namespace GarteVel.Droid.Fragments
     public class TaskFragment : BaseFragment, AdapterView.IOnItemClickListener
     {
         LinearLayout lnrEmptyView, lnrLoader, lnrListView, lnrTapToRetry;
+        EventHandler tapToRetryHandler;
         ListView lstTask;
         SwipeRefreshLayout swipeRefreshLayout;
         bool refreshInProgress = false;
@@ -281,9 +282,10 @@ namespace GarteVel.Droid.Fragments
                     lnrLoader.Visibility = ViewStates.Gone;
                     viewTab.Visibility = ViewStates.Visible;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new click handler is added each time this runs while offline, so one tap
-                    // can start several retries.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The previous click handler is removed before a new one is added, so one tap
+                    // starts a single retry.
+                    lnrTapToRetry.Click -= tapToRetryHandler;
+                    lnrTapToRetry.Click += tapToRetryHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = () =>
