@@ -39,6 +39,7 @@ namespace GarteVel.Droid.Fragments.Projects
         private LinearLayout lnrLoader;
         private LinearLayout lnrListView;
         private LinearLayout lnrTapToRetry;
+        private EventHandler tapToRetryHandler;
         private ListView lstTask;
         private _Android.Support.V4.Widget.SwipeRefreshLayout swipeRefreshLayout;
         private bool refreshInProgress = false;
@@ -251,9 +252,10 @@ namespace GarteVel.Droid.Fragments.Projects
                     lnrLoader.Visibility = ViewStates.Gone;
                     viewTab.Visibility = ViewStates.Visible;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new handler is added to the retry panel on every offline load, so repeated
-                    // offline loads make one tap call LoadApi several times.
-                    lnrTapToRetry.Click += (object sender1, EventArgs e1) =>
+                    // The previous handler is removed before a new one is added to the retry panel,
+                    // so one tap calls LoadApi once.
+                    lnrTapToRetry.Click -= tapToRetryHandler;
+                    lnrTapToRetry.Click += tapToRetryHandler = (object sender1, EventArgs e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action myAction = () =>
