@@ -42,6 +42,7 @@ namespace GarteVel.Droid
         private LinearLayout lnrLoader;
         private LinearLayout lnrListView;
         private LinearLayout lnrTapToRetry;
+        private EventHandler tapToRetryHandler;
         private ListView lstProjects;
         private SwipeRefreshLayout swipeRefreshLayout;
         private bool refreshInProgress = false;
@@ -352,14 +353,14 @@ namespace GarteVel.Droid
         {
             try
             {
-                // Offline: show the retry view and stop. Each offline pass adds another click
-                // delegate to lnrTapToRetry and never removes one, so after n offline loads a
-                // single tap starts n reloads.
+                // Offline: show the retry view and stop. Each offline pass replaces the click
+                // delegate on lnrTapToRetry, so a single tap starts one reload.
                 if (!Utils.IsNetworkAvailable)
                 {
                     this.lnrLoader.Visibility = ViewStates.Gone;
                     this.rltNoInternet.Visibility = ViewStates.Visible;
-                    this.lnrTapToRetry.Click += delegate
+                    this.lnrTapToRetry.Click -= tapToRetryHandler;
+                    this.lnrTapToRetry.Click += tapToRetryHandler = delegate
                     {
                         // The retry spinner hides after a fixed 2000 ms, whatever happens to the
                         // reload started below.
