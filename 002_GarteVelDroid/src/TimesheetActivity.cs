@@ -25,6 +25,7 @@ namespace GarteVel.Droid
     {
         private EditText searchText; private ImageView imgCloseSearch;
         private LinearLayout lnrEmptyView, lnrLoader, lnrRecyclerView, lnrTapToRetry;
+        private EventHandler tapToRetryHandler;
         private SwipeRefreshLayout swipeRefreshLayout;
         /// <summary>
         /// Guards against overlapping refreshes when the pull gesture fires again before a load
@@ -233,10 +234,11 @@ namespace GarteVel.Droid
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new handler is attached each time LoadApi runs while offline, so after
-                    // several offline attempts one tap starts several loads. The progress bar is
-                    // hidden after 2000 ms whatever the load's outcome.
-                    lnrTapToRetry.Click += (sender1, e1) => { progress_bar.Visibility = ViewStates.Visible; Action action = new Action(() => { progress_bar.Visibility = ViewStates.Gone; }); Handler handler = new Handler(); handler.PostDelayed(action, 2000); LoadApi(); };
+                    // The handler attached by an earlier offline attempt is removed first, so one
+                    // tap starts one load. The progress bar is hidden after 2000 ms whatever the
+                    // load's outcome.
+                    lnrTapToRetry.Click -= tapToRetryHandler;
+                    lnrTapToRetry.Click += tapToRetryHandler = (sender1, e1) => { progress_bar.Visibility = ViewStates.Visible; Action action = new Action(() => { progress_bar.Visibility = ViewStates.Gone; }); Handler handler = new Handler(); handler.PostDelayed(action, 2000); LoadApi(); };
                     return;
                 }
                 rltNoInternet.Visibility = ViewStates.Gone;
