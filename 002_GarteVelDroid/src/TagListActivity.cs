@@ -36,6 +36,7 @@ namespace GarteVel.Droid
         FlexboxLayout flexboxLayout;
         ScrollView tagScrollView;
         LinearLayout lnrLoaderView, lnrEmptyView, lnrTapToRetry;
+        EventHandler tapToRetryHandler;
 
         List<TaskTagModel> _lstTags, _lstSearchTags, _lstSelectedTags;
         public GarteVel.ViewModels.TaskTagViewModel _taskTagViewModel;
@@ -380,9 +381,10 @@ namespace GarteVel.Droid
                     lnrLoaderView.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
 
-                    // A new handler is added on every offline load, so after several attempts one
-                    // tap starts several reloads.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The handler of an earlier offline load is removed first, so one tap starts
+                    // one reload.
+                    lnrTapToRetry.Click -= tapToRetryHandler;
+                    lnrTapToRetry.Click += tapToRetryHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = () =>
