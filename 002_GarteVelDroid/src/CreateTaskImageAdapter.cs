@@ -93,6 +93,7 @@ namespace GarteVel.Droid
 					// The close icon carries the adapter position so the click handler can tell
 					// the activity which entry to drop.
 					viewHolder.imgClose.Tag = position;
+                    viewHolder.rltVideo.Visibility = Android.Views.ViewStates.Gone;
                     // Document types show a fixed icon and never try to decode the file itself.
                     if (path == pdf)
                         Picasso.With(_context).Load(Resource.Drawable.ic_pdf).Error(Resource.Drawable.no_image_icon).Placeholder(Resource.Drawable.no_image_icon).Into(viewHolder.imgAttach);
@@ -102,8 +103,8 @@ namespace GarteVel.Droid
                         Picasso.With(_context).Load(Resource.Drawable.ic_txt).Error(Resource.Drawable.no_image_icon).Placeholder(Resource.Drawable.no_image_icon).Into(viewHolder.imgAttach);
 					else if (item.IsVideo)
                     {
-                        // Holders are recycled, so every branch that can follow another must set
-                        // rltVideo; the document branches leave it as the last bound row had it.
+                        // Holders are recycled, so rltVideo is hidden above for every row and
+                        // shown again only here.
                         viewHolder.rltVideo.Visibility = Android.Views.ViewStates.Visible;
 						// Picasso needs the file scheme to load a bare filesystem path.
 						Picasso.With(_context).Load("file://" + photo.Path).Error(Resource.Drawable.no_image_icon).Placeholder(Resource.Drawable.no_image_icon).Into(viewHolder.imgAttach);
