@@ -249,17 +249,18 @@ namespace GarteVel.Droid.Adapter
                     }
                     // If the tapped user already follows the task, the dialog is refreshed instead
                     // of sending a second follow request.
-                    var lstResponse = _lstSearchTaskFollow.Where(x => x.UserId.Equals(_lstSearchFollower[pos].Id)).ToList();
+                    var tappedUser = _lstSearchFollower[pos];
+                    var lstResponse = _lstSearchTaskFollow.Where(x => x.UserId.Equals(tappedUser.Id)).ToList();
 
                     if (lstResponse.Count == 0)
                     {
-                        // pos is a shared field, and it is read again after the await, so a second
-                        // tap during the request can change which user gets added.
-                        var response = await _followerDialog._taskDetailViewModel.FollowTaskAsync(_lstSearchFollower[pos].Id);
+                        // The tapped user is kept before the await, so a second tap during the
+                        // request cannot change which user gets added.
+                        var response = await _followerDialog._taskDetailViewModel.FollowTaskAsync(tappedUser.Id);
 
                         if (response)
                         {
-                            _followerDialog.AddFollower(_lstSearchFollower[pos]);
+                            _followerDialog.AddFollower(tappedUser);
                         }
                     }
                     else
@@ -287,13 +288,14 @@ namespace GarteVel.Droid.Adapter
                 {
                     return;
                 }
-                var response = await _followerDialog._taskDetailViewModel.UnFollowTaskAsync(_lstTaskFollow[pos].UserId);
+                var follower = _lstTaskFollow[pos];
+                var response = await _followerDialog._taskDetailViewModel.UnFollowTaskAsync(follower.UserId);
 
                 if (response)
                 {
-                    // RemoveAt shifts later indices down, and NotifyDataSetChanged rebinds so each
-                    // row's Tag matches its new position.
-                    _lstTaskFollow.RemoveAt(pos);
+                    // The follower kept before the await is removed, and NotifyDataSetChanged
+                    // rebinds so each row's Tag matches its new position.
+                    _lstTaskFollow.Remove(follower);
                     NotifyDataSetChanged();
                 }
             }
