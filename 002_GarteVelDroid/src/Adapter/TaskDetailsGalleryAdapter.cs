@@ -78,6 +78,7 @@ namespace GarteVel.Droid.Adapter
                 // host which item to delete; it is refreshed on every bind because holders are
                 // recycled.
                 galleryViewHolder.imgCancel.Tag = position;
+                galleryViewHolder.rltVideo.Visibility = ViewStates.Gone;
                 // Documents show a fixed icon per type instead of the file itself, since Picasso
                 // can only decode images.
                 if (fileType == pdf)
@@ -94,9 +95,8 @@ namespace GarteVel.Droid.Adapter
                 }
                 else if (item.IsVideo)
                 {
-                    // Overlay visibility is only set in the video and image branches, so a
-                    // recycled holder keeps whatever overlay state it had when it shows a document
-                    // icon.
+                    // The overlay is hidden above for every row, so a recycled holder showing a
+                    // document icon never keeps it; only this branch shows it.
                     galleryViewHolder.rltVideo.Visibility = ViewStates.Visible;
                     Java.IO.File vfile = new Java.IO.File(item.Image);
                     Square.Picasso.Picasso.With(_context).Load("file://" + vfile.Path).Error(Resource.Drawable.image_placeholder_square).Placeholder(Resource.Drawable.image_placeholder_square).Into(galleryViewHolder.imgAttach);
