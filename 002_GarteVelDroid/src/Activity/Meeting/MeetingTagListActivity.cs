@@ -401,24 +401,10 @@ namespace GarteVel.Droid.Activity.Meeting
                 {
                     lnrLoaderView.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new click handler is attached on every offline call and is never removed.
-                    // After several offline loads, one tap on retry runs LoadApi once per attached
-                    // handler.
-                    lnrTapToRetry.Click += (sender1, e1) =>
-                    {
-                        progress_bar.Visibility = ViewStates.Visible;
-
-                        Action action = () =>
-                        {
-                            progress_bar.Visibility = ViewStates.Gone;
-                        };
-                        var handler = new Handler();
-                        // The retry spinner is hidden after a fixed 2000 ms. It does not wait for
-                        // the reload it triggers to finish.
-                        handler.PostDelayed(action, 2000);
-
-                        LoadApi();
-                    };
+                    // The retry handler is detached before it is attached, so however many offline
+                    // loads came first, one tap on retry runs LoadApi once.
+                    lnrTapToRetry.Click -= LnrTapToRetry_Click;
+                    lnrTapToRetry.Click += LnrTapToRetry_Click;
                     return;
                 }
                 else
@@ -443,6 +429,22 @@ namespace GarteVel.Droid.Activity.Meeting
                 lnrEmptyView.Visibility = ViewStates.Visible;
                 ex.LogException();
             }
+        }
+
+        private void LnrTapToRetry_Click(object sender1, EventArgs e1)
+        {
+            progress_bar.Visibility = ViewStates.Visible;
+
+            Action action = () =>
+            {
+                progress_bar.Visibility = ViewStates.Gone;
+            };
+            var handler = new Handler();
+            // The retry spinner is hidden after a fixed 2000 ms. It does not wait for
+            // the reload it triggers to finish.
+            handler.PostDelayed(action, 2000);
+
+            LoadApi();
         }
 
         private void BindData()
