@@ -255,8 +255,8 @@ namespace GarteVel.ViewModels
         }
 
         /// <summary>
-        /// Asks for confirmation first and awaits the callback's outcome; choosing No or having
-        /// no network completes it with false.
+        /// Asks for confirmation first and awaits the callback's outcome; choosing No, having no
+        /// network or a null result completes it with false.
         /// </summary>
         public async Task<bool> DeleteMeetingAsync()
         {
@@ -266,8 +266,8 @@ namespace GarteVel.ViewModels
                
                 NotifierHelper.ShowAlertWithTwoButton(LocalizationResources.DeleteMeetingAlert, LocalizationResources.Yes, LocalizationResources.No, async (obj) =>
                 {
-                    // Choosing No or having no network completes tcs with false; a null result or
-                    // an exception inside the callback never completes it.
+                    // Choosing No, having no network or a null result completes tcs with false; an
+                    // exception inside the callback never completes it.
                     if (obj)
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable(true))
@@ -300,6 +300,7 @@ namespace GarteVel.ViewModels
                                     }
                                 }
                             }
+                            tcs.TrySetResult(false);
                         }
                     }
                     else
