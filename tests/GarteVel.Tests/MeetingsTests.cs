@@ -374,6 +374,11 @@ namespace GarteVel.Tests
             Device.Type("edtMeetingSubject", name + " (moved)");
             Device.Type("edtHours", "2");
             Device.Type("edtDescription", "Prices for 2100");
+            // A tag picked beside the meeting's own stays picked through a search.
+            Device.Tap("rltTagLayout");
+            Device.Tap("-", Index(Chips(), "Internal Meeting"));
+            Device.Type("searchText", "Meeting");
+            Device.Tap("imgDone");
             Device.Menu("actionCreate");
 
             Assert.IsType<MeetingDetailsActivity>(Device.TopActivity);
@@ -385,6 +390,7 @@ namespace GarteVel.Tests
             Assert.Equal("2099-05-04 12:00:00", (string)stored["stop"]);
             Assert.Equal(2.0, (double)stored["duration"]);
             Assert.Equal(new[] { 3, 6 }, Ids(stored["partner_ids"]));
+            Assert.Equal(new[] { 1, 2 }, Ids(stored["categ_ids"]));
             Assert.Empty(Alerts());
         }
 
@@ -399,6 +405,8 @@ namespace GarteVel.Tests
             Sheet("Duplicate");
             Assert.IsType<CreateMeetingActivity>(Device.TopActivity);
             Assert.Equal(new[] { name }, Screen.Texts("edtMeetingSubject"));
+            // The copy's screen has no delete button, which would delete the original.
+            Assert.DoesNotContain("btnDeleteMeeting", Device.Screen());
             Device.Type("edtMeetingSubject", name + " (copy)");
             Device.Menu("actionCreate");
 
@@ -431,9 +439,9 @@ namespace GarteVel.Tests
             Assert.DoesNotContain(first, Screen.Texts("txtName"));
             Assert.Equal(new[] { LocalizationResources.DeleteMeetingAlert }, Alerts());
 
-            // The edit screen shows its delete button when opened from the sheet's Duplicate entry.
+            // The edit screen shows its delete button.
             OpenMeeting(second);
-            Sheet("Duplicate");
+            Device.Menu("action_edit");
             Device.Tap("btnDeleteMeeting");
             Device.Button("positive");
 
@@ -472,7 +480,10 @@ namespace GarteVel.Tests
             var name = $"Showroom layout {Stamp}";
             var id = await NewMeeting(name);
             var photo = Path.Combine(Path.GetTempPath(), $"shelf-{Stamp}.png");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "002_GarteVelDroid", "Resources", "drawable", "meetings_menu_icon.png"), photo, true);
+            var drawable = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "002_GarteVelDroid", "Resources", "drawable");
+            File.Copy(Path.Combine(drawable, "meetings_menu_icon.png"), photo, true);
+            var agenda = Path.Combine(Path.GetTempPath(), $"agenda-{Stamp}.docx");
+            File.WriteAllText(agenda, "Shelf layout, lighting and prices");
             OpenContactMeetings();
             OpenMeeting(name);
 
@@ -483,6 +494,15 @@ namespace GarteVel.Tests
             Device.Tap("txt_gallery");
             Device.Pick(photo);
             Assert.DoesNotContain("(disabled)", Device.Screen());
+            // Two camera shots are two photos, and a Word file is sent as it is.
+            foreach (var shot in new[] { "check.png", "cancel.png" })
+            {
+                Device.Tap("rlt_addphoto");
+                Device.Tap("txt_camera_photo");
+                Device.Pick(Path.Combine(drawable, shot));
+            }
+            Device.Tap("rlt_attachment");
+            Device.Pick(agenda);
             Device.Type("edt_write", "The shelf we talked about");
             Device.Tap("img_ok");
 
@@ -493,6 +513,10 @@ namespace GarteVel.Tests
             Assert.Equal("The shelf we talked about", (string)message["body"]);
             var attachment = (await app.CallKwAsync("ir.attachment", "read", new JArray(message["attachment_ids"][0]), new JArray("name")))[0];
             Assert.Equal(Path.GetFileName(photo), (string)attachment["name"]);
+            var files = await app.CallKwAsync("ir.attachment", "read", message["attachment_ids"], new JArray("name", "res_model", "res_id"));
+            Assert.Equal(4, files.Select(f => (string)f["name"]).Distinct().Count());
+            Assert.Equal(Path.GetFileName(agenda), (string)files[3]["name"]);
+            Assert.All(files, f => Assert.Equal(("calendar.event", id), ((string)f["res_model"], (int)f["res_id"])));
             Assert.Empty(Alerts());
         }
     }
