@@ -53,6 +53,7 @@ namespace GarteVel.Droid.Activity.Invoice
         RelativeLayout rltNoInternet;
 
         ProgressBar progress_bar;
+        EventHandler retryClickHandler;
 
         InvoicesSaleViewModel _invoicesSaleViewModel;
 
@@ -499,7 +500,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    lnrTapToRetry.Click += delegate (object sender1, EventArgs e1)
+                    // The retry handler is added once, by the first load that runs while offline.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = delegate (object sender1, EventArgs e1)
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = () =>

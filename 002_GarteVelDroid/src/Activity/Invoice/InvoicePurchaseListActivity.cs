@@ -43,6 +43,7 @@ namespace GarteVel.Droid.Activity.Invoice
         private ImageView imgSearch, imgFilter;
         private RelativeLayout rltNoInternet;
         private ProgressBar progress_bar;
+        private EventHandler retryClickHandler;
         private InvoicesPurchaseViewModel _invoicesPurchaseViewModel;
         private RecyclerView recyclerViewPurchase;
         private InvoicesPurchaseListAdapter invoicesPurchaseListAdapter;
@@ -489,10 +490,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new click handler is attached on every offline call and never removed, so
-                    // repeated offline loads make one tap run LoadApi once for each handler
-                    // attached.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The click handler is attached once, by the first offline call, so one tap
+                    // runs LoadApi once.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = () =>

@@ -61,6 +61,7 @@ namespace GarteVel.Droid.Activity.Invoice
         List<InvoiceOpctionRecord> _invoiceOpctionRecords = new List<InvoiceOpctionRecord>();
         private RelativeLayout rltNoInternet;
         private ProgressBar progress_bar;
+        private EventHandler retryClickHandler;
         private TabLayout _tabsPurchase;
         #endregion
         #region Overrides
@@ -406,9 +407,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new Click handler is added on every offline load, so repeated retries
-                    // while still offline run LoadApi more than once per tap.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The Click handler is added once, by the first load that runs while offline,
+                    // so a tap runs LoadApi once.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = (() => { progress_bar.Visibility = ViewStates.Gone; });
