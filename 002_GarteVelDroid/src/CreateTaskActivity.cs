@@ -666,7 +666,7 @@ namespace GarteVel.Droid
                 {
                     // The camera runtime check only happens when this condition holds. Otherwise
                     // the camera opens without asking.
-                    if ((int)Android.OS.Build.VERSION.SdkInt > 23)
+                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -713,9 +713,8 @@ namespace GarteVel.Droid
                     file.Mkdirs();
                 }
                 Intent cameraIntent = new Intent(Android.Provider.MediaStore.ActionImageCapture);
-                // The file name is fixed, so every capture writes to the same path and replaces
-                // the previous file there.
-                _filename = path + "GarteVel.jpg";
+                // Each capture gets its own file name, so an earlier capture is not replaced.
+                _filename = path + "GarteVel_" + DateTime.Now.Ticks + ".jpg";
 
                 photo = new Java.IO.File(_filename);
                 if (photo != null)

@@ -808,7 +808,7 @@ namespace GarteVel.Droid
                 }
                 else
                 {
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -921,7 +921,7 @@ namespace GarteVel.Droid
                 }
                 else
                 {
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -982,7 +982,7 @@ namespace GarteVel.Droid
                 }
                 else
                 {
-                    if ((int)Build.VERSION.SdkInt > 23)
+                    if ((int)Build.VERSION.SdkInt >= 23)
                     {
                         try
                         {
@@ -1177,8 +1177,8 @@ namespace GarteVel.Droid
         }
 
         /// <summary>
-        /// Every capture writes to the same GarteVel.jpg in external storage. A second capture
-        /// overwrites the file that an earlier _lstCamera entry points to.
+        /// Each capture writes to its own file in external storage, so the file that an earlier
+        /// _lstCamera entry points to stays intact.
         /// </summary>
         private void OpenCamera()
         {
@@ -1192,7 +1192,7 @@ namespace GarteVel.Droid
                 }
                 Intent intent = new Intent(MediaStore.ActionImageCapture);
 
-                _filename = documentsPath + ("GarteVel.jpg");
+                _filename = documentsPath + "GarteVel_" + DateTime.Now.Ticks + ".jpg";
                 photo = new Java.IO.File(_filename);
 
                 // The result arrives in OnActivityResult with code 2, which reads photo. photo

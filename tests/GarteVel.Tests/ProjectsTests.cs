@@ -193,7 +193,8 @@ namespace GarteVel.Tests
             Assert.Equal("To Do", (string)task["stage_id"][1]);
             Assert.Equal(Settings.UserId, (int)task["user_id"][0]);
             var files = await Attachments((int)task["id"]);
-            Assert.Equal(new[] { "door.png", "GarteVel.jpg" }, files.Select(f => (string)f["name"]));
+            Assert.Equal("door.png", (string)files[0]["name"]);
+            Assert.Matches(@"^GarteVel_\d+\.jpg$", (string)files[1]["name"]);
             // The gallery photo is sent resized, as a JPEG.
             Assert.Equal(0xFF, Convert.FromBase64String((string)files[0]["datas"])[0]);
             Assert.Single(Device.Alerts);
