@@ -474,13 +474,19 @@ namespace GarteVel.Meetings
                     // Uploading Attachments...
                     List<int> lstAttachmentIds = new List<int>();
                     // Each attachment is uploaded one after another before the message, and its
-                    // returned id is attached; the upload result is not checked, so a null reply
-                    // throws and the whole send fails.
+                    // returned id is attached; a failed upload ends the send, and a null reply
+                    // throws, so the whole send fails.
                     if (MessageAttachments?.Count > 0)
                     {
                         foreach (MessageAttachmentModel item in MessageAttachments)
                         {
                             var res = await objService.UploadAttachment(Item.Id, item.FileName, item.ImageData);
+                            if (res.Status != StatusType.Success)
+                            {
+                                LoadingIndicator.Dismiss();
+                                tcs.SetResult(false);
+                                return await tcs.Task;
+                            }
                             lstAttachmentIds.Add(res.Result);
                         }
                     }

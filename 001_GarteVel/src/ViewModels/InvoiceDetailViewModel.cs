@@ -549,13 +549,19 @@ namespace GarteVel.ViewModels
                 {
                     List<int> lstAttachmentIds = new List<int>();
                     // Each attachment is uploaded one at a time before the message is sent, and
-                    // its returned id is attached. A failed upload throws, which ends in the
-                    // catch, and no message is sent.
+                    // its returned id is attached. A failed upload ends the send, and no message
+                    // is sent.
                     if (MessageAttachments?.Count > 0)
                     {
                         foreach (MessageAttachmentModel attachmentItem in MessageAttachments)
                         {
                             var attachmentResult = await objService.UploadAttachment(Item.Id, attachmentItem.FileName, attachmentItem.ImageData);
+                            if (attachmentResult.Status != StatusType.Success)
+                            {
+                                LoadingIndicator.Dismiss();
+                                tcs.SetResult(false);
+                                return await tcs.Task;
+                            }
                             // A null attachmentResult throws here, which sends the whole send to
                             // the catch with false.
                             lstAttachmentIds.Add(attachmentResult.Result);

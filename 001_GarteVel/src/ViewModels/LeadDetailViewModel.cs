@@ -487,6 +487,13 @@ namespace GarteVel.ViewModels
 						{
 							var objFileResult =
 								await objService.UploadAttachment(Item.Id, objFile.FileName, objFile.ImageData);
+							// A failed upload ends the send, and the message is not sent.
+							if (objFileResult.Status != StatusType.Success)
+							{
+								LoadingIndicator.Dismiss();
+								tcs.SetResult(false);
+								return await tcs.Task;
+							}
 							// Each upload's Result is taken as its attachment id, which links the
 							// file to the message.
 							lstAttachmentIds.Add(objFileResult.Result);

@@ -481,10 +481,16 @@ namespace GarteVel.ViewModels
                     {
                         foreach (var item in MessageAttachments)
                         {
-                            // Each file is uploaded one at a time before the message is sent. An
-                            // exception in any upload reaches the catch, and the message is not
-                            // sent.
+                            // Each file is uploaded one at a time before the message is sent. A
+                            // failed upload or an exception in any upload ends the send, and the
+                            // message is not sent.
                             var attResult = await objService.UploadAttachment(Item.Id, item.FileName, item.ImageData);
+                            if (attResult.Status != StatusType.Success)
+                            {
+                                LoadingIndicator.Dismiss();
+                                tcs.SetResult(false);
+                                return await tcs.Task;
+                            }
                             lstAttachmentIds.Add(attResult.Result);
                         }
                     }
