@@ -258,17 +258,19 @@ namespace GarteVel.Droid.Adapter.Meeting
                     }
                     // A user already in the follower list is not followed again; the dialog is
                     // refreshed instead.
-                    var lstItem = _lstSearchMeetingFollow.Where(x => x.UserId.Equals(_lstMeetingSearchFollower[pos].Id)).ToList();
+                    var tappedUser = _lstMeetingSearchFollower[pos];
+                    var lstItem = _lstSearchMeetingFollow.Where(x => x.UserId.Equals(tappedUser.Id)).ToList();
                     if (lstItem.Count == 0)
                     {
                         // Requires the hosting activity to be MeetingDetailsActivity; any other
                         // activity gives a null cast and the exception is only logged.
-                        bool isSuccess = await (_context as Activity.Meeting.MeetingDetailsActivity)._viewModel.FollowMeetingAsync(_lstMeetingSearchFollower[pos].Id);
+                        bool isSuccess = await (_context as Activity.Meeting.MeetingDetailsActivity)._viewModel.FollowMeetingAsync(tappedUser.Id);
                         if (isSuccess)
                         {
                             // The dialog is updated only after the server call succeeds, so a
-                            // failed follow leaves the list unchanged.
-                            _meetingFollowerDialog.AddFollower(_lstMeetingSearchFollower[pos]);
+                            // failed follow leaves the list unchanged; the user kept before the
+                            // await is added, so a second tap cannot change who is added.
+                            _meetingFollowerDialog.AddFollower(tappedUser);
                         }
                     }
                     else
@@ -297,12 +299,13 @@ namespace GarteVel.Droid.Adapter.Meeting
                 {
                     return;
                 }
-                bool isSuccess = await (_context as Activity.Meeting.MeetingDetailsActivity)._viewModel.UnFollowMeetingAsync(_lstMeetingFollow[pos].UserId);
+                var follower = _lstMeetingFollow[pos];
+                bool isSuccess = await (_context as Activity.Meeting.MeetingDetailsActivity)._viewModel.UnFollowMeetingAsync(follower.UserId);
                 if (isSuccess)
                 {
-                    // Removal uses the position read from the Tag before the await, so the list
-                    // must not change while the call is pending.
-                    _lstMeetingFollow.RemoveAt(pos);
+                    // The follower kept before the await is removed, so another tap while the
+                    // call is pending cannot change which one goes.
+                    _lstMeetingFollow.Remove(follower);
                     NotifyDataSetChanged();
                 }
             }
