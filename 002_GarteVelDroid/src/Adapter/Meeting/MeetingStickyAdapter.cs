@@ -48,12 +48,15 @@ namespace GarteVel.Droid.Adapter.Meeting
             }
         }
         /// <summary>
-        /// The header text doubles as the group id, so two items with equal HeaderKey strings
-        /// always share a header, and items in one group should be next to each other.
+        /// The position of the first row in the run of equal HeaderKey strings is the group id, so
+        /// items in one group should be next to each other.
         /// </summary>
-        public string GetHeaderId(int position)
+        public long GetHeaderId(int position)
         {
-            return _lstMeeting[position].HeaderKey;
+            int first = position;
+            while (first > 0 && _lstMeeting[first - 1].HeaderKey == _lstMeeting[position].HeaderKey)
+                first--;
+            return first;
         }
 
         public View GetHeaderView(int position, View convertView, ViewGroup parent)
