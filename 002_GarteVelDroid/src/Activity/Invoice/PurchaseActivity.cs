@@ -300,10 +300,9 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                // The page index is used directly as an index into _invoiceOpctionRecords. This
-                // holds only while every name is unique, so that tab i and record i line up; with
-                // duplicate names the indexes drift apart.
-                journalId = _invoiceOpctionRecords[(sender as ViewPager).CurrentItem].id;
+                // The page index picks the tab header, and the journal comes from the first
+                // record grouped under that header.
+                journalId = _purchaseDictionary[lstPurchaseHeader[(sender as ViewPager).CurrentItem]][0].id;
                 // A page change reloads through the filter API while any filter is set, so the new
                 // journal keeps the same filter.
                 if (_invoicePurchaseFilters.Count > 0)
