@@ -193,7 +193,8 @@ namespace GarteVel.Tests
             Assert.Equal("To Do", (string)task["stage_id"][1]);
             Assert.Equal(Settings.UserId, (int)task["user_id"][0]);
             var files = await Attachments((int)task["id"]);
-            Assert.Equal(new[] { "door.png", "GarteVel.jpg" }, files.Select(f => (string)f["name"]));
+            Assert.Equal("door.png", (string)files[0]["name"]);
+            Assert.Matches(@"^GarteVel_\d+\.jpg$", (string)files[1]["name"]);
             // The gallery photo is sent resized, as a JPEG.
             Assert.Equal(0xFF, Convert.FromBase64String((string)files[0]["datas"])[0]);
             Assert.Single(Device.Alerts);
@@ -355,6 +356,9 @@ namespace GarteVel.Tests
             Device.Button("positive");
             Assert.Equal(new[] { "socket-plan.png", "walkthrough.mp4" }, (await Attachments(1406)).Select(f => (string)f["name"]));
             Assert.Equal(2, Regex.Matches(Device.Screen(), "imgRadiusAttach:").Count);
+            // The one image left opens alone, not in a pager that still holds the deleted one.
+            Device.Tap("imgRadiusAttach", 0);
+            Assert.IsType<FullScreenImageViewActivity>(Device.TopActivity);
         }
 
         [Fact]

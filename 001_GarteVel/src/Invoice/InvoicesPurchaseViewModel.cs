@@ -36,8 +36,8 @@ namespace GarteVel.Invoice
             }
         }
         /// <summary>
-        /// Filled only by LoadInvoicesPurchaseGroupByStagesApiAsync; GetListGroupBy reads it
-        /// without a null check, so that load must succeed first.
+        /// Filled only by LoadInvoicesPurchaseGroupByStagesApiAsync; until that load succeeds,
+        /// GetListGroupBy returns an empty list.
         /// </summary>
         public List<InvoicePurchaseGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
         public List<InvoicePurchaseModel> FilterItems { get; set; }
@@ -83,11 +83,10 @@ namespace GarteVel.Invoice
                     FilterItems = FilterItems.Where(x => x.DueDate1.EqualsIgnoreCase(stage)).ToList();
                 }
 
-                // The search runs over Items, not over the category result above, so a non-empty
-                // search discards the category filter entirely.
+                // The search runs over the category result above, so both filters apply together.
                 if (!searchText.IsEmpty())
                 {
-                    FilterItems = Items.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
+                    FilterItems = FilterItems.Where(x => x.PartnerName.ToLower().Contains(searchText.ToLower())).ToList();
                 }
             }
             catch (Exception ex)
@@ -106,6 +105,7 @@ namespace GarteVel.Invoice
         public List<GroupByDictionary> GetListGroupBy(GroupByType groupByType)
         {
             List<GroupByDictionary> lstDic = new List<GroupByDictionary>();
+            if (_opportunityOpportunityGroupByStagesitem == null) return lstDic;
             // Called with no search text, so this resets FilterItems to all of Items and drops any
             // earlier category or search filter before grouping.
             FilterData();

@@ -346,6 +346,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> FollowOpportunityAsync(int followerId)
@@ -393,6 +394,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
             }
 
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> DeleteOpportunityAsync()
@@ -416,6 +418,8 @@ namespace GarteVel.ViewModels
                         // Show and Dismiss are paired inside the callback because the outer method
                         // has already finished its try block when this runs.
                         LoadingIndicator.Show("Loading...");
+                        try
+                        {
                         using (var objService = new OpportunityService())
                         {
                             var dd = await objService.DeleteOpportunity(Item.Id);
@@ -439,7 +443,14 @@ namespace GarteVel.ViewModels
                                 }
                             }
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            LoadingIndicator.Dismiss();
+                            ex.LogException();
+                        }
                     }
+                    tcs.TrySetResult(false);
                     return;
                 });
             }
@@ -470,10 +481,16 @@ namespace GarteVel.ViewModels
                     {
                         foreach (var item in MessageAttachments)
                         {
-                            // Each file is uploaded one at a time before the message is sent. An
-                            // exception in any upload reaches the catch, and the message is not
-                            // sent.
+                            // Each file is uploaded one at a time before the message is sent. A
+                            // failed upload or an exception in any upload ends the send, and the
+                            // message is not sent.
                             var attResult = await objService.UploadAttachment(Item.Id, item.FileName, item.ImageData);
+                            if (attResult.Status != StatusType.Success)
+                            {
+                                LoadingIndicator.Dismiss();
+                                tcs.SetResult(false);
+                                return await tcs.Task;
+                            }
                             lstAttachmentIds.Add(attResult.Result);
                         }
                     }
@@ -509,6 +526,7 @@ namespace GarteVel.ViewModels
                 LoadingIndicator.Dismiss();
                 ex.LogException();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<UserSearchModel> CreateFollowerBySearchAsync(string name, string email)
@@ -543,6 +561,7 @@ namespace GarteVel.ViewModels
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
 
@@ -645,6 +664,7 @@ namespace GarteVel.ViewModels
                             }
                         }
                     }
+                    tcs.TrySetResult(false);
                     return;
                 });
             }
@@ -701,6 +721,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         public async Task<bool> MarkWonAsync()
@@ -747,6 +768,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
 
@@ -886,13 +908,14 @@ namespace GarteVel.ViewModels
                     }
 
                     // The indicator is dismissed only after all three reloads, so it stays up for
-                    // the whole refresh. An exception skips this line, because the catch does not
-                    // dismiss.
+                    // the whole refresh. An exception skips this line, and the catch dismisses
+                    // instead.
                     LoadingIndicator.Dismiss();
                 }
             }
             catch (Exception ex)
             {
+                LoadingIndicator.Dismiss();
                 ex.LogException();
             }
         }
@@ -971,6 +994,7 @@ namespace GarteVel.ViewModels
             {
                 LoadingIndicator.Dismiss();
             }
+            tcs.TrySetResult(false);
             return await tcs.Task;
         }
         #endregion

@@ -35,7 +35,7 @@ namespace GarteVel.Droid.Activity.Contacts
         List<ContactTagModel> _lstSearchTags;
         List<ContactTagModel> _lstSelectedTags;
 
-        bool _isDetails, _isNotBack;
+        bool _isDetails, _isNotBack, _isRetryHooked;
 
         //No Internet Access
         RelativeLayout rltNoInternet;
@@ -399,8 +399,9 @@ namespace GarteVel.Droid.Activity.Contacts
                     lnrLoaderView.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
                     // A tap on retry shows the progress bar for 2000 ms, then tries the load
-                    // again. If the device is still offline, another retry handler is added to the
-                    // same view.
+                    // again. The handler is added on the first offline pass only.
+                    if (_isRetryHooked) return;
+                    _isRetryHooked = true;
                     lnrTapToRetry.Click += (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
@@ -445,10 +446,10 @@ namespace GarteVel.Droid.Activity.Contacts
             {
                 flexboxLayout.RemoveAllViews();
 
-                // Each rebind replaces the current selection with the "selectedTags" extra
-                // whenever that extra holds at least one tag, so the passed-in list is applied
-                // again on every search keystroke and reload. If the extra is missing or empty,
-                // the in-memory selection is left as it is.
+                // The first rebind with tags replaces the current selection with the
+                // "selectedTags" extra when that extra holds at least one tag. The extra is then
+                // removed, so later search keystrokes and reloads keep the in-memory selection.
+                // If the extra is missing or empty, the in-memory selection is left as it is.
                 if (_lstSearchTags.Count > 0)
                 {
                     lnrEmptyView.Visibility = ViewStates.Gone;
@@ -456,6 +457,7 @@ namespace GarteVel.Droid.Activity.Contacts
                     String lstvalue = Intent.GetStringExtra("selectedTags");
                     if (lstvalue != null)
                     {
+                        Intent.RemoveExtra("selectedTags");
                         // A null result or an empty list leaves _lstSelectedTags untouched rather
                         // than clearing it.
                         var result = lstvalue.Deserialize<List<ContactTagModel>>();

@@ -61,6 +61,7 @@ namespace GarteVel.Droid.Activity.Invoice
         List<InvoiceOpctionRecord> _invoiceOpctionRecords = new List<InvoiceOpctionRecord>();
         private RelativeLayout rltNoInternet;
         private ProgressBar progress_bar;
+        private EventHandler retryClickHandler;
         private TabLayout _tabsPurchase;
         #endregion
         #region Overrides
@@ -299,10 +300,9 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                // The page index is used directly as an index into _invoiceOpctionRecords. This
-                // holds only while every name is unique, so that tab i and record i line up; with
-                // duplicate names the indexes drift apart.
-                journalId = _invoiceOpctionRecords[(sender as ViewPager).CurrentItem].id;
+                // The page index picks the tab header, and the journal comes from the first
+                // record grouped under that header.
+                journalId = _purchaseDictionary[lstPurchaseHeader[(sender as ViewPager).CurrentItem]][0].id;
                 // A page change reloads through the filter API while any filter is set, so the new
                 // journal keeps the same filter.
                 if (_invoicePurchaseFilters.Count > 0)
@@ -406,9 +406,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = ViewStates.Gone;
                     rltNoInternet.Visibility = ViewStates.Visible;
-                    // A new Click handler is added on every offline load, so repeated retries
-                    // while still offline run LoadApi more than once per tap.
-                    lnrTapToRetry.Click += (sender1, e1) =>
+                    // The Click handler is added once, by the first load that runs while offline,
+                    // so a tap runs LoadApi once.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = (sender1, e1) =>
                     {
                         progress_bar.Visibility = ViewStates.Visible;
                         Action action = (() => { progress_bar.Visibility = ViewStates.Gone; });

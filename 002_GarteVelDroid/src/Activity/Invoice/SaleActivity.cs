@@ -48,6 +48,7 @@ namespace GarteVel.Droid.Activity.Invoice
         private SaleTabAdapter _saleTabAdapter;
         private RelativeLayout rltNoInternet;
         private ProgressBar progress_bar;
+        private EventHandler retryClickHandler;
         private TabLayout _tabsSale;
         private FrameLayout frame;
         private bool IsFromActivity;
@@ -373,8 +374,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     lnrLoader.Visibility = Android.Views.ViewStates.Gone;
                     rltNoInternet.Visibility = Android.Views.ViewStates.Visible;
-                    // This handler is added each time a load runs while offline.
-                    lnrTapToRetry.Click += delegate
+                    // This handler is added once, by the first load that runs while offline.
+                    if (retryClickHandler == null)
+                        lnrTapToRetry.Click += retryClickHandler = delegate
                     {
                         progress_bar.Visibility = Android.Views.ViewStates.Visible;
                         Action action = () =>
@@ -410,10 +412,9 @@ namespace GarteVel.Droid.Activity.Invoice
         {
             try
             {
-                // The selected page index is used directly as an index into the records passed in
-                // the intent, so the tab order and the record order must stay aligned for the
-                // right journal to load.
-                journalId = _invoiceOpctionRecords[(sender as ViewPager).CurrentItem].id;
+                // The selected page index picks the tab header, and the journal comes from the
+                // first record grouped under that header.
+                journalId = _saleDictionary[lstSaleHeader[(sender as ViewPager).CurrentItem]][0].id;
                 if (_invoiceSaleFilters.Count > 0)
                 {
                     await LoadFilterApi();
