@@ -253,7 +253,6 @@ namespace GarteVel.Droid.Adapter.CRM
             }
         }
 
-        private int pos = 0;
         /// <summary>
         /// Unfollows the user on the tapped row. The row is removed from the local list only after
         /// the server confirms.
