@@ -26,8 +26,8 @@ namespace GarteVel.Droid.Adapter
         GalleryDialogFragment _galleryDialogFrg;
         int _isSelectionType;
         /// <summary>
-        /// Extensions are compared case-sensitively, so ".PDF" or ".docx" match none of these and
-        /// get no icon set.
+        /// Extensions are compared ignoring case; one that matches none of these, such as ".docx",
+        /// gets the placeholder icon.
         /// </summary>
         string pdf = ".pdf";
         string doc = ".doc";
@@ -64,7 +64,7 @@ namespace GarteVel.Droid.Adapter
                     GalleryImageModel single_file = _lstGalleryImage[position];
                     Java.IO.File f = new Java.IO.File(single_file.Image);
 
-                    string ext = System.IO.Path.GetExtension(f.Path);
+                    string ext = System.IO.Path.GetExtension(f.Path).ToLowerInvariant();
                     // The remove button holds the adapter position, which the fragment uses as the
                     // index to delete.
                     itemHolder.imgClose.Tag = position;
@@ -83,6 +83,10 @@ namespace GarteVel.Droid.Adapter
                         else if (ext == txt)
                         {
                             Picasso.With(_context).Load(Resource.Drawable.ic_attach_text_color).Error(Resource.Drawable.ic_file_placeholder).Placeholder(Resource.Drawable.ic_file_placeholder).Into(itemHolder.imgAttach);
+                        }
+                        else
+                        {
+                            Picasso.With(_context).Load(Resource.Drawable.ic_file_placeholder).Into(itemHolder.imgAttach);
                         }
                     }
                     else
