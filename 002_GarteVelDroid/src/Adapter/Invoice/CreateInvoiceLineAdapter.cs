@@ -248,7 +248,7 @@ namespace GarteVel.Droid.Adapter.Invoice
         }
 
         /// <summary>
-        /// Subtracts one but not below 0: 3 becomes 2, and 1 becomes 0.
+        /// Subtracts one but not below 1 while the field is enabled: 3 becomes 2, and 1 stays 1.
         /// </summary>
         void RltMinusNew_Click(object sender, EventArgs e)
         {
@@ -261,10 +261,10 @@ namespace GarteVel.Droid.Adapter.Invoice
                     txtQuantity.Text = qty.ToString();
                 }
                 else {
-                    // When the field is enabled, writing "0" makes TextChanged reset it to "1"
-                    // while the model keeps 0, so the text and the model can differ.
+                    // When the field is enabled, writing "0" makes TextChanged reset it to "1",
+                    // so the model takes whatever the field shows afterwards.
                     txtQuantity.Text = "0";
-                    qty = 0;
+                    qty = Integer.ParseInt(txtQuantity.Text);
                 }
                 _item.Quantity = qty;
             }
