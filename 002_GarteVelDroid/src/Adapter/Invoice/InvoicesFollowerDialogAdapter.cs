@@ -246,12 +246,13 @@ namespace GarteVel.Droid.Adapter.Invoice
 
                         if (filteredList.Count == 0)
                         {
-                            bool ifFollowsuccessful = await (_context as InvoiceDetailActivity)._viewModel.FollowInvoiceAsync(_lstInvoiceSearchFollower[pos].Id);
+                            UserSearchModel tappedUser = _lstInvoiceSearchFollower[pos];
+                            bool ifFollowsuccessful = await (_context as InvoiceDetailActivity)._viewModel.FollowInvoiceAsync(tappedUser.Id);
                             if (ifFollowsuccessful)
                             {
                                 // The follower is added to the dialog only after the server
                                 // reports success, so a failed request leaves the list unchanged.
-                                _invoicesFollowerDialogFragment.AddFollower(_lstInvoiceSearchFollower[pos]);
+                                _invoicesFollowerDialogFragment.AddFollower(tappedUser);
                             }
 
                         }
@@ -280,10 +281,11 @@ namespace GarteVel.Droid.Adapter.Invoice
 
                 if (Utils.IsNetworkAvailable)
                 {
-                    bool success = await (_context as InvoiceDetailActivity)._viewModel.UnFollowInvoiceAsync(_lstInvoiceFollow[pos].UserId);
+                    InvoiceFollowerModel follower = _lstInvoiceFollow[pos];
+                    bool success = await (_context as InvoiceDetailActivity)._viewModel.UnFollowInvoiceAsync(follower.UserId);
                     if (success)
                     {
-                        _lstInvoiceFollow.RemoveAt(pos);
+                        _lstInvoiceFollow.Remove(follower);
                         NotifyDataSetChanged();
                     }
                 }
