@@ -68,14 +68,16 @@ namespace GarteVel.Droid.Adapter.Invoice
         }
 
         /// <summary>
-        /// This swaps in the new list and redraws every row. The view holders still hold the list
-        /// they were created with, so their click lookups use the old list.
+        /// This replaces the contents of the adapter's list with the new items and redraws every
+        /// row. The view holders share that list, so their click lookups see the new items.
         /// </summary>
         public void UpdateItem(List<InvoicesOptionsModel> lstInvoice)
         {
             try
             {
-                _lstInvoice = lstInvoice;
+                var items = new List<InvoicesOptionsModel>(lstInvoice);
+                _lstInvoice.Clear();
+                _lstInvoice.AddRange(items);
                 NotifyDataSetChanged();
             }
             catch (Exception ex)
