@@ -550,6 +550,7 @@ namespace GarteVel.Droid.Adapter
                 }
                 catch (Exception ex)
                 {
+                    LoadingIndicator.Instance.Dismiss();
                     ex.LogException();
                 }
             }
