@@ -420,7 +420,7 @@ namespace GarteVel.Droid.Adapter
                     wvDescription.Settings.LoadWithOverviewMode = true;
                     // This load runs even when the description is empty; the surrounding layout is
                     // hidden in that case.
-                    wvDescription.LoadData(item.Description, "text/html", "UTF-8");
+                    wvDescription.LoadDataWithBaseURL(null, item.Description, "text/html", "UTF-8", null);
 
                     if (item.SubtaskCount != 0)
                     {

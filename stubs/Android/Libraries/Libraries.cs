@@ -441,6 +441,7 @@ namespace Android.Webkit
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public WebSettings Settings { get; } = new WebSettings();
         public void LoadData(string data, string mimeType, string encoding) => this.data = data;
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => this.data = data;
         internal override string Describe() => data == null ? null : "html=\"" + System.Text.RegularExpressions.Regex.Replace(data, "<[^>]+>", " ").Trim() + "\"";
     }
 
