@@ -40,11 +40,11 @@ namespace GarteVel.Droid
                     // Buttons only exist after Show, so the colouring below has to come after it.
                     ret.Show();
 
-                    // This dialog has no negative button, so GetButton can return null here; the
-                    // exception thrown inside the UI-thread lambda is not caught by the try around
-                    // it.
+                    // This dialog has no negative button, so GetButton can return null here; an
+                    // exception thrown inside the UI-thread lambda would not be caught by the try
+                    // around it.
                     Button btnNeg = ret.GetButton((int)DialogButtonType.Negative);
-                    btnNeg.SetTextColor(Utils.TopNavBackgroundColor);
+                    btnNeg?.SetTextColor(Utils.TopNavBackgroundColor);
 
                     Button btnPos = ret.GetButton((int)DialogButtonType.Positive);
                     btnPos.SetTextColor(Utils.TopNavBackgroundColor);
@@ -93,7 +93,7 @@ namespace GarteVel.Droid
 
                     // GetButton returns null when no negative button was added.
                     Button btnNeg = ret.GetButton((int)DialogButtonType.Negative);
-                    btnNeg.SetTextColor(Utils.TopNavBackgroundColor);
+                    btnNeg?.SetTextColor(Utils.TopNavBackgroundColor);
 
                     Button btnPos = ret.GetButton((int)DialogButtonType.Positive);
                     btnPos.SetTextColor(Utils.TopNavBackgroundColor);
