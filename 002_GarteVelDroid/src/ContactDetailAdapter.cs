@@ -156,6 +156,7 @@ namespace GarteVel.Droid
                     else
                     {
                         // A double count prints with ToString, so 3 shows as "3" and 2.5 as "2.5".
+                        cardContactDetail.Visibility = ViewStates.Visible;
                         txtInfo.Text = _item.Information;
                         txtInfoCount.Text = _item.InformationCount.ToString();
                         txtInfoCount.SetTextColor(_item.InformationColor);
