@@ -215,7 +215,7 @@ namespace GarteVel.Droid
                         edtName.Text = Item.Name;
                         // SetTagView rebuilds lstEmployeeTags as a new list copied from Item.Tags.
                         // This assignment is then replaced whenever Item.Tags is non-null.
-                        lstEmployeeTags = Item.Tags;
+                        lstEmployeeTags = Item.Tags ?? lstEmployeeTags;
                         SetTagView(); //Bind Tags
 
                         department = Item.DepartmentName;
