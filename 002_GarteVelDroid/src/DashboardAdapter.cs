@@ -13,8 +13,8 @@ namespace GarteVel.Droid
     using GarteVel.Models;
 
     /// <summary>
-    /// Binds dashboard tiles and routes a tile tap to the activity for its module. The list
-    /// reference handed to each view holder is the one used for click routing.
+    /// Binds dashboard tiles and routes a tile tap to the activity for its module. Click routing
+    /// uses the adapter's current list when the holder is attached to its RecyclerView.
     /// </summary>
     public class DashboardAdapter : RecyclerView.Adapter
     {
@@ -91,9 +91,8 @@ namespace GarteVel.Droid
         {
             try
             {
-                // Only the adapter's own list is replaced here. Holders already created keep the
-                // list they were given, so a click can index the old list until views are
-                // recreated.
+                // Only the adapter's own list is replaced here. Holders already created read the
+                // adapter's current list when clicked.
                 _lstDashboard = listDashboard;
                 NotifyDataSetChanged();
             }
@@ -156,6 +155,11 @@ namespace GarteVel.Droid
                     // Tag is set in OnBindViewHolder, so the cast depends on that bind having run
                     // for this view.
                     var position = (int)(sender as RelativeLayout).Tag;
+                    var adapter = (ItemView.Parent as RecyclerView)?.GetAdapter() as DashboardAdapter;
+                    if (adapter != null)
+                    {
+                        _lstDashboard = adapter._lstDashboard;
+                    }
 
                     // Module names are compared without case. A tile whose name matches none of
                     // these branches does nothing when tapped.
