@@ -89,8 +89,8 @@ namespace GarteVel.Droid.Fragments.CRM
                 }
                 _createQuotationInvoiceViewModel = new CreateQuotationInvoiceViewModel();
 
-                // Async void; the loader is hidden only after BindData runs, or in BindData's
-                // catch.
+                // Async void; the loader is hidden after BindData runs, in BindData's catch,
+                // or in Init's catch.
                 Init();
             }
             catch (Exception ex)
@@ -134,13 +134,15 @@ namespace GarteVel.Droid.Fragments.CRM
         {
             try
             {
-                // If loading throws, BindData never runs and the loader stays visible, because
-                // this catch does not hide it.
+                // If loading throws, BindData never runs, so this catch hides the loader and
+                // shows the empty view.
                 await _createQuotationInvoiceViewModel.LoadTaxApiAsync();
                 BindData();
             }
             catch (System.Exception ex)
             {
+                rltLoader.Visibility = ViewStates.Gone;
+                lnrPopupEmpty.Visibility = ViewStates.Visible;
                 ex.LogException();
             }
         }
