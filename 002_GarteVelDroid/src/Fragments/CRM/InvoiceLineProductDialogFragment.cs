@@ -133,10 +133,9 @@ namespace GarteVel.Droid.Fragments.CRM
                 if (_searchProductTaxViewModel.ProductItems.Count > 0)
                 {
                     BindData();
-                    // This runs off the UI thread and is not awaited. The view updates in LoadApi
-                    // after the load then run on a worker thread, and errors there are only
-                    // logged.
-                    Task.Run(() => LoadApi());
+                    // This is not awaited. The view updates in LoadApi after the load resume on
+                    // the UI thread, and errors there are only logged.
+                    _ = LoadApi();
                 }
                 else
                 {
