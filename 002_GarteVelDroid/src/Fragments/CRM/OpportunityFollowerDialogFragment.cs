@@ -633,10 +633,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 var data = new OpportunityFollowerModel
                 {
                     Name = removeOpportunityFollower.Name,
-                    Id = removeOpportunityFollower.Id
+                    UserId = removeOpportunityFollower.Id
                 };
 
-                _lstOpportunityAddFollower.Remove(data);
+                _lstOpportunityAddFollower.RemoveAll(x => x.UserId == data.UserId);
             }
             catch (Exception ex)
             {
