@@ -141,6 +141,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 await _searchProductTaxViewModel.LoadTaxesApiAsync();
