@@ -144,16 +144,15 @@ namespace GarteVel.Droid.Fragments
                 if (!Utils.IsNetworkAvailable)
                     return;
 
-                // Only the customer path shows the loader and waits for the load. The other path
-                // starts the load without awaiting it, so BindData may run on data that is not
-                // loaded yet, and errors from that load are not caught here.
+                // Only the customer path shows the loader. Both paths wait for the load before
+                // BindData runs, and errors from the load are caught here.
                 if (_isCustomer)
                 {
                     rltLoader.Visibility = ViewStates.Visible;
                     await _searchCustomerViewModel.LoadCustomerApiAsync(_isFromQuotations);
                 }
                 else
-                    _searchCustomerViewModel.LoadCustomerApiAsync(false);
+                    await _searchCustomerViewModel.LoadCustomerApiAsync(false);
                 rltLoader.Visibility = ViewStates.Gone;
 
                 BindData();
