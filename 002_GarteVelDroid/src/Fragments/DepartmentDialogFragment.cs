@@ -76,8 +76,7 @@ namespace GarteVel.Droid.Fragments
                 ProgressBar pgLoader = view.FindViewById<ProgressBar>(Resource.Id.pgLoader);
                 pgLoader.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
 
-                // The loader is hidden only after a fetch; if the lists already hold data, no
-                // fetch happens.
+                // The loader is hidden once Init finishes, whether or not a fetch happened.
                 rltLoader.Visibility = ViewStates.Visible;
 
                 _createEmployeeViewModel = new CreateEmployeeViewModel();
@@ -132,8 +131,8 @@ namespace GarteVel.Droid.Fragments
         #region Private Methods
 
         /// <summary>
-        /// This has no network check or catch-path hide, so a failed fetch leaves the loader
-        /// visible. The fetch runs when either Item is null or Items is empty.
+        /// This has no network check; the loader is hidden when Init ends, even after a failed
+        /// fetch. The fetch runs when either Item is null or Items is empty.
         /// </summary>
         private async void Init()
         {
@@ -142,13 +141,16 @@ namespace GarteVel.Droid.Fragments
                 if (_createEmployeeViewModel.Item == null || _createEmployeeViewModel.Items.Count == 0)
                 {
                     await _createEmployeeViewModel.LoadDepartmentApiAsync();
-                    rltLoader.Visibility = ViewStates.Gone;
                 }
                 BindData();
             }
             catch (Exception ex)
             {
                 ex.LogException();
+            }
+            finally
+            {
+                rltLoader.Visibility = ViewStates.Gone;
             }
         }
 
