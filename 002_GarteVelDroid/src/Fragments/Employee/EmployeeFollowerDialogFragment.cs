@@ -407,10 +407,19 @@ namespace GarteVel.Droid.Fragments.Employee
             try
             {
                 // The loader is hidden on both the success path and the exception path, so it
-                // never stays on screen after the call ends.
+                // never stays on screen after the search for the box's text ends.
                 rltLoader.Visibility = ViewStates.Visible;
                 var getFollowerSearch = await _employeeDetailViewModel.GetUserSearchAsync(searchtext);
 
+                // A response for text that is no longer in the search box is dropped.
+                if (edtSearch.Text != searchtext)
+                {
+                    if (string.IsNullOrEmpty(edtSearch.Text))
+                    {
+                        rltLoader.Visibility = ViewStates.Gone;
+                    }
+                    return;
+                }
                 rltLoader.Visibility = ViewStates.Gone;
                 if (getFollowerSearch != null)
                 {
