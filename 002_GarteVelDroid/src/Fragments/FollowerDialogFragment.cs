@@ -322,8 +322,8 @@ namespace GarteVel.Droid.Fragments
                     txtAddFollowers.Text = Resources.GetString(Resource.String.add);
                     txtSave.Visibility = ViewStates.Visible;
                     imgSearchCancel.Visibility = ViewStates.Visible;
-                    // Each keystroke starts a new search without cancelling the previous one, so
-                    // results from an earlier, slower request can be bound after a later one.
+                    // Each keystroke starts a new search without cancelling the previous one;
+                    // results whose text no longer matches the field are discarded.
                     await SearchLoadApi(e.Text.ToString());
                 }
                 else
@@ -446,6 +446,10 @@ namespace GarteVel.Droid.Fragments
                 rltLoader.Visibility = ViewStates.Visible;
                 List<UserSearchModel> lstTaskSearchFollower = await _taskDetailViewModel.GetUserSearchAsync(searchtext);
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 // A null result leaves the previous list and visibility unchanged; an empty result
                 // hides the list.
                 if (lstTaskSearchFollower != null)
