@@ -273,15 +273,27 @@ namespace GarteVel.Droid.Fragments
 
                 if (requestCode == 3 && resultCode == -1) // for selection file
                 {
-
-                    Android.Net.Uri uri = data.Data;
-                    string filePath = Utils.getPDFPath(Activity, uri);
-                    lstGalleryImg.Add(new GalleryImageModel()
+                    if (data.ClipData != null)
                     {
-                        Image = filePath,
-                    });
+                        for (int i = 0; i < data.ClipData.ItemCount; i++)
+                        {
+                            lstGalleryImg.Add(new GalleryImageModel()
+                            {
+                                Image = Utils.getPDFPath(Activity, data.ClipData.GetItemAt(i).Uri),
+                            });
+                        }
+                    }
+                    else
+                    {
+                        Android.Net.Uri uri = data.Data;
+                        string filePath = Utils.getPDFPath(Activity, uri);
+                        lstGalleryImg.Add(new GalleryImageModel()
+                        {
+                            Image = filePath,
+                        });
 
-                    string _filename = System.IO.Path.GetFileName(uri.Path) + System.IO.Path.GetExtension(filePath);
+                        string _filename = System.IO.Path.GetFileName(uri.Path) + System.IO.Path.GetExtension(filePath);
+                    }
 
                 }
 
