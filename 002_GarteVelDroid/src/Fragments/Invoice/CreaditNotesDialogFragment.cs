@@ -24,6 +24,7 @@ namespace GarteVel.Droid.Fragments.Invoice
         private TextView txtCreditNoteDateValue;
         private TextView txtAddCreaditNotes;
         private TextView txtDiscard;
+        private bool _defaultsLoaded;
         private DatePickerDialog _datePickerDialog;
         private string _expiryDate;
         private string _selectedRefund;
@@ -124,12 +125,14 @@ namespace GarteVel.Droid.Fragments.Invoice
 
                 // Assumes the host is InvoiceDetailActivity; any other host makes the cast null
                 // and the exception is only logged.
+                if (_defaultsLoaded) return;
+                _defaultsLoaded = true;
                 await (Activity as InvoiceDetailActivity)._viewModel.GetDefaultReason();
 
                 if ((Activity as InvoiceDetailActivity)._viewModel.DefaultReason != null)
                 {
-                    // Because this runs on every resume, it overwrites the reason and date the
-                    // user entered whenever the dialog resumes.
+                    // This runs only on the first resume, so later resumes keep the reason and
+                    // date the user entered.
                     edtReason.Text = (Activity as InvoiceDetailActivity)._viewModel.DefaultReason.Description;
                     // Convert.ToDateTime parses with the current culture, so the server's date
                     // string must be in a format that culture can read.
@@ -244,6 +247,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                     };
                     // The dialog closes only after the request completes. If it throws, the dialog
                     // stays open and the error is only logged.
+                    txtAddCreaditNotes.Enabled = false;
                     await (Activity as InvoiceDetailActivity)._viewModel.AddCreditNotes(arguments);
                     //Dismiss dialog
                     Dialog.Dismiss();
@@ -251,6 +255,7 @@ namespace GarteVel.Droid.Fragments.Invoice
             }
             catch (Exception ex)
             {
+                txtAddCreaditNotes.Enabled = true;
                 ex.LogException();
             }
         }
