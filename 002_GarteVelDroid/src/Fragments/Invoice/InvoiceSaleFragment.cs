@@ -153,8 +153,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                         {
                             _saleActivity.BindData(true);
                         }
-                        // Only reached on success; if LoadApi throws, refreshInProgress stays true
-                        // and later pulls are ignored.
+                        // Only reached on success; the catch below clears the flag if LoadApi
+                        // throws.
                         refreshInProgress = false;
                         if (swipeRefreshLayout != null)
                             swipeRefreshLayout.Refreshing = false;
@@ -162,6 +162,9 @@ namespace GarteVel.Droid.Fragments.Invoice
                     catch (Exception ex)
                     {
                         ex.LogException();
+                        refreshInProgress = false;
+                        if (swipeRefreshLayout != null)
+                            swipeRefreshLayout.Refreshing = false;
                     }
                 }
             }
@@ -245,6 +248,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoicesSaleAdapter.UpdateItem(updateInvoiceSale);
+                        if (recyclerInvoiceSale.GetAdapter() != invoicesSaleAdapter)
+                            recyclerInvoiceSale.SetAdapter(invoicesSaleAdapter);
                     }
                 }
                 else
