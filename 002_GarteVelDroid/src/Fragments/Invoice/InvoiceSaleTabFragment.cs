@@ -29,6 +29,10 @@ namespace GarteVel.Droid.Fragments.Invoice
         SwipeRefreshLayout swipeRefreshLayoutSale;
         private bool refreshInProgress = false;
 
+        public InvoiceSaleTabFragment()
+        {
+        }
+
         public InvoiceSaleTabFragment(InvoiceListActivity invoiceListActivity, List<InvoiceSaleModel> invoiceSaleModels)
         {
             _invoiceListActivity = invoiceListActivity;
@@ -66,8 +70,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                 recyclerSale = view.FindViewById<RecyclerView>(Resource.Id.recyclerSale);
                 recyclerSale.SetLayoutManager(new LinearLayoutManager(Activity));
                 // invoiceSaleListAdapter is null on the first creation, so a new adapter is bound
-                // to the new RecyclerView. If the view is recreated, only UpdateItem runs and the
-                // new RecyclerView gets no adapter.
+                // to the new RecyclerView. If the view is recreated, the existing adapter is updated
+                // and bound to the new RecyclerView.
                 if (_invoiceSaleModels?.Count > 0)
                 {
                     lnrSaleRecycleView.Visibility = ViewStates.Visible;
@@ -80,6 +84,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoiceSaleListAdapter.UpdateItem(_invoiceSaleModels);
+                        recyclerSale.SetAdapter(invoiceSaleListAdapter);
                     }
                 }
                 else
@@ -141,8 +146,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                     {
                         if (Utils.IsNetworkAvailable)
                         {
-                            // A null filter list throws here. The inner catch logs it and skips
-                            // the flag reset, so later pulls are ignored.
+                            // A null filter list throws here. The inner catch logs it.
                             if (_invoiceListActivity._lstSelectedSaleFilterItems.Count > 0)
                             {
                                 await _invoiceListActivity.LoadFilterApi(false);
@@ -169,15 +173,17 @@ namespace GarteVel.Droid.Fragments.Invoice
                             }
                         }
 
-                        // This reset is reached only when no exception is thrown above. After a
-                        // failure the spinner and the flag both stay set.
+                    }
+                    catch (Exception ex) { ex.LogException(); }
+                    finally
+                    {
+                        // The spinner and the flag are reset whether or not the load succeeded.
                         refreshInProgress = false;
                         if (swipeRefreshLayoutSale != null)
                         {
                             swipeRefreshLayoutSale.Refreshing = false;
                         }
                     }
-                    catch (Exception ex) { ex.LogException(); }
                 }
             }
             catch (Exception ex)
@@ -206,6 +212,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoiceSaleListAdapter.UpdateItem(updateFilterItems);
+                        if (recyclerSale.GetAdapter() != invoiceSaleListAdapter)
+                            recyclerSale.SetAdapter(invoiceSaleListAdapter);
                     }
                 }
                 else
