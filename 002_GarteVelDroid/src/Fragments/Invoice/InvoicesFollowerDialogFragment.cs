@@ -266,7 +266,7 @@ namespace GarteVel.Droid.Fragments.Invoice
             try
             {
                 // Each keystroke with non-empty text starts a new search request. Earlier requests
-                // are not cancelled, so results may arrive out of order.
+                // are not cancelled; SearchLoadApi drops a reply for text the box no longer holds.
                 if (!string.IsNullOrEmpty(e.Text.ToString()))
                 {
                     txtAddFollowers.Text = Resources.GetString(Resource.String.fragment_addfollower_search);
@@ -418,6 +418,9 @@ namespace GarteVel.Droid.Fragments.Invoice
                 // The loader is hidden before the null check, so a null response leaves the
                 // previous list on screen with no spinner.
                 rltLoader.Visibility = ViewStates.Gone;
+                // A response for text the box no longer holds is outdated and is ignored.
+                if (searchtext != edtSearch.Text)
+                    return;
                 if (_lstFollowerSearchModel != null)
                 {
                     _lstInvoicesSearchFollower = _lstFollowerSearchModel;
@@ -556,14 +559,14 @@ namespace GarteVel.Droid.Fragments.Invoice
         {
             try
             {
-                // A new model is built for the lookup, so List.Remove finds an entry only if
-                // InvoiceFollowerModel equality matches on these fields.
+                // Entries are matched on UserId, the field AddFollower and TxtDone_Click set from
+                // the user's Id.
                 InvoiceFollowerModel invoiceFollowerModel = new InvoiceFollowerModel
                 {
                     Name = removeInvoicesFollower.Name,
                     Id = removeInvoicesFollower.Id
                 };
-                _lstInvoicesAddFollower.Remove(invoiceFollowerModel);
+                _lstInvoicesAddFollower.RemoveAll(f => f.UserId == invoiceFollowerModel.Id);
             }
             catch (Exception ex)
             {
