@@ -333,8 +333,8 @@ namespace GarteVel.Droid.Fragments.Leave
         }
 
         /// <summary>
-        /// Each text change starts its own search and nothing cancels or orders them, so the list
-        /// shows whichever reply finishes last.
+        /// Each text change starts its own search. A reply whose text no longer matches the search
+        /// field is ignored when it arrives.
         /// </summary>
         private async void EdtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -460,8 +460,14 @@ namespace GarteVel.Droid.Fragments.Leave
                 rltLoader.Visibility = ViewStates.Visible;
                 List<UserSearchModel> GetUserSearch;
                 GetUserSearch = await _leaveDetailViewModel.GetUserSearchAsync(searchtext);
-                // The loader is hidden as soon as the call returns. A null result leaves the
-                // current list untouched, while an empty one hides the list.
+                if (edtSearch.Text != searchtext)
+                {
+                    if (string.IsNullOrEmpty(edtSearch.Text))
+                        rltLoader.Visibility = ViewStates.Gone;
+                    return;
+                }
+                // The loader is hidden once the reply for the current text returns. A null result
+                // leaves the current list untouched, while an empty one hides the list.
                 rltLoader.Visibility = ViewStates.Gone;
                 if (GetUserSearch != null)
                 {
