@@ -335,7 +335,8 @@ namespace GarteVel.Droid.Fragments.Meeting
                     imgSearchCancel.Visibility = ViewStates.Visible;
 
                     // This handler is async void, so a slower reply to an earlier keystroke can
-                    // finish after a later one and bind its results last.
+                    // finish after a later one; SearchLoadApi drops a reply whose text no longer
+                    // matches the search box.
                     await SearchLoadApi(e.Text.ToString());
                 }
                 else
@@ -443,6 +444,8 @@ namespace GarteVel.Droid.Fragments.Meeting
                 rltLoader.Visibility = ViewStates.Visible;
                 var resultModel = await (Activity as MeetingDetailsActivity)._viewModel.GetUserSearchAsync(searchtext);
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                    return;
                 // A null result leaves the list as it was; an empty one hides it.
                 if (resultModel != null)
                 {
@@ -578,11 +581,8 @@ namespace GarteVel.Droid.Fragments.Meeting
         {
             try
             {
-                var deleteFollower = new InvoiceFollowerModel { Name = removeMeetingFollower.Name, Id = removeMeetingFollower.Id };
-                // List.Remove matches by Equals, so this removes an entry only where
-                // InvoiceFollowerModel's equality treats a new instance with the same Name and Id
-                // as equal.
-                _lstMeetingAddFollower.Remove(deleteFollower);
+                // Entries carry the user's Id in UserId, so they are matched on it.
+                _lstMeetingAddFollower.RemoveAll(f => f.UserId == removeMeetingFollower.Id);
             }
             catch (Exception e)
             {
