@@ -148,7 +148,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// ClearData runs first so the filter never works on stale channels. If the load throws,
-        /// the loader is not hidden here and stays on screen.
+        /// the loader is hidden and the empty message is shown.
         /// </summary>
         private async void Init()
         {
@@ -162,6 +162,9 @@ namespace GarteVel.Droid.Fragments
             catch (Exception ex)
             {
                 ex.LogException();
+                rltLoader.Visibility = ViewStates.Gone;
+                lstSalesChannels.Visibility = ViewStates.Gone;
+                lnrPopupEmpty.Visibility = ViewStates.Visible;
             }
         }
 
