@@ -82,11 +82,13 @@ namespace GarteVel.Droid.Helper
                 callback.OnWriteFinished(new[] { PageRange.AllPages });
 
             }
-            catch (Java.IO.FileNotFoundException)
+            catch (Java.IO.FileNotFoundException e)
             {
+                callback.OnWriteFailed(e.Message);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                callback.OnWriteFailed(e.Message);
             }
             finally
             {

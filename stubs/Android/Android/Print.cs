@@ -43,6 +43,7 @@ namespace Android.Print
         public partial class WriteResultCallback : Java.Lang.Object
         {
             public virtual void OnWriteFinished(PageRange[] pages) { }
+            public virtual void OnWriteFailed(string error) { }
         }
     }
 }
