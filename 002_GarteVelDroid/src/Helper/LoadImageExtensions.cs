@@ -129,12 +129,12 @@ namespace GarteVel.Droid.Helper
 
         /// <summary>
         /// Returns the smallest listed size that is at least width. For example, 120 gives 150 and
-        /// 150 gives 150. Widths above 1000 match nothing, so FirstOrDefault returns 0.
+        /// 150 gives 150. Widths above 1000 match nothing, so the largest listed size is returned.
         /// </summary>
         public static int GetNearestThumbnailSize(int width)
         {
             List<int> lstSize = Enum.GetValues(typeof(ThumbnailSize)).Cast<int>().ToList();
-            int nearestSize = lstSize.Where(a => a >= width).OrderBy(a => a).FirstOrDefault();
+            int nearestSize = lstSize.Where(a => a >= width).OrderBy(a => a).DefaultIfEmpty(lstSize.Max()).First();
             return nearestSize;
         }
     }
