@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.App;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
@@ -189,6 +190,7 @@ namespace GarteVel.Droid
                     // For staggered grids the first span's first visible position is used.
                     firstVisibleItem = _staggerGridLayoutManager.FindFirstVisibleItemPositions(null)[0];
                 }
+                pos1 = firstVisibleItem;
                 // The adapter's count replaces the layout manager's count read above. The adapter
                 // must be set, or the resulting exception is caught and logged.
                 totalItemCount = recyclerView.GetAdapter().ItemCount;
@@ -211,10 +213,13 @@ namespace GarteVel.Droid
 
                 // If it isn’t currently loading and the last item is fully visible,
                 // we execute LoadMore to fetch more data.
-                LinearLayoutManager linearlayout = (LinearLayoutManager)recyclerView.GetLayoutManager();
+                LinearLayoutManager linearlayout = recyclerView.GetLayoutManager() as LinearLayoutManager;
+                StaggeredGridLayoutManager staggered = recyclerView.GetLayoutManager() as StaggeredGridLayoutManager;
+                int lastCompletelyVisible = linearlayout != null ? linearlayout.FindLastCompletelyVisibleItemPosition()
+                    : staggered != null ? staggered.FindLastCompletelyVisibleItemPositions(null).Max() : -1;
                 // With 40 items, LoadMore fires once position 39 is fully visible. An empty list
                 // also matches, since both sides are -1 (NO_POSITION).
-                if (!loading && linearlayout != null && linearlayout.FindLastCompletelyVisibleItemPosition() == totalItemCount - 1)
+                if (!loading && (linearlayout != null || staggered != null) && lastCompletelyVisible == totalItemCount - 1)
                 {
                     if (LoadMore != null)
                         LoadMore(currentPage);
@@ -252,6 +257,7 @@ namespace GarteVel.Droid
         {
             try
             {
+                verticalOffset = e.VerticalOffset;
                 if (verticalOffset == 0 && pos1 < 5)
                 {
                     refresher.Enabled = true;

@@ -296,6 +296,13 @@ namespace Android.Support.V7.Widget
             for (int i = 0; i < result.Length; i++) result[i] = i < ItemCount ? i : -1;
             return result;
         }
+
+        public int[] FindLastCompletelyVisibleItemPositions(int[] into)
+        {
+            var result = into ?? new int[0];
+            for (int i = 0; i < result.Length; i++) result[i] = i < ItemCount ? ItemCount - 1 - (ItemCount - 1 - i) % result.Length : -1;
+            return result;
+        }
     }
 }
 
@@ -328,6 +335,7 @@ namespace Android.Support.Design.Widget
 
         public partial class OffsetChangedEventArgs : EventArgs
         {
+            public int VerticalOffset { get; }
         }
     }
 
