@@ -403,6 +403,7 @@ namespace GarteVel.Droid
                 rltNoInternet.Visibility = ViewStates.Gone;
 
                 await _taskTagViewModel.LoadTagAsync();
+                lnrLoaderView.Visibility = ViewStates.Gone;
 
                 _lstTags.Clear();
                 _lstSearchTags.Clear();
@@ -431,13 +432,13 @@ namespace GarteVel.Droid
                 if (_lstSearchTags.Count > 0)
                 {
                     lnrEmptyView.Visibility = ViewStates.Gone;
-                    // The caller's preselected tags are read on every bind. A non-empty extra
-                    // replaces the current selection, so picks made in this screen are lost when a
-                    // search rebuilds the chips.
+                    // The caller's preselected tags are applied once and the extra is then
+                    // removed, so picks made in this screen survive later rebinds.
                     string selectedTags = Intent.GetStringExtra("selectedTags");
 
                     if (selectedTags != null)
                     {
+                        Intent.RemoveExtra("selectedTags");
                         var taskTagChipList = selectedTags.Deserialize<List<TaskTagModel>>();
                         if (taskTagChipList != null && taskTagChipList.Any())
                         {
