@@ -222,29 +222,30 @@ namespace GarteVel.Droid
         /// <summary>
         /// Deletes on the server first and removes locally only on success. It then makes the host
         /// reload: the task fragment rebinds and flags the TaskActivity, while the subtask fragment
-        /// reloads from the API. The position is stored in a field, so an overlapping delete
-        /// overwrites it.
+        /// reloads from the API. The row's task is captured before the request and removed by
+        /// reference afterwards.
         /// </summary>
         private async void TxtDelete_Click(object sender, EventArgs e)
         {
             try
             {
                 _deletePosition = (int)(sender as TextView).Tag;
+                TaskModel deleteTask = _lstTask[_deletePosition];
                 bool isDeleted = false;
                 if (_taskSubFrag != null)
                 {
                     if (_taskSubFrag is TaskFragment)
                     {
-                        isDeleted = await (_taskSubFrag as TaskFragment)._taskViewModel.DeleteTaskAsync(_lstTask[_deletePosition].Id);
+                        isDeleted = await (_taskSubFrag as TaskFragment)._taskViewModel.DeleteTaskAsync(deleteTask.Id);
                     }
                     else if (_taskSubFrag is Fragments.Projects.SubTaskFragment)
                     {
-                        isDeleted = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.DeleteTaskAsync(_lstTask[_deletePosition].Id);
+                        isDeleted = await (_taskSubFrag as Fragments.Projects.SubTaskFragment)._subTaskViewModel.DeleteTaskAsync(deleteTask.Id);
                     }
 
                     if (isDeleted)
                     {
-                        _lstTask.RemoveAt(_deletePosition);
+                        _lstTask.Remove(deleteTask);
                         if (_taskSubFrag is TaskFragment)
                         {
                             (_taskSubFrag as TaskFragment).BindData(APIGetType.FirstTime);
