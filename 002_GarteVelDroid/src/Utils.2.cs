@@ -460,9 +460,9 @@ namespace GarteVel.Droid
                         if ("primary".Equals(type))
                         {
                             // A document id looks like "primary:DCIM/a.jpg". The part after ':' is
-                            // appended to the public directory named by the type. Non-primary
+                            // appended to the external storage root. Non-primary
                             // volumes fall through to the copy fallback at the end.
-                            return Android.OS.Environment.GetExternalStoragePublicDirectory(type) + "/" + split[1];
+                            return Android.OS.Environment.ExternalStorageDirectory + "/" + split[1];
                         }
                     }
                     else if (IsDownloadsDocument(uri))
@@ -713,9 +713,9 @@ namespace GarteVel.Droid
                     char[] DELIMITER = new char[] { ':' };
                     string[] dirs = docId.Split(DELIMITER);
                     string type = dirs[0];
-                    // Assumes the downloads document id contains ':'. The text after it is
-                    // returned directly as the path.
-                    return dirs[1];
+                    // When the downloads document id contains ':', the text after it is
+                    // returned directly as the path; otherwise no path is known.
+                    return dirs.Length > 1 ? dirs[1] : null;
                 }
                 else if (IsMediaDocument(uri))
                 {
@@ -1017,7 +1017,8 @@ namespace GarteVel.Droid
                 {
                     if (IsGooglePhotosUri(uri))
                     {
-                        var uriDrive = Android.Net.Uri.Parse(GetPathFromDrive(activity, uri.ToString()));
+                        string drivePath = GetPathFromDrive(activity, uri.ToString());
+                        var uriDrive = drivePath != null ? Android.Net.Uri.Parse(drivePath) : null;
                         if (uriDrive != null)
                         {
                             return uriDrive.ToString().Replace("file://", "");
@@ -1046,10 +1047,9 @@ namespace GarteVel.Droid
             }
             // Reached when the content branch returns nothing, or for non-content schemes. The
             // document id must be numeric for the downloads lookup below.
-            var id = DocumentsContract.GetDocumentId(uri);
-
             try
             {
+                var id = DocumentsContract.GetDocumentId(uri);
                 Android.Net.Uri contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
                 return getDataColumn(activity, contentUri, null, null);
             }
