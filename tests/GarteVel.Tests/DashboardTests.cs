@@ -43,6 +43,26 @@ namespace GarteVel.Tests
         }
 
         [Fact]
+        public async Task ATileTappedAfterARefreshThatDroppedAModuleOpensTheModuleItShows()
+        {
+            // Contacts stops being a top-level menu, so CRM moves into its tile.
+            await app.CallKwAsync("ir.ui.menu", "write", new JArray(2), new JObject { ["parent_id"] = 10 });
+            try
+            {
+                Device.Tap("swiperefresh");
+                Assert.Equal("CRM", Screen.Texts("txtDashboard")[0]);
+
+                Device.Tap("rltMain", Screen.Texts("txtInvoice").Length);
+
+                Assert.IsType<CRMActivity>(Device.TopActivity);
+            }
+            finally
+            {
+                await app.CallKwAsync("ir.ui.menu", "write", new JArray(2), new JObject { ["parent_id"] = false });
+            }
+        }
+
+        [Fact]
         public async Task ACallAfterTheServerDroppedTheSessionGoesBackToTheLoginScreen()
         {
             await app.PostAsync("web/session/destroy", new JObject());
