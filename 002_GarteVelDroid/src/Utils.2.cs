@@ -235,7 +235,7 @@ namespace GarteVel.Droid
             int size = 0, int radius = 0, int borderWidth = 3, int padding = 0, Color? color = null)
         {
             // Only images served from the API image path get the server-side width parameter; size
-            // 0 loads the URL unchanged. A width over 1000 maps to 0 and produces "?w=0".
+            // 0 loads the URL unchanged. A width over 1000 maps to the largest size, 1000.
             if (thumbnailUrl.Contains(Configuration.APIImagePath) && size > 0)
             {
                 thumbnailUrl = string.Format("{0}?w={1}", thumbnailUrl, GetNearestThumbnailSize(size));
@@ -295,13 +295,13 @@ namespace GarteVel.Droid
 
         /// <summary>
         /// Returns the smallest ThumbnailSize value that is at least width. For example, 120 gives
-        /// 150 and 1000 gives 1000. Anything above 1000 matches no value, so FirstOrDefault returns
-        /// 0.
+        /// 150 and 1000 gives 1000. Anything above 1000 matches no value, so the largest value is
+        /// returned.
         /// </summary>
         public static int GetNearestThumbnailSize(int width)
         {
             var sizes = Enum.GetValues(typeof(ThumbnailSize)).Cast<int>().ToList();
-            int size = sizes.Where(a => a >= width).OrderBy(a => a).FirstOrDefault();
+            int size = sizes.Where(a => a >= width).OrderBy(a => a).DefaultIfEmpty(sizes.Max()).First();
 
             return size;
         }
@@ -898,7 +898,7 @@ namespace GarteVel.Droid
                 // GetButton only returns buttons after Show. The negative button is null when
                 // negativeText is blank.
                 var buttonBackground = dialog.GetButton((int)DialogButtonType.Negative);
-                buttonBackground.SetTextColor(Utils.TopNavBackgroundColor);
+                buttonBackground?.SetTextColor(Utils.TopNavBackgroundColor);
                 var buttonBackground1 = dialog.GetButton(((int)DialogButtonType.Positive));
                 buttonBackground1.SetTextColor(Utils.TopNavBackgroundColor);
             });
@@ -924,7 +924,7 @@ namespace GarteVel.Droid
                 // No negative button is added here, so GetButton for the negative slot returns
                 // null.
                 var buttonBackground = dialog.GetButton((int)DialogButtonType.Negative);
-                buttonBackground.SetTextColor(Utils.TopNavBackgroundColor);
+                buttonBackground?.SetTextColor(Utils.TopNavBackgroundColor);
                 var buttonBackground1 = dialog.GetButton(((int)DialogButtonType.Positive));
                 buttonBackground1.SetTextColor(Utils.TopNavBackgroundColor);
             });
