@@ -832,8 +832,7 @@ namespace GarteVel.Droid
                 {
 
                     // The camera returns no data intent, so the image is found again through the
-                    // stored file. This entry has no bytesarray, so it uploads with empty
-                    // ImageData.
+                    // stored file. Its bytes are shrunk and kept as Base64, like gallery images.
                     Android.Net.Uri uri = Android.Net.Uri.FromFile(photo);
                     _filename = Path.GetFileName(uri.Path);
 
@@ -841,7 +840,8 @@ namespace GarteVel.Droid
                    
                     lstGalleryImg.Add(new GalleryImageModel
                     {
-                        Image = Utils.GetPathToImage(this, uri.ToString().Replace("file://", ""))
+                        Image = Utils.GetPathToImage(this, uri.ToString().Replace("file://", "")),
+                        bytesarray = Convert.ToBase64String(Utils.ResizeImage(Utils.GetByteFromImagePath(Utils.GetPathToImage(this, uri.ToString().Replace("file://", ""))), 400, 400))
                     });
                     BindImageAttachment();
 
@@ -1030,9 +1030,8 @@ namespace GarteVel.Droid
                 createTask.TagIds = lstSelectedTags.Select(x => x.Id).ToList();
                 // Skips the header and the server attachments, so only files added here are
                 // uploaded. For example, with 3 server attachments, entries from index 4 on are
-                // sent. This only holds if deletions of server attachments are reflected in
-                // TaskAttachmentItems.Count.
-                var imgListt = Item != null ? lstGalleryImg.Skip(1 + _createTaskViewModel.TaskAttachmentItems.Count) : lstGalleryImg.Skip(1);
+                // sent. Server attachments removed on this screen are not counted.
+                var imgListt = Item != null ? lstGalleryImg.Skip(1 + _createTaskViewModel.TaskAttachmentItems.Count(a => !_lstDeleted.Contains(a.Id))) : lstGalleryImg.Skip(1);
                 // Create mode takes the stage from the default task fetched on load. A null
                 // DefaultTask throws and aborts the submit.
                 createTask.StageId = Item == null ? Convert.ToInt32(_createTaskViewModel.DefaultTask.AssignStageId) : Convert.ToInt32(Item.AssignStageId);
