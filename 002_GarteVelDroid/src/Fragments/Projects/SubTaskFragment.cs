@@ -308,6 +308,7 @@ namespace GarteVel.Droid.Fragments.Projects
                         _lstKenbanDone = _lstSubTask;
                         break;
                 }
+                _lstMytask = _lstSubTask;
 
 
                 // A null or empty list both show the empty view. The tab bar is left as it is.
