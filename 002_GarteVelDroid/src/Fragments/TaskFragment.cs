@@ -47,15 +47,23 @@ namespace GarteVel.Droid.Fragments
         EndlessScrollListener endlessScrollListener;
         public int previousCount;
         int _currentCount;
+        public TaskFragment()
+        {
+        }
+
         /// <summary>
-        /// The fragment holds its arguments only in fields set by this constructor, so a fragment
-        /// rebuilt by the system without it would have projectId 0 and no TaskActivity.
+        /// The project id and my-task flag are also kept in Arguments, so a fragment rebuilt by
+        /// the system restores them and takes its TaskActivity from the host activity.
         /// </summary>
         public TaskFragment(int projectId, TaskActivity taskActivity, bool isMyTask = false)
         {
             _projectId = projectId;
             _isMyTask = isMyTask;
             _taskActivity = taskActivity;
+            Bundle args = new Bundle();
+            args.PutInt("projectId", projectId);
+            args.PutBoolean("isMyTask", isMyTask);
+            Arguments = args;
         }
 
         #region Create,Resume,Destroy
@@ -69,6 +77,12 @@ namespace GarteVel.Droid.Fragments
             try
             {
                 base.OnViewCreated(view, savedInstanceState);
+                if (Arguments != null)
+                {
+                    _projectId = Arguments.GetInt("projectId");
+                    _isMyTask = Arguments.GetBoolean("isMyTask");
+                }
+                _taskActivity = Activity as TaskActivity ?? _taskActivity;
                 lstTask = view.FindViewById<ListView>(Resource.Id.lstTask);
                 lnrEmptyView = view.FindViewById<LinearLayout>(Resource.Id.lnrEmptyView);
                 TextView txtEmptyTittle = view.FindViewById<TextView>(Resource.Id.txtEmptyTittle);
@@ -306,10 +320,8 @@ namespace GarteVel.Droid.Fragments
                     await _taskViewModel.LoadAPIAsync(20, previousCount, aPIGetType);
                     lnrLoader.Visibility = ViewStates.Gone;
                     viewTab.Visibility = ViewStates.Visible;
-                    // The next page offset becomes the filtered count, not the raw item count.
-                    // While a search or state filter is active, the next page may start at the
-                    // wrong place.
-                    previousCount = _taskViewModel.FilterItems.Count;
+                    // The next page offset becomes the raw item count.
+                    previousCount = _taskViewModel.Items.Count;
                     BindData();
                 }
             }
