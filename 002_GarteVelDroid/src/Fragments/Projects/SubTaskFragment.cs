@@ -60,15 +60,24 @@ namespace GarteVel.Droid.Fragments.Projects
         #endregion
 
         #region Constructor
+        public SubTaskFragment()
+        {
+        }
+
         /// <summary>
         /// The host TaskActivity is passed in directly because the fragment uses its popup menu and
-        /// floating action button.
+        /// floating action button. The project id and my-task flag are also kept in Arguments, so
+        /// a fragment rebuilt by the system restores them and takes its TaskActivity from the host.
         /// </summary>
         public SubTaskFragment(int projectId, TaskActivity taskActivity, bool isMyTask = false)
         {
             _projectId = projectId;
             _isMyTask = isMyTask;
             _taskActivity = taskActivity;
+            Bundle args = new Bundle();
+            args.PutInt("projectId", projectId);
+            args.PutBoolean("isMyTask", isMyTask);
+            Arguments = args;
         }
 
         #endregion
@@ -87,6 +96,12 @@ namespace GarteVel.Droid.Fragments.Projects
             try
             {
                 base.OnViewCreated(view, savedInstanceState);
+                if (Arguments != null)
+                {
+                    _projectId = Arguments.GetInt("projectId");
+                    _isMyTask = Arguments.GetBoolean("isMyTask");
+                }
+                _taskActivity = Activity as TaskActivity ?? _taskActivity;
                 lstTask = view.FindViewById<ListView>(Resource.Id.lstTask);
                 lnrEmptyView = view.FindViewById<LinearLayout>(Resource.Id.lnrEmptyView);
                 TextView lblNoDataFound = view.FindViewById<TextView>(Resource.Id.lblNoDataFound);
