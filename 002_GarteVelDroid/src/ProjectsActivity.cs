@@ -396,8 +396,7 @@ namespace GarteVel.Droid
 
         /// <summary>
         /// Refilters with the current search text, then shows either the list or the empty view.
-        /// The adapter is created once and reused. On the first load an existing adapter is left
-        /// unchanged, and later binds push the new items into it.
+        /// The adapter is created once and reused, and later binds push the new items into it.
         /// </summary>
         void BindData(bool IsFirst = false)
         {
@@ -418,6 +417,10 @@ namespace GarteVel.Droid
                         {
                             projectAdapter = new ProjectsAdapter(this, _lstProject, animationtype, lstProjects, IsFirst);
                             lstProjects.Adapter = projectAdapter;
+                        }
+                        else
+                        {
+                            projectAdapter.UpdateItem(_lstProject);
                         }
                     }
                     else
