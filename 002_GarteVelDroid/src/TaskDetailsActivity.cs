@@ -629,10 +629,20 @@ namespace GarteVel.Droid
                 }
                 if (requestCode == 3 && (int)resultCode == -1)
                 {
-                    Android.Net.Uri selectedImage = data.Data;
-                    var ImagePath = Utils.getPDFPath(this, selectedImage);
-                    _lstAttach.Add(new GalleryImageModel() { Image = ImagePath });
-                    var fname = System.IO.Path.GetFileName(selectedImage.Path) + System.IO.Path.GetExtension(ImagePath);
+                    if (data.ClipData != null)
+                    {
+                        for (int i = 0; i < data.ClipData.ItemCount; i++)
+                        {
+                            _lstAttach.Add(new GalleryImageModel() { Image = Utils.getPDFPath(this, data.ClipData.GetItemAt(i).Uri) });
+                        }
+                    }
+                    else
+                    {
+                        Android.Net.Uri selectedImage = data.Data;
+                        var ImagePath = Utils.getPDFPath(this, selectedImage);
+                        _lstAttach.Add(new GalleryImageModel() { Image = ImagePath });
+                        var fname = System.IO.Path.GetFileName(selectedImage.Path) + System.IO.Path.GetExtension(ImagePath);
+                    }
                     UpdateAttachBadgeCount();
                 }
 
