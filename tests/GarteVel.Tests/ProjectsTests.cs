@@ -98,6 +98,7 @@ namespace GarteVel.Tests
         [Fact]
         public async Task CreatingAProjectAsksForItsNameAndLeaderThenStoresIt()
         {
+            Device.Type("search_view_edit", "loading");
             Device.Tap("fabProject");
             Assert.IsType<CreateProjectActivity>(Device.TopActivity);
             Device.Tap("btn_create_project");
@@ -117,7 +118,7 @@ namespace GarteVel.Tests
             Device.Tap("btn_create_project");
 
             Assert.IsType<ProjectsActivity>(Device.TopActivity);
-            Assert.Contains("Loading Dock Extension", Screen.Texts("txtProjectsName"));
+            Assert.Equal(new[] { "Loading Dock Extension" }, Screen.Texts("txtProjectsName"));
             var stored = await app.CallKwAsync("project.project", "search_read", new JArray { new JArray("name", "=", "Loading Dock Extension") }, new JArray("user_id", "date_start", "description"));
             Assert.Equal(6, (int)stored.Single()["user_id"][0]);
             Assert.Equal("2026-12-21", (string)stored.Single()["date_start"]);
@@ -195,8 +196,9 @@ namespace GarteVel.Tests
             var files = await Attachments((int)task["id"]);
             Assert.Equal("door.png", (string)files[0]["name"]);
             Assert.Matches(@"^GarteVel_\d+\.jpg$", (string)files[1]["name"]);
-            // The gallery photo is sent resized, as a JPEG.
+            // Both photos are sent resized, as JPEGs.
             Assert.Equal(0xFF, Convert.FromBase64String((string)files[0]["datas"])[0]);
+            Assert.Equal(0xFF, Convert.FromBase64String((string)files[1]["datas"])[0]);
             Assert.Single(Device.Alerts);
         }
 
@@ -224,9 +226,12 @@ namespace GarteVel.Tests
             Assert.IsType<CreateTaskActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Check the sprinkler heads" }, Screen.Texts("edt_task_name"));
             Device.Tap("imgClose", 0);
+            Device.Tap("selectImageRecycler", 0);
+            Device.Tap("txt_gallery");
+            Device.Pick(File("valve.png"));
             Device.Tap("btn_create_task");
 
-            Assert.Empty(await Attachments(1409));
+            Assert.Equal(new[] { "valve.png" }, (await Attachments(1409)).Select(f => (string)f["name"]));
             Assert.Empty(Device.Alerts);
         }
 
