@@ -335,6 +335,14 @@ namespace GarteVel.Tests
             Assert.IsType<TaskDetailsActivity>(Device.TopActivity);
             Assert.Contains("Chip \"Signage\"", Device.Screen());
             Assert.Equal(new[] { 1400, tag }.OrderBy(i => i), Ids((await Read("project.task", 1405, "tag_ids"))["tag_ids"]).OrderBy(i => i));
+
+            // A tag dropped from the preselected ones stays dropped when the list is searched.
+            Device.Tap("imgFilter");
+            Device.Menu("Tags");
+            Device.Tap("-", chips.IndexOf("Signage"));
+            Device.Type("editTxtSearch", "Urg");
+            Device.Tap("imgDone");
+            Assert.Equal(new[] { 1400 }, Ids((await Read("project.task", 1405, "tag_ids"))["tag_ids"]));
             Assert.Empty(Device.Alerts);
         }
 
