@@ -36,10 +36,12 @@ namespace GarteVel.Droid.Fragments.Invoice
         private InvoicesSaleViewModel _invoicesSaleViewModel;
         private InvoicesSaleAdapter invoicesSaleAdapter;
         private string searchText = string.Empty;
+        public InvoiceSaleFragment()
+        {
+        }
         /// <summary>
-        /// Taking arguments in the constructor means the system cannot recreate this fragment with
-        /// its default constructor, so _saleActivity and the records only exist when it is built
-        /// here.
+        /// The system recreates this fragment with the default constructor, so _saleActivity and
+        /// the records only exist when it is built here.
         /// </summary>
         public InvoiceSaleFragment(SaleActivity saleActivity, List<InvoiceOpctionRecord> invoiceOpctionRecords)
         {
