@@ -29,6 +29,10 @@ namespace GarteVel.Droid.Fragments.Invoice
         SwipeRefreshLayout swipeRefreshLayoutPurchase;
         private bool refreshInProgress = false;
 
+        public InvoicePurchaseTabFragment()
+        {
+        }
+
         public InvoicePurchaseTabFragment(InvoicePurchaseListActivity invoicePurchaseListActivity, List<InvoicePurchaseModel> lstInvoicePurchaseModels)
         {
             _invoicePurchaseListActivity = invoicePurchaseListActivity;
@@ -65,9 +69,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                 lnrPurchaseRecycleView = view.FindViewById<LinearLayout>(Resource.Id.lnrPurchaseRecycleView);
                 recyclerPurchase = view.FindViewById<RecyclerView>(Resource.Id.recyclerPurchase);
                 recyclerPurchase.SetLayoutManager(new LinearLayoutManager(Activity));
-                // A null or empty list shows the empty notice. The adapter is reused only when
-                // this field survives view recreation, in which case the new RecyclerView is not
-                // given it.
+                // A null or empty list shows the empty notice. The adapter is reused when this
+                // field survives view recreation, and is given to the new RecyclerView.
                 if (_lstInvoicePurchaseModels?.Count > 0)
                 {
                     lnrPurchaseRecycleView.Visibility = ViewStates.Visible;
@@ -80,6 +83,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoicesPurchaseListAdapter.UpdateItem(_lstInvoicePurchaseModels);
+                        recyclerPurchase.SetAdapter(invoicesPurchaseListAdapter);
                     }
                 }
                 else
@@ -142,9 +146,7 @@ namespace GarteVel.Droid.Fragments.Invoice
                     {
                         if (Utils.IsNetworkAvailable)
                         {
-                            // If this filter list is null, it throws into the inner catch, which
-                            // leaves refreshInProgress true and disables pull-to-refresh for the
-                            // fragment's lifetime.
+                            // If this filter list is null, it throws into the inner catch.
                             if (_invoicePurchaseListActivity._lstSelectedPurchaseFilterItems.Count > 0)
                             {
                                 await _invoicePurchaseListActivity.LoadFilterApi(false);
@@ -171,15 +173,17 @@ namespace GarteVel.Droid.Fragments.Invoice
                             }
                         }
 
-                        // On success both the flag and the spinner are cleared. On failure neither
-                        // is cleared.
+                    }
+                   catch(Exception ex) { ex.LogException(); }
+                    finally
+                    {
+                        // The flag and the spinner are cleared whether or not the load succeeded.
                         refreshInProgress = false;
                         if (swipeRefreshLayoutPurchase != null)
                         {
                             swipeRefreshLayoutPurchase.Refreshing = false;
                         }
                     }
-                   catch(Exception ex) { ex.LogException(); }
                 }
             }
             catch (Exception ex)
@@ -208,6 +212,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoicesPurchaseListAdapter.UpdateItem(updateFilterItems);
+                        if (recyclerPurchase.GetAdapter() != invoicesPurchaseListAdapter)
+                            recyclerPurchase.SetAdapter(invoicesPurchaseListAdapter);
                     }
 
                 }
