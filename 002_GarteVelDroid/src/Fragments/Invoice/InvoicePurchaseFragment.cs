@@ -34,6 +34,10 @@ namespace GarteVel.Droid.Fragments.Invoice
         private String searchText = string.Empty;
         InvoicesPurchaseViewModel _invoicesPurchaseViewModel;
 
+        public InvoicePurchaseFragment()
+        {
+        }
+
         /// <summary>
         /// Both references are kept as given and never checked for null. The records list is stored
         /// but not read anywhere in this class.
@@ -158,15 +162,17 @@ namespace GarteVel.Droid.Fragments.Invoice
                         {
                             _purchaseActivity.BindData(true);
                         }
-                        // If LoadApi or BindData throws, the inner catch skips this reset. The
-                        // flag then stays true and every later pull does nothing.
+                    }
+                    catch (Exception ex) { ex.LogException(); }
+                    finally
+                    {
+                        // Cleared whether or not LoadApi or BindData threw, so later pulls run.
                         refreshInProgress = false;
                         if (swipeRefreshLayout != null)
                         {
                             swipeRefreshLayout.Refreshing = false;
                         }
                     }
-                    catch (Exception ex) { ex.LogException(); }
 
                 }
             }
@@ -246,6 +252,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoicesPurchaseAdapter.UpdateItem(updateInvoiceSale);
+                        if (recyclerInvoiceSale.GetAdapter() != invoicesPurchaseAdapter)
+                            recyclerInvoiceSale.SetAdapter(invoicesPurchaseAdapter);
                     }
                 }
                 else
