@@ -30,6 +30,7 @@ namespace GarteVel.Droid.Activity.Invoice
         string _selectedRefund;
         Button btnAddCreditNotes;
         InvoiceDetailViewModel _invoiceDetailViewModel;
+        bool _defaultReasonShown;
         #endregion
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -95,9 +96,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 CreateDraft.Click += CreateDraft_Click;
                 CancelDraft.Click += CancelDraft_Click;
                 ModifyDraft.Click += ModifyDraft_Click;
-                // The default reason is fetched on every resume, so it replaces the reason text
-                // and date the user had before leaving the screen.
-                await ApiCall();
+                // The default reason is fetched until it has been shown once, so later resumes keep
+                // the reason text and date the user entered.
+                if (!_defaultReasonShown)
+                    await ApiCall();
             }
             catch (System.Exception ex) { ex.LogException(sourceFilePath: CurrentFilePath); }
         }
@@ -126,6 +128,7 @@ namespace GarteVel.Droid.Activity.Invoice
                 // With no default reason the fields keep today's date and an empty reason.
                 if (_invoiceDetailViewModel.DefaultReason != null)
                 {
+                    _defaultReasonShown = true;
                     edtReason.Text = _invoiceDetailViewModel.DefaultReason.Description;
                     DateTime date = Convert.ToDateTime(_invoiceDetailViewModel.DefaultReason.InvoiceDate);
                     txtCreditNoteDateValue.Text = date.ToString(Utils.DateFormat);
@@ -246,8 +249,10 @@ namespace GarteVel.Droid.Activity.Invoice
                     };
                     // The screen closes only when the credit note was made; on a refusal the
                     // server's message is shown and the user stays on this screen.
+                    btnAddCreditNotes.Enabled = false;
                     if (await _invoiceDetailViewModel.AddCreditNotes(createCreditNotes))
                         OnBackPressed();
+                    btnAddCreditNotes.Enabled = true;
                 }
             }
             catch (System.Exception ex) { ex.LogException(sourceFilePath: CurrentFilePath); }
