@@ -287,8 +287,11 @@ namespace GarteVel.Tests
             Device.Menu("menu_edit");
             Assert.IsType<CreateInvoiceActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txt_customer_name"));
+            // Minus on a quantity of 1 leaves the line at the 1 the field shows.
+            Device.Tap("rltMinusNew", Array.IndexOf(Screen.Texts("txtProductName"), "Large Desk"));
 
             Device.Tap("recycler_invoice_line", 0);
+            Assert.Equal(new[] { "1" }, Screen.Texts("edtOrderedQty"));
             Device.Type("edtOrderedQty", "2");
             Device.Menu("save");
             Device.Tap("imgDelete", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)"));
@@ -425,7 +428,8 @@ namespace GarteVel.Tests
 
             Device.Type("edtReason", "Desk returned scratched");
             Device.Tap("CancelDraft");
-            Device.Tap("btnAddCreditNotes");
+            // A double tap sends one credit note.
+            Device.Do(() => { var add = Device.TopActivity.FindViewById<Android.Widget.Button>(Resource.Id.btnAddCreditNotes); add.PerformClick(); add.PerformClick(); });
 
             Assert.IsType<InvoiceDetailActivity>(Device.TopActivity);
             var refund = (JObject)(await app.CallKwAsync("account.invoice", "search_read", new JArray { new JArray("refund_invoice_id", "=", id) },
