@@ -20,6 +20,10 @@ namespace GarteVel.Droid.Fragments.CRM
         private RecyclerView recyclerPipeline;
         private TabPipelineDataAdapter tabPipelineDataAdapter;
 
+        public PipeLineFragment()
+        {
+        }
+
         public PipeLineFragment(LeadOpportunityActivity leadOpportunityActivity, List<OpportunityModel> lstOpportunityModels)
         {
             _leadOpportunityActivity = leadOpportunityActivity;
