@@ -20,6 +20,10 @@ namespace GarteVel.Droid.Fragments.CRM
         private RecyclerView recyclerQuotation;
         private QuotationRecyclerAdapter quotationRecyclerAdapter;
 
+        public QuotationFragment()
+        {
+        }
+
         public QuotationFragment(QuotationActivity quotationActivity, List<QuotationModel> lstQuotationModels)
         {
             _quotationActivity = quotationActivity;
