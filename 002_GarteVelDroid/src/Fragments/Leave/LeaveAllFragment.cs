@@ -46,6 +46,9 @@ namespace GarteVel.Droid.Fragments.Leave
         RelativeLayout rltNoInternet, rltLoader;
         ProgressBar progress_bar;
         public LeaveViewModel _leaveViewModel;
+        public LeaveAllFragment()
+        {
+        }
         public LeaveAllFragment(LeaveActivity leaveActivity, int position)
         {
             _leaveActivity = leaveActivity;
