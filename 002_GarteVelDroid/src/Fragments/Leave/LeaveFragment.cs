@@ -45,6 +45,10 @@ namespace GarteVel.Droid.Fragments.Leave
         private int _position;
         public LeaveViewModel _leaveViewModel;
 
+        public LeaveFragment()
+        {
+        }
+
         /// <summary>
         /// The fragment keeps the owning activity for its filters, filter icon and create button.
         /// Only the fragment at position 0 loads data on resume.
