@@ -31,6 +31,10 @@ namespace GarteVel.Droid.Fragments
         private SwipeRefreshLayout swipeRefreshLayoutLead;
         private bool refreshInProgress = false;
 
+        public LeadFragment()
+        {
+        }
+
         /// <summary>
         /// Dependencies arrive through a non-default constructor. A fragment the system re-creates
         /// by reflection would not get them.
