@@ -69,7 +69,11 @@ namespace GarteVel.Droid.Fragments.CRM
                 recyclerPipeline.SetAdapter(tabPipelineDataAdapter);
             }
             else
+            {
                 tabPipelineDataAdapter.UpdateItem(_lstOpportunityModels ?? new List<OpportunityModel>());
+                if (recyclerPipeline.GetAdapter() != tabPipelineDataAdapter)
+                    recyclerPipeline.SetAdapter(tabPipelineDataAdapter);
+            }
         }
     }
 }
