@@ -69,7 +69,11 @@ namespace GarteVel.Droid.Fragments.CRM
                 recyclerQuotation.SetAdapter(quotationRecyclerAdapter);
             }
             else
+            {
                 quotationRecyclerAdapter.UpdateItem(_lstQuotationModels ?? new List<QuotationModel>());
+                if (recyclerQuotation.GetAdapter() != quotationRecyclerAdapter)
+                    recyclerQuotation.SetAdapter(quotationRecyclerAdapter);
+            }
         }
     }
 }
