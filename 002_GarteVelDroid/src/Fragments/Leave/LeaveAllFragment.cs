@@ -448,6 +448,8 @@ namespace GarteVel.Droid.Fragments.Leave
                     else
                     {
                         leaveadapter.UpdateItem(_leaveViewModel.FilterAllLeaveItems, this);
+                        if (rcvLeave.GetAdapter() != leaveadapter)
+                            rcvLeave.SetAdapter(leaveadapter);
                     }
                 }
                 else
