@@ -461,6 +461,8 @@ namespace GarteVel.Droid.Fragments.Leave
                         else
                         {
                             leaveadapter.UpdateItem(_leaveViewModel.FilterMyLeaveItems, this);
+                            if (rcvLeave.GetAdapter() != leaveadapter)
+                                rcvLeave.SetAdapter(leaveadapter);
                         }
                     }
                     else
