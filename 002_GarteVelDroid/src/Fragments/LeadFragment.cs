@@ -96,6 +96,7 @@ namespace GarteVel.Droid.Fragments
                     else
                     {
                         leadRecyclerAdapter.UpdateItem(_lstLeadModels);
+                        recyclerLead.SetAdapter(leadRecyclerAdapter);
                     }
                    
                 }
@@ -228,6 +229,8 @@ namespace GarteVel.Droid.Fragments
                     else
                     {
                         leadRecyclerAdapter.UpdateItem(updateLeadModels);
+                        if (recyclerLead.GetAdapter() != leadRecyclerAdapter)
+                            recyclerLead.SetAdapter(leadRecyclerAdapter);
                     }
                     
                 }
