@@ -172,8 +172,8 @@ namespace GarteVel.Droid.Fragments.CRM
 
         #region api method
         /// <summary>
-        /// Without network the method returns with nothing done. On the first load, the loader then
-        /// stays up.
+        /// Without network nothing is loaded; the loader is hidden and what is already held is
+        /// bound.
         /// </summary>
         async Task LoadApi()
         {
@@ -181,6 +181,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    BindData();
                     return;
                 }
                 // Product attributes ask for no domain filter, so null goes in place of the first
