@@ -139,10 +139,14 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // With no network the loader stays hidden and BindData never runs, so the empty
-                // state stays hidden too and the list stays blank.
+                // With no network nothing is loaded; the loader is hidden and the empty state is
+                // shown.
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
+                }
 
                 // Only the customer path shows the loader. Both paths wait for the load before
                 // BindData runs, and errors from the load are caught here.
