@@ -141,11 +141,10 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // With no network this returns before hiding the loader, so the spinner stays on
-                // and no list or empty message is shown.
                 if (!Utils.IsNetworkAvailable)
                 {
-
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
 
