@@ -67,8 +67,7 @@ namespace GarteVel.Droid.Fragments
 
                 lnrPopupTitle.SetBackgroundColor(Utils.TopNavBackgroundColor);
                 rltMain.Background = DrawableUtils.CustomDrawable(Color.Transparent, 5, 0, Android.Graphics.Color.White, false);
-                // The loader stays visible until Init finishes; if there is no network, Init
-                // returns early and nothing hides it.
+                // The loader stays visible until Init finishes.
                 rltLoader.Visibility = ViewStates.Visible;
                 lnrPopupEmpty.Visibility = ViewStates.Gone;
 
@@ -124,8 +123,8 @@ namespace GarteVel.Droid.Fragments
         #region Private Methods
 
         /// <summary>
-        /// Loads the project list once; with no network it returns before the API call, so the list
-        /// stays unbound and the loader stays shown.
+        /// Loads the project list once; with no network it hides the loader, shows the empty
+        /// message and returns before the API call.
         /// </summary>
         private async void Init()
         {
@@ -133,6 +132,8 @@ namespace GarteVel.Droid.Fragments
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 await _searchProjectTaskViewModel.LoadProjectAPIAsync();
