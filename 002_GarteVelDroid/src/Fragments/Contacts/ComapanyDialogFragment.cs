@@ -73,8 +73,7 @@ namespace GarteVel.Droid.Fragments.Contacts
                 rltResCustomerDetails.Background = Helper.DrawableUtils.CustomDrawable(Android.Graphics.Color.Transparent, 5, 0, (int)Android.Graphics.Color.White, false);
                 edtSearch.Hint = Resources.GetString(Resource.String.strSearchAllCompny);
                 edtSearch.SetTypeface(FontFactory.GetRobotoBold(Activity), TypefaceStyle.Normal);
-                // The loader stays visible until Init finishes or fails. When there is no network,
-                // Init returns early and the loader is never hidden.
+                // The loader stays visible until Init finishes or fails.
                 rltLoader.Visibility = ViewStates.Visible;
                 _searchDataViewModel = new SearchDataViewModel();
                 // Init is async void and is not awaited. The view is returned while the server
@@ -168,6 +167,8 @@ namespace GarteVel.Droid.Fragments.Contacts
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 // Typing before this completes runs BindData against a list that is not yet
