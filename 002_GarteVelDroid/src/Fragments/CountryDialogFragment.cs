@@ -131,10 +131,10 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // With no network the method stops here and the loader is never hidden.
                 if (!Utils.IsNetworkAvailable)
                 {
-
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
 
