@@ -154,6 +154,7 @@ namespace GarteVel.Droid.Fragments
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
                     return;
                 }
                 await _searchProjectTaskViewModel.LoadTasksAPIAsync(_projectId);
