@@ -147,16 +147,20 @@ namespace GarteVel.Droid.Fragments
         }
 
         /// <summary>
-        /// With no network, Init returns before loading, and the loader stays visible. Cached
-        /// reminders are shown at once and then refreshed in the background, but that refresh is
-        /// not rebound. With no cache, the list is bound only after the load.
+        /// With no network, Init hides the loader, shows the empty message and returns before
+        /// loading. Cached reminders are shown at once and then refreshed in the background, but
+        /// that refresh is not rebound. With no cache, the list is bound only after the load.
         /// </summary>
         private async void Init()
         {
             try
             {
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
+                }
 
                 // The view model is new in OnCreateView, so this branch is taken only if its
                 // constructor fills ReminderItems.
