@@ -180,6 +180,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 // The units load into the activity's shared view model, so they survive this
