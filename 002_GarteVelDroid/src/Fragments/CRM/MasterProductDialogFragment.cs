@@ -75,8 +75,7 @@ namespace GarteVel.Droid.Fragments.CRM
 
                 ProgressBar progressbar = view.FindViewById<ProgressBar>(Resource.Id.progressbar);
                 progressbar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
-                // The loader stays visible until the product load finishes; with no network Init
-                // returns early and it is never hidden.
+                // The loader stays visible until the product load finishes.
                 rltLoader.Visibility = ViewStates.Visible;
                 lnrPopupEmpty.Visibility = ViewStates.Gone;
 
@@ -154,6 +153,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 await _viewModel.LoadMasterProductsApiAsync();
