@@ -80,8 +80,7 @@ namespace GarteVel.Droid.Fragments.CRM
                 txtEmpty.Text = Resources.GetString(Resource.String.alert_no_data);
                 ProgressBar prgLoader = view.FindViewById<ProgressBar>(Resource.Id.prgLoader);
                 prgLoader.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
-                // The loader stays visible until Init finishes; with no network it is never
-                // hidden, because Init returns before reaching the line that hides it.
+                // The loader stays visible until Init finishes.
                 rltLoader.Visibility = ViewStates.Visible;
                 lnrPopupEmpty.Visibility = ViewStates.Gone;
                 txtDone.Visibility = ViewStates.Visible;
@@ -151,10 +150,13 @@ namespace GarteVel.Droid.Fragments.CRM
         {
             try
             {
-                // Offline, nothing is loaded and no empty notice appears; the loader keeps
-                // spinning.
+                // Offline, nothing is loaded; the loader is hidden and the empty notice shown.
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
+                }
                 await _viewModel.LoadAttributeValueApiAsync(attributevalues);
                 rltLoader.Visibility = ViewStates.Gone;
                 BindData();
