@@ -92,8 +92,7 @@ namespace GarteVel.Droid.Fragments.CRM
                     _lstInvoiceLineTaxes = Arguments?.GetString("Taxes").Deserialize<List<BaseTitleModel>>();
 
                 }
-                // Not awaited. The view returns first and binds when the taxes arrive. Offline,
-                // the loader stays up.
+                // Not awaited. The view returns first and binds when the taxes arrive.
                 Init();
             }
             catch (Exception ex)
@@ -138,6 +137,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
                 }
                 await _createInvoicelineViewModel.LoadTaxesApiAsync();
