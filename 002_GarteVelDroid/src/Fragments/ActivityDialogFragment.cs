@@ -83,8 +83,7 @@ namespace GarteVel.Droid.Fragments
                 txtEmpty.Text = Resources.GetString(Resource.String.no_activities);
                 var progressBarLoader = view.FindViewById<ProgressBar>(Resource.Id.progress_bar);
                 progressBarLoader.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
-                // The loader shows from creation until GetActivityList finishes; with no network
-                // it is never hidden.
+                // The loader shows from creation until GetActivityList finishes.
                 rltLoader.Visibility = ViewStates.Visible;
                 // The view model must exist before Init, because Init starts the load that uses
                 // it.
@@ -186,10 +185,14 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // Without a network nothing is loaded, the loader stays visible and no list or
-                // empty message is bound.
+                // Without a network nothing is loaded; the loader is hidden and the empty message
+                // shown.
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
+                }
 
                 // FirstOrDefault returns null when no entry has the wanted model name, so reading
                 // Id then throws and the exception is only logged, leaving the loader on screen.
