@@ -202,10 +202,13 @@ namespace GarteVel.Droid.Fragments.Meeting
             try
             {
 
-                // When offline it returns early and the loader stays visible, since nothing else
-                // here hides it.
+                // When offline it returns early, after hiding the loader and binding what is held.
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    BindData();
                     return;
+                }
 
                 await _createMeetingModel.GetSearchAttendeeNameApiAsync();
                 rltLoader.Visibility = ViewStates.Gone;
