@@ -246,7 +246,11 @@ namespace GarteVel.Tests
             Device.Tap("txtTitle", Array.IndexOf(Screen.Texts("txtTitle"), "Azure Interior"));
             // The partner onchange gives Azure's payment term and the due date from it.
             Assert.Equal(new[] { "30 Net Days" }, Screen.Texts("txt_payment_terms"));
+            // The address picker lists what its load brings, here a contact added on the server meanwhile.
+            var dock = "Dock " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            await app.CallKwAsync("res.partner", "create", new JObject { ["name"] = dock });
             Device.Tap("rlt_delivery_address_layout");
+            Assert.Contains(dock, Screen.Texts("txtTitle"));
             Device.Tap("txtTitle", Array.IndexOf(Screen.Texts("txtTitle"), "Brandon Freeman"));
             Device.Tap("rlt_invoice_date");
             Device.Button("positive");
