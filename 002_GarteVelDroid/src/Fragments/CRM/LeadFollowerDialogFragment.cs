@@ -447,6 +447,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 // The loader is hidden before the null check, so a null result leaves the previous
                 // list on screen without a spinner.
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 if (lstSearchUser != null)
                 {
                     _lstLeadSearchFollower = lstSearchUser;
