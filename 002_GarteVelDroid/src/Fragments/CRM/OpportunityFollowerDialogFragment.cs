@@ -485,6 +485,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 var data = await _opportunityDetailViewModel.GetUserSearchAsync(searchtext);
                 Result = data;
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 if (Result != null)
                 {
                     _lstOpportunitySearchFollower = Result;
