@@ -350,8 +350,8 @@ namespace GarteVel.Droid.Fragments.CRM
         }
 
         /// <summary>
-        /// This is async void and fires on every keystroke. Searches are not cancelled or ordered,
-        /// so a slower earlier response can overwrite the results of a later one.
+        /// This is async void and fires on every keystroke. Searches are not cancelled; a reply
+        /// whose text no longer matches the search box is dropped.
         /// </summary>
         private async void EdtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -428,6 +428,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 rltLoader.Visibility = ViewStates.Visible;
                 List<UserSearchModel> lstUserSearchResult = await _quotationViewModel.GetUserSearchAsync(searchtext);
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 if (lstUserSearchResult != null)
                 {
                     _lstQuotationSearchFollower = lstUserSearchResult;
