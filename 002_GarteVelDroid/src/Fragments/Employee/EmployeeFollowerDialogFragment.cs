@@ -562,15 +562,13 @@ namespace GarteVel.Droid.Fragments.Employee
         }
 
         /// <summary>
-        /// Called by the adapter. Remove matches through EmployeeFollowerModel's equality, using a
-        /// new instance built from the search model's Name and Id.
+        /// Called by the adapter. Entries are matched on UserId, which holds the user's Id.
         /// </summary>
         public void DeleteFollower(UserSearchModel removeEmployeeFollower)
         {
             try
             {
-                var removeitem = new EmployeeFollowerModel { Name = removeEmployeeFollower.Name, Id = removeEmployeeFollower.Id };
-                _lstEmployeeAddFollower.Remove(removeitem);
+                _lstEmployeeAddFollower.RemoveAll(f => f.UserId == removeEmployeeFollower.Id);
             }
             catch (Exception e)
             {
