@@ -583,10 +583,8 @@ namespace GarteVel.Droid.Fragments.CRM
         {
             try
             {
-                // List.Remove compares items with Equals, so this only removes an entry if
-                // LeadFollowerModel defines equality by value. Here only Name and Id are set.
-                var item = new LeadFollowerModel { Name = removeLeadFollower.Name, Id = removeLeadFollower.Id };
-                _lstLeadAddFollower.Remove(item);
+                // Entries carry the user's Id in UserId, so they are matched on it.
+                _lstLeadAddFollower.RemoveAll(f => f.UserId == removeLeadFollower.Id);
             }
             catch (Exception ex)
             {
