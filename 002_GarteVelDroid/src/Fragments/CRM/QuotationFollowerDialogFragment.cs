@@ -564,17 +564,15 @@ namespace GarteVel.Droid.Fragments.CRM
         }
 
         /// <summary>
-        /// A new instance is built from the given user's Name and Id. Remove only finds an entry if
-        /// QuotationFollowerModel's equality matches it to one already in the list. If nothing
-        /// matches, nothing is removed and no error is raised.
+        /// Removes the entries whose UserId is the given user's Id. If nothing matches, nothing is
+        /// removed and no error is raised.
         /// </summary>
         public void DeleteFollower(UserSearchModel removeQuotationFollower)
         {
             try
             {
-                // The user's Id is put into Id, whereas the add paths store it in UserId.
-                QuotationFollowerModel quotationFollower = new QuotationFollowerModel { Name = removeQuotationFollower.Name, Id = removeQuotationFollower.Id };
-                _lstQuotationAddFollower.Remove(quotationFollower);
+                // The add paths store the user's Id in UserId, so entries are matched on it.
+                _lstQuotationAddFollower.RemoveAll(f => f.UserId == removeQuotationFollower.Id);
             }
             catch (Exception ex)
             {
