@@ -595,16 +595,8 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // Only Name and Id are set on the new instance, and UserId is left empty.
-                TasksFollowerModel deleteCollaborator = new TasksFollowerModel()
-                {
-                    Name = removeTaskFollower.Name,
-                    Id = removeTaskFollower.Id,
-                };
-                // List.Remove matches through TasksFollowerModel's Equals; with default reference
-                // equality a newly created instance is never found, so the list would stay
-                // unchanged.
-                _lstTaskAddFollower.Remove(deleteCollaborator);
+                // Entries carry the user's Id in UserId, so they are matched on it.
+                _lstTaskAddFollower.RemoveAll(f => f.UserId == removeTaskFollower.Id);
             }
             catch (Exception ex)
             {
