@@ -624,15 +624,9 @@ namespace GarteVel.Droid.Fragments.Leave
         {
             try
             {
-                var removeLeaveFollowers = new LeaveFollowerModel
-                {
-                    Name = removeLeaveFollower.Name,
-                    Id = removeLeaveFollower.Id,
-                };
-                // List.Remove goes by LeaveFollowerModel's Equals. An entry is removed only if
-                // that equality matches this newly built object, and the list is not rebound
-                // afterwards.
-                _lstLeaveAddFollower.Remove(removeLeaveFollowers);
+                // Entries carry the user's Id in UserId, so they are matched on it. The list is
+                // not rebound afterwards.
+                _lstLeaveAddFollower.RemoveAll(f => f.UserId == removeLeaveFollower.Id);
             }
             catch(Exception ex)
             {
