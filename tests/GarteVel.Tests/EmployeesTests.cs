@@ -295,6 +295,10 @@ namespace GarteVel.Tests
             Assert.Equal("Desk 4, badge at the front desk.", Encoding.UTF8.GetString(Convert.FromBase64String((string)files.Single(f => ((string)f["name"]).EndsWith(".txt"))["datas"])));
 
             Device.Tap("rltFollow");
+            // Typed and cleared before the search answers: the late reply must not replace the followers.
+            var shown = Screen.Texts("txtFollowerName");
+            Device.Do(() => { var box = ((Android.Support.V4.App.FragmentActivity)Device.TopActivity).SupportFragmentManager.FindFragmentByTag("dialog").View.FindViewById<Android.Widget.EditText>(Resource.Id.edtSearch); box.Text = "Wood"; box.Text = ""; });
+            Assert.Equal(shown, Screen.Texts("txtFollowerName"));
             Device.Type("edtSearch", "Wood");
             Assert.Equal(new[] { "Wood Corner" }, Screen.Texts("txtFollowerName"));
             Device.Tap("lnrMain", 1);

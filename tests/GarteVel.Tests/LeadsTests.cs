@@ -534,6 +534,10 @@ namespace GarteVel.Tests
         {
             OpenLead("Waiting room chairs");
             Device.Tap("rltFollow");
+            // Typed and cleared before the search answers: the late reply must not replace the followers.
+            var shown = Screen.Texts("txtFollowerName");
+            Device.Do(() => { var box = ((Android.Support.V4.App.FragmentActivity)Device.TopActivity).SupportFragmentManager.FindFragmentByTag("dialog").View.FindViewById<Android.Widget.EditText>(Resource.Id.edtSearch); box.Text = "Deco"; box.Text = ""; });
+            Assert.Equal(shown, Screen.Texts("txtFollowerName"));
 
             Device.Type("edtSearch", "Deco");
             Device.Tap("lstLeadFollowers", ItemIndex("lstLeadFollowers", "Deco Addict"));

@@ -250,6 +250,10 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "certificate.pdf", "scan.png" }, attachments.Select(a => (string)a["name"]).OrderBy(n => n));
 
             Device.Tap("rltFollower");
+            // Typed and cleared before the search answers: the late reply must not replace the followers.
+            var shown = Screen.Texts("txtFollowerName");
+            Device.Do(() => { var box = ((Android.Support.V4.App.FragmentActivity)Device.TopActivity).SupportFragmentManager.FindFragmentByTag("dialog").View.FindViewById<Android.Widget.EditText>(Resource.Id.edtSearch); box.Text = "Bran"; box.Text = ""; });
+            Assert.Equal(shown, Screen.Texts("txtFollowerName"));
             Device.Type("edtSearch", "Bran");
             Device.Tap("lstLeaveFollowers", 0);
             Device.Tap("txtSave");

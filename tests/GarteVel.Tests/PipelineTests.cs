@@ -521,6 +521,10 @@ namespace GarteVel.Tests
             Assert.Equal(following, (await Followers()).Contains(Settings.User.PartnerId));
 
             Device.Tap("rltFollow");
+            // Typed and cleared before the search answers: the late reply must not replace the followers.
+            var shown = Screen.Texts("txtFollowerName");
+            Device.Do(() => { var box = ((Android.Support.V4.App.FragmentActivity)Device.TopActivity).SupportFragmentManager.FindFragmentByTag("dialog").View.FindViewById<Android.Widget.EditText>(Resource.Id.edtSearch); box.Text = "Brandon"; box.Text = ""; });
+            Assert.Equal(shown, Screen.Texts("txtFollowerName"));
             Device.Type("edtSearch", "Brandon Freeman");
             Device.Tap("lstOpportunityFollowers", 0);
             Assert.Contains(5, await Followers());

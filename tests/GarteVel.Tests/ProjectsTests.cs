@@ -404,6 +404,10 @@ namespace GarteVel.Tests
             OpenTask("Order pallets");
             Device.Tap("rltFollow");
             Assert.Equal(new[] { "Administrator" }, Screen.Texts("txtFollowerName"));
+            // Typed and cleared before the search answers: the late reply must not replace the followers.
+            var shown = Screen.Texts("txtFollowerName");
+            Device.Do(() => { var box = ((Android.Support.V4.App.FragmentActivity)Device.TopActivity).SupportFragmentManager.FindFragmentByTag("dialog").View.FindViewById<Android.Widget.EditText>(Resource.Id.edtSearch); box.Text = "Brandon"; box.Text = ""; });
+            Assert.Equal(shown, Screen.Texts("txtFollowerName"));
 
             Device.Type("edtSearch", "Brandon");
             Device.Tap("lstTaskFollowers", Array.IndexOf(Screen.Texts("txtFollowerName"), "Brandon Freeman"));
