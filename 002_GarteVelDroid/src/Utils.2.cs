@@ -235,7 +235,7 @@ namespace GarteVel.Droid
             int size = 0, int radius = 0, int borderWidth = 3, int padding = 0, Color? color = null)
         {
             // Only images served from the API image path get the server-side width parameter; size
-            // 0 loads the URL unchanged. A width over 1000 maps to 0 and produces "?w=0".
+            // 0 loads the URL unchanged. A width over 1000 maps to the largest size, 1000.
             if (thumbnailUrl.Contains(Configuration.APIImagePath) && size > 0)
             {
                 thumbnailUrl = string.Format("{0}?w={1}", thumbnailUrl, GetNearestThumbnailSize(size));
@@ -295,13 +295,13 @@ namespace GarteVel.Droid
 
         /// <summary>
         /// Returns the smallest ThumbnailSize value that is at least width. For example, 120 gives
-        /// 150 and 1000 gives 1000. Anything above 1000 matches no value, so FirstOrDefault returns
-        /// 0.
+        /// 150 and 1000 gives 1000. Anything above 1000 matches no value, so the largest value is
+        /// returned.
         /// </summary>
         public static int GetNearestThumbnailSize(int width)
         {
             var sizes = Enum.GetValues(typeof(ThumbnailSize)).Cast<int>().ToList();
-            int size = sizes.Where(a => a >= width).OrderBy(a => a).FirstOrDefault();
+            int size = sizes.Where(a => a >= width).OrderBy(a => a).DefaultIfEmpty(sizes.Max()).First();
 
             return size;
         }
@@ -460,9 +460,9 @@ namespace GarteVel.Droid
                         if ("primary".Equals(type))
                         {
                             // A document id looks like "primary:DCIM/a.jpg". The part after ':' is
-                            // appended to the public directory named by the type. Non-primary
+                            // appended to the external storage root. Non-primary
                             // volumes fall through to the copy fallback at the end.
-                            return Android.OS.Environment.GetExternalStoragePublicDirectory(type) + "/" + split[1];
+                            return Android.OS.Environment.ExternalStorageDirectory + "/" + split[1];
                         }
                     }
                     else if (IsDownloadsDocument(uri))
@@ -713,9 +713,9 @@ namespace GarteVel.Droid
                     char[] DELIMITER = new char[] { ':' };
                     string[] dirs = docId.Split(DELIMITER);
                     string type = dirs[0];
-                    // Assumes the downloads document id contains ':'. The text after it is
-                    // returned directly as the path.
-                    return dirs[1];
+                    // When the downloads document id contains ':', the text after it is
+                    // returned directly as the path; otherwise no path is known.
+                    return dirs.Length > 1 ? dirs[1] : null;
                 }
                 else if (IsMediaDocument(uri))
                 {
@@ -898,7 +898,7 @@ namespace GarteVel.Droid
                 // GetButton only returns buttons after Show. The negative button is null when
                 // negativeText is blank.
                 var buttonBackground = dialog.GetButton((int)DialogButtonType.Negative);
-                buttonBackground.SetTextColor(Utils.TopNavBackgroundColor);
+                buttonBackground?.SetTextColor(Utils.TopNavBackgroundColor);
                 var buttonBackground1 = dialog.GetButton(((int)DialogButtonType.Positive));
                 buttonBackground1.SetTextColor(Utils.TopNavBackgroundColor);
             });
@@ -924,7 +924,7 @@ namespace GarteVel.Droid
                 // No negative button is added here, so GetButton for the negative slot returns
                 // null.
                 var buttonBackground = dialog.GetButton((int)DialogButtonType.Negative);
-                buttonBackground.SetTextColor(Utils.TopNavBackgroundColor);
+                buttonBackground?.SetTextColor(Utils.TopNavBackgroundColor);
                 var buttonBackground1 = dialog.GetButton(((int)DialogButtonType.Positive));
                 buttonBackground1.SetTextColor(Utils.TopNavBackgroundColor);
             });
@@ -1017,7 +1017,8 @@ namespace GarteVel.Droid
                 {
                     if (IsGooglePhotosUri(uri))
                     {
-                        var uriDrive = Android.Net.Uri.Parse(GetPathFromDrive(activity, uri.ToString()));
+                        string drivePath = GetPathFromDrive(activity, uri.ToString());
+                        var uriDrive = drivePath != null ? Android.Net.Uri.Parse(drivePath) : null;
                         if (uriDrive != null)
                         {
                             return uriDrive.ToString().Replace("file://", "");
@@ -1046,10 +1047,9 @@ namespace GarteVel.Droid
             }
             // Reached when the content branch returns nothing, or for non-content schemes. The
             // document id must be numeric for the downloads lookup below.
-            var id = DocumentsContract.GetDocumentId(uri);
-
             try
             {
+                var id = DocumentsContract.GetDocumentId(uri);
                 Android.Net.Uri contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
                 return getDataColumn(activity, contentUri, null, null);
             }

@@ -246,7 +246,11 @@ namespace GarteVel.Tests
             Device.Tap("txtTitle", Array.IndexOf(Screen.Texts("txtTitle"), "Azure Interior"));
             // The partner onchange gives Azure's payment term and the due date from it.
             Assert.Equal(new[] { "30 Net Days" }, Screen.Texts("txt_payment_terms"));
+            // The address picker lists what its load brings, here a contact added on the server meanwhile.
+            var dock = "Dock " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            await app.CallKwAsync("res.partner", "create", new JObject { ["name"] = dock });
             Device.Tap("rlt_delivery_address_layout");
+            Assert.Contains(dock, Screen.Texts("txtTitle"));
             Device.Tap("txtTitle", Array.IndexOf(Screen.Texts("txtTitle"), "Brandon Freeman"));
             Device.Tap("rlt_invoice_date");
             Device.Button("positive");
@@ -287,8 +291,11 @@ namespace GarteVel.Tests
             Device.Menu("menu_edit");
             Assert.IsType<CreateInvoiceActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txt_customer_name"));
+            // Minus on a quantity of 1 leaves the line at the 1 the field shows.
+            Device.Tap("rltMinusNew", Array.IndexOf(Screen.Texts("txtProductName"), "Large Desk"));
 
             Device.Tap("recycler_invoice_line", 0);
+            Assert.Equal(new[] { "1" }, Screen.Texts("edtOrderedQty"));
             Device.Type("edtOrderedQty", "2");
             Device.Menu("save");
             Device.Tap("imgDelete", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)"));
@@ -425,7 +432,8 @@ namespace GarteVel.Tests
 
             Device.Type("edtReason", "Desk returned scratched");
             Device.Tap("CancelDraft");
-            Device.Tap("btnAddCreditNotes");
+            // A double tap sends one credit note.
+            Device.Do(() => { var add = Device.TopActivity.FindViewById<Android.Widget.Button>(Resource.Id.btnAddCreditNotes); add.PerformClick(); add.PerformClick(); });
 
             Assert.IsType<InvoiceDetailActivity>(Device.TopActivity);
             var refund = (JObject)(await app.CallKwAsync("account.invoice", "search_read", new JArray { new JArray("refund_invoice_id", "=", id) },

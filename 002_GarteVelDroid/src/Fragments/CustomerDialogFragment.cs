@@ -139,21 +139,24 @@ namespace GarteVel.Droid.Fragments
         {
             try
             {
-                // With no network the loader stays hidden and BindData never runs, so the empty
-                // state stays hidden too and the list stays blank.
+                // With no network nothing is loaded; the loader is hidden and the empty state is
+                // shown.
                 if (!Utils.IsNetworkAvailable)
+                {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    lnrPopupEmpty.Visibility = ViewStates.Visible;
                     return;
+                }
 
-                // Only the customer path shows the loader and waits for the load. The other path
-                // starts the load without awaiting it, so BindData may run on data that is not
-                // loaded yet, and errors from that load are not caught here.
+                // Only the customer path shows the loader. Both paths wait for the load before
+                // BindData runs, and errors from the load are caught here.
                 if (_isCustomer)
                 {
                     rltLoader.Visibility = ViewStates.Visible;
                     await _searchCustomerViewModel.LoadCustomerApiAsync(_isFromQuotations);
                 }
                 else
-                    _searchCustomerViewModel.LoadCustomerApiAsync(false);
+                    await _searchCustomerViewModel.LoadCustomerApiAsync(false);
                 rltLoader.Visibility = ViewStates.Gone;
 
                 BindData();

@@ -31,6 +31,10 @@ namespace GarteVel.Droid.Fragments
         private SwipeRefreshLayout swipeRefreshLayoutLead;
         private bool refreshInProgress = false;
 
+        public LeadFragment()
+        {
+        }
+
         /// <summary>
         /// Dependencies arrive through a non-default constructor. A fragment the system re-creates
         /// by reflection would not get them.
@@ -92,6 +96,7 @@ namespace GarteVel.Droid.Fragments
                     else
                     {
                         leadRecyclerAdapter.UpdateItem(_lstLeadModels);
+                        recyclerLead.SetAdapter(leadRecyclerAdapter);
                     }
                    
                 }
@@ -224,6 +229,8 @@ namespace GarteVel.Droid.Fragments
                     else
                     {
                         leadRecyclerAdapter.UpdateItem(updateLeadModels);
+                        if (recyclerLead.GetAdapter() != leadRecyclerAdapter)
+                            recyclerLead.SetAdapter(leadRecyclerAdapter);
                     }
                     
                 }

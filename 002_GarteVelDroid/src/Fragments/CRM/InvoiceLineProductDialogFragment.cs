@@ -133,10 +133,9 @@ namespace GarteVel.Droid.Fragments.CRM
                 if (_searchProductTaxViewModel.ProductItems.Count > 0)
                 {
                     BindData();
-                    // This runs off the UI thread and is not awaited. The view updates in LoadApi
-                    // after the load then run on a worker thread, and errors there are only
-                    // logged.
-                    Task.Run(() => LoadApi());
+                    // This is not awaited. The view updates in LoadApi after the load resume on
+                    // the UI thread, and errors there are only logged.
+                    _ = LoadApi();
                 }
                 else
                 {
@@ -173,8 +172,8 @@ namespace GarteVel.Droid.Fragments.CRM
 
         #region api method
         /// <summary>
-        /// Without network the method returns with nothing done. On the first load, the loader then
-        /// stays up.
+        /// Without network nothing is loaded; the loader is hidden and what is already held is
+        /// bound.
         /// </summary>
         async Task LoadApi()
         {
@@ -182,6 +181,8 @@ namespace GarteVel.Droid.Fragments.CRM
             {
                 if (!Utils.IsNetworkAvailable)
                 {
+                    rltLoader.Visibility = ViewStates.Gone;
+                    BindData();
                     return;
                 }
                 // Product attributes ask for no domain filter, so null goes in place of the first

@@ -447,6 +447,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 // The loader is hidden before the null check, so a null result leaves the previous
                 // list on screen without a spinner.
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 if (lstSearchUser != null)
                 {
                     _lstLeadSearchFollower = lstSearchUser;
@@ -579,10 +583,8 @@ namespace GarteVel.Droid.Fragments.CRM
         {
             try
             {
-                // List.Remove compares items with Equals, so this only removes an entry if
-                // LeadFollowerModel defines equality by value. Here only Name and Id are set.
-                var item = new LeadFollowerModel { Name = removeLeadFollower.Name, Id = removeLeadFollower.Id };
-                _lstLeadAddFollower.Remove(item);
+                // Entries carry the user's Id in UserId, so they are matched on it.
+                _lstLeadAddFollower.RemoveAll(f => f.UserId == removeLeadFollower.Id);
             }
             catch (Exception ex)
             {

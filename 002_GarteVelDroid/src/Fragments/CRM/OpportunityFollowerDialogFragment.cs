@@ -485,6 +485,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 var data = await _opportunityDetailViewModel.GetUserSearchAsync(searchtext);
                 Result = data;
                 rltLoader.Visibility = ViewStates.Gone;
+                if (searchtext != edtSearch.Text)
+                {
+                    return;
+                }
                 if (Result != null)
                 {
                     _lstOpportunitySearchFollower = Result;
@@ -633,10 +637,10 @@ namespace GarteVel.Droid.Fragments.CRM
                 var data = new OpportunityFollowerModel
                 {
                     Name = removeOpportunityFollower.Name,
-                    Id = removeOpportunityFollower.Id
+                    UserId = removeOpportunityFollower.Id
                 };
 
-                _lstOpportunityAddFollower.Remove(data);
+                _lstOpportunityAddFollower.RemoveAll(x => x.UserId == data.UserId);
             }
             catch (Exception ex)
             {

@@ -20,6 +20,10 @@ namespace GarteVel.Droid.Fragments.CRM
         private RecyclerView recyclerPipeline;
         private TabPipelineDataAdapter tabPipelineDataAdapter;
 
+        public PipeLineFragment()
+        {
+        }
+
         public PipeLineFragment(LeadOpportunityActivity leadOpportunityActivity, List<OpportunityModel> lstOpportunityModels)
         {
             _leadOpportunityActivity = leadOpportunityActivity;
@@ -65,7 +69,11 @@ namespace GarteVel.Droid.Fragments.CRM
                 recyclerPipeline.SetAdapter(tabPipelineDataAdapter);
             }
             else
+            {
                 tabPipelineDataAdapter.UpdateItem(_lstOpportunityModels ?? new List<OpportunityModel>());
+                if (recyclerPipeline.GetAdapter() != tabPipelineDataAdapter)
+                    recyclerPipeline.SetAdapter(tabPipelineDataAdapter);
+            }
         }
     }
 }

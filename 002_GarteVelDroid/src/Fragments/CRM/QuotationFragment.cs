@@ -20,6 +20,10 @@ namespace GarteVel.Droid.Fragments.CRM
         private RecyclerView recyclerQuotation;
         private QuotationRecyclerAdapter quotationRecyclerAdapter;
 
+        public QuotationFragment()
+        {
+        }
+
         public QuotationFragment(QuotationActivity quotationActivity, List<QuotationModel> lstQuotationModels)
         {
             _quotationActivity = quotationActivity;
@@ -65,7 +69,11 @@ namespace GarteVel.Droid.Fragments.CRM
                 recyclerQuotation.SetAdapter(quotationRecyclerAdapter);
             }
             else
+            {
                 quotationRecyclerAdapter.UpdateItem(_lstQuotationModels ?? new List<QuotationModel>());
+                if (recyclerQuotation.GetAdapter() != quotationRecyclerAdapter)
+                    recyclerQuotation.SetAdapter(quotationRecyclerAdapter);
+            }
         }
     }
 }

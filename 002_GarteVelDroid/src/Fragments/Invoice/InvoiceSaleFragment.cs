@@ -36,10 +36,12 @@ namespace GarteVel.Droid.Fragments.Invoice
         private InvoicesSaleViewModel _invoicesSaleViewModel;
         private InvoicesSaleAdapter invoicesSaleAdapter;
         private string searchText = string.Empty;
+        public InvoiceSaleFragment()
+        {
+        }
         /// <summary>
-        /// Taking arguments in the constructor means the system cannot recreate this fragment with
-        /// its default constructor, so _saleActivity and the records only exist when it is built
-        /// here.
+        /// The system recreates this fragment with the default constructor, so _saleActivity and
+        /// the records only exist when it is built here.
         /// </summary>
         public InvoiceSaleFragment(SaleActivity saleActivity, List<InvoiceOpctionRecord> invoiceOpctionRecords)
         {
@@ -153,8 +155,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                         {
                             _saleActivity.BindData(true);
                         }
-                        // Only reached on success; if LoadApi throws, refreshInProgress stays true
-                        // and later pulls are ignored.
+                        // Only reached on success; the catch below clears the flag if LoadApi
+                        // throws.
                         refreshInProgress = false;
                         if (swipeRefreshLayout != null)
                             swipeRefreshLayout.Refreshing = false;
@@ -162,6 +164,9 @@ namespace GarteVel.Droid.Fragments.Invoice
                     catch (Exception ex)
                     {
                         ex.LogException();
+                        refreshInProgress = false;
+                        if (swipeRefreshLayout != null)
+                            swipeRefreshLayout.Refreshing = false;
                     }
                 }
             }
@@ -245,6 +250,8 @@ namespace GarteVel.Droid.Fragments.Invoice
                     else
                     {
                         invoicesSaleAdapter.UpdateItem(updateInvoiceSale);
+                        if (recyclerInvoiceSale.GetAdapter() != invoicesSaleAdapter)
+                            recyclerInvoiceSale.SetAdapter(invoicesSaleAdapter);
                     }
                 }
                 else

@@ -46,6 +46,9 @@ namespace GarteVel.Droid.Fragments.Leave
         RelativeLayout rltNoInternet, rltLoader;
         ProgressBar progress_bar;
         public LeaveViewModel _leaveViewModel;
+        public LeaveAllFragment()
+        {
+        }
         public LeaveAllFragment(LeaveActivity leaveActivity, int position)
         {
             _leaveActivity = leaveActivity;
@@ -445,6 +448,8 @@ namespace GarteVel.Droid.Fragments.Leave
                     else
                     {
                         leaveadapter.UpdateItem(_leaveViewModel.FilterAllLeaveItems, this);
+                        if (rcvLeave.GetAdapter() != leaveadapter)
+                            rcvLeave.SetAdapter(leaveadapter);
                     }
                 }
                 else

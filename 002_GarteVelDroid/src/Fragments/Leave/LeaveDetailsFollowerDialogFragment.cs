@@ -333,8 +333,8 @@ namespace GarteVel.Droid.Fragments.Leave
         }
 
         /// <summary>
-        /// Each text change starts its own search and nothing cancels or orders them, so the list
-        /// shows whichever reply finishes last.
+        /// Each text change starts its own search. A reply whose text no longer matches the search
+        /// field is ignored when it arrives.
         /// </summary>
         private async void EdtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -460,8 +460,14 @@ namespace GarteVel.Droid.Fragments.Leave
                 rltLoader.Visibility = ViewStates.Visible;
                 List<UserSearchModel> GetUserSearch;
                 GetUserSearch = await _leaveDetailViewModel.GetUserSearchAsync(searchtext);
-                // The loader is hidden as soon as the call returns. A null result leaves the
-                // current list untouched, while an empty one hides the list.
+                if (edtSearch.Text != searchtext)
+                {
+                    if (string.IsNullOrEmpty(edtSearch.Text))
+                        rltLoader.Visibility = ViewStates.Gone;
+                    return;
+                }
+                // The loader is hidden once the reply for the current text returns. A null result
+                // leaves the current list untouched, while an empty one hides the list.
                 rltLoader.Visibility = ViewStates.Gone;
                 if (GetUserSearch != null)
                 {
@@ -618,15 +624,9 @@ namespace GarteVel.Droid.Fragments.Leave
         {
             try
             {
-                var removeLeaveFollowers = new LeaveFollowerModel
-                {
-                    Name = removeLeaveFollower.Name,
-                    Id = removeLeaveFollower.Id,
-                };
-                // List.Remove goes by LeaveFollowerModel's Equals. An entry is removed only if
-                // that equality matches this newly built object, and the list is not rebound
-                // afterwards.
-                _lstLeaveAddFollower.Remove(removeLeaveFollowers);
+                // Entries carry the user's Id in UserId, so they are matched on it. The list is
+                // not rebound afterwards.
+                _lstLeaveAddFollower.RemoveAll(f => f.UserId == removeLeaveFollower.Id);
             }
             catch(Exception ex)
             {
