@@ -838,10 +838,11 @@ namespace GarteVel.Droid
 
                     string mediaPath = uri.Path;
                    
+                    var bytearray = Utils.GetByteFromImagePath(Utils.GetPathToImage(this, uri.ToString().Replace("file://", "")));
                     lstGalleryImg.Add(new GalleryImageModel
                     {
                         Image = Utils.GetPathToImage(this, uri.ToString().Replace("file://", "")),
-                        bytesarray = Convert.ToBase64String(Utils.ResizeImage(Utils.GetByteFromImagePath(Utils.GetPathToImage(this, uri.ToString().Replace("file://", ""))), 400, 400))
+                        bytesarray = Convert.ToBase64String(Utils.ResizeImage(bytearray, 400, 400))
                     });
                     BindImageAttachment();
 
