@@ -484,7 +484,7 @@ namespace GarteVel.Tests
             var name = $"Showroom layout {Stamp}";
             var id = await NewMeeting(name);
             var photo = Path.Combine(Path.GetTempPath(), $"shelf-{Stamp}.png");
-            var drawable = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "002_GarteVelDroid", "Resources", "drawable");
+            var drawable = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "GarteVel.Droid", "Resources", "drawable");
             File.Copy(Path.Combine(drawable, "meetings_menu_icon.png"), photo, true);
             var agenda = Path.Combine(Path.GetTempPath(), $"agenda-{Stamp}.docx");
             File.WriteAllText(agenda, "Shelf layout, lighting and prices");
