@@ -38,7 +38,7 @@ namespace GarteVel.Models.Request
             };
             var domain = new JArray();
             JArray fieldsJArray = new JArray();
-            fieldsJArray.Add((object)fields);
+            fieldsJArray.Add(fields);
             domain.Add(fieldsJArray);
             var paramsJobject = new JObject();
             paramsJobject.Add("fields", fieldsJArray);
@@ -311,7 +311,7 @@ namespace GarteVel.Models.Request
             firstArr.Add(leadId);
             argsArray.Add(firstArr);
             var secondJobject = new JArray();
-            secondJobject.Add((object)fields);
+            secondJobject.Add(fields);
             argsArray.Add(secondJobject);
             var paramsJObj = new JObject();
             paramsJObj.Add("model", "crm.lead");
@@ -673,7 +673,7 @@ namespace GarteVel.Models.Request
             }
 
             JArray fieldssArr = new JArray();
-            fieldssArr.Add((object)fields);
+            fieldssArr.Add(fields);
 
             var paramsJObj = new JObject();
             paramsJObj.Add("model", model);
