@@ -89,8 +89,8 @@ namespace GarteVel.Models.Request
 
             var arry = new JArray();
             // Serialize is a helper from GarteVel.Helpers; its output has to parse as a JSON
-            // object for this cast to succeed.
-            var innerObj = (JObject) JObject.Parse(createEmployee.Serialize());
+            // object.
+            var innerObj = JObject.Parse(createEmployee.Serialize());
 
             var arrayChild1 = new JArray();
             var arrayChild2 = new JArray();
@@ -133,7 +133,7 @@ namespace GarteVel.Models.Request
             arry1.Add(leadId);
             arry.Add(arry1);
 
-            var innerObj = (JObject) JObject.Parse(createEmployee.Serialize());
+            var innerObj = JObject.Parse(createEmployee.Serialize());
 
             var arrayCh1 = new JArray();
             var arrayCh2 = new JArray();
