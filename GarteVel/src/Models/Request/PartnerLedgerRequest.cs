@@ -43,8 +43,7 @@ namespace GarteVel.Models.Request
             param.Add("kwargs", new JObject());
 
             jsondata.Add("params", param);
-            var value = jsondata.ToString();
-            return value;
+            return jsondata.ToString();
         }
         /// <summary>
         /// Empty args with name_search ask for journals with no search term.
@@ -61,8 +60,7 @@ namespace GarteVel.Models.Request
 
 
             jsondata.Add("params", param);
-            var value = jsondata.ToString();
-            return value;
+            return jsondata.ToString();
         }
         /// <summary>
         /// The nested request is serialized first and re-parsed so its JsonProperty names become
@@ -162,8 +160,7 @@ namespace GarteVel.Models.Request
 
             param.Add("form", form);
 
-            var value = param.ToString();
-            return value;
+            return param.ToString();
         }
         /// <summary>
         /// Builds the context object for printing; PatnerLedgerContact is not read, only id.
@@ -183,8 +180,7 @@ namespace GarteVel.Models.Request
             param.Add("active_ids", activeIds);
             param.Add("discard_logo_check", true);
             param.Add("search_disable_custom_filters", true);
-            var value = param.ToString();
-            return value;
+            return param.ToString();
         }
 
         /// <summary>

@@ -59,8 +59,7 @@ namespace GarteVel.Models.Request
             var param = new JObject { { "args", args }, { "model", model }, { "method", "create" }, { "kwargs", new JObject() } };
             jsondata.Add("params", param);
 
-            var data = jsondata.ToString();
-            return data;
+            return jsondata.ToString();
         }
     }
     /// <summary>
