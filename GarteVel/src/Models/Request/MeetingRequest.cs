@@ -122,7 +122,7 @@ namespace GarteVel.Models.Request
         /// Builds a calendar.event create call from the meeting form; the Serialize result is
         /// parsed but not used further, and every field is set explicitly below.
         /// </summary>
-        public string CreateMeetingRequestPayload(CreateMeetingRequest createTask)
+        public string CreateMeetingRequestPayload(CreateMeetingRequest createMeeting)
         {
             JObject payload = new JObject
             {
@@ -130,7 +130,7 @@ namespace GarteVel.Models.Request
                 {"method","call"}
             };
 
-            JObject objTask = JObject.Parse(createTask.Serialize());
+            JObject objMeeting = JObject.Parse(createMeeting.Serialize());
             var _args = new JArray();
             var categoryId = new JArray();
             // The triple (6, false, ids) is the many2many "replace all" command, so the saved tags
@@ -139,13 +139,13 @@ namespace GarteVel.Models.Request
             var tags = new JArray();
             // TagIds is added as one element, so a list [1,2] gives [6,false,[[1,2]]]; an empty or
             // null list changes what the server receives.
-            tags.Add(createTask.TagIds);
+            tags.Add(createMeeting.TagIds);
             categoryId.Add(tags);
             _args.Add(categoryId);
             var alarmIds = new JArray();
             alarmIds.Add(6); alarmIds.Add(false);
             var reminder = new JArray();
-            reminder.Add(createTask.Reminder);
+            reminder.Add(createMeeting.Reminder);
             alarmIds.Add(reminder);
 
             // partner_ids is a list of commands, so the single replace command is wrapped once
@@ -154,24 +154,24 @@ namespace GarteVel.Models.Request
             var attendeesIds = new JArray();
             attendeesIds.Add(6); attendeesIds.Add(false);
             var attendeesIdsValues = new JArray();
-            attendeesIdsValues.Add(createTask.AttendeesIds);
+            attendeesIdsValues.Add(createMeeting.AttendeesIds);
             attendeesIds.Add(attendeesIdsValues);
             attendees.Add(attendeesIds);
             var objEvents = new JObject
             {
                 {"partner_ids",attendees}
-                , {"allday",createTask.Allday}
+                , {"allday",createMeeting.Allday}
                 , {"privacy","public" }
                 , {"user_id",Helpers.Settings.UserId }
-                , {"name",createTask.Name }
-                , {"start",createTask.StartDate}
-                , {"stop",createTask.EndDate}
-                , {"duration",createTask.Duration}
+                , {"name",createMeeting.Name }
+                , {"start",createMeeting.StartDate}
+                , {"stop",createMeeting.EndDate}
+                , {"duration",createMeeting.Duration}
                 , {"categ_ids",_args}
                 , {"alarm_ids",new JArray { alarmIds } }
-                , {"location",createTask.Location }
-                , {"description",createTask.Description }
-                , {"opportunity_id",createTask.default_opportunity_id}
+                , {"location",createMeeting.Location }
+                , {"description",createMeeting.Description }
+                , {"opportunity_id",createMeeting.default_opportunity_id}
             };
 
             var arrayElement2 = new JArray() { objEvents };
@@ -197,7 +197,7 @@ namespace GarteVel.Models.Request
                 {"method","call"}
             };
 
-            JObject objTask = JObject.Parse(createMeeting.Serialize());
+            JObject objMeeting = JObject.Parse(createMeeting.Serialize());
             var _args = new JArray();
             var categoryId = new JArray();
             categoryId.Add(6); categoryId.Add(false);
