@@ -20,7 +20,7 @@ namespace GarteVel.Models.Request
         public string method { get; set; }
         public string[] args { get; set; }
 
-        public string MeetingDeleteRequestPayload(int taskId)
+        public string MeetingDeleteRequestPayload(int meetingId)
         {
             #region Parameter Generation
             JObject Params = new JObject
@@ -30,7 +30,7 @@ namespace GarteVel.Models.Request
             };
             JArray array = new JArray();
             JArray selfArray = new JArray();
-            selfArray.Add(taskId);
+            selfArray.Add(meetingId);
             array.Add(selfArray);
 
             // Serialising a fresh instance supplies model and method. Because args is null on that
