@@ -19,7 +19,7 @@ namespace GarteVel.Models.Request
         public string model { get; set; }
         public string[] fields { get; set; }
 
-        public string QuotationPayload(int leadId)
+        public string QuotationPayload(int quotationId)
         {
             var requestParams = new Newtonsoft.Json.Linq.JObject();
             requestParams.Add("jsonrpc", "2.0");
@@ -45,7 +45,7 @@ namespace GarteVel.Models.Request
 
             var ids = new JArray();
             // read takes a list of ids; a single quotation id is wrapped in a one-element array.
-            ids.Add(leadId);
+            ids.Add(quotationId);
 
             dataParams.Add(ids);
 
