@@ -54,14 +54,14 @@ namespace GarteVel.Models.Request
         /// Builds a read call whose args are [[id], fields], so one record is read with every field
         /// in the field list.
         /// </summary>
-        public string EmployeeRequestPayload(int leadId)
+        public string EmployeeRequestPayload(int employeeId)
         {
             JObject obj = new JObject
                 {{"jsonrpc", "2.0"}, {"method", "call"}};
 
             var args = new JArray();
             var newArr = new JArray();
-            newArr.Add(leadId);
+            newArr.Add(employeeId);
             args.Add(newArr);
             var fieldCollection = new JArray();
             // Adding the string[] puts each field name into this array, which keeps the field list
@@ -123,14 +123,14 @@ namespace GarteVel.Models.Request
         /// Builds a write call with args [[id], values] for the employee with that id. Because the
         /// tag command replaces, every write also resets the tags to CategoryTagIds.
         /// </summary>
-        public string UpdateTaskRequestPayload(int leadId, CreateEmployeeRequest createEmployee)
+        public string UpdateTaskRequestPayload(int employeeId, CreateEmployeeRequest createEmployee)
         {
             var obj = new JObject
                 {{"jsonrpc", "2.0"}, {"method", "call"}};
 
             var arry = new JArray();
             var arry1 = new JArray();
-            arry1.Add(leadId);
+            arry1.Add(employeeId);
             arry.Add(arry1);
 
             var innerObj = JObject.Parse(createEmployee.Serialize());
