@@ -375,7 +375,7 @@ namespace GarteVel.Models.Request
         /// Builds a write request. The args are the list of record ids followed by the changed
         /// values, in that order.
         /// </summary>
-        public string UpdateOpportunityRequest(CreateOpportunityRequest request, int quotationID, int sectedBranchid = 0)
+        public string UpdateOpportunityRequest(CreateOpportunityRequest request, int opportunityId, int sectedBranchid = 0)
         {
             var jobj = new JObject
             {
@@ -393,7 +393,7 @@ namespace GarteVel.Models.Request
             var firstArr = new JArray();
             // The record id goes first, as a one-element list. The values object is added after
             // it.
-            firstArr.Add(quotationID);
+            firstArr.Add(opportunityId);
             paramsArr.Add(firstArr);
             var tagJarr = new JArray();
             var arr1 = new JArray();
