@@ -202,7 +202,7 @@ namespace GarteVel.Services
             ServiceResult<bool> objEmployeeModel = null;
             try
             {
-                string payload = new EmployeeRequest().UpdateTaskRequestPayload(refId, createEmployee);
+                string payload = new EmployeeRequest().UpdateEmployeeRequestPayload(refId, createEmployee);
                 var objResult = await PostAsync<ServiceResult<bool>>(APIKeys.EmployeeUpdate, payload);
                 if (objResult != null)
                 {

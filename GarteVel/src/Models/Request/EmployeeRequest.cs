@@ -123,7 +123,7 @@ namespace GarteVel.Models.Request
         /// Builds a write call with args [[id], values] for the employee with that id. Because the
         /// tag command replaces, every write also resets the tags to CategoryTagIds.
         /// </summary>
-        public string UpdateTaskRequestPayload(int employeeId, CreateEmployeeRequest createEmployee)
+        public string UpdateEmployeeRequestPayload(int employeeId, CreateEmployeeRequest createEmployee)
         {
             var obj = new JObject
                 {{"jsonrpc", "2.0"}, {"method", "call"}};
