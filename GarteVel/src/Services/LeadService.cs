@@ -205,7 +205,7 @@ namespace GarteVel.Services
             try
             {
                 var serialize = new LeadRequest();
-                var data = serialize.UpdateTaskRequestPayload(leadId, createLead, SelectedBranchID);
+                var data = serialize.UpdateLeadRequestPayload(leadId, createLead, SelectedBranchID);
                 var result = await PostAsync<ServiceResult<bool>>("web/dataset/call_kw/crm.lead/write", data);
 
                 if (result != null)

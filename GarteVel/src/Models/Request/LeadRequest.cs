@@ -123,7 +123,7 @@ namespace GarteVel.Models.Request
         /// A "write" on the given lead id. Tags and branch are built the same way as for create, so
         /// an update replaces the whole tag set rather than adding to it.
         /// </summary>
-        public string UpdateTaskRequestPayload(int leadId, CreateLeadRequest createLead, int SelectedBranchID = 0)
+        public string UpdateLeadRequestPayload(int leadId, CreateLeadRequest createLead, int SelectedBranchID = 0)
         {
             JObject jsonrpc = new JObject
             {
