@@ -197,7 +197,7 @@ namespace GarteVel.Services
             try
             {
                 TimesheetRequest timesheetRequest = new TimesheetRequest();
-                var reqstParam = timesheetRequest.UpdateTaskRequestPayload(leadId, createTimesheet);
+                var reqstParam = timesheetRequest.UpdateTimesheetRequestPayload(leadId, createTimesheet);
                 var result = await PostAsync<ServiceResult<bool>>("web/dataset/call_kw/account.analytic.line/write", reqstParam);
                 if (result != null)
                 {

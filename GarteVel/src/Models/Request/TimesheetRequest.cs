@@ -81,7 +81,7 @@ namespace GarteVel.Models.Request
             return rss.ToString();
         }
 
-        public string UpdateTaskRequestPayload(int refId, CreateTimesheetRequest createTimesheet)
+        public string UpdateTimesheetRequestPayload(int refId, CreateTimesheetRequest createTimesheet)
         {
             JObject rss = new JObject(){
                     { "jsonrpc", "2.0"},
