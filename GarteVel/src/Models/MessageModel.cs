@@ -137,7 +137,7 @@ namespace GarteVel.Models
         public DateTime CreateDate {
             get {
                 // The server date is taken as UTC and shown in device local time.
-                return TimeZoneInfo.ConvertTimeFromUtc(Convert.ToDateTime(getCreateDate), TimeZoneInfo.Local);
+                return TimeZoneInfo.ConvertTimeFromUtc(getCreateDate, TimeZoneInfo.Local);
             }
         }
 
