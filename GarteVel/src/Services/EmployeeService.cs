@@ -319,13 +319,13 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// The parameter is named leadId, but the upload is tagged with the Employee module type.
+        /// The upload is tagged with the Employee module type.
         /// </summary>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int refId, string filename, string base64)
         {
             using (MessageService<int> messageService = new MessageService<int>())
             {
-                return await messageService.UploadAttachment(ModuleTypes.Employee, leadId, filename, base64);
+                return await messageService.UploadAttachment(ModuleTypes.Employee, refId, filename, base64);
             }
         }
 

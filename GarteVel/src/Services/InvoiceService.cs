@@ -272,14 +272,14 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// The id is sent under the invoice module type, whatever the parameter name suggests. On
-        /// success the result carries the uploaded attachment's id.
+        /// The id is sent under the invoice module type. On success the result carries the
+        /// uploaded attachment's id.
         /// </summary>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int invoiceId, string filename, string base64)
         {
             using (var messageService = new MessageService<int>())
             {
-                return await messageService.UploadAttachment(ModuleTypes.Invoice, leadId, filename, base64);
+                return await messageService.UploadAttachment(ModuleTypes.Invoice, invoiceId, filename, base64);
             }
         }
 

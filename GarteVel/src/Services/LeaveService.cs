@@ -146,11 +146,11 @@ namespace GarteVel.Services
         /// Delegates to the shared message service; the service is disposed when the call
         /// completes.
         /// </summary>
-        public async Task<ServiceResult<List<LeaveMessageModel>>> GetLeaveMessageByMessageIds(int leadId, int[] messageIds)
+        public async Task<ServiceResult<List<LeaveMessageModel>>> GetLeaveMessageByMessageIds(int leaveId, int[] messageIds)
         {
             using (var messageService = new MessageService<LeaveMessageModel>())
             {
-                return await messageService.GetMessageByMessageIds(leadId, messageIds);
+                return await messageService.GetMessageByMessageIds(leaveId, messageIds);
             }
         }
 
@@ -158,11 +158,11 @@ namespace GarteVel.Services
         /// Posts a message on the leave's chatter; attachmentIds must come from earlier
         /// UploadAttachment calls.
         /// </summary>
-        public async Task<ServiceResult<LeaveMessageModel>> LeaveSendMessage(int leadId, string body, int[] attachmentIds = null)
+        public async Task<ServiceResult<LeaveMessageModel>> LeaveSendMessage(int leaveId, string body, int[] attachmentIds = null)
         {
             using (var messageService = new MessageService<LeaveMessageModel>())
             {
-                return await messageService.SendMessage(ModuleTypes.Leave, leadId, body, attachmentIds);
+                return await messageService.SendMessage(ModuleTypes.Leave, leaveId, body, attachmentIds);
             }
         }
 
@@ -170,11 +170,11 @@ namespace GarteVel.Services
         /// Uploads base64 file content and returns the new attachment id, to be passed to
         /// LeaveSendMessage.
         /// </summary>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int leaveId, string filename, string base64)
         {
             using (var messageService = new MessageService<int>())
             {
-                return await messageService.UploadAttachment(ModuleTypes.Leave, leadId, filename, base64);
+                return await messageService.UploadAttachment(ModuleTypes.Leave, leaveId, filename, base64);
             }
         }
 
@@ -186,11 +186,11 @@ namespace GarteVel.Services
         /// Only followers whose ids are given are fetched, so callers pass the record's current
         /// MessageFollowerIds.
         /// </summary>
-        public async Task<ServiceResult<List<LeaveFollowerModel>>> GetLeaveFollowers(int leadId, int[] messageFollowerIds)
+        public async Task<ServiceResult<List<LeaveFollowerModel>>> GetLeaveFollowers(int leaveId, int[] messageFollowerIds)
         {
             using (var followerService = new FollowerService<LeaveFollowerModel>())
             {
-                return await followerService.GetFollowers(ModuleTypes.Leave, leadId, messageFollowerIds);
+                return await followerService.GetFollowers(ModuleTypes.Leave, leaveId, messageFollowerIds);
             }
         }
 
@@ -198,17 +198,17 @@ namespace GarteVel.Services
         /// The leave is re-read after the delete whatever its outcome, so the cached leave and its
         /// follower list reflect the server's current state.
         /// </summary>
-        public async Task<ServiceResult<bool>> LeaveDeleteFollower(int leadId, int userId)
+        public async Task<ServiceResult<bool>> LeaveDeleteFollower(int leaveId, int userId)
         {
             using (var followerService = new FollowerService<LeaveFollowerModel>())
             {
-                ServiceResult<bool> result = await followerService.DeleteFollower(ModuleTypes.Leave, leadId, userId);
-                ServiceResult<LeaveModel> objResult = await GetLeaveById(leadId);
+                ServiceResult<bool> result = await followerService.DeleteFollower(ModuleTypes.Leave, leaveId, userId);
+                ServiceResult<LeaveModel> objResult = await GetLeaveById(leaveId);
                 if (objResult?.Status == StatusType.Success && objResult.Result != null)
                 {
                     // The refreshed follower result is discarded; the call is made only for its
                     // side effects in the follower service.
-                    await GetLeaveFollowers(leadId, objResult.Result.MessageFollowerIds.ToArray());
+                    await GetLeaveFollowers(leaveId, objResult.Result.MessageFollowerIds.ToArray());
                 }
                 return result;
             }
@@ -217,17 +217,17 @@ namespace GarteVel.Services
         /// <summary>
         /// Unlike delete, the refresh runs only when adding followers succeeded.
         /// </summary>
-        public async Task<ServiceResult<bool>> LeaveCreateFollower(int leadId, int[] userIds)
+        public async Task<ServiceResult<bool>> LeaveCreateFollower(int leaveId, int[] userIds)
         {
             using (var followerService = new FollowerService<LeaveFollowerModel>())
             {
-                ServiceResult<bool> result = await followerService.CreateFollower(ModuleTypes.Leave, leadId, userIds);
+                ServiceResult<bool> result = await followerService.CreateFollower(ModuleTypes.Leave, leaveId, userIds);
                 if (result.Status == StatusType.Success)
                 {
-                    ServiceResult<LeaveModel> objResult = await GetLeaveById(leadId);
+                    ServiceResult<LeaveModel> objResult = await GetLeaveById(leaveId);
                     if (objResult?.Status == StatusType.Success && objResult.Result != null)
                     {
-                        await GetLeaveFollowers(leadId, objResult.Result.MessageFollowerIds.ToArray());
+                        await GetLeaveFollowers(leaveId, objResult.Result.MessageFollowerIds.ToArray());
                     }
                 }
                 return result;

@@ -329,15 +329,15 @@ namespace GarteVel.Services
         /// <summary>
         /// Upload the attachment.
         /// </summary>
-        /// <param name="leadId"></param>
+        /// <param name="meetingId"></param>
         /// <param name="filename"></param>
         /// <param name="base64"></param>
         /// <returns></returns>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int meetingId, string filename, string base64)
         {
             using (var objMessageService = new MessageService<int>())
             {
-                return await objMessageService.UploadAttachment(ModuleTypes.calendar, leadId, filename, base64);
+                return await objMessageService.UploadAttachment(ModuleTypes.calendar, meetingId, filename, base64);
             }
         }
 
@@ -456,15 +456,15 @@ namespace GarteVel.Services
         /// <summary>
         /// Delete Meeting by Id.
         /// </summary>
-        /// <param name="taskId">Meeting Id</param>
+        /// <param name="meetingId">Meeting Id</param>
         /// <returns></returns>
-        public async Task<ServiceResult<bool>> DeleteMeeting(int taskId)
+        public async Task<ServiceResult<bool>> DeleteMeeting(int meetingId)
         {
             ServiceResult<bool> objDeleted = null;
             try
             {
                 var objModelRequest = new MeetingDeleteRequest();
-                var strPayload = objModelRequest.MeetingDeleteRequestPayload(taskId);
+                var strPayload = objModelRequest.MeetingDeleteRequestPayload(meetingId);
 
                 var ObjResult = await PostAsync<ServiceResult<bool>>("web/dataset/call_kw/calendar.event/unlink", strPayload);
                 if (ObjResult != null)
@@ -474,7 +474,7 @@ namespace GarteVel.Services
                         // The server's result object is returned as is, including its own Status.
                         objDeleted = ObjResult;
                         // The local row is removed only after the server accepted the unlink.
-                        DataManager<MeetingModel>.Instance.DeleteById(taskId);
+                        DataManager<MeetingModel>.Instance.DeleteById(meetingId);
                     }
                     else
                     {
@@ -493,15 +493,15 @@ namespace GarteVel.Services
         /// <summary>
         /// Send the message.
         /// </summary>
-        /// <param name="taskId">Meeting Id.</param>
+        /// <param name="meetingId">Meeting Id.</param>
         /// <param name="body">Body.</param>
         /// <param name="attachmentIds">Attachment Ids.</param>
         /// <returns></returns>
-        public async Task<ServiceResult<MeetingMessageModel>> MeetingSendMessage(int taskId, string body, int[] attachmentIds = null)
+        public async Task<ServiceResult<MeetingMessageModel>> MeetingSendMessage(int meetingId, string body, int[] attachmentIds = null)
         {
             using (var objMessageService = new MessageService<MeetingMessageModel>())
             {
-                return await objMessageService.SendMessage(ModuleTypes.calendar, taskId, body, attachmentIds);
+                return await objMessageService.SendMessage(ModuleTypes.calendar, meetingId, body, attachmentIds);
             }
         }
 

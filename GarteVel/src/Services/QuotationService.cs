@@ -301,13 +301,13 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// leadId is sent as the quotation record id under the Quotation module.
+        /// quotationId is sent as the quotation record id under the Quotation module.
         /// </summary>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int quotationId, string filename, string base64)
         {
             using (MessageService<int> messageService = new MessageService<int>())
             {
-                var result = await messageService.UploadAttachment(ModuleTypes.Quotation, leadId, filename, base64);
+                var result = await messageService.UploadAttachment(ModuleTypes.Quotation, quotationId, filename, base64);
                 return result;
             }
         }

@@ -401,14 +401,14 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// Uploads a base64-encoded file against the task whose id is passed as leadId, returning
+        /// Uploads a base64-encoded file against the task whose id is passed as taskId, returning
         /// the new attachment id.
         /// </summary>
-        public async Task<ServiceResult<int>> UploadAttachment(int leadId, string filename, string base64)
+        public async Task<ServiceResult<int>> UploadAttachment(int taskId, string filename, string base64)
         {
             using (MessageService<int> messageService = new MessageService<int>())
             {
-                return await messageService.UploadAttachment(ModuleTypes.Task, leadId, filename, base64);
+                return await messageService.UploadAttachment(ModuleTypes.Task, taskId, filename, base64);
             }
         }
 
