@@ -374,8 +374,7 @@ namespace GarteVel.Services
         {
             using (var tagService = new TagService<ContactTagModel>())
             {
-                var result = await tagService.CreateTag(name, ModuleTypes.Contact);
-                return result;
+                return await tagService.CreateTag(name, ModuleTypes.Contact);
             }
         }
 

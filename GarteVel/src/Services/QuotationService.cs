@@ -286,8 +286,7 @@ namespace GarteVel.Services
             // completes.
             using (MessageService<QuotationMessageModel> messageService = new MessageService<QuotationMessageModel>())
             {
-                var result = await messageService.GetMessageByMessageIds(quotationId, messageIds);
-                return result;
+                return await messageService.GetMessageByMessageIds(quotationId, messageIds);
             }
         }
 
@@ -295,8 +294,7 @@ namespace GarteVel.Services
         {
             using (MessageService<QuotationMessageModel> messageService = new MessageService<QuotationMessageModel>())
             {
-                var result = await messageService.SendMessage(ModuleTypes.Quotation, quotationId, body, attachmentIds);
-                return result;
+                return await messageService.SendMessage(ModuleTypes.Quotation, quotationId, body, attachmentIds);
             }
         }
 
@@ -307,8 +305,7 @@ namespace GarteVel.Services
         {
             using (MessageService<int> messageService = new MessageService<int>())
             {
-                var result = await messageService.UploadAttachment(ModuleTypes.Quotation, quotationId, filename, base64);
-                return result;
+                return await messageService.UploadAttachment(ModuleTypes.Quotation, quotationId, filename, base64);
             }
         }
 
@@ -316,8 +313,7 @@ namespace GarteVel.Services
         {
             using (FollowerService<QuotationFollowerModel> followerService = new FollowerService<QuotationFollowerModel>())
             {
-                var result = await followerService.GetFollowers(ModuleTypes.Quotation, quotationId, messageFollowerIds);
-                return result;
+                return await followerService.GetFollowers(ModuleTypes.Quotation, quotationId, messageFollowerIds);
             }
         }
 
