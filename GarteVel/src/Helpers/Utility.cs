@@ -87,7 +87,7 @@ namespace GarteVel.Helpers
                     // The current local contact count is passed as the offset, with a page size of
                     // 1000, so a refresh continues from what is already stored.
                     await contactService.LoadMoreContact(false, null, DataManager<ContactModel>.Instance.GetAll().Count,
-                        APIGetType.PullToRefresh, 1000);
+                        APIGetType.PullToRefresh, Configuration.ContactLoadLimit);
                 }
                 finally
                 {

@@ -24,7 +24,7 @@ namespace GarteVel.Services
         /// <summary>
         /// Loads the Contact
         /// </summary>
-        public async Task LoadMoreContact(bool isFromActivity = false, List<InvoiceFilterType> filterTypes = null, int offset = 0, APIGetType getType = APIGetType.FirstTime, int limit = 1000)
+        public async Task LoadMoreContact(bool isFromActivity = false, List<InvoiceFilterType> filterTypes = null, int offset = 0, APIGetType getType = APIGetType.FirstTime, int limit = Configuration.ContactLoadLimit)
         {
             try
             {
@@ -55,7 +55,7 @@ namespace GarteVel.Services
         /// Gets the GetContacts.
         /// </summary>
         /// <returns>The contacts.</returns>
-        public async Task<ServiceResult<List<ContactModel>>> GetContacts(bool isFromActivity = false, List<InvoiceFilterType> filterTypes = null, int offset = 0, APIGetType getType = APIGetType.FirstTime, int limit = 1000, bool isFromUtility = false)
+        public async Task<ServiceResult<List<ContactModel>>> GetContacts(bool isFromActivity = false, List<InvoiceFilterType> filterTypes = null, int offset = 0, APIGetType getType = APIGetType.FirstTime, int limit = Configuration.ContactLoadLimit, bool isFromUtility = false)
         {
             ServiceResult<List<ContactModel>> result = null;
 
