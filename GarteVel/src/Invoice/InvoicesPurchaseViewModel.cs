@@ -39,7 +39,7 @@ namespace GarteVel.Invoice
         /// Filled only by LoadInvoicesPurchaseGroupByStagesApiAsync; until that load succeeds,
         /// GetListGroupBy returns an empty list.
         /// </summary>
-        public List<InvoicePurchaseGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
+        public List<InvoicePurchaseGroupByStagesModel> _invoiceGroupByStagesitem { get; set; }
         public List<InvoicePurchaseModel> FilterItems { get; set; }
 
         public InvoicesPurchaseViewModel()
@@ -105,14 +105,14 @@ namespace GarteVel.Invoice
         public List<GroupByDictionary> GetListGroupBy(GroupByType groupByType)
         {
             List<GroupByDictionary> lstDic = new List<GroupByDictionary>();
-            if (_opportunityOpportunityGroupByStagesitem == null) return lstDic;
+            if (_invoiceGroupByStagesitem == null) return lstDic;
             // Called with no search text, so this resets FilterItems to all of Items and drops any
             // earlier category or search filter before grouping.
             FilterData();
             List<InvoicePurchaseModel> _FilteredItems = this.FilterItems;
             if (groupByType == GroupByType.user_id)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.userId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -120,7 +120,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.team_id)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.teamId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -128,7 +128,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.commercial_partner_id)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.commercialpartnerId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -136,7 +136,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.state)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.state.ToString().Equals(k.StateName.ToString())).ToList()
@@ -144,7 +144,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.date_invoice)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.date_invoice1.ToString().Equals(k.StateName.ToString())).ToList()
@@ -152,7 +152,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.date_due)
             {
-                lstDic = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                lstDic = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoicePurchase = _FilteredItems.Where(x => x.DueDate1.ToString().Equals(k.StateName.ToString())).ToList()
@@ -275,7 +275,7 @@ namespace GarteVel.Invoice
                         if (invoicesResult.Result != null && invoicesResult.Status == StatusType.Success)
                         {
 
-                            _opportunityOpportunityGroupByStagesitem = invoicesResult.Result;
+                            _invoiceGroupByStagesitem = invoicesResult.Result;
                         }
                         else
                         {

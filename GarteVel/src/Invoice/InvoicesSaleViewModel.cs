@@ -36,7 +36,7 @@ namespace GarteVel.Invoice
                 _items = value;
             }
         }
-        public List<InvoiceSaleGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
+        public List<InvoiceSaleGroupByStagesModel> _invoiceGroupByStagesitem { get; set; }
 
         public List<InvoiceSaleModel> FilterItems { get; set; }
         public InvoicesSaleViewModel()
@@ -103,8 +103,8 @@ namespace GarteVel.Invoice
         public List<GroupByDictionary> GetListGroupBy(GroupByType groupByType)
         {
             List<GroupByDictionary> itemsDict = new List<GroupByDictionary>();
-            if (_opportunityOpportunityGroupByStagesitem == null) return itemsDict;
-            var _lststages = _opportunityOpportunityGroupByStagesitem.Select(x => x.StateName);
+            if (_invoiceGroupByStagesitem == null) return itemsDict;
+            var _lststages = _invoiceGroupByStagesitem.Select(x => x.StateName);
             // Clears any search or bucket filter, so every bucket is built from the full Items
             // list.
             FilterData("");
@@ -113,7 +113,7 @@ namespace GarteVel.Invoice
             {
                 // Id groupings match on the string form of the id, so an int id 7 and a key id "7"
                 // land in the same bucket.
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x => x.userId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -121,7 +121,7 @@ namespace GarteVel.Invoice
             }
             else if (groupByType == GroupByType.team_id)
             {
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x => x.teamId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -131,7 +131,7 @@ namespace GarteVel.Invoice
             // a different enum value.
             if (groupByType == GroupByType.commercial_partner_id)
             {
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x => x.commercialpartnerId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -141,7 +141,7 @@ namespace GarteVel.Invoice
             // must equal the invoice field exactly.
             if (groupByType == GroupByType.state)
             {
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x => x.state.ToString().Equals(k.StateName.ToString())).ToList()
@@ -149,7 +149,7 @@ namespace GarteVel.Invoice
             }
             if (groupByType == GroupByType.date_invoice)
             {
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x => x.date_invoice1.ToString().Equals(k.StateName.ToString())).ToList()
@@ -157,7 +157,7 @@ namespace GarteVel.Invoice
             }
             if (groupByType == GroupByType.date_due)
             {
-                itemsDict = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                itemsDict = _invoiceGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstInvoiceSale = values.Where(x =>x.DueDate1.ToString().Equals(k.StateName.ToString())).ToList()
@@ -271,7 +271,7 @@ namespace GarteVel.Invoice
                         // A success with a null Result also takes this branch and raises an alert.
                         if (result.Result != null && result.Status == StatusType.Success)
                         {
-                            _opportunityOpportunityGroupByStagesitem = result.Result;
+                            _invoiceGroupByStagesitem = result.Result;
                         }
                         else
                         {

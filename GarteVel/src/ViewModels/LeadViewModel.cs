@@ -30,7 +30,7 @@ namespace GarteVel.ViewModels
 			}
 		}
 
-		public List<LeadGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
+		public List<LeadGroupByStagesModel> _leadGroupByStagesitem { get; set; }
 
 		public List<LeadModel> FilterItems { get; set; }
 
@@ -127,7 +127,7 @@ namespace GarteVel.ViewModels
 
 			// Throws if LoadLeadGroupByStagesApiAsync has not yet stored a successful result,
 			// because this list stays null until then.
-			var tempKey = _opportunityOpportunityGroupByStagesitem.Select(x => x.StateName).ToList();
+			var tempKey = _leadGroupByStagesitem.Select(x => x.StateName).ToList();
 
 			// Calling FilterData with no text resets FilterItems to every lead, dropping any
 			// earlier search, before the leads are split into groups.
@@ -139,34 +139,34 @@ namespace GarteVel.ViewModels
 			{
 				// Ids are compared through their string form, so a lead joins the group whose
 				// StateId prints the same as its own id.
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SalePersonId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SalePersonId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
             else if (groupByType == GroupByType.team_id)
 			{
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SaleChannelId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SaleChannelId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
 
             else if (groupByType == GroupByType.partner_id)
 			{
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CustomerId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CustomerId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
             else if (groupByType == GroupByType.campaign_id)
 			{
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CampaignId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CampaignId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
             else if (groupByType == GroupByType.medium_id)
 			{
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.MediumId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.MediumId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
             else if (groupByType == GroupByType.source_id)
 			{
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SourceId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.SourceId.ToString().Equals(k.StateId.ToString())).ToList() }).ToList();
 			}
 			else if (groupByType == GroupByType.create_date)
 			{
 				// Months are matched on the formatted date text, so the key name must use exactly
 				// this format and culture to collect any leads.
-				keyValues = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CreateDate.ToString("MMMMM yyyy").Equals(k.StateName.ToString())).ToList() }).ToList();
+				keyValues = _leadGroupByStagesitem.Select((k, i) => new GroupByDictionary() { keys = k.StateName, lstLead = values.Where(x => x.CreateDate.ToString("MMMMM yyyy").Equals(k.StateName.ToString())).ToList() }).ToList();
 			}
 
 			// Only groups that received at least one lead are returned, so a key the server sent
@@ -201,7 +201,7 @@ namespace GarteVel.ViewModels
 
 					if ((serviceResult.Result != null) && (serviceResult.Status == StatusType.Success))
 					{
-						_opportunityOpportunityGroupByStagesitem = serviceResult.Result;
+						_leadGroupByStagesitem = serviceResult.Result;
 					}
 					else
 					{

@@ -21,7 +21,7 @@ namespace GarteVel.ViewModels
         #region PROPERTIES
 
         public int PipelineID { get; set; }
-        public List<QuotationGroupByStagesModel> _opportunityOpportunityGroupByStagesitem { get; set; }
+        public List<QuotationGroupByStagesModel> _quotationGroupByStagesitem { get; set; }
         public List<QuotationModel> _quotationitems { get; set; }
 
         public List<QuotationModel> Items
@@ -118,7 +118,7 @@ namespace GarteVel.ViewModels
             {
                 // Columns come from the server list in its order; if that list is null this
                 // throws, so LoadQuotationGroupByStagesApiAsync has to have succeeded first.
-                grByStages = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                grByStages = _quotationGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstQuotation = filter.Where(x => x.SalePersonId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -126,7 +126,7 @@ namespace GarteVel.ViewModels
             }
             else if (groupByType == GroupByType.partner_id)
             {
-                grByStages = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                grByStages = _quotationGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstQuotation = filter.Where(x => x.PartnerId.ToString().Equals(k.StateId.ToString())).ToList()
@@ -134,7 +134,7 @@ namespace GarteVel.ViewModels
             }
             else if (groupByType == GroupByType.date_order)
             {
-                grByStages = _opportunityOpportunityGroupByStagesitem.Select((k, i) => new GroupByDictionary
+                grByStages = _quotationGroupByStagesitem.Select((k, i) => new GroupByDictionary
                 {
                     keys = k.StateName,
                     lstQuotation = filter.Where(x => x.DateOrder.ToString("MMMMM yyyy").Equals(k.StateName.ToString())).ToList()
@@ -255,7 +255,7 @@ namespace GarteVel.ViewModels
                     {
                         if (response.Result != null && response.Status == StatusType.Success)
                         {
-                            _opportunityOpportunityGroupByStagesitem = response.Result;
+                            _quotationGroupByStagesitem = response.Result;
                         }
                         else
                         {
