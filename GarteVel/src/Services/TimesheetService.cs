@@ -188,16 +188,16 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// Writes the changed fields to the entry with id leadId. Result carries the server's
+        /// Writes the changed fields to the entry with id timesheetId. Result carries the server's
         /// boolean reply.
         /// </summary>
-        public async Task<ServiceResult<bool>> UpdateTimesheet(int leadId, CreateTimesheetRequest createTimesheet)
+        public async Task<ServiceResult<bool>> UpdateTimesheet(int timesheetId, CreateTimesheetRequest createTimesheet)
         {
             ServiceResult<bool> objTimesheetModel = null;
             try
             {
                 TimesheetRequest timesheetRequest = new TimesheetRequest();
-                var reqstParam = timesheetRequest.UpdateTimesheetRequestPayload(leadId, createTimesheet);
+                var reqstParam = timesheetRequest.UpdateTimesheetRequestPayload(timesheetId, createTimesheet);
                 var result = await PostAsync<ServiceResult<bool>>("web/dataset/call_kw/account.analytic.line/write", reqstParam);
                 if (result != null)
                 {
@@ -205,7 +205,7 @@ namespace GarteVel.Services
                     {
                         // The edited record is read back to refresh its cached copy; a failed
                         // refresh does not change the result returned here.
-                        await GetTimesheetById(leadId);
+                        await GetTimesheetById(timesheetId);
                         objTimesheetModel = new ServiceResult<bool>
                         {
                             Status = StatusType.Success,
