@@ -27,12 +27,12 @@ namespace GarteVel.Services
                 var serviceResult = await PostAsync<ServiceResult<bool>>(endPoints, priorityPayload);
 
                 // The local copy is updated whenever any response arrives, even one carrying an
-                // error. A missing local row causes the cast or dereference below to throw, which
-                // is reported as Failed.
+                // error. A missing local row causes the dereference below to throw, which is
+                // reported as Failed.
                 if (serviceResult != null)
                 {
                     objPriority = serviceResult;
-                    var item = (T)DataManager<T>.Instance.Get(refId);
+                    var item = DataManager<T>.Instance.Get(refId);
                     (item as BaseModel).Priority = priority.ToString();
                     DataManager<T>.Instance.Update(item);
                 }
