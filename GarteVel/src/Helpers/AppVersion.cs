@@ -49,12 +49,12 @@ namespace GarteVel.Helpers
                 }
                 if (!isLatestVersion)
                 {
-                    string AppLatestVersionNumber = CrossLatestVersion.Current.InstalledVersionNumber;
+                    string AppInstalledVersionNumber = CrossLatestVersion.Current.InstalledVersionNumber;
                     string AppStoreVersionNumber = await CrossLatestVersion.Current.GetLatestVersionNumber();
 
                     #region Update Current Version
                     // Stores the installed version, not the store version, before comparing.
-                    Settings.AppVersion = AppLatestVersionNumber;
+                    Settings.AppVersion = AppInstalledVersionNumber;
                     #endregion
 
                     if (!string.IsNullOrEmpty(AppStoreVersionNumber))
@@ -62,7 +62,7 @@ namespace GarteVel.Helpers
                         // Both strings must parse as Version; a malformed value throws and is
                         // logged, giving None.
                         Version NewVersion = new Version(AppStoreVersionNumber);
-                        Version OldVersion = new Version(AppLatestVersionNumber);
+                        Version OldVersion = new Version(AppInstalledVersionNumber);
                         // Parts are compared in order, so 2.0.0 against 1.9.9 is Major and 1.3.0
                         // against 1.2.9 is Minor.
                         if (NewVersion.Major > OldVersion.Major)
