@@ -132,15 +132,15 @@ namespace GarteVel.Helpers
 
                 using (ScheduleServices<ActivityTypesModel> scheduleServices = new ScheduleServices<ActivityTypesModel>())
                 {
-                    List<ResIdModel> add = DataManager<ResIdModel>.Instance.GetAll();
+                    List<ResIdModel> resModelIds = DataManager<ResIdModel>.Instance.GetAll();
                     // Activities are only fetched when GetResModelIds returned at least one model
                     // id.
-                    if (add.Count > 0)
+                    if (resModelIds.Count > 0)
                     {
                         // The "crm.lead" entry in the stored ResId table supplies the lead model
                         // id. A table holding rows but no such entry makes FirstOrDefault return
                         // null and .Id throw, which ends the rest of the load in the catch below.
-                        await scheduleServices.GetActivitySearchByName(ModuleTypes.Lead, "", add.FirstOrDefault(x => x.Model.Equals("crm.lead")).Id);
+                        await scheduleServices.GetActivitySearchByName(ModuleTypes.Lead, "", resModelIds.FirstOrDefault(x => x.Model.Equals("crm.lead")).Id);
                     }
                 }
                 #endregion SCHEDULE WITHLEAD INITIALIZE
