@@ -320,9 +320,7 @@ namespace GarteVel.Helpers
             decimal Minutes = Math.Round((Convert.ToDecimal(amtQty) % (Decimal)1.0) * 60);
             if (Minutes == 60) { Minutes = 0; Hours = Hours + 1; }
 
-            string duration = Hours.ToString("00") + ":" + Minutes.ToString("00");
-
-            return duration;
+            return Hours.ToString("00") + ":" + Minutes.ToString("00");
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace GarteVel.ViewModels
         {
             // Returns the theme colour and its matching status bar colour for one position. A
             // position outside 0–19 throws ArgumentOutOfRangeException.
-            var item = new List<string>() { ThemeColors[position], StatusBarColors[position] };
-            return item;
+            return new List<string>() { ThemeColors[position], StatusBarColors[position] };
         }
         /// <summary>
         /// This method help to set configuration settings
