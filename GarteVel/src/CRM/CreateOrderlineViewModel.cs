@@ -181,7 +181,7 @@ namespace GarteVel.CRM
         }
 
         public async Task ProductSelected(ProductModel model, int pricelist, bool IsUpdated = false, double productQty = 1, double productUnitPrice = 0
-            , double produtDiscount = 0, double productDiscountFixeed = 0, double ALTQuantity = 0, int UMO2 = 0, string Multidiscount = "", double edtUnitprice = 0, string productArgs = "product_id", bool isPriceUnit = false, double isunitpriceadded = 0, int umo = 0)
+            , double produtDiscount = 0, double productDiscountFixeed = 0, double ALTQuantity = 0, int UMO2 = 0, string Multidiscount = "", double edtUnitprice = 0, string productArgs = "product_id", bool isPriceUnit = false, double addedUnitPrice = 0, int umo = 0)
         {
             try
             {
@@ -196,7 +196,7 @@ namespace GarteVel.CRM
                     // the server sees the previous value. It is 0 when no product has been chosen
                     // yet.
                     ServiceResult<ProductResponse> resultObj = await objUserService.UpdateProduct(model.Id, pricelist,productQty, productUnitPrice, produtDiscount,
-                        productDiscountFixeed, ALTQuantity, UMO2,umo,ProductItem?.PriceUnit??0, Multidiscount, productArgs, isPriceUnit, edtUnitprice, isunitpriceadded);
+                        productDiscountFixeed, ALTQuantity, UMO2,umo,ProductItem?.PriceUnit??0, Multidiscount, productArgs, isPriceUnit, edtUnitprice, addedUnitPrice);
                     if (resultObj != null)
                     {
                         if (resultObj.Result != null && resultObj.Status == StatusType.Success)

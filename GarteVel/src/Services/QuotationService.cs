@@ -1038,15 +1038,15 @@ namespace GarteVel.Services
         /// <param name="Multidiscount">Multidiscount.</param>
         /// <param name="productArgs">Product model.</param>
         /// <param name="isPriceUnit">If set to <c>true</c> is price unit.</param>
-        public async Task<ServiceResult<ProductResponse>> UpdateProduct(int productID,int pricelistId,double productQty,double productUnitPrice,double produtDiscount,double productDiscountFixeed,double ALTQuantity,int UMO2,int UMO,double PriceUnit,string Multidiscount,string productArgs,bool isPriceUnit=false,double edtUnitPrice=0,double isunitpriceadded=0)
+        public async Task<ServiceResult<ProductResponse>> UpdateProduct(int productID,int pricelistId,double productQty,double productUnitPrice,double produtDiscount,double productDiscountFixeed,double ALTQuantity,int UMO2,int UMO,double PriceUnit,string Multidiscount,string productArgs,bool isPriceUnit=false,double edtUnitPrice=0,double addedUnitPrice=0)
         {
             ServiceResult<ProductResponse> objModel = null;
 
             try
             {
-                // A non-zero isunitpriceadded overrides PriceUnit as the price sent to the server.
-                // For example, with isunitpriceadded 12.5 and PriceUnit 10, 12.5 is sent.
-                string strData = new QuotationDetailRequest().UpdateProductPayload(productID, pricelistId, productQty, productUnitPrice, produtDiscount, productDiscountFixeed, UMO, isunitpriceadded!=0?isunitpriceadded:PriceUnit,productArgs,isPriceUnit, ALTQuantity, UMO2, Multidiscount);
+                // A non-zero addedUnitPrice overrides PriceUnit as the price sent to the server.
+                // For example, with addedUnitPrice 12.5 and PriceUnit 10, 12.5 is sent.
+                string strData = new QuotationDetailRequest().UpdateProductPayload(productID, pricelistId, productQty, productUnitPrice, produtDiscount, productDiscountFixeed, UMO, addedUnitPrice!=0?addedUnitPrice:PriceUnit,productArgs,isPriceUnit, ALTQuantity, UMO2, Multidiscount);
 
                 ServiceResult<ProductResponse> objResult = await PostAsync<ServiceResult<ProductResponse>>("web/dataset/call_kw/sale.order.line/onchange", strData);
 
