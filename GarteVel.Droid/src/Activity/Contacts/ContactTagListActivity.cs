@@ -479,48 +479,48 @@ namespace GarteVel.Droid.Activity.Contacts
                             relativeLayout1.LayoutParameters = layoutParams1;
                             relativeLayout1.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
-                            Chip alertingDns = new Chip(this);
-                            var alertingDnsLayoutParams = new RelativeLayout.LayoutParams(-2, -2);
-                            alertingDns.LayoutParameters = alertingDnsLayoutParams;
-                            alertingDns.ChipText = item.Name;
-                            alertingDns.TextColor = (int)Color.Black;
-                            alertingDns.BackgroundColor = (int)Color.Transparent;
-                            alertingDns.StrokeSize = 1;
-                            alertingDns.StrokeColor = (int)Utils.TopNavBackgroundColor;
+                            Chip chip = new Chip(this);
+                            var chipLayoutParams = new RelativeLayout.LayoutParams(-2, -2);
+                            chip.LayoutParameters = chipLayoutParams;
+                            chip.ChipText = item.Name;
+                            chip.TextColor = (int)Color.Black;
+                            chip.BackgroundColor = (int)Color.Transparent;
+                            chip.StrokeSize = 1;
+                            chip.StrokeColor = (int)Utils.TopNavBackgroundColor;
                             // The tag Id is stored on the chip so Chip_Select and the
                             // pre-selection loop can match it by string comparison against
                             // ContactTagModel.Id.
-                            alertingDns.Tag = item.Id;
-                            alertingDns.Selectable = true;
-                            alertingDns.SelectedTextColor = (int)Color.White;
+                            chip.Tag = item.Id;
+                            chip.Selectable = true;
+                            chip.SelectedTextColor = (int)Color.White;
 
                             // A white tag would show white selected text on a white fill, so white
                             // is swapped for light gray as the selected background. The stroke
                             // still uses the tag's own colour.
                             if (Color.ParseColor(item.Color) == Color.White)
                             {
-                                alertingDns.SelectedBackgroundColor = new Color(ContextCompat.GetColor(this, Resource.Color.light_gray));
+                                chip.SelectedBackgroundColor = new Color(ContextCompat.GetColor(this, Resource.Color.light_gray));
                             }
                             else
                             {
                                 // Color.ParseColor throws on a malformed colour string. The catch
                                 // below then ends the whole bind, so the chips after the bad one
                                 // are never added.
-                                alertingDns.SelectedBackgroundColor = Color.ParseColor(item.Color);
+                                chip.SelectedBackgroundColor = Color.ParseColor(item.Color);
                             }
-                            alertingDns.SelectedStrokeColor = Color.ParseColor(item.Color);
+                            chip.SelectedStrokeColor = Color.ParseColor(item.Color);
 
-                            alertingDns.ChipSelected += Chip_Select;
-                            relativeLayout1.AddView(alertingDns);
+                            chip.ChipSelected += Chip_Select;
+                            relativeLayout1.AddView(chip);
                             flexboxLayout.AddView(relativeLayout1);
 
                             // Chips whose Id appears in the current selection are marked selected
                             // once they have been added to the layout.
                             foreach (var innerItem in _lstSelectedTags)
                             {
-                                if (alertingDns.Tag.ToString() == innerItem.Id.ToString())
+                                if (chip.Tag.ToString() == innerItem.Id.ToString())
                                 {
-                                    alertingDns.SetSelectedChip(true);
+                                    chip.SetSelectedChip(true);
                                 }
                             }
                         }
