@@ -59,8 +59,8 @@ namespace GarteVel.Droid.Activity.CRM
                 TextView txtTitle = FindViewById<TextView>(Resource.Id.txtTitle);
                 SetUpActionBar(toolbar, txtTitle, Resources.GetString(Resource.String.Create_Invoice));
                 txtTitle.SetTypeface(FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
-                RelativeLayout tableroom_main = FindViewById < RelativeLayout>(Resource.Id.toolrltLayout);
-                SetToolRelative(tableroom_main);
+                RelativeLayout toolrltLayout = FindViewById < RelativeLayout>(Resource.Id.toolrltLayout);
+                SetToolRelative(toolrltLayout);
 
 				TextView BillingMethod = FindViewById<TextView>(Resource.Id.BillingMethod);
 				InvoiceableLine = FindViewById<RadioButton>(Resource.Id.InvoiceableLine);
