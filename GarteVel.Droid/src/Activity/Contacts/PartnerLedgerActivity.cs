@@ -275,8 +275,8 @@ namespace GarteVel.Droid.Activity.Contacts
                 allEntries.Checked = _partnerLedgerViewModel._item.TargetMove == patnerLedgerTargetMoves.all ? true : false;
                 // The partner label shows the first value whose type matches the selection type
                 // from the intent. If there is no match or the value is empty, the label is blank.
-                var sdds = _partnerLedgerViewModel._Patners.Where(x => x.type == _customerType).Select(x => x.value);
-                txtPartnersValue.Text = !string.IsNullOrEmpty(sdds.FirstOrDefault()) ? sdds.FirstOrDefault() : string.Empty;
+                var partnerValues = _partnerLedgerViewModel._Patners.Where(x => x.type == _customerType).Select(x => x.value);
+                txtPartnersValue.Text = !string.IsNullOrEmpty(partnerValues.FirstOrDefault()) ? partnerValues.FirstOrDefault() : string.Empty;
                 imgCheck.Selected = _partnerLedgerViewModel._item.reconciled;
                 imgCheck.SetImageResource(imgCheck.Selected ? Resource.Drawable.checkbox_ticked : Resource.Drawable.checkbox);
                 txtStartDate.Text = string.IsNullOrEmpty(_partnerLedgerViewModel._item._date_from) ? string.Empty : _partnerLedgerViewModel._item.date_from.ToString(Utils.DateFormat);
