@@ -378,11 +378,11 @@ namespace GarteVel.Droid.Activity.Invoice
                     //dynamically set the title size of save menu
                     if (item.ItemId == Resource.Id.save)
                     {
-                        var staffTitle = new SpannableString(Resources.GetString(Resource.String.txt_save));
-                        int length = staffTitle.Length();
+                        var saveTitle = new SpannableString(Resources.GetString(Resource.String.txt_save));
+                        int length = saveTitle.Length();
                         // The save title is drawn at 1.1 times the normal menu text size.
-                        staffTitle.SetSpan(new RelativeSizeSpan(1.1f), 0, length, SpanTypes.ExclusiveExclusive);
-                        item.SetTitle(staffTitle);
+                        saveTitle.SetSpan(new RelativeSizeSpan(1.1f), 0, length, SpanTypes.ExclusiveExclusive);
+                        item.SetTitle(saveTitle);
                     }
                 }
             }
