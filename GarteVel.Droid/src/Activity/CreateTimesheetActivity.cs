@@ -322,9 +322,9 @@ namespace GarteVel.Droid.Activity
                     // to a float time before it is sent as UnitAmount; Convert.ToDecimal follows
                     // the current culture for the decimal separator.
                     var duration = Convert.ToDecimal(edtQuantity.Text.Replace(":", "."));
-                    var durationNoissue = GarteVel.Helpers.Utility.GetDurationToconvertInFloatTime(duration);
+                    var floatDuration = GarteVel.Helpers.Utility.GetDurationToconvertInFloatTime(duration);
                     // An empty quantity leaves UnitAmount at its default, so no duration is sent.
-                    apiParam.UnitAmount = Convert.ToDouble(durationNoissue);
+                    apiParam.UnitAmount = Convert.ToDouble(floatDuration);
                 }
                 apiParam.Description = edtDescription.Text;
 
