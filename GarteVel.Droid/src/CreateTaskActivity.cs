@@ -679,7 +679,7 @@ namespace GarteVel.Droid
                             else
                             {
                                 //else request CAMERA permission
-                                RequestPermissions(PermissionsCamera, 0);
+                                RequestPermissions(PermissionsCamera, requestId);
                             }
                         }
                         catch (Exception ex)
@@ -944,7 +944,7 @@ namespace GarteVel.Droid
                 else
                 {
                     if (IsGallery)
-                        RequestPermissions(PermissionsStorage, 1);
+                        RequestPermissions(PermissionsStorage, requestId);
                     else
                         RequestPermissions(PermissionsStorage, 2);
                 }
