@@ -373,7 +373,7 @@ namespace GarteVel.Droid
                     case RequestGalleryId:
                         if (grantResults[0] == Permission.Granted)
                         {
-                            OpenGallery(this, 1);
+                            OpenGallery(this, RequestGalleryId);
                         }
                         else
                         {
@@ -824,7 +824,7 @@ namespace GarteVel.Droid
                         {
                             if (CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == Permission.Granted)
                             {
-                                OpenGallery(this, 1);
+                                OpenGallery(this, RequestGalleryId);
                             }
                             else
                             {
@@ -838,7 +838,7 @@ namespace GarteVel.Droid
                     }
                     else
                     {
-                        OpenGallery(this, 1);
+                        OpenGallery(this, RequestGalleryId);
                     }
                 }
                 recyclerViewGallery.Visibility = ViewStates.Gone;
