@@ -476,7 +476,7 @@ namespace GarteVel.Droid.Activity.Leave
                         {
                             if (grantResults[0] == Android.Content.PM.Permission.Granted)
                             {
-                                OpenGallery(this, 1);
+                                OpenGallery(this, RequestGalleryId);
                             }
                             else
                             {
@@ -930,7 +930,7 @@ namespace GarteVel.Droid.Activity.Leave
                         {
                             if (CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == (int)Android.Content.PM.Permission.Granted)
                             {
-                                OpenGallery(this, 1);
+                                OpenGallery(this, RequestGalleryId);
                             }
                             else
                             {
@@ -945,7 +945,7 @@ namespace GarteVel.Droid.Activity.Leave
                     }
                     else
                     {
-                        OpenGallery(this, 1);
+                        OpenGallery(this, RequestGalleryId);
                     }
                 }
                 recyclerViewGallery.Visibility = ViewStates.Gone;
