@@ -301,7 +301,7 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
-                int itemId = (int)item.ItemId;
+                int itemId = item.ItemId;
                 if (itemId == Android.Resource.Id.Home)
                 {
                     OnBackPressed();
