@@ -196,12 +196,12 @@ namespace GarteVel.Droid
                 switch (newState)
                 {
                     // FAB is expanded
-                    case 3:
+                    case BottomSheetBehavior.StateExpanded:
                         (_activity as BaseActivity).IsFabExpanded = true;
                         break;
 
                     // FAB is collapsed
-                    case 4:
+                    case BottomSheetBehavior.StateCollapsed:
                         (_activity as BaseActivity).IsFabExpanded = false;
                         if (_activity is GarteVel.Droid.Activity.LeadDetailsActivity)
                         {
