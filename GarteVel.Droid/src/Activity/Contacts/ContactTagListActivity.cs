@@ -473,14 +473,13 @@ namespace GarteVel.Droid.Activity.Contacts
                         foreach (var item in _lstSearchTags)
                         {
                             RelativeLayout relativeLayout1 = new RelativeLayout(this);
-                            // -2 is WRAP_CONTENT, so each chip sizes to its text and the flexbox
-                            // wraps rows.
-                            var layoutParams1 = new RelativeLayout.LayoutParams(-2, -2);
+                            // WrapContent sizes each chip to its text, so the flexbox wraps rows.
+                            var layoutParams1 = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                             relativeLayout1.LayoutParameters = layoutParams1;
                             relativeLayout1.SetPadding(Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5), Utils.DpToPixels(5));
 
                             Chip chip = new Chip(this);
-                            var chipLayoutParams = new RelativeLayout.LayoutParams(-2, -2);
+                            var chipLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                             chip.LayoutParameters = chipLayoutParams;
                             chip.ChipText = item.Name;
                             chip.TextColor = (int)Color.Black;
