@@ -687,8 +687,8 @@ namespace GarteVel.Droid
                 base.OnActivityResult(requestCode, resultCode, data);
                 if (requestCode == FilterViewCode)
                 {
-                    // -1 is the value of Result.Ok, meaning the filter screen confirmed a choice.
-                    if ((int)resultCode == -1)
+                    // Result.Ok means the filter screen confirmed a choice.
+                    if (resultCode == Result.Ok)
                     {
                         // Empty or absent returned data leaves _contactFilters null, so later
                         // .Any() calls on it throw and are caught and logged by their callers.
