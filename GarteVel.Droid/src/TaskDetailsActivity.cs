@@ -565,9 +565,8 @@ namespace GarteVel.Droid
             {
                 base.OnActivityResult(requestCode, resultCode, data);
 
-                // -1 is Result.Ok. The gallery selection replaces any earlier one instead of
-                // adding to it.
-                if (requestCode == RequestGalleryId && (int)resultCode == -1)
+                // The gallery selection replaces any earlier one instead of adding to it.
+                if (requestCode == RequestGalleryId && resultCode == Result.Ok)
                 {
                     _lstGallery.Clear();
                     // With multiple selection, the picker returns ClipData and data.Data is not
@@ -617,7 +616,7 @@ namespace GarteVel.Droid
                     }
                     UpdateGalleryBadgeCount();
                 }
-                if (requestCode == 2 && (int)resultCode == -1)
+                if (requestCode == 2 && resultCode == Result.Ok)
                 {
                     // The camera writes to the file chosen in OpenCamera, so the result is read
                     // from photo and not from data. data can be null when ExtraOutput is given.
@@ -627,7 +626,7 @@ namespace GarteVel.Droid
                     _lstCamera.Add(new GalleryImageModel() { Image = Utils.GetPathToImage(this, selectedImage.ToString().Replace("file://", "")) });
                     UpdateCameraBadgeCount();
                 }
-                if (requestCode == 3 && (int)resultCode == -1)
+                if (requestCode == 3 && resultCode == Result.Ok)
                 {
                     if (data.ClipData != null)
                     {
