@@ -547,7 +547,7 @@ namespace GarteVel.Droid.Activity.Invoice
             try
             {
                 //Tax result data
-                if (requestCode == taxRequestCode && (int)resultCode == -1)
+                if (requestCode == taxRequestCode && resultCode == Result.Ok)
                 {
                     var JsonResult = data?.GetStringExtra("Taxes");
                     var result = JsonResult?.Deserialize<List<BaseTitleModel>>();
@@ -557,7 +557,7 @@ namespace GarteVel.Droid.Activity.Invoice
                     SetTaxesView(selectedList);
                 }
                 //Product result data
-                else if (requestCode == productRequestCode && (int)resultCode == -1)
+                else if (requestCode == productRequestCode && resultCode == Result.Ok)
                 {
                     //Get the selected product data from product listing screen
                     var Json = data?.GetStringExtra("productModel");
