@@ -281,9 +281,9 @@ namespace GarteVel.Droid.Activity.CRM
             {
                 base.OnActivityResult(requestCode, resultCode, data);
 
-                // Request code 5 is the tag picker started by AddTag, and -1 is Result.Ok. The
-                // extra "tagList" must be present, or Deserialize runs on a null string.
-                if (requestCode == 5 && (int)resultCode == -1)
+                // Request code 5 is the tag picker started by AddTag. The extra "tagList" must be
+                // present, or Deserialize runs on a null string.
+                if (requestCode == 5 && resultCode == Result.Ok)
                 {
                     List<LeadTagModel> lstUpdatedTag = data.GetStringExtra("tagList").Deserialize<List<LeadTagModel>>();
 
@@ -299,7 +299,7 @@ namespace GarteVel.Droid.Activity.CRM
 
                 // Request code 1 is the edit screen from the menu. A successful edit closes this
                 // detail screen rather than refreshing it in place.
-                if (requestCode == 1 && (int)resultCode == -1)
+                if (requestCode == 1 && resultCode == Result.Ok)
                 {
                     OnBackPressed();
                 }
