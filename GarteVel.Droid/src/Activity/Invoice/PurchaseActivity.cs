@@ -329,7 +329,7 @@ namespace GarteVel.Droid.Activity.Invoice
             try
             {
                 base.OnActivityResult(requestCode, resultCode, data);
-                if (requestCode == invoiceSaleFilterViewCode && (int)resultCode == (int)Result.Ok)
+                if (requestCode == invoiceSaleFilterViewCode && resultCode == Result.Ok)
                 {
                     // The filter screen returns its selection as JSON under the same key it
                     // received. An empty list switches ApiCall back to the unfiltered load.
