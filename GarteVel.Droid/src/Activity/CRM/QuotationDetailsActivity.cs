@@ -938,7 +938,7 @@ namespace GarteVel.Droid.Activity.CRM
             {
                 int REQUEST_STORAGE = 1;
                 // Only read permission is checked, but both read and write are requested.
-                if ((int)CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) == (int)Permission.Granted)
+                if (CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) == Permission.Granted)
                 {
                     PrintQuotation();
                 }
