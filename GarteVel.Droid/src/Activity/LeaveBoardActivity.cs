@@ -53,10 +53,10 @@ namespace GarteVel.Droid.Activity
 				txtTitle.SetTypeface(FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
 
                 lnrLoader = FindViewById<LinearLayout>(Resource.Id.lnrLoader);
-                var firstDots = FindViewById<ProgressBar>(Resource.Id.progresCustomerlLoader);
+                var loaderProgressBar = FindViewById<ProgressBar>(Resource.Id.progresCustomerlLoader);
                 // Tints the loader dots with the navigation color; Multiply keeps the drawable's
                 // alpha so only the hue changes.
-                firstDots.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor,
+                loaderProgressBar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor,
                         PorterDuff.Mode.Multiply);
                 rltNoInternet = FindViewById<RelativeLayout>(Resource.Id.rlt_noInternet);
                 lnrTapToRetry = FindViewById<LinearLayout>(Resource.Id.linrTap);
