@@ -83,11 +83,11 @@ namespace GarteVel.Droid.Adapter.Meeting
         {
             try
             {
-                // The case labels are the literal values of the view-type constants: 1 header, 2
-                // notification, 3 comment, 4 e-mail.
+                // The case labels are the view-type constants: header, notification, comment and
+                // e-mail.
                 switch (GetItemViewType(position))
                 {
-                    case 1:
+                    case View_Header:
                         // The header holder is kept in a field so that UpdateTagView,
                         // UpdateReminderView and UpdateAttendeeView can reach its chip containers.
                         // Those three methods do nothing until the header has been bound once.
@@ -99,18 +99,18 @@ namespace GarteVel.Droid.Adapter.Meeting
                         UpdateReminderView(_meeting.Reminders);
                         UpdateAttendeeView(_lstMeetingAttendees);
                         return;
-                    case 2:
+                    case ITEM_TYPE_NOTIFICATION:
                         var notificationViewHolder = holder as NotificationViewHolder;
                         notificationViewHolder.BindData(_lstMeetingMessage[position - 1]);
                         break;
 
-                    case 3:
+                    case ITEM_TYPE_COMMENT:
                         // Comment messages use AttachmentsViewHolder, which shows the body text
                         // together with the attachment list.
                         var attachmentviewholder = holder as AttachmentsViewHolder;
                         attachmentviewholder.BindData(_lstMeetingMessage[position - 1]);
                         break;
-                    case 4:
+                    case ITEM_TYPE_EMAIL:
                         var emailViewHolder = holder as EmailViewHolder;
                         emailViewHolder.BindData(_lstMeetingMessage[position - 1]);
                         break;
@@ -128,7 +128,7 @@ namespace GarteVel.Droid.Adapter.Meeting
         {
             switch (viewType)
             {
-                case 1:
+                case View_Header:
                     {
                         var headerview = Android.Views.LayoutInflater.From(parent.Context).
                                                 Inflate(Resource.Layout.Meeting_Detail_Header, parent, false);
@@ -136,19 +136,19 @@ namespace GarteVel.Droid.Adapter.Meeting
                         // also receive this adapter.
                         return new MeetingDetailHeaderViewHolder(headerview, _context);
                     }
-                case 2:
+                case ITEM_TYPE_NOTIFICATION:
                     {
                         var notificationview = Android.Views.LayoutInflater.From(parent.Context).
                                                 Inflate(Resource.Layout.Meeting_Notification_Item, parent, false);
                         return new NotificationViewHolder(notificationview, _context, this);
                     }
-                case 3:
+                case ITEM_TYPE_COMMENT:
                     {
                         var commentView = Android.Views.LayoutInflater.From(parent.Context).
                                                Inflate(Resource.Layout.Meeting_Comment_Item, parent, false);
                         return new AttachmentsViewHolder(commentView, _context, this);
                     }
-                case 4:
+                case ITEM_TYPE_EMAIL:
                     {
                         var emailView = Android.Views.LayoutInflater.From(parent.Context).
                                                Inflate(Resource.Layout.Meeting_Email_Item, parent, false);
