@@ -383,19 +383,19 @@ namespace GarteVel.Droid.Adapter.Meeting
                 attendeesflexLayout.FlexWrap = Com.Google.Android.Flexbox.FlexWrap.Wrap;
                 attendeesflexLayout.AlignItems = Com.Google.Android.Flexbox.AlignItems.FlexStart;
                 attendeesflexLayout.AlignContent = Com.Google.Android.Flexbox.AlignContent.SpaceAround;
-                attendeesflexLayout.SetShowDivider(2);
+                attendeesflexLayout.SetShowDivider(Com.Google.Android.Flexbox.FlexboxLayout.ShowDividerMiddle);
 
 
                 flexboxLayout.FlexWrap = Com.Google.Android.Flexbox.FlexWrap.Wrap;
                 flexboxLayout.AlignItems = Com.Google.Android.Flexbox.AlignItems.FlexStart;
                 flexboxLayout.AlignContent = Com.Google.Android.Flexbox.AlignContent.SpaceAround;
-                flexboxLayout.SetShowDivider(2);
+                flexboxLayout.SetShowDivider(Com.Google.Android.Flexbox.FlexboxLayout.ShowDividerMiddle);
 
 
                 reminderflexLayout.FlexWrap = Com.Google.Android.Flexbox.FlexWrap.Wrap;
                 reminderflexLayout.AlignItems = Com.Google.Android.Flexbox.AlignItems.FlexStart;
                 reminderflexLayout.AlignContent = Com.Google.Android.Flexbox.AlignContent.SpaceAround;
-                reminderflexLayout.SetShowDivider(2);
+                reminderflexLayout.SetShowDivider(Com.Google.Android.Flexbox.FlexboxLayout.ShowDividerMiddle);
                 #region TextView
                 txtMeetingName = itemView.FindViewById<TextView>(Resource.Id.txtMeetingName);
 
