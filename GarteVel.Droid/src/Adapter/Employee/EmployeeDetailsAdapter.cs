@@ -361,12 +361,12 @@ namespace GarteVel.Droid.Adapter.Employee
                     txtDescription = v.FindViewById<TextView>(Resource.Id.txtDescription);
 
                     flexLayout = v.FindViewById<Com.Google.Android.Flexbox.FlexboxLayout>(Resource.Id.flexLayout);
-                    // These are raw FlexboxLayout constant values for the wrap, item alignment,
-                    // content alignment and divider settings.
-                    flexLayout.FlexWrap = 1;
-                    flexLayout.AlignItems = 0;
-                    flexLayout.AlignContent = 4;
-                    flexLayout.SetShowDivider(2);
+                    // These set the FlexboxLayout wrap, item alignment, content alignment and
+                    // divider modes.
+                    flexLayout.FlexWrap = Com.Google.Android.Flexbox.FlexWrap.Wrap;
+                    flexLayout.AlignItems = Com.Google.Android.Flexbox.AlignItems.FlexStart;
+                    flexLayout.AlignContent = Com.Google.Android.Flexbox.AlignContent.SpaceAround;
+                    flexLayout.SetShowDivider(Com.Google.Android.Flexbox.FlexboxLayout.ShowDividerMiddle);
 
                     lnrDepartment = v.FindViewById<LinearLayout>(Resource.Id.lnrDepartment);
                     lnrManager = v.FindViewById<LinearLayout>(Resource.Id.lnrManager);
