@@ -73,7 +73,6 @@ namespace GarteVel.Droid.Adapter
             try
             {
                 int itemType = GetItemViewType(position);
-                int adapterPositionVal = position;
 
                 //HEADER
                 if (itemType == View_Header)
@@ -90,15 +89,15 @@ namespace GarteVel.Droid.Adapter
 
                 if (itemType == ITEM_TYPE_NOTIFICATION)
                 {
-                    ((NotificationViewHolder)holder).BindData(_lstTaskMessage[adapterPositionVal - 1]);
+                    ((NotificationViewHolder)holder).BindData(_lstTaskMessage[position - 1]);
                 }
                 else if (itemType == ITEM_TYPE_COMMENT)
                 {
-                    ((AttachmentsViewHolder)holder).BindData(_lstTaskMessage[adapterPositionVal - 1]);
+                    ((AttachmentsViewHolder)holder).BindData(_lstTaskMessage[position - 1]);
                 }
                 else if (itemType == ITEM_TYPE_EMAIL)
                 {
-                    ((EmailViewHolder)holder).BindData(_lstTaskMessage[adapterPositionVal - 1]);
+                    ((EmailViewHolder)holder).BindData(_lstTaskMessage[position - 1]);
                 }
             }
             catch (Exception ex)
