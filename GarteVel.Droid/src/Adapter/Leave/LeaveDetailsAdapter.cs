@@ -81,7 +81,6 @@ namespace GarteVel.Droid.Adapter.Leave
             try
             {
                 int itemViewType = GetItemViewType(position);
-                int pos = position;
 
                 // The header is bound from _leaveModel and reads nothing from the message list.
                 if (itemViewType == View_Header)
@@ -91,20 +90,20 @@ namespace GarteVel.Droid.Adapter.Leave
                     return;
                 }
 
-                // pos - 1 skips the header, so row 1 binds message 0.
+                // position - 1 skips the header, so row 1 binds message 0.
                 if (itemViewType == ITEM_TYPE_NOTIFICATION)
                 {
-                    (holder as LeaveNotificationViewHolder).BindData(_lstLeaveMessage[pos - 1]);
+                    (holder as LeaveNotificationViewHolder).BindData(_lstLeaveMessage[position - 1]);
                 }
 
                 else if (itemViewType == ITEM_TYPE_COMMENT)
                 {
-                    (holder as LeaveAttachmentsViewHolder).BindData(_lstLeaveMessage[pos - 1]);
+                    (holder as LeaveAttachmentsViewHolder).BindData(_lstLeaveMessage[position - 1]);
                 }
 
                 else if (itemViewType == ITEM_TYPE_EMAIL)
                 {
-                    (holder as LeaveEmailViewHolder).BindData(_lstLeaveMessage[pos - 1]);
+                    (holder as LeaveEmailViewHolder).BindData(_lstLeaveMessage[position - 1]);
                 }
             }
             catch(Exception ex)
