@@ -21,13 +21,13 @@ namespace GarteVel.Droid.Adapter
     {
         Android.App.Activity _context;
         List<CountryModel> _lstCountryModels;
-        CountryDialogFragment _projectDialogFrg;
+        CountryDialogFragment _countryDialogFrg;
 
-        public CountryDialogAdapter(Android.App.Activity context, List<CountryModel> lstCountryModels, CountryDialogFragment projectDialogFrg)
+        public CountryDialogAdapter(Android.App.Activity context, List<CountryModel> lstCountryModels, CountryDialogFragment countryDialogFrg)
         {
             _context = context;
             _lstCountryModels = lstCountryModels;
-            _projectDialogFrg = projectDialogFrg;
+            _countryDialogFrg = countryDialogFrg;
         }
 
         public override CountryModel this[int position]
@@ -122,7 +122,7 @@ namespace GarteVel.Droid.Adapter
                 // returned list is discarded.
                 _lstCountryModels.FindAll(x => x.IsSelected = false);
                 _lstCountryModels[position].IsSelected = true;
-                _projectDialogFrg.AddCountry(_lstCountryModels[position]);
+                _countryDialogFrg.AddCountry(_lstCountryModels[position]);
                 // Redraws every row so the old tick disappears and the new one shows.
                 NotifyDataSetChanged();
             }
@@ -136,12 +136,12 @@ namespace GarteVel.Droid.Adapter
         /// Replaces both the list and the fragment that receives the choice, then redraws. The new
         /// list must not be null.
         /// </summary>
-        public void UpdateItem(List<CountryModel> lstCountryModels, CountryDialogFragment projectDialogFrg)
+        public void UpdateItem(List<CountryModel> lstCountryModels, CountryDialogFragment countryDialogFrg)
         {
             try
             {
                 _lstCountryModels = lstCountryModels;
-                _projectDialogFrg = projectDialogFrg;
+                _countryDialogFrg = countryDialogFrg;
                 NotifyDataSetChanged();
             }
             catch (Exception ex)
