@@ -21,13 +21,13 @@ namespace GarteVel.Droid.Adapter
     {
         Android.App.Activity _context;
         List<PickingPolicyModel> _lstPickingPolicyModels;
-        ShippingPolicyDialogFragment _paymentTermsDialogFrg;
+        ShippingPolicyDialogFragment _shippingPolicyDialogFrg;
 
-        public ShippingPolicyDialogAdapter(Android.App.Activity context, List<PickingPolicyModel> lstPickingPolicyModels, ShippingPolicyDialogFragment paymentTermsDialogFrg)
+        public ShippingPolicyDialogAdapter(Android.App.Activity context, List<PickingPolicyModel> lstPickingPolicyModels, ShippingPolicyDialogFragment shippingPolicyDialogFrg)
         {
             _context = context;
             _lstPickingPolicyModels = lstPickingPolicyModels;
-            _paymentTermsDialogFrg = paymentTermsDialogFrg;
+            _shippingPolicyDialogFrg = shippingPolicyDialogFrg;
         }
 
         public override PickingPolicyModel this[int position]
@@ -124,7 +124,7 @@ namespace GarteVel.Droid.Adapter
                 // The clear must come before this line. Reversed, the new selection would be wiped
                 // too.
                 _lstPickingPolicyModels[position].isSelected = true;
-                _paymentTermsDialogFrg.AddShippingPolicy(_lstPickingPolicyModels[position]);
+                _shippingPolicyDialogFrg.AddShippingPolicy(_lstPickingPolicyModels[position]);
                 NotifyDataSetChanged();
             }
             catch (Exception ex)
@@ -137,12 +137,12 @@ namespace GarteVel.Droid.Adapter
         /// Swaps in a new list and receiving fragment, then redraws. Count throws if the new list
         /// is null.
         /// </summary>
-        public void UpdateItem(List<PickingPolicyModel> lstPickingPolicyModels, ShippingPolicyDialogFragment paymentTermsDialogFrg)
+        public void UpdateItem(List<PickingPolicyModel> lstPickingPolicyModels, ShippingPolicyDialogFragment shippingPolicyDialogFrg)
         {
             try
             {
                 _lstPickingPolicyModels = lstPickingPolicyModels;
-                _paymentTermsDialogFrg = paymentTermsDialogFrg;
+                _shippingPolicyDialogFrg = shippingPolicyDialogFrg;
                 NotifyDataSetChanged();
             }
             catch (Exception ex)
