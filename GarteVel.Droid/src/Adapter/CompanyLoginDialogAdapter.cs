@@ -104,24 +104,24 @@ namespace GarteVel.Droid.Adapter
                     holder = new CompanyLoginListViewHolder();
 
                     view = LayoutInflater.From(_context).Inflate(Resource.Layout.textview_content, null);
-                    holder.txtSalesPriceList = view.FindViewById<TextView>(Resource.Id.txtTitle);
+                    holder.txtCompany = view.FindViewById<TextView>(Resource.Id.txtTitle);
                     holder.imgSelect = view.FindViewById<ImageView>(Resource.Id.imgSelect);
 
-                    holder.txtSalesPriceList.SetTypeface(FontFactory.GetRobotoMedium(_context), TypefaceStyle.Normal);
+                    holder.txtCompany.SetTypeface(FontFactory.GetRobotoMedium(_context), TypefaceStyle.Normal);
                     holder.imgSelect.SetColorFilter(Utils.TopNavBackgroundColor);
 
                     // Removing before adding keeps a single click subscription per row view.
-                    holder.txtSalesPriceList.Click -= TxtSalesPriceList_Click;
-                    holder.txtSalesPriceList.Click += TxtSalesPriceList_Click;
+                    holder.txtCompany.Click -= TxtCompany_Click;
+                    holder.txtCompany.Click += TxtCompany_Click;
 
                     view.Tag = holder;
                 }
 
                 //fill in your items
-                holder.txtSalesPriceList.Tag = position;
+                holder.txtCompany.Tag = position;
                 // Row positions change as views are recycled, so the Tag is reset on each bind for
                 // the click handler to read.
-                holder.txtSalesPriceList.Text = item.Title;
+                holder.txtCompany.Text = item.Title;
                 holder.imgSelect.Visibility = item.IsSelected ? ViewStates.Visible : ViewStates.Gone;
             }
             catch (Exception ex) { ex.LogException(); }
@@ -133,7 +133,7 @@ namespace GarteVel.Droid.Adapter
 
         #region Private Events
 
-        private void TxtSalesPriceList_Click(object sender, EventArgs e)
+        private void TxtCompany_Click(object sender, EventArgs e)
         {
             try
             {
@@ -157,7 +157,7 @@ namespace GarteVel.Droid.Adapter
         class CompanyLoginListViewHolder : Java.Lang.Object
         {
             //Your adapter views to re-use
-            public TextView txtSalesPriceList { get; set; }
+            public TextView txtCompany { get; set; }
             public ImageView imgSelect { get; set; }
         }
     }
