@@ -115,8 +115,8 @@ namespace GarteVel.Droid.Adapter.Employee
                 }
                 else if (holderType == ITEM_TYPE_EMAIL)
                 {
-                    var attachmentsVh = (EmployeeDetailsEmailViewHolder)holder;
-                    attachmentsVh.BindData(_lstEmployeeMessage[position - 1]);
+                    var emailVh = (EmployeeDetailsEmailViewHolder)holder;
+                    emailVh.BindData(_lstEmployeeMessage[position - 1]);
                 }
             }
             catch (Exception ex)
