@@ -15,7 +15,7 @@ namespace GarteVel.Droid.Adapter
 {
     /// <summary>
     /// Multi-choice reminder list. Each tap toggles one row: selecting calls AddReminder,
-    /// deselecting calls RemoveTaxes on the fragment. Other rows are untouched.
+    /// deselecting calls RemoveReminder on the fragment. Other rows are untouched.
     /// </summary>
     public class ReminderDialogAdapter : BaseAdapter<ReminderModel>
     {
@@ -129,7 +129,7 @@ namespace GarteVel.Droid.Adapter
                 if (_lstReminderModels[position].IsSelected)
                 {
                     _lstReminderModels[position].IsSelected = false;
-                    _reminderDialogFrg.RemoveTaxes(_lstReminderModels[position]);
+                    _reminderDialogFrg.RemoveReminder(_lstReminderModels[position]);
                 }
                 else
                 {

@@ -101,7 +101,7 @@ namespace GarteVel.Droid.Fragments
                 // message is the one shown.
                 lblSearchEmpty.Text = Resources.GetString(Resource.String.err_no_reminder);
 
-                // Without Arguments, _lstAddReminder stays null, and AddReminder and RemoveTaxes
+                // Without Arguments, _lstAddReminder stays null, and AddReminder and RemoveReminder
                 // then throw into their catch blocks.
                 if (Arguments != null)
                     _lstAddReminder = Arguments.GetString("Reminders").Deserialize<List<ReminderModel>>();
@@ -274,7 +274,7 @@ namespace GarteVel.Droid.Fragments
         /// Only the first item with a matching Id is removed, and an unknown Id is ignored. The
         /// list is rebound either way so the ticks stay in step.
         /// </summary>
-        public void RemoveTaxes(ReminderModel removeReminder)
+        public void RemoveReminder(ReminderModel removeReminder)
         {
             try
             {
