@@ -216,25 +216,25 @@ namespace GarteVel.Droid.Adapter
                         break;
 
                     // Invoice
-                    case 31:
+                    case (int)BottomSheetIcon.Print:
                         (_context as InvoiceDetailActivity).PrintInvoice();
                         break;
-                    case 32:
+                    case (int)BottomSheetIcon.RegisterPayment:
                         (_context as InvoiceDetailActivity).RegisterPayment();
                         break;
-                    case 33:
+                    case (int)BottomSheetIcon.AddNote:
                         (_context as InvoiceDetailActivity).AddCreaditNotes();
                         break;
-                    case 34:
+                    case (int)BottomSheetIcon.Validate:
                         (_context as InvoiceDetailActivity).Validate();
                         break;
-                    case 35:
+                    case (int)BottomSheetIcon.Cancel:
                         (_context as InvoiceDetailActivity).Cancel();
                         break;
                     case 36:
                         (_context as InvoiceDetailActivity).ScheduleActivity();
                         break;
-                    case 37:
+                    case (int)BottomSheetIcon.DraftReset:
                         (_context as InvoiceDetailActivity).ResetToDraft();
                         break;
                     
@@ -274,25 +274,25 @@ namespace GarteVel.Droid.Adapter
 
 
                     //Lead Actions
-                    case 48:
+                    case (int)ActivityTypeId.Task:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 49:
+                    case (int)ActivityTypeId.Call:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 50:
+                    case (int)ActivityTypeId.Email:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 51:
+                    case (int)ActivityTypeId.Lunch:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 52:
+                    case (int)ActivityTypeId.Meeting:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 53:
+                    case (int)ActivityTypeId.ToDo:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
-                    case 54:
+                    case (int)ActivityTypeId.UploadDocument:
                         (_context as LeadDetailsActivity).AddScheduleActivity(_item);
                         break;
                 }
