@@ -178,12 +178,12 @@ namespace GarteVel.Droid.Adapter.CRM
                     holder.UserName.SetTypeface(FontFactory.GetRobotoRegular(_context), TypefaceStyle.Normal);
                     holder.Date.SetTypeface(FontFactory.GetRobotoRegular(_context), TypefaceStyle.Normal);
 
-                    // Flexbox settings by raw constant: tags wrap onto new lines, with the item
-                    // and content alignment picked by these values.
-                    holder.FlexLayout.FlexWrap = 1;
-                    holder.FlexLayout.AlignItems = 0;
-                    holder.FlexLayout.AlignContent = 4;
-                    holder.FlexLayout.SetShowDivider(2);
+                    // Tags wrap onto new lines and rows are spaced evenly, with dividers only
+                    // between items.
+                    holder.FlexLayout.FlexWrap = FlexWrap.Wrap;
+                    holder.FlexLayout.AlignItems = AlignItems.FlexStart;
+                    holder.FlexLayout.AlignContent = AlignContent.SpaceAround;
+                    holder.FlexLayout.SetShowDivider(FlexboxLayout.ShowDividerMiddle);
 
                     row.Tag = holder;
                 }
