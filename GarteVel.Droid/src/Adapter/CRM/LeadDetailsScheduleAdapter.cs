@@ -363,9 +363,8 @@ namespace GarteVel.Droid.Adapter.CRM
                     _lstLeadSchedule = _leadDetailsScheduleAdapter._lstLeadSchedule;
                     var pos = (int)(sender as RelativeLayout).Tag;
                     var dialog = new Android.App.Dialog(_activity);
-                    // Feature 1 is Android's no-title window feature. It must be requested before
-                    // SetContentView.
-                    dialog.RequestWindowFeature(1);
+                    // The no-title window feature must be requested before SetContentView.
+                    dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
                     dialog.SetContentView(Resource.Layout.lv_lead_mark_done);
                     dialog.SetCancelable(true);
                     // The layout parameters are copied from the dialog's window and set to wrap
@@ -545,7 +544,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 try
                 {
                     var dialog = new Android.App.Dialog(_activity);
-                    dialog.RequestWindowFeature(1);
+                    dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
                     dialog.SetContentView(Resource.Layout.lv_lead_schedule_detail);
                     dialog.SetCancelable(true);
                     WindowManagerLayoutParams lp = new WindowManagerLayoutParams();
