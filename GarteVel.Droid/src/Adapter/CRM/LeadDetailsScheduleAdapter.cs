@@ -176,7 +176,7 @@ namespace GarteVel.Droid.Adapter.CRM
             private LeadDetailsScheduleAdapter _leadDetailsScheduleAdapter;
             private View view;
             private int scheduleid;
-            private int cancelId;
+            private int cancelPosition;
 
             public ImageView imgUserIcon { get; set; }
             public TextView txtTime { get; set; }
@@ -246,8 +246,8 @@ namespace GarteVel.Droid.Adapter.CRM
                     // Position and schedule id are saved in fields because the confirmation
                     // callback runs later, after the alert closes.
                     _lstLeadSchedule = _leadDetailsScheduleAdapter._lstLeadSchedule;
-                    cancelId = (int)(sender as RelativeLayout).Tag;
-                    scheduleid = _lstLeadSchedule[cancelId].Id;
+                    cancelPosition = (int)(sender as RelativeLayout).Tag;
+                    scheduleid = _lstLeadSchedule[cancelPosition].Id;
                     Utils.ShowAlert(_activity, _activity.Resources.GetString(Resource.String.lead_scheduler_cancel_confirmation), _activity.Resources.GetString(Resource.String.Ok), _activity.Resources.GetString(Resource.String.lbl_cancel), Cancelclick, _activity.Resources.GetString(Resource.String.MessageSchedulerCancelConfirmationInformation));
                 }
                 catch (Exception ex)
@@ -288,7 +288,7 @@ namespace GarteVel.Droid.Adapter.CRM
                                 {
                                     // The row is removed by the position saved at tap time. The
                                     // list must not change between the tap and this callback.
-                                    _lstLeadSchedule.RemoveAt(cancelId);
+                                    _lstLeadSchedule.RemoveAt(cancelPosition);
                                     if (_leadDetailsScheduleAdapter != null)
                                     {
                                         _leadDetailsScheduleAdapter.UpdateItems(_lstLeadSchedule);
