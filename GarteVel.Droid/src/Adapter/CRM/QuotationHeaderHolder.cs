@@ -186,9 +186,9 @@ namespace GarteVel.Droid.Adapter.CRM
 
                 // Tags wrap onto new lines, line up at the top, and have dividers only between
                 // items.
-                tagFlexLayout.FlexWrap = (int)FlexWrap.Wrap;
-                tagFlexLayout.AlignItems = (int)AlignItems.FlexStart;
-                tagFlexLayout.AlignContent = (int)AlignContent.SpaceAround;
+                tagFlexLayout.FlexWrap = FlexWrap.Wrap;
+                tagFlexLayout.AlignItems = AlignItems.FlexStart;
+                tagFlexLayout.AlignContent = AlignContent.SpaceAround;
                 tagFlexLayout.SetShowDivider((int)ShowDividers.Middle);
 
                 // Handlers are detached before attaching so each click runs its handler only once,
@@ -507,9 +507,9 @@ namespace GarteVel.Droid.Adapter.CRM
                 }
                 // Flex settings repeat the constructor's values. RemoveAllViews then clears tag
                 // views left over from an earlier bind of this reused holder.
-                tagFlexLayout.FlexWrap = (int)FlexWrap.Wrap;
-                tagFlexLayout.AlignItems = (int)AlignItems.FlexStart;
-                tagFlexLayout.AlignContent = (int)AlignContent.SpaceAround;
+                tagFlexLayout.FlexWrap = FlexWrap.Wrap;
+                tagFlexLayout.AlignItems = AlignItems.FlexStart;
+                tagFlexLayout.AlignContent = AlignContent.SpaceAround;
                 tagFlexLayout.SetShowDivider((int)ShowDividers.Middle);
                 tagFlexLayout.RemoveAllViews();
             }
