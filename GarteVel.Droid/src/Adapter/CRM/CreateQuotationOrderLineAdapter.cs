@@ -378,12 +378,12 @@ namespace GarteVel.Droid.Adapter.CRM
             {
                 if (viewType == LAYOUT_FOOTER)
                 {
-                    var footerView = LayoutInflater.From(((View)parent).Context).Inflate(Resource.Layout.CreateQuotationOrderlineCounting, parent, false);
+                    var footerView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.CreateQuotationOrderlineCounting, parent, false);
                     return new OrderLineFooterViewHolder(footerView, _context);
                 }
                 else if (viewType == LAYOUT_CHILD)
                 {
-                    var itemView = LayoutInflater.From(((View)parent).Context).
+                    var itemView = LayoutInflater.From(parent.Context).
                     Inflate(Resource.Layout.CreateQuotationOrderLineInner, parent, false);
                     return new CreateQuotationOrderLineViewHolder(itemView, _context);
                 }
