@@ -125,8 +125,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 // argument form, which gives the same legacy parsing.
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
                 {
-                    var descriptionHtml = Item.description;
-                    txtDescriptionTermsCondition.TextFormatted = Android.Text.Html.FromHtml(descriptionHtml, Android.Text.FromHtmlOptions.ModeLegacy);
+                    txtDescriptionTermsCondition.TextFormatted = Android.Text.Html.FromHtml(Item.description, Android.Text.FromHtmlOptions.ModeLegacy);
                 }
                 else
                 {

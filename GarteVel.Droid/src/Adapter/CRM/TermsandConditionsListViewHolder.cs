@@ -76,8 +76,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 // single-argument form.
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
                 {
-                    String b = Item.description;
-                    txtTermsConditionsDescription.TextFormatted = Android.Text.Html.FromHtml(b, (Android.Text.FromHtmlOptions.ModeLegacy));
+                    txtTermsConditionsDescription.TextFormatted = Android.Text.Html.FromHtml(Item.description, (Android.Text.FromHtmlOptions.ModeLegacy));
                 }
                 else
                 {
