@@ -238,7 +238,7 @@ namespace GarteVel.Droid.Adapter.CRM
                     UserSearchModel selectedUser = _lstLeadSearchFollower[_position];
                     if (Utils.IsNetworkAvailable)
                     {
-                        bool IsAlreadyFollower;
+                        bool isFollow;
                         // Users who already follow the lead are matched by UserId against the
                         // search result's Id. On a match no follow call is made and the dialog
                         // just refreshes.
@@ -247,8 +247,8 @@ namespace GarteVel.Droid.Adapter.CRM
                         {
                             // A true result means the follow succeeded, and only then is the user
                             // added to the dialog.
-                            IsAlreadyFollower = await _followerDialog._leadDetailViewModel.FollowLeadAsync(_lstLeadSearchFollower[_position].Id);
-                            if (IsAlreadyFollower)
+                            isFollow = await _followerDialog._leadDetailViewModel.FollowLeadAsync(_lstLeadSearchFollower[_position].Id);
+                            if (isFollow)
                             {
                                 _followerDialog.AddFollower(selectedUser);
                             }
