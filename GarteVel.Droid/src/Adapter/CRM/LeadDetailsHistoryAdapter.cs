@@ -51,21 +51,20 @@ namespace GarteVel.Droid.Adapter.CRM
                 // The cast below depends on the two staying in step, so the list must not change
                 // without notifying the adapter.
                 var item = GetItemViewType(position);
-                var index = position;
 
                 // Only the row at position 0 gets the first-line flag. Because the field is
                 // overwritten on every bind, it must be set before BindData reads it.
-                if (index == 0)
+                if (position == 0)
                     _isFirstLine = true;
                 else
                     _isFirstLine = false;
 
                 if (item == ITEM_TYPE_NOTIFICATION)
-                    ((LeadHistoryNotificationViewHolder)holder).BindData(_lstLeadMessage[index], _isFirstLine);
+                    ((LeadHistoryNotificationViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
                 else if (item == ITEM_TYPE_COMMENT)
-                    ((LeadHistoryAttachmentsViewHolder)holder).BindData(_lstLeadMessage[index], _isFirstLine);
+                    ((LeadHistoryAttachmentsViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
                 else if (item == ITEM_TYPE_EMAIL)
-                    ((LeadHistoryEmailViewHolder)holder).BindData(_lstLeadMessage[index], _isFirstLine);
+                    ((LeadHistoryEmailViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
             }
             catch (Exception ex)
             {

@@ -79,8 +79,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 // The first row sets _isFirstLine, which hides the connector above it so the
                 // timeline starts at the first entry.
                 int ItemType = GetItemViewType(position);
-                int realPosition = position;
-                if (realPosition == 0)
+                if (position == 0)
                 {
                     _isFirstLine = true;
                 }
@@ -91,17 +90,17 @@ namespace GarteVel.Droid.Adapter.CRM
                 if (ItemType == ITEM_TYPE_NOTIFICATION)
                 {
                     OpportunityHistoryNotificationViewHolder holderNotification = (OpportunityHistoryNotificationViewHolder)holder;
-                    holderNotification.BindData(_lstLeadMessage[realPosition], _isFirstLine);
+                    holderNotification.BindData(_lstLeadMessage[position], _isFirstLine);
                 }
                 else if (ItemType == ITEM_TYPE_COMMENT)
                 {
                     OpportunityHistoryAttachmentsViewHolder holderComments = (OpportunityHistoryAttachmentsViewHolder)holder;
-                    holderComments.BindData(_lstLeadMessage[realPosition], _isFirstLine);
+                    holderComments.BindData(_lstLeadMessage[position], _isFirstLine);
                 }
                 else if (ItemType == ITEM_TYPE_EMAIL)
                 {
                     OpportunityHistoryEmailViewHolder holderEmail = (OpportunityHistoryEmailViewHolder)holder;
-                    holderEmail.BindData(_lstLeadMessage[realPosition], _isFirstLine);
+                    holderEmail.BindData(_lstLeadMessage[position], _isFirstLine);
                 }
             }
             catch (Exception ex)

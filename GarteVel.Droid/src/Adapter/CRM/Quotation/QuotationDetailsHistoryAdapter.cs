@@ -72,10 +72,9 @@ namespace GarteVel.Droid.Adapter.CRM.Quotation
             try
             {
                 int viewType = GetItemViewType(position);
-                int itemCount = position;
                 // Only position 0 is flagged as the first line; holders use the flag to style the
                 // top entry.
-                if (itemCount == 0)
+                if (position == 0)
                 {
                     _isFirstLine = true;
                 }
@@ -85,15 +84,15 @@ namespace GarteVel.Droid.Adapter.CRM.Quotation
                 }
                 if (viewType == ITEM_TYPE_NOTIFICATION)
                 {
-                    ((QuotationHistoryNotificationViewHolder)holder).BindData(_lstQuotationMessage[itemCount], _isFirstLine);
+                    ((QuotationHistoryNotificationViewHolder)holder).BindData(_lstQuotationMessage[position], _isFirstLine);
                 }
                 else if (viewType == ITEM_TYPE_COMMENT)
                 {
-                    ((QuotationHistoryAttachmentsViewHolder)holder).BindData(_lstQuotationMessage[itemCount], _isFirstLine);
+                    ((QuotationHistoryAttachmentsViewHolder)holder).BindData(_lstQuotationMessage[position], _isFirstLine);
                 }
                 else if (viewType == ITEM_TYPE_EMAIL)
                 {
-                    ((QuotationHistoryEmailViewHolder)holder).BindData(_lstQuotationMessage[itemCount], _isFirstLine);
+                    ((QuotationHistoryEmailViewHolder)holder).BindData(_lstQuotationMessage[position], _isFirstLine);
                 }
             }
             catch (Exception ex)
