@@ -50,7 +50,7 @@ namespace GarteVel.Droid.Adapter.CRM
                 // The view type is recomputed from the same list entry that created the holder.
                 // The cast below depends on the two staying in step, so the list must not change
                 // without notifying the adapter.
-                var item = GetItemViewType(position);
+                var viewType = GetItemViewType(position);
 
                 // Only the row at position 0 gets the first-line flag. Because the field is
                 // overwritten on every bind, it must be set before BindData reads it.
@@ -59,11 +59,11 @@ namespace GarteVel.Droid.Adapter.CRM
                 else
                     _isFirstLine = false;
 
-                if (item == ITEM_TYPE_NOTIFICATION)
+                if (viewType == ITEM_TYPE_NOTIFICATION)
                     ((LeadHistoryNotificationViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
-                else if (item == ITEM_TYPE_COMMENT)
+                else if (viewType == ITEM_TYPE_COMMENT)
                     ((LeadHistoryAttachmentsViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
-                else if (item == ITEM_TYPE_EMAIL)
+                else if (viewType == ITEM_TYPE_EMAIL)
                     ((LeadHistoryEmailViewHolder)holder).BindData(_lstLeadMessage[position], _isFirstLine);
             }
             catch (Exception ex)
