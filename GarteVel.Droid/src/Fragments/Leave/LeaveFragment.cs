@@ -110,7 +110,7 @@ namespace GarteVel.Droid.Fragments.Leave
 
                 _leaveViewModel = new LeaveViewModel();
 
-                ((TextView)edtSearchView).TextChanged += (sender, e) =>
+                edtSearchView.TextChanged += (sender, e) =>
                 {
                     // The text is stored before SearchLeaveList runs, because that method and
                     // BindData read the searchText field, not the argument.
@@ -257,7 +257,7 @@ namespace GarteVel.Droid.Fragments.Leave
                 // leaveFilterViewCode.
                 intent.PutExtra("LeaveFilter", JsonConvert.SerializeObject(_leaveActivity.leaveFilters));
                 intent.AddFlags(ActivityFlags.SingleTop);
-                ((Android.App.Activity)_leaveActivity).StartActivityForResult(intent, leaveFilterViewCode);
+                _leaveActivity.StartActivityForResult(intent, leaveFilterViewCode);
                 Utils.EnterBottomAnim(_leaveActivity);
             }
             catch (Exception ex)
@@ -272,14 +272,14 @@ namespace GarteVel.Droid.Fragments.Leave
             {
                 // The close icon works in two steps. The first tap clears the text. A tap on an
                 // empty box hides the icon and the keyboard.
-                if (string.IsNullOrEmpty(((TextView)edtSearchView).Text))
+                if (string.IsNullOrEmpty(edtSearchView.Text))
                 {
                     imgClose.Visibility = ViewStates.Gone;
                     Utils.HideKeyboard(edtSearchView);
                 }
                 else
                 {
-                    ((TextView)edtSearchView).Text = string.Empty;
+                    edtSearchView.Text = string.Empty;
                 }
             }
             catch (Exception ex)
