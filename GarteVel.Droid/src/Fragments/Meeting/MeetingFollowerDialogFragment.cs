@@ -55,11 +55,11 @@ namespace GarteVel.Droid.Fragments.Meeting
             ColorDrawable mDrawable = new ColorDrawable(Color.Transparent);
             // The 20 px transparent inset leaves a margin around the full-width dialog, so it does
             // not touch the screen edges.
-            var items = new InsetDrawable(mDrawable, 20);
+            var inset = new InsetDrawable(mDrawable, 20);
             // The window size is set in OnStart because the dialog window exists and has been laid
             // out with its default size by then; setting it earlier would be overridden.
             this.Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-            this.Dialog.Window.SetBackgroundDrawable(items);
+            this.Dialog.Window.SetBackgroundDrawable(inset);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
