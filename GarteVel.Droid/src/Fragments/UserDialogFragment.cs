@@ -36,8 +36,8 @@ namespace GarteVel.Droid.Fragments
         /// </summary>
         public static UserDialogFragment NewInstace(int salesId)
         {
-            UserDialogFragment status = new UserDialogFragment{ _salesId = salesId };
-            return status;
+            UserDialogFragment dialogFragment = new UserDialogFragment{ _salesId = salesId };
+            return dialogFragment;
         }
         #region Create,Resume,Destroy
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
