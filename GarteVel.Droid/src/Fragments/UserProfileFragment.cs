@@ -241,9 +241,9 @@ namespace GarteVel.Droid.Fragments
                             // non-null when the callback runs. When IsSuccess is false, nothing
                             // happens and the dialog stays open.
                             Dialog.Dismiss();
-                            var startActivity = new Intent(Activity, typeof(LoginActivity));
-                            startActivity.AddFlags(ActivityFlags.SingleTop);
-                            StartActivity(startActivity);
+                            var loginIntent = new Intent(Activity, typeof(LoginActivity));
+                            loginIntent.AddFlags(ActivityFlags.SingleTop);
+                            StartActivity(loginIntent);
                             Activity.FinishAffinity();
                             Utils.EnterAnim(Activity);
                         }
