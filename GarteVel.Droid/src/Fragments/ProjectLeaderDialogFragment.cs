@@ -178,12 +178,12 @@ namespace GarteVel.Droid.Fragments
         /// Called back by the adapter when a row is picked; the dialog closes before the callback
         /// runs.
         /// </summary>
-        public void AddProjectLeader(UserSearchModel addProject)
+        public void AddProjectLeader(UserSearchModel addProjectLeader)
         {
             try
             {
                 Dialog.Dismiss();
-                AddProjectLeaderData?.Invoke(addProject);
+                AddProjectLeaderData?.Invoke(addProjectLeader);
 
             }
             catch (Exception ex)
