@@ -1,4 +1,4 @@
-// Replacement for the ERP server: the rules of the CRM leads area on top of the generic engine
+// Replacement for the ERP server: the CRM leads rules on top of the generic engine
 // (Orm.cs), joined from Rules.Method: a new lead is logged in its chatter and followed by its creator
 // and salesperson, CRM tag names are unique, an activity type's delay gives the due date (mail.activity
 // onchange), and the convert-to-opportunity wizard (crm.lead2opportunity.partner) proposes and applies

@@ -1,7 +1,7 @@
 // Replacement for the ERP server: the per-model rules of stubs/ErpServer on top of the generic engine
 // (Orm.cs): computed fields, the mail.thread methods (message_post/subscribe/unsubscribe/format,
 // followers, activities), res.users has_group / activity_user_count, the session info and model access
-// the sign-in reads. Rules of other areas join the tables below.
+// the sign-in reads. The rules of other models, in the other *Rules.cs files, join the tables below.
 using Newtonsoft.Json.Linq;
 
 namespace ErpServer

@@ -1,6 +1,7 @@
 // Replacement for the ERP server (Odoo 11-style JSON-RPC web API) that GarteVel talks to. It answers
-// the calls in shared/gaps/server-api.md from records kept in memory per database (abd, rjkt), seeded from
-// seed.json beside this project. It routes on params.model/params.method, not on the URL.
+// the client's calls (sign-in and session, call_kw, search_read, followers, images, reports) from records
+// kept in memory per database (abd, rjkt), seeded from seed.json beside this project. It routes on
+// params.model/params.method, not on the URL.
 //
 // Start it:   dotnet run --project stubs/ErpServer -- --urls http://127.0.0.1:8069
 // In process: await using var server = await ErpServer.ServerHost.StartAsync("http://127.0.0.1:0");
