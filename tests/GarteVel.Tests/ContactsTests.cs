@@ -17,9 +17,9 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The contacts jobs from the dashboard's Contacts tile, against the server replacement. The seed's
-    /// contacts 800-802 (Orbit Fixtures with its opportunity, quotation, invoice and meeting, its person
-    /// Nina Patel, the vendor Pine Supplies) are this area's own.
+    /// What a user does with contacts from the dashboard's Contacts tile, against the server
+    /// replacement. The seed's contacts 800-802 (Orbit Fixtures with its opportunity, quotation,
+    /// invoice and meeting, its person Nina Patel, the vendor Pine Supplies) are these tests' own.
     /// </summary>
     [Collection("App")]
     public class ContactsTests

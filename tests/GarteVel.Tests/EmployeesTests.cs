@@ -14,7 +14,7 @@ using Xunit;
 
 namespace GarteVel.Tests
 {
-    /// <summary>The employee jobs from the dashboard's Employees tile, against the server replacement.</summary>
+    /// <summary>What a user does with employees from the dashboard's Employees tile, against the server replacement.</summary>
     [Collection("App")]
     public class EmployeesTests
     {

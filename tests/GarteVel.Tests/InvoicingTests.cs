@@ -14,7 +14,7 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The Invoicing area (jobs 65-77) from the Invoicing tile, a contact's invoices row and the
+    /// Invoices, bills and payments from the Invoicing tile, a contact's invoices row and the
     /// dashboard's invoice activity card. The admin has the accounting group (journals hub, print
     /// only); the seed's billing user (1200) has not, so the invoice list opens directly and the
     /// invoice actions (validate, payment, credit note, reset, cancel, edit) are offered.

@@ -14,8 +14,8 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The CRM leads jobs from the dashboard's CRM tile, against the server replacement. The leads the
-    /// tests open are the seed's leads 901-914, one job each, so the tests run in any order.
+    /// What a user does with CRM leads from the dashboard's CRM tile, against the server replacement.
+    /// The leads the tests open are the seed's leads 901-914, one test each, so the tests run in any order.
     /// </summary>
     [Collection("App")]
     public class LeadsTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace GarteVel.Tests
 {
-    /// <summary>The leave jobs from the Leaves tile, against the server replacement (seed leaves 1600-1699 are Marc Demo's).</summary>
+    /// <summary>Leave requests from the Leaves tile, against the server replacement (seed leaves 1600-1699 are Marc Demo's).</summary>
     [Collection("App")]
     public class LeavesTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The meeting jobs, from where the app opens meetings (a contact's Meetings row, an opportunity's
+    /// Meetings, from where the app opens them (a contact's Meetings row, an opportunity's
     /// Meetings row, the dashboard's meeting activity card), against the server replacement.
     /// </summary>
     [Collection("App")]

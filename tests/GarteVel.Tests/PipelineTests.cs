@@ -18,9 +18,8 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The CRM pipeline (jobs 35-51) and the shared message/follower jobs (124-126) on an opportunity,
-    /// from the dashboard's CRM tile. Seed opportunities 1000-1003 are only read; tests that change an
-    /// opportunity create their own.
+    /// The CRM pipeline, and the messages and followers of an opportunity, from the dashboard's CRM
+    /// tile. Seed opportunities 1000-1003 are only read; tests that change an opportunity create their own.
     /// </summary>
     [Collection("App")]
     public class PipelineTests

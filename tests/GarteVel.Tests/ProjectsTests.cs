@@ -14,7 +14,7 @@ using Xunit;
 namespace GarteVel.Tests
 {
     /// <summary>
-    /// The project and task jobs from the dashboard's Project tile, against the server replacement.
+    /// Projects and tasks from the dashboard's Project tile, against the server replacement.
     /// They work on the seed's project "Warehouse Fit-out" (1400) and its tasks (1400-1410).
     /// </summary>
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace GarteVel.Tests
 {
-    /// <summary>The sign-in job on the login screen of the app, against the server replacement.</summary>
+    /// <summary>Signing in on the login screen of the app, against the server replacement.</summary>
     [Collection("App")]
     public class SignInTests
     {

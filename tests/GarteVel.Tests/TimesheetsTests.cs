@@ -11,7 +11,7 @@ using Xunit;
 
 namespace GarteVel.Tests
 {
-    /// <summary>The timesheet jobs from the dashboard's Timesheets tile, against the server replacement.</summary>
+    /// <summary>Timesheet lines from the dashboard's Timesheets tile, against the server replacement.</summary>
     [Collection("App")]
     public class TimesheetsTests
     {
