@@ -82,7 +82,7 @@ namespace GarteVel.Tests
         #endregion
 
         [Fact]
-        public void Job65And66_TheJournalsHubLeadsToCustomerInvoicesSearchedFilteredAndGrouped()
+        public void TheJournalsHubLeadsToCustomerInvoicesSearchedFilteredAndGrouped()
         {
             OpenInvoicing();
 
@@ -146,7 +146,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void Job67_VendorBillsAreListedSearchedAndGrouped()
+        public void VendorBillsAreListedSearchedAndGrouped()
         {
             OpenInvoicing();
             Device.Tap("lnrInvoiceListRow", Array.IndexOf(Screen.Texts("txtInvoiceListName"), "Vendor Bills"));
@@ -172,7 +172,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void Job68_AContactsInvoicesAndMyLateActivityInvoices_ForAUserWithoutTheAccountingGroup()
+        public void AContactsInvoicesAndMyLateActivityInvoices_ForAUserWithoutTheAccountingGroup()
         {
             app.Launch<LoginActivity>();
             app.SignIn(Billing, "billing");
@@ -205,7 +205,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void Job69_AnInvoiceShowsItsHeaderLinesAndTotals_AndOnlyActionsItsStateAllows()
+        public void AnInvoiceShowsItsHeaderLinesAndTotals_AndOnlyActionsItsStateAllows()
         {
             OpenInvoicing(Billing, "billing");
             Assert.IsType<InvoicesActivity>(Device.TopActivity);
@@ -232,7 +232,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job70_CreateAnInvoiceWithALineFromTheProductOnchange_AndSavingWithNoCustomerIsRefused()
+        public async Task CreateAnInvoiceWithALineFromTheProductOnchange_AndSavingWithNoCustomerIsRefused()
         {
             OpenInvoicing(Billing, "billing");
             Device.Tap("fabInvoices");
@@ -281,7 +281,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job71_EditADraftInvoicesLine()
+        public async Task EditADraftInvoicesLine()
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 121);
@@ -311,7 +311,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void Job72_PrintSavesTheRenderedPdfAndOpensItInAViewer()
+        public void PrintSavesTheRenderedPdfAndOpensItInAViewer()
         {
             OpenInvoicing();
             Device.Tap("lnrInvoiceListRow", 0);
@@ -334,7 +334,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job73_ValidateADraftInvoice_AndOneWithNoLinesIsRefused()
+        public async Task ValidateADraftInvoice_AndOneWithNoLinesIsRefused()
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 131);
@@ -358,7 +358,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job74_RegisterPayments_KeepOpen_ThenElectronicWithASavedTokenAndAWriteOff()
+        public async Task RegisterPayments_KeepOpen_ThenElectronicWithASavedTokenAndAWriteOff()
         {
             // Brandon Freeman's company has a saved card; the Bank journal takes manual and electronic payments.
             SignIn(Billing, "billing");
@@ -416,7 +416,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job75_ACreditNoteThatCancelsTheInvoice_AndAnEmptyReasonCannotBeSent()
+        public async Task ACreditNoteThatCancelsTheInvoice_AndAnEmptyReasonCannotBeSent()
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 151, open: true);
@@ -456,7 +456,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job76_CancelAnInvoiceThenResetItToDraft()
+        public async Task CancelAnInvoiceThenResetItToDraft()
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 161);
@@ -474,7 +474,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public async Task Job77_TheInvoiceScreensMessageAndFollowCodeWorksWhenCalledAsTheCodeDoes()
+        public async Task TheInvoiceScreensMessageAndFollowCodeWorksWhenCalledAsTheCodeDoes()
         {
             SignIn(Billing, "billing");
             var id = await CreateInvoiceAsync(6, 171);
