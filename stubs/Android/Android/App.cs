@@ -395,9 +395,9 @@ namespace Android.App
             public Builder SetTitle(string title) => Step(d => d.Title = title);
             public Builder SetMessage(string message) => Step(d => d.Message = message);
             public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-1, text, handler));
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-1, context.GetString(textId), handler));
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(-2, text, handler));
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton((int)DialogButtonType.Positive, text, handler));
+            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton((int)DialogButtonType.Positive, context.GetString(textId), handler));
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton((int)DialogButtonType.Negative, text, handler));
 
             public AlertDialog Create()
             {
@@ -417,8 +417,8 @@ namespace Android.App
             DatePicker = new DatePicker(context);
             DatePicker.UpdateDate(year, month, dayOfMonth);
             Window.SetContentView(DatePicker);
-            SetButton(-1, "OK", (s, e) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
-            SetButton(-2, "Cancel", null);
+            SetButton((int)DialogButtonType.Positive, "OK", (s, e) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
+            SetButton((int)DialogButtonType.Negative, "Cancel", null);
         }
 
         public DatePicker DatePicker { get; }
@@ -436,8 +436,8 @@ namespace Android.App
         {
             TimePicker = new TimePicker(context) { Hour = hourOfDay, Minute = minute };
             Window.SetContentView(TimePicker);
-            SetButton(-1, "OK", (s, e) => callBack?.Invoke(this, new TimeSetEventArgs(TimePicker.Hour, TimePicker.Minute)));
-            SetButton(-2, "Cancel", null);
+            SetButton((int)DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new TimeSetEventArgs(TimePicker.Hour, TimePicker.Minute)));
+            SetButton((int)DialogButtonType.Negative, "Cancel", null);
         }
 
         public TimePicker TimePicker { get; }
