@@ -201,8 +201,7 @@ namespace GarteVel.Droid.Fragments
         }
 
         /// <summary>
-        /// Request codes: 1 = gallery picker, 2 = camera capture, 3 = document picker. A resultCode
-        /// of -1 is Activity.RESULT_OK.
+        /// Request codes: 1 = gallery picker, 2 = camera capture, 3 = document picker.
         /// </summary>
         int galleryRequestCode = 1;
         public override void OnActivityResult(int requestCode, int resultCode, Intent data)
@@ -211,7 +210,7 @@ namespace GarteVel.Droid.Fragments
             {
                 base.OnActivityResult(requestCode, resultCode, data);
 
-                if (requestCode == galleryRequestCode && resultCode == -1) // for selection Gallery image
+                if (requestCode == galleryRequestCode && resultCode == (int)Android.App.Result.Ok) // for selection Gallery image
                 {
                     // With several picks, ClipData holds them all and Data is not used; a single
                     // pick arrives in Data only.
@@ -258,7 +257,7 @@ namespace GarteVel.Droid.Fragments
                     }
                 }
 
-                if (requestCode == 2 && resultCode == -1) // after capture
+                if (requestCode == 2 && resultCode == (int)Android.App.Result.Ok) // after capture
                 {
                     // The camera returns no data for ExtraOutput captures, so the file prepared in
                     // OpenCamera is read instead; it does not survive fragment recreation.
@@ -271,7 +270,7 @@ namespace GarteVel.Droid.Fragments
                     });
                 }
 
-                if (requestCode == 3 && resultCode == -1) // for selection file
+                if (requestCode == 3 && resultCode == (int)Android.App.Result.Ok) // for selection file
                 {
                     if (data.ClipData != null)
                     {
