@@ -100,6 +100,18 @@ namespace GarteVel.Tests
                 Device.SetNetwork(true);
             }
             Assert.Equal(!following, await FollowingAsync(Nora));
+            // A tap the server does not answer changes nothing, so the next tap asks for the same change.
+            var address = GarteVel.Helpers.Settings.APIBaseUrl;
+            try
+            {
+                GarteVel.Helpers.Settings.APIBaseUrl = "http://127.0.0.1:1/";
+                Device.Tap("txtFollowStatus");
+            }
+            finally
+            {
+                GarteVel.Helpers.Settings.APIBaseUrl = address;
+            }
+            Assert.Equal(new[] { following ? "FOLLOW" : "FOLLOWING" }, Screen.Texts("txtFollowStatus"));
             Device.Tap("txtFollowStatus");
             Assert.Equal(following, await FollowingAsync(Nora));
 

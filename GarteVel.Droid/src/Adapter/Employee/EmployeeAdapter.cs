@@ -108,13 +108,6 @@ namespace GarteVel.Droid.Adapter.Employee
                         _lstEmployee[pos].IsFollower = true;
                     NotifyDataSetChanged();
                 }
-                else
-                {
-                    if (_lstEmployee[pos].IsFollower)
-                        _lstEmployee[pos].IsFollower = false;
-                    else
-                        _lstEmployee[pos].IsFollower = true;
-                }
             }
             catch (Exception ex) { ex.LogException(); }
         }
