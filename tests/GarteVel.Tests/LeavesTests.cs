@@ -81,6 +81,23 @@ namespace GarteVel.Tests
         }
 
         [Fact]
+        public async Task AnEmployeeWithoutAnalyticAccountRightsSeesHisRequests()
+        {
+            // Analytic accounts are kept to analytic accounting users, which Marc Demo is not.
+            SignIn();
+            await app.CallKwAsync("ir.model.access", "write", new JArray(16), new JObject { ["group"] = "analytic.group_analytic_accounting" });
+            try
+            {
+                OpenLeaves("demo@sampleco.example", "demo");
+                Assert.Contains("2020-04-06 03:30:00", Screen.Texts("txtStartDateValue"));
+            }
+            finally
+            {
+                await app.CallKwAsync("ir.model.access", "write", new JArray(16), new JObject { ["group"] = false });
+            }
+        }
+
+        [Fact]
         public void AFilterReloadsTheListWithTheServersMatches()
         {
             OpenLeaves();

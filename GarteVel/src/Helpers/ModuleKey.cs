@@ -19,10 +19,7 @@ namespace GarteVel.Helpers
         public const string QuotationKey = "sale.order";
         public const string MeetingKey = "calendar.event";
         public const string InvoiceKey = "account.invoice";
-        /// <summary>
-        /// LeaveTypeKey shares its value with the analytic account model name.
-        /// </summary>
-        public const string LeaveTypeKey = "account.analytic.account";
+        public const string LeaveTypeKey = "hr.holidays.status";
         public const string LeaveKey = "hr.holidays";
     }
 }
