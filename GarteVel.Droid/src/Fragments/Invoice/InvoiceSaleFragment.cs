@@ -40,8 +40,8 @@ namespace GarteVel.Droid.Fragments.Invoice
         {
         }
         /// <summary>
-        /// The system recreates this fragment with the default constructor, so _saleActivity and
-        /// the records only exist when it is built here.
+        /// The system recreates this fragment with the default constructor; _saleActivity is then
+        /// taken from the host activity in OnViewCreated.
         /// </summary>
         public InvoiceSaleFragment(SaleActivity saleActivity, List<InvoiceOpctionRecord> invoiceOpctionRecords)
         {
@@ -61,6 +61,7 @@ namespace GarteVel.Droid.Fragments.Invoice
             try
             {
                 base.OnViewCreated(view, savedInstanceState);
+                _saleActivity = Activity as SaleActivity ?? _saleActivity;
                 recyclerInvoiceSale = view.FindViewById<RecyclerView>(Resource.Id.recyclerInvoiceSale);
                 lnrEmptyView = view.FindViewById<LinearLayout>(Resource.Id.lnrEmptyView);
                 lnrEmptyView.SetBackgroundColor(new Color(ContextCompat.GetColor(Activity, Resource.Color.backgroundColor)));
