@@ -74,8 +74,7 @@ namespace GarteVel.Droid.Fragments
                 lnrPopupEmpty.Visibility = ViewStates.Gone;
                 TextView txtListEmpty = view.FindViewById<TextView>(Resource.Id.txtListEmpty);
                 txtListEmpty.SetTypeface(FontFactory.GetRobotoRegular(Activity), TypefaceStyle.Normal);
-                // The empty-list text uses a raw resource id tied to the generated resource table.
-                txtListEmpty.Text = Resources.GetString(2131624073);
+                txtListEmpty.Text = Resources.GetString(Resource.String.no_channels);
                 ProgressBar progressBar = view.FindViewById<ProgressBar>(Resource.Id.progressBar);
                 progressBar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
                 _createOpportunityViewModel = new CreateOpportunityViewModel();

@@ -73,9 +73,7 @@ namespace GarteVel.Droid.Fragments
                 lnrPopupEmpty.Visibility = ViewStates.Gone;
                 TextView txtListEmpty = view.FindViewById<TextView>(Resource.Id.txtListEmpty);
                 txtListEmpty.SetTypeface(FontFactory.GetRobotoRegular(Activity), TypefaceStyle.Normal);
-                // The empty-list text comes from a raw resource id and must match the generated
-                // resource table.
-                txtListEmpty.Text = Resources.GetString(2131624067);
+                txtListEmpty.Text = Resources.GetString(Resource.String.no_data_available_aa);
                 ProgressBar progressBar = view.FindViewById<ProgressBar>(Resource.Id.progressBar);
                 progressBar.IndeterminateDrawable.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.Multiply);
                 // A new view model per dialog, so the terms are fetched each time it opens.
