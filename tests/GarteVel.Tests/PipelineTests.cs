@@ -281,6 +281,24 @@ namespace GarteVel.Tests
         }
 
         [Fact]
+        public void OfflineAnOpportunitysQuotationsOpenOnTheEmptyList()
+        {
+            OpenPipeline();
+            OpenOpportunity("Conference Tables for Deco");
+            try
+            {
+                Device.SetNetwork(false);
+                Device.Tap("ripplQuotation");
+                Assert.IsType<QuotationActivity>(Device.TopActivity);
+                Assert.Equal(new[] { Device.Resources.GetString(GarteVel.Droid.Resource.String.msgEmptyQuotationTitle) }, Screen.Texts("txtEmptyTitle"));
+            }
+            finally
+            {
+                Device.SetNetwork(true);
+            }
+        }
+
+        [Fact]
         public async Task CreatingAnOpportunityChecksNameCustomerAndDateThenStoresItWithItsDefaults()
         {
             OpenPipeline();

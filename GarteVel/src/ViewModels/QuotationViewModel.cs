@@ -29,12 +29,12 @@ namespace GarteVel.ViewModels
             get
             {
                 // The local store is read only when nothing was loaded and no pipeline is set;
-                // with a pipeline the list stays null until the server fills it.
+                // with a pipeline the list is empty until the server fills it.
                 if (_quotationitems == null && PipelineID == 0)
                 {
                     _quotationitems = DataManager<QuotationModel>.Instance.GetAll();
                 }
-                return _quotationitems;
+                return _quotationitems ?? new List<QuotationModel>();
             }
             set
             {
