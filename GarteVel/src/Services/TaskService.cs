@@ -40,11 +40,11 @@ namespace GarteVel.Services
                 if (getType == APIGetType.PullToRefresh)
                 {
                     isPullToRefresh = true;
-                    // The newest row is picked by UpdateDate, but its CreateDate is what is sent
-                    // as the last-updated marker.
-                    var LastRecord = DataManager<TaskModel>.Instance.GetAll().OrderByDescending(x => x.UpdateDate).FirstOrDefault();
-                    // On an empty store, lastUpdatedDate stays empty and the request carries no
-                    // date filter.
+                    // The newest row of this project is picked by UpdateDate, but its CreateDate
+                    // is what is sent as the last-updated marker.
+                    var LastRecord = DataManager<TaskModel>.Instance.GetAllByColumn("ProjectId", projectId).OrderByDescending(x => x.UpdateDate).FirstOrDefault();
+                    // With no cached task of this project, lastUpdatedDate stays empty and the
+                    // request carries no date filter.
                     if (LastRecord != null)
                         lastUpdatedDate = LastRecord.CreateDate.ToString();
                 }
