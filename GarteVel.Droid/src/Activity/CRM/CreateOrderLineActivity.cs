@@ -145,6 +145,7 @@ namespace GarteVel.Droid.Activity.CRM
                 btnDeleteOrderLine.Background = Helper.DrawableUtils.CustomDrawable(new Color(ContextCompat.GetColor(this, Resource.Color.theme_red)), 30);
                 btnDeleteOrderLine.Text = Resources.GetString(Resource.String.txt_delete);
                 btnDeleteOrderLine.SetTypeface(FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
+                btnDeleteOrderLine.Visibility = ViewStates.Gone;
                                 
                 _createOrderLineViewModel = new CreateOrderlineViewModel();
                 IsEdit = Intent.GetBooleanExtra("IsEditOrderLine", false);
@@ -175,7 +176,7 @@ namespace GarteVel.Droid.Activity.CRM
                 if (IsEdit)
                 {
                     txtTitle.Text = Resources.GetString(Resource.String.txt_update_order_line);
-                    btnDeleteOrderLine.Visibility = ViewStates.Gone;
+                    btnDeleteOrderLine.Visibility = ViewStates.Visible;
 
                     orderLineModel = Intent.GetStringExtra("OrderLine").Deserialize<OrderLineModel>();
                     pos = Intent.GetIntExtra("OrderLineModel", 0);
@@ -1202,8 +1203,7 @@ namespace GarteVel.Droid.Activity.CRM
             try
             {
                 // Deletion is reported as a flagged line with quantity 0, not as a removal. This
-                // button is hidden in edit mode, and in create mode orderLineModel is null, so the
-                // null reference is caught and logged.
+                // button is shown only in edit mode, where orderLineModel is the loaded line.
                 orderLineModel.IsDeleted = true;
                 orderLineModel.ProductUOMQty = 0;
                 Intent returnIntent = new Intent();
