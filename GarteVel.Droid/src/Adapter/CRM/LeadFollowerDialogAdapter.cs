@@ -247,7 +247,9 @@ namespace GarteVel.Droid.Adapter.CRM
                         {
                             // A true result means the follow succeeded, and only then is the user
                             // added to the dialog.
-                            isFollow = await _followerDialog._leadDetailViewModel.FollowLeadAsync(_lstLeadSearchFollower[_position].Id);
+                            isFollow = _followerDialog.isFromOpportunity
+                                ? await _followerDialog._opportunityDetailViewModel.FollowOpportunityAsync(_lstLeadSearchFollower[_position].Id)
+                                : await _followerDialog._leadDetailViewModel.FollowLeadAsync(_lstLeadSearchFollower[_position].Id);
                             if (isFollow)
                             {
                                 _followerDialog.AddFollower(selectedUser);
@@ -282,7 +284,9 @@ namespace GarteVel.Droid.Adapter.CRM
                     // This runs across an await, so the tapped follower is kept and removed by
                     // reference rather than by position.
                     LeadFollowerModel selectedFollower = _lstLeadFollower[_position];
-                    isUnFollow = await _followerDialog._leadDetailViewModel.UnFollowLeadAsync(selectedFollower.UserId);
+                    isUnFollow = _followerDialog.isFromOpportunity
+                        ? await _followerDialog._opportunityDetailViewModel.UnFollowOpportunityAsync(selectedFollower.UserId)
+                        : await _followerDialog._leadDetailViewModel.UnFollowLeadAsync(selectedFollower.UserId);
                     if (isUnFollow)
                     {
                         _lstLeadFollower.Remove(selectedFollower);

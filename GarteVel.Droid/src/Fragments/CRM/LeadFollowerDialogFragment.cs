@@ -132,7 +132,8 @@ namespace GarteVel.Droid.Fragments.CRM
                 // will hit a null view model.
                 if (isFromOpportunity)
                 {
-                    _opportunityDetailViewModel = new OpportunityDetailViewModel { RefId = _leadFollowerId };
+                    // The follow calls send Item.Id, so the opportunity is given by its id.
+                    _opportunityDetailViewModel = new OpportunityDetailViewModel { RefId = _leadFollowerId, Item = new OpportunityModel { Id = _leadFollowerId } };
                 }
                 else
                 {
@@ -369,7 +370,9 @@ namespace GarteVel.Droid.Fragments.CRM
 
                     if (userSearchModel != null)
                     {
-                        var success = await _leadDetailViewModel.FollowLeadAsync(userSearchModel.Id);
+                        var success = isFromOpportunity
+                            ? await _opportunityDetailViewModel.FollowOpportunityAsync(userSearchModel.Id)
+                            : await _leadDetailViewModel.FollowLeadAsync(userSearchModel.Id);
                         if (success)
                         {
                             // The new follower goes into the local list only after the server call
