@@ -183,20 +183,19 @@ namespace GarteVel.Droid.Fragments
                                 _leadActivity.BindDataSearch();
                             }
                         }
-
-                        // The flag and spinner are reset only on success. If a load throws, the
-                        // catch below logs it, and refreshInProgress stays true, so later pulls
-                        // are ignored.
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                    }
+                    finally
+                    {
+                        // The flag and spinner are reset whether or not the load succeeded.
                         refreshInProgress = false;
                         if (swipeRefreshLayoutLead != null)
                         {
                             swipeRefreshLayoutLead.Refreshing = false;
                         }
-
-                    }
-                    catch (Exception ex)
-                    {
-                        ex.LogException();
                     }
                 }
             }
