@@ -31,13 +31,13 @@ namespace GarteVel.Droid.Fragments
         private int _branchId;
 
         /// <summary>
-        /// The branch id is kept in Arguments, so it is restored if Android recreates the
-        /// fragment. It is pushed into the view model on every bind.
+        /// The branch id is kept in a field and not in Arguments, so it is lost if Android
+        /// recreates the fragment; a recreated picker closes itself. It is pushed into the view
+        /// model on every bind.
         /// </summary>
         public static ContactBranchDialogFragment NewInstace(int branchId)
         {
-            var dialogFrag = new ContactBranchDialogFragment { Arguments = new Bundle() };
-            dialogFrag.Arguments.PutInt("BranchId", branchId);
+            var dialogFrag = new ContactBranchDialogFragment { _branchId = branchId };
             return dialogFrag;
         }
 
@@ -62,7 +62,6 @@ namespace GarteVel.Droid.Fragments
             {
                 // A recreated dialog has lost its AddBranchData callback, so it closes itself.
                 if (AddBranchData == null) Dismiss();
-                if (Arguments != null) _branchId = Arguments.GetInt("BranchId");
                 var txtHeading = view.FindViewById<TextView>(Resource.Id.txtHeading);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtPopupCancel);
                 var rltHeading = view.FindViewById<RelativeLayout>(Resource.Id.rltHeading);

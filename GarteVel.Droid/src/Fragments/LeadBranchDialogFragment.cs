@@ -33,12 +33,12 @@ namespace GarteVel.Droid.Fragments
         private int _branchId;
 
         /// <summary>
-        /// The branch id is kept in Arguments, so it survives the fragment being recreated.
+        /// The branch id lives only in this field, not in Arguments, so it does not survive the
+        /// fragment being recreated; a recreated picker closes itself.
         /// </summary>
         public static LeadBranchDialogFragment NewInstace(int branchId)
         {
-            var dialogFrag = new LeadBranchDialogFragment { Arguments = new Bundle() };
-            dialogFrag.Arguments.PutInt("BranchId", branchId);
+            var dialogFrag = new LeadBranchDialogFragment { _branchId = branchId };
             return dialogFrag;
         }
 
@@ -62,7 +62,6 @@ namespace GarteVel.Droid.Fragments
             {
                 // A recreated dialog has lost its AddBranchData callback, so it closes itself.
                 if (AddBranchData == null) Dismiss();
-                if (Arguments != null) _branchId = Arguments.GetInt("BranchId");
                 var txtHeading = view.FindViewById<TextView>(Resource.Id.txtHeading);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtPopupCancel);
                 var rltHeading = view.FindViewById<RelativeLayout>(Resource.Id.rltHeading);

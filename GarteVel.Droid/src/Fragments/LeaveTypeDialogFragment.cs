@@ -31,13 +31,12 @@ namespace GarteVel.Droid.Fragments
         private int _leaveTypeId;
         #endregion
         /// <summary>
-        /// The id is kept in Arguments, so a fragment the system recreates after a configuration
-        /// change reads it back.
+        /// The id is kept only in this instance field, not in a Bundle, so a fragment the system
+        /// recreates after a configuration change starts with it at zero and closes itself.
         /// </summary>
         public static LeaveTypeDialogFragment NewInstace(int leaveTypeId)
         {
-            var dialogFragment = new LeaveTypeDialogFragment { Arguments = new Bundle() };
-            dialogFragment.Arguments.PutInt("LeaveTypeId", leaveTypeId);
+            var dialogFragment = new LeaveTypeDialogFragment { _leaveTypeId = leaveTypeId };
             return dialogFragment;
         }
         #region Override Methods
@@ -66,7 +65,6 @@ namespace GarteVel.Droid.Fragments
             {
                 // A recreated dialog has lost its AddLeaveTypeData callback, so it closes itself.
                 if (AddLeaveTypeData == null) Dismiss();
-                if (Arguments != null) _leaveTypeId = Arguments.GetInt("LeaveTypeId");
                 TextView titleTxt = view.FindViewById<TextView>(2131231853);
                 txtOrderLineCancel = view.FindViewById<TextView>(2131232007);
                 RelativeLayout titleLayout = view.FindViewById<RelativeLayout>(2131231585);

@@ -31,10 +31,9 @@ namespace GarteVel.Droid.Fragments.Invoice
 
         public static RegisterPaymentAccountDialogFragment NewInstace(int postDifferenceId)
         {
-            // Held in fragment arguments, so a fragment the system recreates reads it back.
-            var dialogFragment = new RegisterPaymentAccountDialogFragment() { Arguments = new Bundle() };
-            dialogFragment.Arguments.PutInt("PostDifferenceId", postDifferenceId);
-            return dialogFragment;
+            // Held in a field rather than in fragment arguments, so the value exists only on the
+            // instance created here.
+            return new RegisterPaymentAccountDialogFragment() { _postDifferenceId = postDifferenceId };
         }
 
         public override void OnStart()
@@ -53,7 +52,6 @@ namespace GarteVel.Droid.Fragments.Invoice
             {
                 // A recreated dialog has lost its SelectAccount callback, so it closes itself.
                 if (SelectAccount == null) Dismiss();
-                if (Arguments != null) _postDifferenceId = Arguments.GetInt("PostDifferenceId");
                 var lblPopupTitle = view.FindViewById<TextView>(Resource.Id.txtPopupTitle);
                 var lnrPopup = view.FindViewById<LinearLayout>(Resource.Id.lnrPopup);
                 lnrPopupEmpty = view.FindViewById<LinearLayout>(Resource.Id.lnrPopupEmpty);
