@@ -34,7 +34,7 @@ namespace GarteVel.Droid.Fragments.CRM
 
         /// <summary>
         /// The branch id lives only in this field, not in Arguments, so it does not survive the
-        /// fragment being recreated.
+        /// fragment being recreated; a recreated picker closes itself.
         /// </summary>
         public static OpportunityBranchDialogFragment NewInstace(int branchId)
         {
@@ -60,6 +60,8 @@ namespace GarteVel.Droid.Fragments.CRM
 
             try
             {
+                // A recreated dialog has lost its AddBranchData callback, so it closes itself.
+                if (AddBranchData == null) Dismiss();
                 var txtHeading = view.FindViewById<TextView>(Resource.Id.txtHeading);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtPopupCancel);
                 var rltHeading = view.FindViewById<RelativeLayout>(Resource.Id.rltHeading);
