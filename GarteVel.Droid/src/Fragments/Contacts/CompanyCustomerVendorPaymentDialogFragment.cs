@@ -39,7 +39,8 @@ namespace GarteVel.Droid.Fragments.Contacts
         int _vendorPaymentId;
         /// <summary>
         /// The bundle is kept as Arguments and survives recreation, but the two payment ids are
-        /// plain fields. After recreation those ids reset to 0, while _isVendor is restored.
+        /// plain fields. After recreation those ids reset to 0, while _isVendor is restored, and
+        /// the picker closes itself.
         /// </summary>
         public static CompanyCustomerVendorPaymentDialogFragment NewInstace(Bundle bundle,int customerPaymentId,int vendorPaymentId)
         {
@@ -70,6 +71,8 @@ namespace GarteVel.Droid.Fragments.Contacts
 
             try
             {
+                // A recreated dialog has lost its AddCustomerVendorData callback, so it closes itself.
+                if (AddCustomerVendorData == null) Dismiss();
                 TextView txtProjectDialog = view.FindViewById<TextView>(Resource.Id.txtProjectDialog);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
                 RelativeLayout rltDialogSearch = view.FindViewById<RelativeLayout>(Resource.Id.rltDialogSearch);

@@ -61,6 +61,8 @@ namespace GarteVel.Droid.Fragments.Contacts
       TextView txtTitle;
       try
       {
+        // A recreated dialog has lost its AddSalesPricelistData callback, so it closes itself.
+        if (AddSalesPricelistData == null) Dismiss();
         txtTitle = view.FindViewById<TextView>(Resource.Id.txtTitle);
         txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
         var rltMain = view.FindViewById<RelativeLayout>(Resource.Id.rltMain);
