@@ -43,7 +43,7 @@ namespace GarteVel.Droid.Fragments.Invoice
         public static JournalDialogFragment NewInstace(int journalId)
         {
             // The id lives only on the instance, not in Arguments, so it does not survive the
-            // fragment being recreated by the system.
+            // fragment being recreated by the system; a recreated picker closes itself.
             JournalDialogFragment selectPriceFragment = new JournalDialogFragment();
             selectPriceFragment._journalId = journalId;
             return selectPriceFragment;
@@ -70,6 +70,8 @@ namespace GarteVel.Droid.Fragments.Invoice
             View view = inflater.Inflate(Resource.Layout.layout_orderline_tax, container, false);
             try
             {
+                // A recreated dialog has lost its SelectJournal callback, so it closes itself.
+                if (SelectJournal == null) Dismiss();
                 TextView txtOrderLineTitle = view.FindViewById<TextView>(Resource.Id.txtOrderLineTitle);
                 LinearLayout lnrOrderLineTtile = view.FindViewById<LinearLayout>(Resource.Id.lnrOrderLineTtile);
                 lnrPopupEmpty = view.FindViewById<LinearLayout>(Resource.Id.lnrPopupEmpty);

@@ -32,7 +32,7 @@ namespace GarteVel.Droid.Fragments.Invoice
         int _paymentJounralId;
         /// <summary>
         /// The id is kept only on the instance, not in Arguments, so it is lost if the system
-        /// recreates the fragment.
+        /// recreates the fragment; a recreated picker closes itself.
         /// </summary>
         public static PaymentJournalDialogFragment NewInstace(int paymentJounralId)
         {
@@ -57,6 +57,8 @@ namespace GarteVel.Droid.Fragments.Invoice
             View view = inflater.Inflate(Resource.Layout.layout_orderline_tax, container, false);
             try
             {
+                // A recreated dialog has lost its PaymentJournals callback, so it closes itself.
+                if (PaymentJournals == null) Dismiss();
                 TextView txtOrderLineTitle = view.FindViewById<TextView>(Resource.Id.txtOrderLineTitle);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtOrderLineCancel);
                 RelativeLayout rltOrderLineSelectTax = view.FindViewById<RelativeLayout>(Resource.Id.rltOrderLineSelectTax);
