@@ -69,6 +69,8 @@ namespace GarteVel.Droid.Fragments
             var view = inflater.Inflate(Resource.Layout.activity_dialog,container,false);
             try
             {
+                // A recreated dialog has lost its AddActivityData callback, so it closes itself.
+                if (AddActivityData == null) Dismiss();
                 var txtDialogTitle = view.FindViewById<TextView>(Resource.Id.txtProjectDialogTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
                 var lnrMain = view.FindViewById<RelativeLayout>(Resource.Id.lnrProjectDialogMain);

@@ -34,7 +34,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The current option text is kept on the instance, not in Arguments. A fragment the system
-        /// re-creates gets null here.
+        /// re-creates gets null here and closes itself.
         /// </summary>
         public static ApplyRoundOffDialogFragment NewInstace(string applyRoundOffText)
         {
@@ -57,6 +57,8 @@ namespace GarteVel.Droid.Fragments
 
             try
             {
+                // A recreated dialog has lost its AddApplyRoundOff callback, so it closes itself.
+                if (AddApplyRoundOff == null) Dismiss();
                 TextView textProjectHeader = rootView.FindViewById<TextView>(Resource.Id.txtCommonHeader);
                 txtProjectDialogCancel = rootView.FindViewById<TextView>(Resource.Id.txtCommonDialogCancel);
                 RelativeLayout rltContainer = rootView.FindViewById<RelativeLayout>(Resource.Id.rltCommonContainer);

@@ -42,7 +42,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// branchId is held in a field rather than in arguments, so it does not survive the
-        /// fragment being recreated.
+        /// fragment being recreated; a recreated picker closes itself.
         /// </summary>
         public static BranchDialogFragment NewInstace(int branchId)
         {
@@ -64,6 +64,8 @@ namespace GarteVel.Droid.Fragments
             var view = inflater.Inflate(Resource.Layout.fragmentbranch, container, false);
             try
             {
+                // A recreated dialog has lost its AddBranchData callback, so it closes itself.
+                if (AddBranchData == null) Dismiss();
                 var txtPopupAddTax = view.FindViewById<TextView>(Resource.Id.txtPopupAddTax);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtOrderLineCancel);
                 var rltTitlebar = view.FindViewById<RelativeLayout>(Resource.Id.rltTitlebar);

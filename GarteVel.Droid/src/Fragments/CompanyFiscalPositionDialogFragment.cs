@@ -35,7 +35,8 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The id is kept on the instance, not in Arguments, so it lives only as long as this
-        /// object. A fragment the system re-creates gets the default value of zero.
+        /// object. A fragment the system re-creates gets the default value of zero and closes
+        /// itself.
         /// </summary>
         public static CompanyFiscalPositionDialogFragment NewInstace(int fiscalPositionId)
         {
@@ -62,6 +63,8 @@ namespace GarteVel.Droid.Fragments
 
             try
             {
+                // A recreated dialog has lost its AddFiscalPositionData callback, so it closes itself.
+                if (AddFiscalPositionData == null) Dismiss();
                 TextView textProjectHeader = rootView.FindViewById<TextView>(Resource.Id.txtCommonHeader);
                 txtProjectDialogCancel = rootView.FindViewById<TextView>(Resource.Id.txtCommonDialogCancel);
                 RelativeLayout rltContainer = rootView.FindViewById<RelativeLayout>(Resource.Id.rltCommonContainer);

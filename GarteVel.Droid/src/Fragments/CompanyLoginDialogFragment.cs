@@ -30,7 +30,8 @@ namespace GarteVel.Droid.Fragments
         int _companyId;
 
         /// <summary>
-        /// The company id is held only in this field, so it is lost if the fragment is recreated.
+        /// The company id is held only in this field, so it is lost if the fragment is recreated;
+        /// a recreated picker closes itself.
         /// </summary>
         public static CompanyLoginDialogFragment NewInstace(int companyId)
         {
@@ -56,6 +57,8 @@ namespace GarteVel.Droid.Fragments
 
             try
             {
+                // A recreated dialog has lost its AddCompanyData callback, so it closes itself.
+                if (AddCompanyData == null) Dismiss();
                 var txtHeading = view.FindViewById<TextView>(Resource.Id.txtHeading);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
                 var rltProjectHeading = view.FindViewById<RelativeLayout>(Resource.Id.rltHeading);

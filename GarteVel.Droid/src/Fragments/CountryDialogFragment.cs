@@ -31,7 +31,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The current country id is held in a field, not in Arguments, so it does not survive a
-        /// re-creation of the fragment by Android.
+        /// re-creation of the fragment by Android; a recreated picker closes itself.
         /// </summary>
         public static CountryDialogFragment NewInstace(int countryId)
         {
@@ -61,6 +61,8 @@ namespace GarteVel.Droid.Fragments
             View v = inflater.Inflate(Resource.Layout.layout_states_dialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddCountryData callback, so it closes itself.
+                if (AddCountryData == null) Dismiss();
                 TextView txtTitle = v.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtProjectDialogCancel = v.FindViewById<TextView>(Resource.Id.txtShipphingCancel);
                 RelativeLayout rltSearch = v.FindViewById<RelativeLayout>(Resource.Id.rltSearch);

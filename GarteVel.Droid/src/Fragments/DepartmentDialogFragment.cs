@@ -58,6 +58,8 @@ namespace GarteVel.Droid.Fragments
 
             try
             {
+                // A recreated dialog has lost its AddDepartmentData callback, so it closes itself.
+                if (AddDepartmentData == null) Dismiss();
                 TextView txtPopupTitle = view.FindViewById<TextView>(Resource.Id.txtPopupTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
                 RelativeLayout rltToolbar = view.FindViewById<RelativeLayout>(Resource.Id.rltToolbar);

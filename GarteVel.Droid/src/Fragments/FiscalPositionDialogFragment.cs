@@ -31,7 +31,8 @@ namespace GarteVel.Droid.Fragments
         private int _fiscalPositionId;
         #endregion
         /// <summary>
-        /// The id lives only in this field and is lost if the system recreates the fragment.
+        /// The id lives only in this field and is lost if the system recreates the fragment; a
+        /// recreated picker closes itself.
         /// </summary>
         public static FiscalPositionDialogFragment NewInstace(int fiscalPositionId)
         {
@@ -59,6 +60,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(2131427463, container, false);
             try
             {
+                // A recreated dialog has lost its AddFiscalPositionData callback, so it closes itself.
+                if (AddFiscalPositionData == null) Dismiss();
                 TextView titleTxt = view.FindViewById<TextView>(2131231853);
                 txtOrderLineCancel = view.FindViewById<TextView>(2131232007);
                 RelativeLayout titleLayout = view.FindViewById<RelativeLayout>(2131231585);

@@ -29,8 +29,8 @@ namespace GarteVel.Droid.Fragments
         RelativeLayout rltLoader;
         ListView lstJobPosition;
         /// <summary>
-        /// Invoked with the picked item after the dialog is dismissed. It is null-checked, so
-        /// leaving it unset only closes the dialog.
+        /// Invoked with the picked item after the dialog is dismissed. A dialog without it (one the
+        /// system recreated) closes itself as its view is created.
         /// </summary>
         public Action<UserSearchModel> AddJobPositionData;
         private JobPositionDialogAdapter jobPositionDialogAdapter;
@@ -83,6 +83,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(Resource.Layout.PopupProjectDialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddJobPositionData callback, so it closes itself.
+                if (AddJobPositionData == null) Dismiss();
                 TextView txtProjectDialogTitle = view.FindViewById<TextView>(Resource.Id.txtProjectDialogTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtClose);
                 RelativeLayout rltSearch = view.FindViewById<RelativeLayout>(Resource.Id.rltSearch);

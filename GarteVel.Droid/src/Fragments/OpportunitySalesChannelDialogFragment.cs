@@ -31,7 +31,8 @@ namespace GarteVel.Droid.Fragments
         public CreateOpportunityViewModel _createOpportunityViewModel;
         int _salesChannelId;
         /// <summary>
-        /// The id lives only in a field, so it does not survive the system recreating the fragment.
+        /// The id lives only in a field, so it does not survive the system recreating the fragment;
+        /// a recreated picker closes itself.
         /// </summary>
         public static OpportunitySalesChannelDialogFragment NewInstace(int salesChannelId)
         {
@@ -58,6 +59,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(Resource.Layout.project_willing_dialog_list, container, false);
             try
             {
+                // A recreated dialog has lost its AddChannelData callback, so it closes itself.
+                if (AddChannelData == null) Dismiss();
 
                 TextView txtTitle = view.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);

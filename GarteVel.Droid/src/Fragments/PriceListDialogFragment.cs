@@ -31,7 +31,7 @@ namespace GarteVel.Droid.Fragments
         int _priceListId;
         /// <summary>
         /// The id is kept only in a field, not in arguments, so it is lost if the system recreates
-        /// the fragment.
+        /// the fragment; a recreated picker closes itself.
         /// </summary>
         public static PriceListDialogFragment NewInstace(int priceListId)
         {
@@ -57,6 +57,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(Resource.Layout.dialog_search_list, container, false);
             try
             {
+                // A recreated dialog has lost its AddPriceListData callback, so it closes itself.
+                if (AddPriceListData == null) Dismiss();
 
                 TextView txtTitle = view.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.txtOrderLineCancel);

@@ -40,7 +40,8 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The id is kept in a field, not in Arguments, so it is lost if the system recreates the
-        /// fragment. Each BindData passes it to the view model as the current selection.
+        /// fragment; a recreated picker closes itself. Each BindData passes it to the view model as
+        /// the current selection.
         /// </summary>
         public static QuotationSalesChannelDialogFragment NewInstace(int salesChannelId)
         {
@@ -71,6 +72,8 @@ namespace GarteVel.Droid.Fragments
             var view = inflater.Inflate(Resource.Layout.layout_list_dialog_search, container, false);
             try
             {
+                // A recreated dialog has lost its AddSalesChannelData callback, so it closes itself.
+                if (AddSalesChannelData == null) Dismiss();
                 var txtTitle = view.FindViewById<TextView>(Resource.Id.LblPopuTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.DialogCancel);
 

@@ -62,6 +62,8 @@ namespace GarteVel.Droid.Fragments
             var view = inflater.Inflate(Resource.Layout.activity_dialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddChannelData callback, so it closes itself.
+                if (AddChannelData == null) Dismiss();
                 var txtDialogTitle = view.FindViewById<TextView>(Resource.Id.txtProjectDialogTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtProjectDialogCancel);
                 var lnrMain = view.FindViewById<RelativeLayout>(Resource.Id.lnrProjectDialogMain);

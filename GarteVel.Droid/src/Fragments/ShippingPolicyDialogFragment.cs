@@ -33,7 +33,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The text is kept in a field, not in Arguments, so it is not restored if Android
-        /// recreates the fragment.
+        /// recreates the fragment; a recreated picker closes itself.
         /// </summary>
         public static ShippingPolicyDialogFragment NewInstace(string shipphingPolicyText)
         {
@@ -58,6 +58,8 @@ namespace GarteVel.Droid.Fragments
             View v = inflater.Inflate(Resource.Layout.layout_shipping_policy_dialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddShippingPolicyData callback, so it closes itself.
+                if (AddShippingPolicyData == null) Dismiss();
                 TextView txtTitle = v.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtOrderLineCancel = v.FindViewById<TextView>(Resource.Id.txtCartCheckCancel);
                 RelativeLayout rltSearch = v.FindViewById<RelativeLayout>(Resource.Id.rltSearch);

@@ -35,7 +35,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The state id is set as a field, not put in the bundle, so it is lost if Android
-        /// recreates the fragment from its arguments alone.
+        /// recreates the fragment from its arguments alone; a recreated picker closes itself.
         /// </summary>
         public static StateDialogFragment NewInstace(Bundle bundle, int stateId)
         {
@@ -63,6 +63,8 @@ namespace GarteVel.Droid.Fragments
             View v = inflater.Inflate(Resource.Layout.layout_states_dialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddStateData callback, so it closes itself.
+                if (AddStateData == null) Dismiss();
                 TextView txtTitle = v.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtProjectDialogCancel = v.FindViewById<TextView>(Resource.Id.txtShipphingCancel);
                 RelativeLayout rltSearch = v.FindViewById<RelativeLayout>(Resource.Id.rltSearch);

@@ -40,7 +40,7 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// The title id is held in a field, not in Arguments, so it does not survive recreation by
-        /// the system. BindData marks it as selected.
+        /// the system; a recreated picker closes itself. BindData marks it as selected.
         /// </summary>
         public static TitleDialogFragment NewInstace(int titleId)
         {
@@ -71,6 +71,8 @@ namespace GarteVel.Droid.Fragments
             var view = inflater.Inflate(Resource.Layout.layout_list_dialog_search_with_radio, container, false);
             try
             {
+                // A recreated dialog has lost its AddTitleData callback, so it closes itself.
+                if (AddTitleData == null) Dismiss();
                 var txtTitle = view.FindViewById<TextView>(Resource.Id.LblPopuTitle);
                 txtOrderLineCancel = view.FindViewById<TextView>(Resource.Id.TxtProjectCancel);
 

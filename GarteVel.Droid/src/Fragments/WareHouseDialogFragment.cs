@@ -33,7 +33,7 @@ namespace GarteVel.Droid.Fragments
         #endregion
         /// <summary>
         /// The id is stored only in this field, so a fragment the system recreates starts with
-        /// zero.
+        /// zero and closes itself.
         /// </summary>
         public static WareHouseDialogFragment NewInstace(int warehouseId)
         {
@@ -61,6 +61,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(2131427463, container, false);
             try
             {
+                // A recreated dialog has lost its AddWareHouseData callback, so it closes itself.
+                if (AddWareHouseData == null) Dismiss();
                 TextView titleTxt = view.FindViewById<TextView>(2131231853);
                 txtOrderLineCancel = view.FindViewById<TextView>(2131232007);
                 RelativeLayout titleLayout = view.FindViewById<RelativeLayout>(2131231585);

@@ -77,6 +77,8 @@ namespace GarteVel.Droid.Fragments
             View view = inflater.Inflate(Resource.Layout.PopupProjectDialog, container, false);
             try
             {
+                // A recreated dialog has lost its AddWorkingHoursData callback, so it closes itself.
+                if (AddWorkingHoursData == null) Dismiss();
                 TextView txtProjectDialogTitle = view.FindViewById<TextView>(Resource.Id.txtProjectDialogTitle);
                 txtProjectDialogCancel = view.FindViewById<TextView>(Resource.Id.txtClose);
                 RelativeLayout rltSearch = view.FindViewById<RelativeLayout>(Resource.Id.rltSearch);
