@@ -287,6 +287,14 @@ namespace GarteVel.Tests
             Pick("Wood", "lstTaxes");
             Device.Menu("action_done");
             Assert.Equal(new[] { "Large Desk", "Office Chair (Wood)" }, Screen.Texts("txtProductName"));
+            Device.Tap("rtlOrderLine");
+            Device.Tap("rtl_productLayout");
+            Pick("Steel", "lstTaxes");
+            Device.Menu("action_done");
+            Device.Tap("recyclerOrderLine", 2); // a line opened again is deleted from its own screen
+            Assert.IsType<CreateOrderLineActivity>(Device.TopActivity);
+            Device.Tap("btn_deletOrderline");
+            Assert.Equal(new[] { "Large Desk", "Office Chair (Wood)" }, Screen.Texts("txtProductName"));
             Device.Tap("rltPlusNew", 1);
             Device.Tap("rltMinusNew", 1);
             Device.Tap("rltMinusNew", 1); // minus at 1 keeps the line at 1, on screen and when saved
@@ -302,39 +310,6 @@ namespace GarteVel.Tests
             Assert.Equal(1, (int)order["team_id"][0]);
             Assert.Equal(1, (int)order["warehouse_id"][0]);
             Assert.Empty(Device.Alerts);
-        }
-
-        [Fact]
-        public async Task QuotationLineOpenedAgainIsDeletedFromItsOwnScreen()
-        {
-            var reference = "PO-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            OpenList();
-            Device.Tap("fabQuotation");
-            Device.Tap("rltCustomerLayout");
-            Pick("Harbor", "lstData");
-            Device.Tap("lytNext");
-            Device.Type("edtCustomerReference", reference);
-            Device.Tap("lytNext");
-            Device.Tap("rtlOrderLine");
-            Device.Tap("rtl_productLayout");
-            Pick("Desk", "lstTaxes");
-            Device.Menu("action_done");
-            Device.Tap("rtlOrderLine");
-            Device.Tap("rtl_productLayout");
-            Pick("Wood", "lstTaxes");
-            Device.Menu("action_done");
-            Assert.Equal(new[] { "Large Desk", "Office Chair (Wood)" }, Screen.Texts("txtProductName"));
-
-            Device.Tap("recyclerOrderLine", 1);
-            Assert.IsType<CreateOrderLineActivity>(Device.TopActivity);
-            Device.Tap("btn_deletOrderline");
-            Assert.Equal(new[] { "Large Desk" }, Screen.Texts("txtProductName"));
-            Device.Tap("lytNext");
-            Device.Tap("lytNext");
-
-            var order = (JObject)(await Search("sale.order", new JArray { new JArray("client_order_ref", "=", reference) }, "order_line"))[0];
-            var lines = await app.CallKwAsync("sale.order.line", "read", order["order_line"], new JArray("product_id"));
-            Assert.Equal(new[] { 3 }, lines.Select(l => (int)l["product_id"][0]));
         }
 
         [Fact]
