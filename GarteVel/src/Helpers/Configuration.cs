@@ -95,9 +95,9 @@ namespace GarteVel.Helpers
         public const string Currency = "₹";
 
         /// <summary>
-        /// Parsed with the current culture, so month and day order depends on the device locale.
+        /// Parsed month first (12 March 2020), whatever the device locale.
         /// </summary>
-        public static DateTime RegisterVisbilityDate = Convert.ToDateTime("3/12/2020");
+        public static DateTime RegisterVisbilityDate = Convert.ToDateTime("3/12/2020", System.Globalization.CultureInfo.InvariantCulture);
 
         #endregion
 
