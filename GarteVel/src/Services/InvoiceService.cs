@@ -309,9 +309,9 @@ namespace GarteVel.Services
                 ServiceResult<bool> objInvoiceRemoved =
                     await followerService.DeleteFollower(ModuleTypes.Invoice, invoiceId, userId);
                 // GetInvoiceById never returns null from a thrown exception, but it can return
-                // null when PostAsync does, so the Status read here can then throw.
+                // null when PostAsync does, and then the refresh is skipped.
                 ServiceResult<InvoiceModel> objResponse = await GetInvoiceById(invoiceId);
-                if (objResponse.Status == StatusType.Success && objResponse.Result != null)
+                if (objResponse?.Status == StatusType.Success && objResponse.Result != null)
                 {
                     // The fresh follower id list from the re-read invoice is used, so followers
                     // are loaded after the server has applied the removal. The loaded list itself
@@ -333,10 +333,10 @@ namespace GarteVel.Services
             using (var followerService = new FollowerService<InvoiceFollowerModel>())
             {
                 ServiceResult<bool> objInvoiceAdded = await followerService.CreateFollower(ModuleTypes.Invoice, invoiceId, userIds);
-                if (objInvoiceAdded.Status == StatusType.Success)
+                if (objInvoiceAdded?.Status == StatusType.Success)
                 {
                     ServiceResult<InvoiceModel> objResponse = await GetInvoiceById(invoiceId);
-                    if (objResponse.Status == StatusType.Success && objResponse.Result != null)
+                    if (objResponse?.Status == StatusType.Success && objResponse.Result != null)
                     {
                         await GetInvoiceFollowers(invoiceId, objResponse.Result.MessageFollowerIds.ToArray());
                     }
