@@ -557,17 +557,20 @@ namespace GarteVel.ViewModels
 				LoadingIndicator.Show();
 				using (var objService = new LeadService())
 				{
-					// Any non-null response counts as success, whatever its status; only a null
-					// response or an exception gives false.
+					// Only a success status counts as success; a failed one shows its message.
 					var value = await objService.ActionFeedbackScheduleActivity(Item.Id, scheduleid, feedback);
 					LoadingIndicator.Dismiss();
 					//5 value null return
 					if (value == null)
 					{
 					}
-					else
+					else if (value.Status == StatusType.Success)
 					{
 						return true;
+					}
+					else if (!value.Message.IsEmpty())
+					{
+						NotifierHelper.ShowAlert(value.Message);
 					}
 				}
 			}
