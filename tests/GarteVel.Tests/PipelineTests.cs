@@ -511,8 +511,10 @@ namespace GarteVel.Tests
             var id = await NewOpportunity("P10 Coffee Tables");
             OpenPipeline();
             OpenOpportunity("P10 Coffee Tables");
+            await Kw("crm.lead", "message_post", new JArray(id), new JObject { ["body"] = "<p>P10 Fabric samples sent.</p>", ["subtype"] = "mail.mt_comment", ["message_type"] = "comment" });
 
             Device.Tap("rltHistoryLine");
+            Assert.Contains("P10 Fabric samples sent.", Screen.Texts("txtAttachmentsDescription"));
             Device.Tap("rltAttachments");
             Assert.IsType<SendMessageActivity>(Device.TopActivity);
             Assert.Contains("img_ok: ImageView image=ic_done (disabled)", Device.Screen());

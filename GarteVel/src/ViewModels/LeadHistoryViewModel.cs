@@ -373,12 +373,12 @@ namespace GarteVel.ViewModels
                 {
                     return;
                 }
-                using (LeadService objService = new LeadService())
+                using (OpportunityService objService = new OpportunityService())
                 {
-                    // Goes through LeadService with the opportunity's Id and MessageIds, then
-                    // refreshes from the opportunity message table. A null OpportunityItem throws
-                    // here and is logged.
-                    ServiceResult<List<Models.LeadMessageModel>> serviceResult = await objService.GetLeadMessageByMessageIds(OpportunityItem.Id, OpportunityItem.MessageIds.ToArray());
+                    // Fetches the opportunity's messages by its Id and MessageIds, then refreshes
+                    // from the opportunity message table. A null OpportunityItem throws here and is
+                    // logged.
+                    ServiceResult<List<Models.OpportunityMessageModel>> serviceResult = await objService.GetOpportunityMessageByMessageIds(OpportunityItem.Id, OpportunityItem.MessageIds.ToArray());
                     if (serviceResult != null)
                     {
                         if (serviceResult.Status == Helpers.StatusType.Success)
@@ -444,12 +444,11 @@ namespace GarteVel.ViewModels
                 {
                     return;
                 }
-                using (QuotationService objService = new QuotationService())
+                using (InvoiceService objService = new InvoiceService())
                 {
-                    // Sends the invoice's Id and MessageIds to the quotation message call, then
-                    // re-reads the invoice message table on success. InvoiceItem must already be
-                    // set.
-                    ServiceResult<List<Models.QuotationMessageModel>> serviceResult = await objService.GetQuotationMessageByMessageIds(InvoiceItem.Id, InvoiceItem.MessageIds.ToArray());
+                    // Fetches the invoice's messages by its Id and MessageIds, then re-reads the
+                    // invoice message table on success. InvoiceItem must already be set.
+                    ServiceResult<List<Models.InvoiceMessageModel>> serviceResult = await objService.GetInvoiceMessageByMessageIds(InvoiceItem.Id, InvoiceItem.MessageIds.ToArray());
                     if (serviceResult != null)
                     {
                         if (serviceResult.Status == Helpers.StatusType.Success)
