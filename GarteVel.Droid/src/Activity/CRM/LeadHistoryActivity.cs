@@ -344,6 +344,16 @@ namespace GarteVel.Droid.Activity.CRM
                             Utils.EnterBottomAnim(this);
                             break;
 
+                        case "Invoice":
+                            var intentMessageIn = new Intent(this, typeof(SendMessageActivity));
+                            intentMessageIn.AddFlags(ActivityFlags.ClearTop);
+                            intentMessageIn.PutExtra("LeadId", _objInvoice.Id);
+                            intentMessageIn.PutExtra("DetailsModel", "InvoiceDetails");
+                            intentMessageIn.PutExtra("ObjInvoice", Newtonsoft.Json.JsonConvert.SerializeObject(_objInvoice));
+                            StartActivity(intentMessageIn);
+                            Utils.EnterBottomAnim(this);
+                            break;
+
                         default:
                             break;
                     }
