@@ -152,6 +152,12 @@ namespace GarteVel.Tests
             Device.Tap("rtl_productLayout");
             Pick("Desk", "lstTaxes");
             Assert.Equal(new[] { "405" }, Screen.Texts("edt_unitprice")); // list price 450 less the pricelist's 10 %
+            Device.Type("edt_orderedqty", "2.5");
+            Assert.Equal(new[] { "₹ 1012.5" }, Screen.Texts("txt_sub_total"));
+            Device.Type("edt_orderedqty", "0"); // a quantity of 0 becomes 1, and the line is priced for 1
+            Assert.Equal(new[] { "1" }, Screen.Texts("edt_orderedqty"));
+            Assert.Contains("edt_altquantity: EditText \"1\" (disabled)", Device.Screen());
+            Assert.Equal(new[] { "₹ 405" }, Screen.Texts("txt_sub_total"));
             Device.Type("edt_orderedqty", "3");
             Device.Type("edt_unitprice", "400");
             Device.Type("edt_discount", "10");

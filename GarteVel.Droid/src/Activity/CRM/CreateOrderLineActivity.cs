@@ -690,8 +690,8 @@ namespace GarteVel.Droid.Activity.CRM
                     edtDiscountFixed.Text = "0";
                     _createOrderLineViewModel.ProductItem.PriceUnit = 0;
                     // A quantity of "0" is replaced by "1". This raises this handler again, and
-                    // the nested call recalculates with quantity 1 while this call continues with
-                    // the original text.
+                    // the nested call recalculates with quantity 1; this call then reads the
+                    // field too, so it also recalculates with 1.
                     if (edtOrderedQty.Text == "0")
                     {
                         edtOrderedQty.Text = "1";
@@ -702,7 +702,7 @@ namespace GarteVel.Droid.Activity.CRM
                                                                 _objProductList,
                                                                 _priceList,
                                                                 IsUpdated: false,
-                                                                productQty: Convert.ToInt32((e.Text).ToString()),
+                                                                productQty: Convert.ToDouble(edtOrderedQty.Text.ToString()),
                                                                 productUnitPrice: !string.IsNullOrEmpty(edtUnitPrice.Text) ? Convert.ToDouble(edtUnitPrice.Text) : 0,
                                                                 !string.IsNullOrEmpty(edtDiscount.Text.ToString()) ? Convert.ToDouble(edtDiscount.Text.ToString()) : 0,
                                                                 !string.IsNullOrEmpty(edtDiscountFixed.Text.ToString()) ? Convert.ToDouble(edtDiscountFixed.Text.ToString()) : 0,
