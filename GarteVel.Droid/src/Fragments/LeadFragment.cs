@@ -37,7 +37,8 @@ namespace GarteVel.Droid.Fragments
 
         /// <summary>
         /// Dependencies arrive through a non-default constructor. A fragment the system re-creates
-        /// by reflection would not get them.
+        /// by reflection does not get them; it takes its LeadsActivity from the host in
+        /// OnCreateView.
         /// </summary>
         public LeadFragment(LeadsActivity leadActivity, List<LeadModel> lstLeadModels)
         {
@@ -53,6 +54,7 @@ namespace GarteVel.Droid.Fragments
 
             try
             {
+                _leadActivity = Activity as LeadsActivity ?? _leadActivity;
                 lnrEmptyView = rootView.FindViewById<LinearLayout>(Resource.Id.lnrEmptyView);
                 TextView textEmptyTitle = rootView.FindViewById<TextView>(Resource.Id.txtEmptyTitle);
                 TextView textEmptyDescription = rootView.FindViewById<TextView>(Resource.Id.txtEmptyDescription);
