@@ -293,6 +293,10 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "Deco Addict" }, Screen.Texts("txt_customer_name"));
             // Minus on a quantity of 1 leaves the line at the 1 the field shows.
             Device.Tap("rltMinusNew", Array.IndexOf(Screen.Texts("txtProductName"), "Large Desk"));
+            // Plus recomputes the row's total from the new quantity.
+            var chair = Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)");
+            Device.Tap("rltPlusNew", chair);
+            Assert.Equal("₹ 300", Screen.Texts("txtTotal")[chair]);
 
             Device.Tap("recycler_invoice_line", 0);
             Assert.Equal(new[] { "1" }, Screen.Texts("edtOrderedQty"));

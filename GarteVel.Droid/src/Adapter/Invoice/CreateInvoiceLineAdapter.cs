@@ -172,7 +172,7 @@ namespace GarteVel.Droid.Adapter.Invoice
                 // model or reset a 0 to 1 when the field is enabled.
                 txtQuantity.Text = _item.Quantity.ToString();
                 txtUnitPriceTaxes.Text = string.Format("{0} : {1}", _context.Resources.GetString(Resource.String.unitprice), "₹ " + _item.PriceUnit.ToString());
-                // Total shows the stored subtotal; quantity changes here do not recompute it.
+                // Total shows the stored subtotal; a quantity change recomputes it in TextChanged.
                 txtTotal.Text = string.Format("{0} {1}", "₹", _item.PriceSubtotal);
             }
             catch (System.Exception ex)
@@ -302,12 +302,10 @@ namespace GarteVel.Droid.Adapter.Invoice
                             qty = Integer.ParseInt(txtQuantity.Text);
                             _item.Quantity = qty;
                             var invoiceLine = new BaseTitleModel { Id = _item.ProductId };
-                            if (_createInvoicelineViewModel != null && _createInvoicelineViewModel.ProductItem != null)
-                            {
-                                // The view model field is never assigned here, so the total only
-                                // changes if it is set elsewhere.
-                                txtTotal.Text = string.Format("{0} {1}", "₹", _createInvoicelineViewModel.ProductItem.PriceSubtotal);
-                            }
+                            // The subtotal is worked out again from the new quantity, the unit
+                            // price and the discount, as the server does.
+                            _item.PriceSubtotal = System.Math.Round(qty * _item.PriceUnit * (1 - _item.Discount / 100), 2);
+                            txtTotal.Text = string.Format("{0} {1}", "₹", _item.PriceSubtotal);
                         }
                         imgMinus.Visibility = ViewStates.Visible;
                         rltMinus.Visibility = ViewStates.Visible;
