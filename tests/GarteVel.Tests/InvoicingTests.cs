@@ -297,6 +297,11 @@ namespace GarteVel.Tests
             var chair = Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)");
             Device.Tap("rltPlusNew", chair);
             Assert.Equal("₹ 300", Screen.Texts("txtTotal")[chair]);
+            // A saved line's total follows the quantity typed on the line screen.
+            Device.Tap("recycler_invoice_line", chair);
+            Device.Type("edtOrderedQty", "1.5");
+            Device.Menu("save");
+            Assert.Equal("₹ 225", Screen.Texts("txtTotal")[chair]);
 
             Device.Tap("recycler_invoice_line", 0);
             Assert.Equal(new[] { "1" }, Screen.Texts("edtOrderedQty"));

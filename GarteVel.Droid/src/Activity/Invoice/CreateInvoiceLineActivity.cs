@@ -492,6 +492,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 JArray json = new JArray();
                 json.Add(_productId);
                 json.Add(txtProduct.Text);
+                // The subtotal is worked out from the quantity, unit price and discount being saved,
+                // as the server does.
+                _priceSubTotal = Math.Round(Convert.ToDouble(this.edtOrderedQty.Text) * Convert.ToDouble(this.edtUnitPrice.Text) * (1 - Convert.ToDouble(this.edtDiscount.Text) / 100), 2);
                 var InvoiceLine = new InvoiceLineModel
                 {
                     Id = _invoiceLineModel != null ? _invoiceLineModel.Id : 0,
