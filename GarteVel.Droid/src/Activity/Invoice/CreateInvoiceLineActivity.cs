@@ -635,15 +635,17 @@ namespace GarteVel.Droid.Activity.Invoice
                 {
                     // This snapshot reads the fields before the block below overwrites them with
                     // the new product's values. The two blocks must stay in this order, or the
-                    // snapshot would hold the new product instead of the edited line.
+                    // snapshot would hold the new product instead of the edited line. The product
+                    // id, name and total were already replaced above, so they come from the edited
+                    // line.
                     _updatedInvoiceLineOrder = new InvoiceLineModel();
-                    _updatedInvoiceLineOrder.ProductId = _productId;
+                    _updatedInvoiceLineOrder.ProductId = _invoiceLineModel.ProductId;
                     _updatedInvoiceLineOrder.Name = edtDescription.Text;
                     _updatedInvoiceLineOrder.Discount = Convert.ToDouble(edtDiscount.Text);
                     _updatedInvoiceLineOrder.PriceSubtotal = Convert.ToDouble(txtSubTotal.Text.Replace("₹", string.Empty));
                     _updatedInvoiceLineOrder.PriceUnit = Convert.ToDouble(edtUnitPrice.Text);
-                    _updatedInvoiceLineOrder.PriceTotal = _viewModel.ProductItem.PriceTotal;
-                    _updatedInvoiceLineOrder.ProductName = txtProduct.Text;
+                    _updatedInvoiceLineOrder.PriceTotal = _invoiceLineModel.PriceTotal;
+                    _updatedInvoiceLineOrder.ProductName = _invoiceLineModel.ProductName;
                     _updatedInvoiceLineOrder.Quantity = Convert.ToDouble(edtOrderedQty.Text);
                 }
 
