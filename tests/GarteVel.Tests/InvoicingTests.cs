@@ -431,8 +431,18 @@ namespace GarteVel.Tests
             var id = await CreateInvoiceAsync(6, 151, open: true);
             TapInvoicingTile();
             TapInvoiceRow("₹ 178.18");
-            TapAction("Add Credit Note");
+            // Opened offline, no default reason comes: the faded button is disabled from the start.
+            try
+            {
+                Device.SetNetwork(false);
+                TapAction("Add Credit Note");
+            }
+            finally
+            {
+                Device.SetNetwork(true);
+            }
             Assert.IsType<CreditNotesActivity>(Device.TopActivity);
+            Assert.Contains("btnAddCreditNotes: Button \"Add Credit Note\" (disabled)", Device.Screen());
 
             Device.Type("edtReason", "");
             Assert.Contains("btnAddCreditNotes: Button \"Add Credit Note\" (disabled)", Device.Screen());

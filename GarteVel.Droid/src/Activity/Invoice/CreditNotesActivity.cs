@@ -55,9 +55,10 @@ namespace GarteVel.Droid.Activity.Invoice
                 edtReason.SetTypeface(FontFactory.GetRobotoMedium(this), TypefaceStyle.Normal);
                 txtCreditNoteDateTitle.SetTypeface(FontFactory.GetRobotoRegular(this), TypefaceStyle.Normal);
                 txtCreditNoteDateValue.SetTypeface(FontFactory.GetRobotoRegular(this), TypefaceStyle.Normal);
-                // The button starts with the faded 80-alpha background and only gets the solid
-                // colour once a reason has been typed.
+                // The button starts disabled with the faded 80-alpha background and only gets the
+                // solid colour once a reason has been typed.
                 btnAddCreditNotes.Background = DrawableUtils.CustomDrawable(Utils.SetBackgroundColorAlpha(80), 80);
+                btnAddCreditNotes.Enabled = false;
                 btnAddCreditNotes.SetTypeface(FontFactory.GetRobotoBold(this), TypefaceStyle.Normal);
                 CreateDraft = FindViewById<RadioButton>(Resource.Id.CreateDraft);
                 CancelDraft = FindViewById<RadioButton>(Resource.Id.CancelDraft);
