@@ -571,8 +571,8 @@ namespace GarteVel.Droid.Activity.Invoice
                         lnrEmptyView.Visibility = ViewStates.Visible;
                         recyclerViewInvoice.Visibility = ViewStates.Gone;
                         lnrListView.Visibility = ViewStates.Gone;
-                        // The swipe layout is hidden when the list is empty. In this method it is
-                        // never shown again.
+                        // The swipe layout is hidden when the list is empty, and shown again above
+                        // once rows match.
                         invoiceSwipeRefreshLayout.Visibility = ViewStates.Gone;
                         lnrTab.Visibility = ViewStates.Gone;
                     }
