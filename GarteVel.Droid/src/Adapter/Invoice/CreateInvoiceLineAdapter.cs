@@ -306,6 +306,12 @@ namespace GarteVel.Droid.Adapter.Invoice
                             // price and the discount, as the server does.
                             _item.PriceSubtotal = System.Math.Round(qty * _item.PriceUnit * (1 - _item.Discount / 100), 2);
                             txtTotal.Text = string.Format("{0} {1}", "₹", _item.PriceSubtotal);
+                            if (_createInvoicelineViewModel != null && _createInvoicelineViewModel.ProductItem != null)
+                            {
+                                // The view model field is never assigned here, so the total above,
+                                // worked out from the line itself, stays.
+                                txtTotal.Text = string.Format("{0} {1}", "₹", _createInvoicelineViewModel.ProductItem.PriceSubtotal);
+                            }
                         }
                         imgMinus.Visibility = ViewStates.Visible;
                         rltMinus.Visibility = ViewStates.Visible;
