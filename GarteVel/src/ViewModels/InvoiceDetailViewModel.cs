@@ -439,7 +439,7 @@ namespace GarteVel.ViewModels
         }
 
         /// <summary>
-        /// Any non-null response counts as success. The status and Result are not checked.
+        /// Only a success status counts as success; Result is not checked.
         /// </summary>
         public async Task<bool> ScheduleFeedbackApiAsync(int scheduleid, string feedback)
         {
@@ -456,7 +456,7 @@ namespace GarteVel.ViewModels
                     // The indicator is dismissed right after the call so it is already gone on
                     // both return paths. The catch dismisses it again in case the call threw.
                     LoadingIndicator.Dismiss();
-                    if (result != null)
+                    if (result != null && result.Status == StatusType.Success)
                     {
                         return true;
                     }

@@ -625,8 +625,8 @@ namespace GarteVel.ViewModels
                     var objResult = await objService.ActionFeedbackScheduleActivity(Item.Id,scheduleid,feedback);
 					LoadingIndicator.Dismiss();
 
-						// Any non-null response counts as success, whatever its Status.
-						if (objResult != null)
+						// Only a success status counts as success.
+						if (objResult != null && objResult.Status == StatusType.Success)
 						{
                             return true;
 						}

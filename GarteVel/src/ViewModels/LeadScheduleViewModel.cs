@@ -355,13 +355,12 @@ namespace GarteVel.ViewModels
                 using (LeadService objService = new LeadService())
                 {
                     // Feedback is always filed against the lead's Id, whichever schedule is
-                    // passed, and any non-null response counts as success regardless of its
-                    // status.
+                    // passed, and only a success status counts as success.
                     var response = await objService.ActionFeedbackScheduleActivity(Item.Id, scheduleid, feedback);
                     // The indicator is dismissed right after the call and again in the catch
                     // block, so it does not stay on screen when the request throws.
                     LoadingIndicator.Dismiss();
-                    if (response != null)
+                    if (response != null && response.Status == StatusType.Success)
                     {
                         return true;
                     }
@@ -389,7 +388,7 @@ namespace GarteVel.ViewModels
                 using (LeadService objService = new LeadService())
                 {
                     var response = await objService.ActionFeedbackScheduleActivity(OpportunityItem.Id, scheduleid, feedback);
-                    if (response != null)
+                    if (response != null && response.Status == StatusType.Success)
                     {
                         return true;
                     }

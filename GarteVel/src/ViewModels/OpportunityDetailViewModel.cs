@@ -606,9 +606,9 @@ namespace GarteVel.ViewModels
                 {
                     var dd = await objService.ActionFeedbackScheduleActivity(Item.Id, scheduleid, feedback);
                     LoadingIndicator.Dismiss();
-                    if (dd != null)
+                    if (dd != null && dd.Status == StatusType.Success)
                     {
-                        // Any non-null response returns true here. Status is not inspected.
+                        // Only a success status returns true here.
                         return true;
                     }
                 }
