@@ -98,7 +98,7 @@ namespace GarteVel.Tests
         }
 
         [Fact]
-        public void AFilterReloadsTheListWithTheServersMatches()
+        public async Task AFilterReloadsTheListWithTheServersMatches()
         {
             OpenLeaves();
             Device.Tap("tabs", 1);
@@ -109,6 +109,19 @@ namespace GarteVel.Tests
             Assert.IsType<LeaveActivity>(Device.TopActivity);
             Assert.Equal(new[] { "20" }, Screen.Texts("txtNumberOfDayValue"));
             Assert.Equal(new[] { "Approved" }, Screen.Texts("txtStatusValue"));
+
+            // A request made meanwhile by another client is listed by the filter before it is kept on the device:
+            // its screen opens while it loads and then offers the edit.
+            await Request(1, "Moving day", "2099-11-01 03:30:00");
+            Device.Tap("tabs", 0);
+            Device.Tap("imgFilter");
+            Device.Tap("recyclerView", Array.IndexOf(Screen.Texts("txt_filter_name"), "Allocations"));
+            Device.Tap("recyclerView", Array.IndexOf(Screen.Texts("txt_filter_name"), "To Approve"));
+            Device.Tap("btn_apply");
+            TapRow("rcvLeave", "2099-11-01 03:30:00");
+            Assert.Equal(new[] { "Moving day" }, Screen.Texts("txtLeaveName"));
+            Device.Menu("menu_edit");
+            Assert.IsType<CreateLeaveActivity>(Device.TopActivity);
 
             // An employee who is no manager gets his own allocations too.
             OpenLeaves("demo@sampleco.example", "demo");

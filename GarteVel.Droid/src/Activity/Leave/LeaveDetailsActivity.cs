@@ -534,8 +534,9 @@ namespace GarteVel.Droid.Activity.Leave
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
             // The menu is inflated only when the status equals "To Approved", compared
-            // case-insensitively. In any other status no edit item exists.
-            if (_leaveDetailViewModel.Item.LeaveStatus.ToLower() == "To Approved".ToLower())
+            // case-insensitively. In any other status, or while the leave is still loading, no
+            // edit item exists; LoadApi rebuilds the menu once the leave is there.
+            if (_leaveDetailViewModel.Item?.LeaveStatus.ToLower() == "To Approved".ToLower())
             {
                 MenuInflater.Inflate(Resource.Menu.EditTask, menu);
                 try
@@ -1364,6 +1365,7 @@ namespace GarteVel.Droid.Activity.Leave
                 // failure in either skips all UI updates except hiding the loader.
                 lnrLoader.Visibility = ViewStates.Gone;
                 objLeave = _leaveDetailViewModel.Item;
+                InvalidateOptionsMenu();
                 _lstLeaveMessage = _leaveDetailViewModel.LeaveMessageItems;
                 _lstLeaveFollower = _leaveDetailViewModel.LeaveFollowerItems;
                 SetFollowerView();
