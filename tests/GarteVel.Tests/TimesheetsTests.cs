@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AndroidStandIn;
@@ -158,7 +159,11 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "02.00" }, Screen.Texts("edtQuantity"));
             Device.Type("edtQuantity", "3.15");
             Device.Type("edtDescription", description + " and hall");
-            Device.Menu("actionSave");
+            // The device's locale writes decimals with a comma.
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-DE");
+            try { Device.Menu("actionSave"); }
+            finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
 
             Assert.IsType<TimeSheetDetailActivity>(Device.TopActivity);
             Assert.Equal(new[] { description + " and hall" }, Screen.Texts("txtDescription"));

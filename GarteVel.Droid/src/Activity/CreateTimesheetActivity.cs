@@ -318,10 +318,10 @@ namespace GarteVel.Droid.Activity
                 };
                 if (!string.IsNullOrEmpty(edtQuantity.Text))
                 {
-                    // Typed input such as "1.30" or "1:30" becomes 1.30m. The helper converts this
-                    // to a float time before it is sent as UnitAmount; Convert.ToDecimal follows
-                    // the current culture for the decimal separator.
-                    var duration = Convert.ToDecimal(edtQuantity.Text.Replace(":", "."));
+                    // Typed input such as "1.30", "1,30" or "1:30" becomes 1.30m, whatever the
+                    // device locale. The helper converts this to a float time before it is sent as
+                    // UnitAmount.
+                    var duration = Convert.ToDecimal(edtQuantity.Text.Replace(":", ".").Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     var floatDuration = GarteVel.Helpers.Utility.GetDurationToconvertInFloatTime(duration);
                     // An empty quantity leaves UnitAmount at its default, so no duration is sent.
                     apiParam.UnitAmount = Convert.ToDouble(floatDuration);

@@ -325,12 +325,12 @@ namespace GarteVel.Helpers
 
         /// <summary>
         /// Reads the digits after the decimal point as minutes: 1.30 gives 1 + 30/60 = "01.50". The
-        /// result depends on how ToString writes the decimal, which follows the current culture's
-        /// separator, and on its trailing zeros, since 1.3 yields 3/60.
+        /// result depends on the decimal's trailing zeros, since 1.3 yields 3/60; it is written with
+        /// the current culture's separator.
         /// </summary>
         public static string GetDurationToconvertInFloatTime(decimal amtQty)
         {
-            var duration = amtQty.ToString().Split('.');
+            var duration = amtQty.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             if (duration.Length > 1)
             {
                 var float_min = (Convert.ToDouble(duration[1]) / 60);
