@@ -57,15 +57,6 @@ namespace GarteVel.Droid
 
                 squaredBitmap = Bitmap.CreateBitmap(p0, x, y, size, size);
 
-                // The source is recycled once a separate square copy exists, as Picasso expects
-                // when a transformation returns a new bitmap. If CreateBitmap returns the source
-                // itself, it must stay alive.
-                if (squaredBitmap != p0)
-                {
-                    p0.Recycle();
-                }
-
-                // p0.GetConfig() is read after p0 may already have been recycled above.
                 Bitmap bitmap = Bitmap.CreateBitmap(size, size, p0.GetConfig());
 
                 if (bitmap != null)
@@ -100,14 +91,21 @@ namespace GarteVel.Droid
                     if (canvas != null)
                         canvas.DrawCircle(canvas.Width / 2f, canvas.Width / 2f, (canvas.Width / 2f) - (_borderWidth / 2f), borderPaint);
                 }
+
+                // The source is recycled only once the circle is drawn, as Picasso expects when a
+                // transformation returns a new bitmap. If CreateBitmap returned the source itself,
+                // the square's recycle below covers it.
+                if (squaredBitmap != p0)
+                {
+                    p0.Recycle();
+                }
                 squaredBitmap.Recycle();
                 return bitmap;
             }
             catch (System.Exception ex)
             {
                 ex.LogException();
-                // On failure the caller gets the source back unchanged. This may be a bitmap that
-                // was already recycled above.
+                // On failure the caller gets the source back unchanged and not recycled.
                 return p0;
             }
         }
