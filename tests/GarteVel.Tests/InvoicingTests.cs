@@ -308,6 +308,16 @@ namespace GarteVel.Tests
             Device.Type("edtOrderedQty", "2");
             Device.Menu("save");
             Device.Tap("imgDelete", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Steel)"));
+            // A line whose product is changed on its screen and then deleted there is the one removed.
+            Device.Tap("rlt_invoiceslineheader");
+            Device.Tap("rtlProductLayout");
+            Device.Tap("txtName", Array.IndexOf(Screen.Texts("txtName"), "Office Chair (Wood)"));
+            Device.Menu("save");
+            Device.Tap("recycler_invoice_line", Array.IndexOf(Screen.Texts("txtProductName"), "Office Chair (Wood)"));
+            Device.Tap("rtlProductLayout");
+            Device.Tap("txtName", Array.IndexOf(Screen.Texts("txtName"), "Office Chair (Steel)"));
+            Device.Tap("btndeleteProduct");
+            Assert.Equal(new[] { "Large Desk" }, Screen.Texts("txtProductName"));
             Device.Menu("menu_action_create");
 
             Assert.IsType<InvoiceDetailActivity>(Device.TopActivity);

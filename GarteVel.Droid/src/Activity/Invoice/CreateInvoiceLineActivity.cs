@@ -594,7 +594,8 @@ namespace GarteVel.Droid.Activity.Invoice
                 _invoiceLineModel.Quantity = 0;
                 Intent intent = new Intent();
                 intent.PutExtra("InvoiceLine", JsonConvert.SerializeObject(_invoiceLineModel));
-                intent.PutExtra("ProductId", _productId);
+                // The line is found by the product it was opened with, even if another was picked.
+                intent.PutExtra("ProductId", _invoiceLineModel.ProductId);
                 // This flag tells the invoice screen to remove the line rather than add or replace
                 // it.
                 intent.PutExtra("DeleteInvoiceLine", true);
