@@ -529,9 +529,9 @@ namespace GarteVel.ViewModels
             }
         }
         /// <summary>
-        /// Asks the user to confirm before deleting the loaded contact. The task completes only
-        /// from the confirmation callback; choosing No, having no network or getting no service
-        /// result leaves it unfinished.
+        /// Asks the user to confirm before deleting the loaded contact. The task completes from the
+        /// confirmation callback: true once the server deleted it, false when the user chooses No,
+        /// there is no network or the delete fails.
         /// </summary>
         public async Task<bool> DeleteContactAsync()
         {
@@ -547,6 +547,7 @@ namespace GarteVel.ViewModels
                     {
                         if (!ConnectivityHelper.IsNetworkAvailable(true))
                         {
+                            taskCompletion.TrySetResult(false);
                             return;
                         }
                         LoadingIndicator.Show("Loading...");
@@ -587,6 +588,10 @@ namespace GarteVel.ViewModels
                             LoadingIndicator.Dismiss();
                             taskCompletion.TrySetResult(false);
                         }
+                    }
+                    else
+                    {
+                        taskCompletion.TrySetResult(false);
                     }
                 });
 
