@@ -129,7 +129,7 @@ namespace GarteVel.Droid.Activity.Invoice
                     lstPurchaseHeader.Add(inv.Key);
                 }
                 // Tabbed mode pages one fragment per journal; otherwise the single frame layout is
-                // shown and bound at once.
+                // shown with one fragment in it and bound at once.
                 if (Helpers.Configuration.IsTaskTab)
                 {
                     frameLayout.Visibility = ViewStates.Gone;
@@ -157,6 +157,7 @@ namespace GarteVel.Droid.Activity.Invoice
                 else
                 {
                     frameLayout.Visibility = ViewStates.Visible;
+                    SupportFragmentManager.BeginTransaction().Replace(Resource.Id.mainFrameLayout, new InvoicePurchaseFragment(this, _invoiceOpctionRecords), nameof(InvoicePurchaseFragment)).Commit();
                     BindData(true);
                 }
 
@@ -454,9 +455,9 @@ namespace GarteVel.Droid.Activity.Invoice
                 _invoicesPurchaseViewModel.FilterData(edtSearchView.Text);
                 _invoicePurchaseModelList = _invoicesPurchaseViewModel.FilterItems;
                 // InstantiateItem returns the fragment that already exists for this position, or
-                // creates one. It depends on _purchaseTabAdapter, which is set only in tabbed
-                // mode; otherwise this throws and the catch swallows it.
-                var _fragment = (InvoicePurchaseFragment)_purchaseTabAdapter.InstantiateItem(pagerPurchase, position);
+                // creates one. _purchaseTabAdapter is set only in tabbed mode; otherwise the
+                // fragment in the frame layout gets the data.
+                var _fragment = (InvoicePurchaseFragment)(_purchaseTabAdapter != null ? _purchaseTabAdapter.InstantiateItem(pagerPurchase, position) : SupportFragmentManager.FindFragmentByTag(nameof(InvoicePurchaseFragment)));
                 _fragment.UpdateData(_invoicePurchaseModelList);
                 #region empty
                 // The empty view shows for a null list as well as for a zero-count one.

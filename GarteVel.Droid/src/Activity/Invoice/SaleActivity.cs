@@ -104,8 +104,8 @@ namespace GarteVel.Droid.Activity.Invoice
                 // id.
                 journalId = Intent.GetIntExtra("invoiceSaleId", 0);
                 lstSaleHeader = new List<string>();
-                // With tabs enabled, each journal gets its own page. Otherwise one frame is bound
-                // directly from the view model.
+                // With tabs enabled, each journal gets its own page. Otherwise one fragment in the
+                // frame is bound directly from the view model.
                 if (Configuration.IsTaskTab)
                 {
                     lnrEmptyView.Visibility = Android.Views.ViewStates.Gone;
@@ -142,6 +142,7 @@ namespace GarteVel.Droid.Activity.Invoice
                 else
                 {
                     frame.Visibility = Android.Views.ViewStates.Visible;
+                    SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frame, new InvoiceSaleFragment(this, _invoiceOpctionRecords), nameof(InvoiceSaleFragment)).Commit();
                     BindData();
                 }
                 // Filters start empty unless the caller passed a selected list, so the filter
@@ -447,7 +448,8 @@ namespace GarteVel.Droid.Activity.Invoice
                 _invoiceSaleModelList = _invoicesSaleViewModel.FilterItems;
                 // InstantiateItem returns the fragment the adapter already holds for this
                 // position, or creates one, so the update reaches the page currently on screen.
-                var fragment = (InvoiceSaleFragment)_saleTabAdapter.InstantiateItem(pagerSale, position);
+                // Without tabs there is no adapter, and the fragment in the frame gets the data.
+                var fragment = (InvoiceSaleFragment)(_saleTabAdapter != null ? _saleTabAdapter.InstantiateItem(pagerSale, position) : SupportFragmentManager.FindFragmentByTag(nameof(InvoiceSaleFragment)));
                 fragment.UpdateData(_invoiceSaleModelList);
                 // The empty message shows when the list is null or has no items, and hides
                 // otherwise.
