@@ -389,7 +389,10 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "166.38" }, Screen.Texts("edtPaymentAmount"));
             Assert.Equal(new[] { "Bank" }, Screen.Texts("txtPaymentJournalValue"));
 
+            // Zero first, then an amount: journals are loaded for an amount again, not for zero.
+            Device.Type("edtPaymentAmount", "0");
             Device.Type("edtPaymentAmount", "100");
+            Assert.False(Assert.IsType<RegisterPaymentActivity>(Device.TopActivity).isZeroAmount);
             Assert.Equal(new[] { "₹ 66.38" }, Screen.Texts("txtPaymentDifferenceValue"));
             Device.Tap("lnrKeepOpen");
             Device.Tap("btnValidate");

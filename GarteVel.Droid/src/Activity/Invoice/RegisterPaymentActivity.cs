@@ -52,8 +52,7 @@ namespace GarteVel.Droid.Activity.Invoice
         bool isToken = false;
         int partnerId, RegisterId, tokenId, paymentJounralId, journalId, postDifferenceId;
         /// <summary>
-        /// Set only when zero is entered and never reset here, so later journal loads keep using
-        /// the zero-amount list.
+        /// True while the entered amount is zero, so journal loads then use the zero-amount list.
         /// </summary>
         public bool isZeroAmount = false;
         /// <summary>
@@ -339,6 +338,7 @@ namespace GarteVel.Droid.Activity.Invoice
                 if (edtPaymentAmount.Text.ToString() != null)
                 {
                     double enteredAmount = Convert.ToDouble(edtPaymentAmount.Text);
+                    isZeroAmount = false;
                     // A zero amount switches the invoice to mark-paid, shows the journal picker
                     // instead of the payment journal and shows the write-off section. The whole
                     // default amount becomes the difference.
