@@ -353,6 +353,11 @@ namespace GarteVel.Tests
             Assert.Equal("draft", (string)(await Read("sale.order", 1106, "state"))["state"]);
             Assert.Contains("Confirm Sale", Screen.Texts("txtName"));
             Assert.Empty(Device.Alerts);
+            // Cancelled by someone else meanwhile: the server's refusal shows, not "confirmed".
+            await app.CallKwAsync("sale.order", "action_cancel", new JArray(1106));
+            SheetAction("Confirm Sale");
+            Assert.False(Toasted(Text(DroidString.str_sale_order_confirm)));
+            Assert.Equal(new[] { "You cannot confirm the order SO1106 in the state cancel." }, Device.Alerts);
         }
 
         [Fact]

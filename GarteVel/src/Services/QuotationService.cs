@@ -806,57 +806,103 @@ namespace GarteVel.Services
         }
 
         /// <summary>
-        /// Confirms the quotation. Errors are only logged, and the server's reply is not inspected,
-        /// so callers receive no outcome.
+        /// Confirms the quotation. A server error comes back as Failed with its message; no
+        /// answer at all gives null.
         /// </summary>
-        public async Task ConfirmSaleApi(int quotationId)
+        public async Task<ServiceResult<bool>> ConfirmSaleApi(int quotationId)
         {
+            ServiceResult<bool> objQuotationModel = null;
             try
             {
                 string strData = new QuotationRequest().ConfirmSalePayload(quotationId);
 
                 ServiceResult<bool> objResult = await PostAsync<ServiceResult<bool>>($"web/dataset/call_button", strData);
+
+                if (objResult != null)
+                {
+                    if (objResult.Error == null)
+                    {
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Success, Result = true };
+                    }
+                    else
+                    {
+                        var strMessage = objResult.Error?.Data?.Arguments.Count > 0 ? objResult.Error?.Data?.Arguments[0] : objResult.Error?.Message;
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = strMessage };
+                    }
+                }
             }
             catch(Exception ex)
             {
                 ex.LogException();
+                objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = ex?.Message };
             }
-            
+            return objQuotationModel;
         }
 
         /// <summary>
-        /// Cancels the quotation. Like ConfirmSaleApi, this is fire-and-forget: failures are logged
-        /// and nothing is returned.
+        /// Cancels the quotation, with the same result rule as ConfirmSaleApi.
         /// </summary>
-        public async Task CancelApi(int quotationId)
+        public async Task<ServiceResult<bool>> CancelApi(int quotationId)
         {
+            ServiceResult<bool> objQuotationModel = null;
             try
             {
                 string strData = new QuotationRequest().CancelPayload(quotationId);
 
                 ServiceResult<bool> objResult = await PostAsync<ServiceResult<bool>>($"web/dataset/call_button", strData);
+
+                if (objResult != null)
+                {
+                    if (objResult.Error == null)
+                    {
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Success, Result = true };
+                    }
+                    else
+                    {
+                        var strMessage = objResult.Error?.Data?.Arguments.Count > 0 ? objResult.Error?.Data?.Arguments[0] : objResult.Error?.Message;
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = strMessage };
+                    }
+                }
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = ex?.Message };
             }
+            return objQuotationModel;
         }
 
         /// <summary>
-        /// Moves the record back to quotation state. Failures are only logged.
+        /// Moves the record back to quotation state, with the same result rule as ConfirmSaleApi.
         /// </summary>
-        public async Task SetToQuotationApi(int quotationId)
+        public async Task<ServiceResult<bool>> SetToQuotationApi(int quotationId)
         {
+            ServiceResult<bool> objQuotationModel = null;
             try
             {
                 string strData = new QuotationRequest().SetToQuotationPayload(quotationId);
 
                 ServiceResult<bool> objResult = await PostAsync<ServiceResult<bool>>($"web/dataset/call_button", strData);
+
+                if (objResult != null)
+                {
+                    if (objResult.Error == null)
+                    {
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Success, Result = true };
+                    }
+                    else
+                    {
+                        var strMessage = objResult.Error?.Data?.Arguments.Count > 0 ? objResult.Error?.Data?.Arguments[0] : objResult.Error?.Message;
+                        objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = strMessage };
+                    }
+                }
             }
             catch (Exception ex)
             {
                 ex.LogException();
+                objQuotationModel = new ServiceResult<bool> { Status = StatusType.Failed, Message = ex?.Message };
             }
+            return objQuotationModel;
         }
 
         /// <summary>

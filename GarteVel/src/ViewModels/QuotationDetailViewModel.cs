@@ -831,22 +831,27 @@ namespace GarteVel.ViewModels
 			return false;
 		}
 		/// <summary>
-		/// API Call to confirm sale
+		/// API Call to confirm sale; true only when the server confirmed it, else its message is
+		/// shown.
 		/// </summary>
-		public async Task ConfirmSaleApi()
+		public async Task<bool> ConfirmSaleApi()
 		{
+			bool isConfirmed = false;
 			try
 			{
 				//2 Check internet connection
 				//3 Check is online or not
 				bool isOnline = ConnectivityHelper.IsNetworkAvailable();
 				if (!isOnline)
-					return;
+					return false;
 				LoadingIndicator.Show();
 				using (var objService = new QuotationService())
 				{
 					//4 call quotation service
-					await objService.ConfirmSaleApi(Item.Id);
+					var value = await objService.ConfirmSaleApi(Item.Id);
+					isConfirmed = value?.Status == StatusType.Success;
+					if (!isConfirmed && value != null && !value.Message.IsEmpty())
+						NotifierHelper.ShowAlert(value.Message);
 					// Reassigning Item through the reload also recomputes the button flags for the
 					// new state.
 					await LoadApiAsync();
@@ -859,6 +864,7 @@ namespace GarteVel.ViewModels
 				ex.LogException();
 				LoadingIndicator.Dismiss();
 			}
+			return isConfirmed;
 		}
 		/// <summary>
 		/// API call for cancel
@@ -876,7 +882,9 @@ namespace GarteVel.ViewModels
 				using (var objService = new QuotationService())
 				{
 					//4 call quotation service
-					await objService.CancelApi(Item.Id);
+					var value = await objService.CancelApi(Item.Id);
+					if (value != null && value.Status != StatusType.Success && !value.Message.IsEmpty())
+						NotifierHelper.ShowAlert(value.Message);
 					await LoadApiAsync();
 				}
 				LoadingIndicator.Dismiss();
@@ -903,7 +911,9 @@ namespace GarteVel.ViewModels
 				using (var objService = new QuotationService())
 				{
 					//4 call quotation service
-					await objService.SetToQuotationApi(Item.Id);
+					var value = await objService.SetToQuotationApi(Item.Id);
+					if (value != null && value.Status != StatusType.Success && !value.Message.IsEmpty())
+						NotifierHelper.ShowAlert(value.Message);
 					await LoadApiAsync();
 				}
 				LoadingIndicator.Dismiss();

@@ -854,8 +854,8 @@ namespace GarteVel.Droid.Activity.CRM
                 OverlayView_Click(null, null);
                 if (!Utils.IsNetworkAvailable)
                     return;
-                await _quotationViewModel.ConfirmSaleApi();
-                Toast.MakeText(this, Resources.GetString(Resource.String.str_sale_order_confirm), ToastLength.Short).Show();
+                if (await _quotationViewModel.ConfirmSaleApi())
+                    Toast.MakeText(this, Resources.GetString(Resource.String.str_sale_order_confirm), ToastLength.Short).Show();
                 SetBottomSheet();
             }
             catch (Exception ex)
