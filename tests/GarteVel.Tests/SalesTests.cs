@@ -158,6 +158,9 @@ namespace GarteVel.Tests
             Assert.Equal(new[] { "1" }, Screen.Texts("edt_orderedqty"));
             Assert.Contains("edt_altquantity: EditText \"1\" (disabled)", Device.Screen());
             Assert.Equal(new[] { "₹ 405" }, Screen.Texts("txt_sub_total"));
+            Device.Type("edt_orderedqty", ""); // saving a cleared quantity asks for one
+            Device.Menu("action_done");
+            Assert.True(Toasted(LocalizationResources.unitPrice));
             Device.Type("edt_orderedqty", "3");
             Device.Type("edt_unitprice", "400");
             Device.Type("edt_discount", "10");
@@ -291,6 +294,7 @@ namespace GarteVel.Tests
             Device.Tap("rtlOrderLine");
             Device.Tap("rtl_productLayout");
             Pick("Wood", "lstTaxes");
+            Device.Type("edt_discount", ""); // a cleared discount saves as none
             Device.Menu("action_done");
             Assert.Equal(new[] { "Large Desk", "Office Chair (Wood)" }, Screen.Texts("txtProductName"));
             Device.Tap("rtlOrderLine");

@@ -1045,6 +1045,13 @@ namespace GarteVel.Droid.Activity.CRM
         {
             try
             {
+                // A quantity or unit price cleared and not yet left cannot be read, so the user is
+                // asked for both, as for a zero subtotal below.
+                if (string.IsNullOrEmpty(edtOrderedQty.Text) || string.IsNullOrEmpty(edtUnitPrice.Text))
+                {
+                    Toast.MakeText(this, LocalizationResources.unitPrice, ToastLength.Short).Show();
+                    return;
+                }
                 // Focusable is a view property, not the current focus, so this condition holds
                 // whenever the field can take focus. Any pending multi-discount is recalculated
                 // before the line is built, so the saved totals match the entered text.
@@ -1112,8 +1119,9 @@ namespace GarteVel.Droid.Activity.CRM
                     PriceUnitPerSqFt = Convert.ToDouble(edtUnitPrice.Text.ToString()),
                     PriceUnit = _createOrderLineViewModel.ProductItem != null ? _createOrderLineViewModel.ProductItem.PriceUnit : 0,
                     PriceTotal = _createOrderLineViewModel.ProductItem.PriceTotal,
-                    Discount = Convert.ToDouble(edtDiscount.Text.ToString()),
-                    DiscountFixed = Convert.ToDouble(edtDiscountFixed.Text.ToString()),
+                    // A cleared discount field counts as 0, as it does once the field is left.
+                    Discount = !string.IsNullOrEmpty(edtDiscount.Text) ? Convert.ToDouble(edtDiscount.Text.ToString()) : 0,
+                    DiscountFixed = !string.IsNullOrEmpty(edtDiscountFixed.Text) ? Convert.ToDouble(edtDiscountFixed.Text.ToString()) : 0,
                     ProductUOMQty = Convert.ToDouble(edtOrderedQty.Text.ToString()),
                     UOMId = _unitMeasureId,
                     ALTQuantity = Convert.ToDouble(edtAltQuantity.Text.ToString()),
