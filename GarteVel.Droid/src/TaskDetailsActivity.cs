@@ -570,15 +570,21 @@ namespace GarteVel.Droid
                 {
                     _lstGallery.Clear();
                     // With multiple selection, the picker returns ClipData and data.Data is not
-                    // used. A single pick returns only data.Data, and only that path checks for
-                    // video.
+                    // used. A single pick returns only data.Data. Both paths check for video.
                     if (data.ClipData != null)
                     {
                         for (int i = 0; i < data.ClipData.ItemCount; i++)
                         {
+                            var itemUri = data.ClipData.GetItemAt(i).Uri;
+                            if (Utils.IsIntentTypeVideo(Utils.GetMimeType(this, itemUri) ?? string.Empty))
+                            {
+                                var videoPath = Utils.GetPathToImage(this, itemUri.ToString()).Replace("file://", "");
+                                _lstGallery.Add(new GalleryImageModel() { Image = Utils.getThumnailPath(videoPath), ImageUrl = videoPath, IsVideo = true });
+                                continue;
+                            }
                             _lstGallery.Add(new GalleryImageModel()
                             {
-                                Image = Utils.GetPathToImage(this, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://", ""))
+                                Image = Utils.GetPathToImage(this, itemUri.ToString().Replace("file://", ""))
                             });
 
                         }
