@@ -1103,6 +1103,8 @@ namespace GarteVel.Droid
                     return;
                 }
 
+                // The message's attachments are built anew from the pending lists on each send.
+                _taskDetailViewModel.MessageAttachments.Clear();
                 // Camera photos and gallery stills are scaled with ResizeImage(…, 400, 400) before
                 // Base64 encoding. This keeps the request small.
                 if (_lstCamera.Count > 0)
@@ -1172,8 +1174,6 @@ namespace GarteVel.Droid
                     edtWrite.Text = string.Empty;
                     _lstTaskMessage = _taskDetailViewModel.TaskMessageItems;
                     BindData(_lstTaskMessage);
-                    // MessageAttachments is only cleared on success. A failed send leaves the
-                    // built entries in place, and the next send adds to them.
                     _taskDetailViewModel.MessageAttachments.Clear();
                     _lstGallery.Clear();
                     _lstCamera.Clear();

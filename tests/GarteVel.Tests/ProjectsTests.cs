@@ -379,6 +379,15 @@ namespace GarteVel.Tests
         {
             OpenTask("Order pallets");
             Assert.Contains("imgSend: ImageView (disabled)", Device.Screen());
+            // A gallery file that is no photo stops the send; sent again without it, the camera photo goes once.
+            Device.Tap("imgCamera");
+            Device.Pick(File("crate.png"));
+            Device.Tap("imgGallery");
+            Device.Pick(File("torn.jpg"));
+            Device.Tap("imgSend");
+            Device.Tap("imgGallery");
+            Device.Tap("imgClose", 0);
+            Device.Back();
             Device.Type("edtWrite", "Forty pallets, delivered Friday");
             Device.Tap("imgGallery");
             Device.Pick(File("pallet.png"));
@@ -389,10 +398,10 @@ namespace GarteVel.Tests
             Device.Tap("imgSend");
 
             Assert.Contains("Forty pallets, delivered Friday", Screen.Texts("txtAttachmentsDescription"));
-            Assert.Equal(new[] { "pallet.png", "delivery.pdf" }, Screen.Texts("txtTitle").Where(t => t.Contains('.')));
+            Assert.Equal(new[] { "GarteVel_.jpg", "pallet.png", "delivery.pdf" }, Screen.Texts("txtTitle").Where(t => t.Contains('.')).Select(t => Regex.Replace(t, @"\d+", "")));
             var message = (await app.CallKwAsync("mail.message", "search_read", new JArray { new JArray("model", "=", "project.task"), new JArray("res_id", "=", 1410), new JArray("body", "ilike", "Forty pallets") }, new JArray("attachment_ids"))).Single();
             var files = await app.CallKwAsync("ir.attachment", "read", message["attachment_ids"], new JArray("name", "res_id"));
-            Assert.Equal(new[] { "pallet.png", "delivery.pdf" }, files.Select(f => (string)f["name"]));
+            Assert.Equal(new[] { "GarteVel_.jpg", "pallet.png", "delivery.pdf" }, files.Select(f => Regex.Replace((string)f["name"], @"\d+", "")));
             Assert.All(files, f => Assert.Equal(1410, (int)f["res_id"]));
             Assert.Empty(Screen.Texts("txtBadgeGallery"));
             Assert.Empty(Device.Alerts);
