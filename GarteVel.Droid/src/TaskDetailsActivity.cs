@@ -438,14 +438,14 @@ namespace GarteVel.Droid
         }
 
         /// <summary>
-        /// Send is enabled only for text that is not blank once trimmed, so whitespace alone cannot
-        /// be sent.
+        /// Send is enabled for text that is not blank once trimmed, or while files are pending, so
+        /// whitespace alone cannot be sent.
         /// </summary>
         void EdtWrite_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
             try
             {
-                if (e.Text.ToString().Trim().Count() > 0)
+                if (e.Text.ToString().Trim().Count() > 0 || _lstGallery.Count + _lstCamera.Count + _lstAttach.Count > 0)
                 {
                     imgSend.Enabled = true;
                     imgSend.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.SrcAtop);
@@ -689,8 +689,8 @@ namespace GarteVel.Droid
                 else
                 {
                     txtBadgeCamera.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -715,8 +715,8 @@ namespace GarteVel.Droid
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -740,8 +740,8 @@ namespace GarteVel.Droid
                 else
                 {
                     txtBadgeGallery.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -876,8 +876,8 @@ namespace GarteVel.Droid
                     else
                     {
                         txtBadgeGallery.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                     }
                     _lstGallery = arg2;
                 }
@@ -894,8 +894,8 @@ namespace GarteVel.Droid
                     else
                     {
                         txtBadgeCamera.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                     }
                     _lstCamera = arg2;
                 }
@@ -1029,7 +1029,8 @@ namespace GarteVel.Droid
 
         /// <summary>
         /// The same rule applies to the attachment dialog. The returned list replaces _lstAttach,
-        /// and an empty list hides the badge and disables send.
+        /// and an empty list hides the badge and disables send unless text or other files are
+        /// pending.
         /// </summary>
         private void AttachUpdateItem(int arg1, List<GalleryImageModel> arg2)
         {
@@ -1046,8 +1047,8 @@ namespace GarteVel.Droid
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
                 _lstAttach = arg2;
             }
@@ -1178,8 +1179,8 @@ namespace GarteVel.Droid
                     _lstGallery.Clear();
                     _lstCamera.Clear();
                     _lstAttach.Clear();
-                    // Each badge update also sets the send button's state. Because the camera
-                    // update runs last, the button ends up disabled here.
+                    // Each badge update also sets the send button's state. With the text and
+                    // every list empty, the button ends up disabled here.
                     UpdateGalleryBadgeCount();
                     UpdateAttachBadgeCount();
                     UpdateCameraBadgeCount();

@@ -292,6 +292,10 @@ namespace GarteVel.Tests
             Device.Tap("imgAttachment");
             Device.Pick(notes);
             Assert.Equal(new[] { "1" }, Screen.Texts("txtBadgeAttachment"));
+            // Text typed and cleared leaves the files to send.
+            Device.Type("edtWrite", "x");
+            Device.Type("edtWrite", "");
+            Assert.DoesNotContain("imgSend: ImageView (disabled)", Device.Screen());
             Device.Type("edtWrite", text);
             Device.Tap("imgSend");
 

@@ -272,6 +272,10 @@ namespace GarteVel.Tests
             Device.Pick(Path.Combine(folder, "scan.png"));
             Device.Tap("imgAttachment");
             Device.Pick(Path.Combine(folder, "certificate.pdf"));
+            // Text typed and cleared leaves the files to send.
+            Device.Type("edtWrite", "x");
+            Device.Type("edtWrite", "");
+            Assert.DoesNotContain("imgSend: ImageView (disabled)", Device.Screen());
             Device.Type("edtWrite", "The doctor's certificate");
             Device.Tap("imgSend");
 

@@ -385,9 +385,14 @@ namespace GarteVel.Tests
             Device.Tap("imgGallery");
             Device.Pick(File("torn.jpg"));
             Device.Tap("imgSend");
+            // Text typed and cleared, or the gallery file removed, leaves the photo to send.
+            Device.Type("edtWrite", "x");
+            Device.Type("edtWrite", "");
+            Assert.DoesNotContain("imgSend: ImageView (disabled)", Device.Screen());
             Device.Tap("imgGallery");
             Device.Tap("imgClose", 0);
             Device.Back();
+            Assert.DoesNotContain("imgSend: ImageView (disabled)", Device.Screen());
             Device.Type("edtWrite", "Forty pallets, delivered Friday");
             Device.Tap("imgGallery");
             Device.Pick(File("pallet.png"));

@@ -337,8 +337,8 @@ namespace GarteVel.Droid.Activity.Employee
             }
         }
         /// <summary>
-        /// The three badge updaters each set imgSend from their own list only, so emptying one list
-        /// disables Send even when another list or the text still has content.
+        /// The three badge updaters each set imgSend from their own list, and an emptied list
+        /// disables Send only when the other lists and the text are empty too.
         /// </summary>
         private void UpdateAttachBadgeCount()
         {
@@ -355,8 +355,8 @@ namespace GarteVel.Droid.Activity.Employee
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -380,8 +380,8 @@ namespace GarteVel.Droid.Activity.Employee
                 else
                 {
                     txtBadgeCamera.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -405,8 +405,8 @@ namespace GarteVel.Droid.Activity.Employee
                 else
                 {
                     txtBadgeGallery.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
             }
             catch (Exception ex)
@@ -500,14 +500,14 @@ namespace GarteVel.Droid.Activity.Employee
         }
 
         /// <summary>
-        /// Send follows the trimmed text, so whitespace-only input disables it even when
-        /// attachments are pending.
+        /// Send follows the trimmed text and the pending attachments, so whitespace-only input
+        /// disables it only when no attachment is pending.
         /// </summary>
         private void EdtWrite_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
             try
             {
-                if (e.Text.ToString().Trim().Count() > 0)
+                if (e.Text.ToString().Trim().Count() > 0 || _lstGallery.Count + _lstCamera.Count + _lstAttach.Count > 0)
                 {
                     imgSend.Enabled = true;
                     imgSend.SetColorFilter(Utils.TopNavBackgroundColor, PorterDuff.Mode.SrcAtop);
@@ -670,8 +670,8 @@ namespace GarteVel.Droid.Activity.Employee
                     else
                     {
                         txtBadgeGallery.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                     }
                     _lstGallery = arg2;
                 }
@@ -688,8 +688,8 @@ namespace GarteVel.Droid.Activity.Employee
                     else
                     {
                         txtBadgeCamera.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                     }
                     _lstCamera = arg2;
                 }
@@ -772,8 +772,8 @@ namespace GarteVel.Droid.Activity.Employee
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? Utils.TopNavBackgroundColor : Utils.SetBackgroundColorAlpha(80), PorterDuff.Mode.SrcAtop);
                 }
 
                 _lstAttach = arg2;

@@ -386,8 +386,8 @@ namespace GarteVel.Droid.Activity.Leave
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                 }
             }
@@ -412,8 +412,8 @@ namespace GarteVel.Droid.Activity.Leave
                 else
                 {
                     txtBadgeCamera.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                 }
             }
@@ -438,8 +438,8 @@ namespace GarteVel.Droid.Activity.Leave
                 else
                 {
                     txtBadgeGallery.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                 }
             }
@@ -805,7 +805,7 @@ namespace GarteVel.Droid.Activity.Leave
         {
             try
             {
-                if (e.Text.ToString().Trim().Count() > 0)
+                if (e.Text.ToString().Trim().Count() > 0 || _lstGallery.Count + _lstCamera.Count + _lstAttach.Count > 0)
                 {
                     imgSend.Enabled = true;
                     imgSend.SetColorFilter(GarteVel.Droid.Utils.TopNavBackgroundColor, Android.Graphics.PorterDuff.Mode.SrcAtop);
@@ -981,8 +981,8 @@ namespace GarteVel.Droid.Activity.Leave
                     else
                     {
                         txtBadgeGallery.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstCamera.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                     }
                     _lstGallery = arg2;
@@ -1000,8 +1000,8 @@ namespace GarteVel.Droid.Activity.Leave
                     else
                     {
                         txtBadgeCamera.Visibility = ViewStates.Gone;
-                        imgSend.Enabled = false;
-                        imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                        imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstAttach.Count > 0;
+                        imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                     }
                     _lstCamera = arg2;
@@ -1143,8 +1143,8 @@ namespace GarteVel.Droid.Activity.Leave
                 else
                 {
                     txtBadgeAttachment.Visibility = ViewStates.Gone;
-                    imgSend.Enabled = false;
-                    imgSend.SetColorFilter(GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    imgSend.Enabled = edtWrite.Text.Trim().Length > 0 || _lstGallery.Count + _lstCamera.Count > 0;
+                    imgSend.SetColorFilter(imgSend.Enabled ? GarteVel.Droid.Utils.TopNavBackgroundColor : GarteVel.Droid.Utils.SetBackgroundColorAlpha(80), Android.Graphics.PorterDuff.Mode.SrcAtop);
 
                 }
                 _lstAttach = arg2;
@@ -1178,7 +1178,7 @@ namespace GarteVel.Droid.Activity.Leave
             try
             {
                 // The Enabled check follows the latest text or badge update. Each of those updates
-                // sets the send button from its own list or text alone.
+                // disables the send button only when the text and every list are empty.
                 if (imgSend.Enabled)
                 {
                     PostAttachments();
