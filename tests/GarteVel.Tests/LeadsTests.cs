@@ -515,6 +515,14 @@ namespace GarteVel.Tests
             Device.Type("edt_write", "Quotation attached.");
             Device.Tap("rlt_attachment");
             Device.Pick(file);
+            // A picked photo that is no image stops the send; sent again without it, the file goes once.
+            var torn = Path.ChangeExtension(file, ".jpg");
+            File.WriteAllText(torn, "%PDF-1.4\n");
+            Device.Tap("rlt_addphoto");
+            Device.Tap("txt_gallery");
+            Device.Pick(torn);
+            Device.Tap("img_ok");
+            Device.Tap("imgCancel", 1);
             Device.Tap("img_ok");
 
             Assert.IsType<LeadDetailsActivity>(Device.TopActivity);
@@ -522,11 +530,12 @@ namespace GarteVel.Tests
             Assert.Equal("Quotation attached.", Screen.Texts("txtAttachmentsDescription")[0]);
             Assert.Contains(Path.GetFileName(file), Screen.Texts("txtTitle"));
             var message = (JObject)(await Find("mail.message", new JArray { new JArray("res_id", "=", 911), new JArray("body", "ilike", "Quotation attached.") }, "attachment_ids"))[0];
-            var attachment = (JObject)(await app.CallKwAsync("ir.attachment", "read", message["attachment_ids"], new JArray("name", "res_model", "res_id")))[0];
+            var attachment = (JObject)(await app.CallKwAsync("ir.attachment", "read", message["attachment_ids"], new JArray("name", "res_model", "res_id"))).Single();
             Assert.Equal(Path.GetFileName(file), (string)attachment["name"]);
             Assert.Equal(911, (int)attachment["res_id"]);
             Assert.Empty(Device.Alerts);
             File.Delete(file);
+            File.Delete(torn);
         }
 
         [Fact]

@@ -636,11 +636,11 @@ namespace GarteVel.Droid.Activity.CRM
                 switch (Detail)
                 {
                     case "LeadDetails":
+                        _leadDetailViewModel.MessageAttachments.Clear();
                         if (_lstSendAttach.Count > 0)
                         {
-                            // Attachments are appended to the view model's list and that list is
-                            // never cleared here. Sending twice without success therefore adds the
-                            // same files again.
+                            // The view model's list is cleared above and rebuilt on each send, so
+                            // sending again after a failure adds each file once.
                             foreach (var attachModel in _lstSendAttach)
                             {
                                 var file = new File(attachModel.ImageUrl);
@@ -687,6 +687,7 @@ namespace GarteVel.Droid.Activity.CRM
                         IsMessageSuccess = await _leadDetailViewModel.SendMessage(edtWrite.Text);
                         break;
                     case "OpportunityDetails":
+                        _opportunityDetailsModel.MessageAttachments.Clear();
                         if (_lstSendAttach.Count > 0)
                         {
                             foreach (var attachModel in _lstSendAttach)
@@ -727,6 +728,7 @@ namespace GarteVel.Droid.Activity.CRM
                         IsMessageSuccess = await _opportunityDetailsModel.SendMessage(edtWrite.Text);
                         break;
                     case "QuotationDetails":
+                        _quotationDetailsModel.MessageAttachments.Clear();
                         if (_lstSendAttach.Count > 0)
                         {
                             foreach (var attachModel in _lstSendAttach)
@@ -767,6 +769,7 @@ namespace GarteVel.Droid.Activity.CRM
                         IsMessageSuccess = await _quotationDetailsModel.SendMessage(edtWrite.Text);
                         break;
                     case "InvoiceDetails":
+                        _invoiceDetailViewModel.MessageAttachments.Clear();
                         if (_lstSendAttach.Count > 0)
                         {
                             foreach (var attachModel in _lstSendAttach)
@@ -807,6 +810,7 @@ namespace GarteVel.Droid.Activity.CRM
                         IsMessageSuccess = await _invoiceDetailViewModel.SendMessage(edtWrite.Text);
                         break;
                     case "MeetingDetails":
+                        _meetingDetailViewModel.MessageAttachments.Clear();
                         if (_lstSendAttach.Count > 0)
                         {
                             foreach (var attachModel in _lstSendAttach)
