@@ -213,14 +213,21 @@ namespace GarteVel.Droid.Fragments
                 if (requestCode == galleryRequestCode && resultCode == (int)Android.App.Result.Ok) // for selection Gallery image
                 {
                     // With several picks, ClipData holds them all and Data is not used; a single
-                    // pick arrives in Data only.
+                    // pick arrives in Data only. Both check for video.
                     if (data.ClipData != null)
                     {
                         for (int i = 0; i < data.ClipData.ItemCount; i++)
                         {
+                            var itemUri = data.ClipData.GetItemAt(i).Uri;
+                            if (Utils.IsIntentTypeVideo(Utils.GetMimeType(Activity, itemUri) ?? string.Empty))
+                            {
+                                var videoPath = Utils.GetPathToImage(Activity, itemUri.ToString()).Replace("file://", "");
+                                lstGalleryImg.Add(new GalleryImageModel() { Image = Utils.getThumnailPath(videoPath), ImageUrl = videoPath, IsVideo = true });
+                                continue;
+                            }
                             lstGalleryImg.Add(new GalleryImageModel()
                             {
-                                Image = Utils.GetPathToImage(Activity, data.ClipData.GetItemAt(i).Uri.ToString().Replace("file://", ""))
+                                Image = Utils.GetPathToImage(Activity, itemUri.ToString().Replace("file://", ""))
                             });
                         }
                     }
