@@ -1036,6 +1036,7 @@ namespace GarteVel.Droid
                 // Create mode takes the stage from the default task fetched on load. A null
                 // DefaultTask throws and aborts the submit.
                 createTask.StageId = Item == null ? Convert.ToInt32(_createTaskViewModel.DefaultTask.AssignStageId) : Convert.ToInt32(Item.AssignStageId);
+                _createTaskViewModel.MessageAttachments.Clear();
                 foreach (var item in imgListt)
                 {
                     if (item.IsVideo)
@@ -1043,9 +1044,8 @@ namespace GarteVel.Droid
                         // Video bytes are read from disk at submit time, so the file must still
                         // exist at ImageUrl.
                         var bytearray = Utils.GetByteFromImagePath(item.ImageUrl);
-                        // Attachments are appended to the view model's list, which keeps them
-                        // across submits. Tapping again after a failed submit adds them a second
-                        // time.
+                        // The view model's list is cleared before each submit, so tapping again
+                        // after a failed submit adds each file once.
                         _createTaskViewModel.MessageAttachments.Add(new MessageAttachmentModel
                         {
                             FileName = Path.GetFileName(item.ImageUrl),

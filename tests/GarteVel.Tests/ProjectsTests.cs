@@ -173,11 +173,6 @@ namespace GarteVel.Tests
             Device.Tap("fabTask");
             Assert.IsType<CreateTaskActivity>(Device.TopActivity);
             Assert.Equal(new[] { "Warehouse Fit-out" }, Screen.Texts("txt_project_name"));
-            Device.Tap("btn_create_task");
-            Device.Button("positive");
-            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Global_Name) }, Device.Alerts);
-
-            Device.Type("edt_task_name", "Fit the fire doors");
             Device.Tap("selectImageRecycler", 0);
             Device.Tap("txt_gallery");
             Device.Pick(File("door.png"));
@@ -185,6 +180,11 @@ namespace GarteVel.Tests
             Device.Tap("txt_camera");
             Device.Pick(File("frame.png"));
             Assert.Equal(2, Regex.Matches(Device.Screen(), "imgAttach:").Count);
+            Device.Tap("btn_create_task");
+            Device.Button("positive");
+            Assert.Equal(new[] { string.Format(LocalizationResources.Global_CompulsoryField, "\n- " + LocalizationResources.Global_Name) }, Device.Alerts);
+
+            Device.Type("edt_task_name", "Fit the fire doors");
             Device.Tap("btn_create_task");
 
             Assert.IsType<TaskActivity>(Device.TopActivity);
@@ -194,6 +194,7 @@ namespace GarteVel.Tests
             Assert.Equal("To Do", (string)task["stage_id"][1]);
             Assert.Equal(Settings.UserId, (int)task["user_id"][0]);
             var files = await Attachments((int)task["id"]);
+            Assert.Equal(2, files.Count());
             Assert.Equal("door.png", (string)files[0]["name"]);
             Assert.Matches(@"^GarteVel_\d+\.jpg$", (string)files[1]["name"]);
             // Both photos are sent resized, as JPEGs.
